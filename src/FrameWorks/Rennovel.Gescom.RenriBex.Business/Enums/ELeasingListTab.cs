@@ -1,0 +1,11 @@
+namespace Rennovel.Gescom.RenriBex.Enums
+{
+	internal enum ELeasingListTab
+	{
+		All = 1,
+		InTheStudy,
+		InAnalysis,
+		Accepted,
+		Denied
+	}
+}

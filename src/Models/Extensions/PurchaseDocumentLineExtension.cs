@@ -1,0 +1,78 @@
+namespace Rennovel.Gescom.RenriBex.Models.Extensions
+{
+    using Framework.API.Entities;
+    using Framework.API.Extensions.Interfaces;
+    using Framework.Business.Enums;
+    using Framework.Business.XPO;
+    using Framework.Commons.Attributes;
+    using Framework.Commons.XPO;
+    using Framework.Models.Entities;
+    using DevExpress.Xpo;
+
+    /// <summary>
+    ///     Représente l'instance de l'extension de la ligne du document commercial d'achat.
+    /// </summary>
+    public class PurchaseDocumentLineExtension : EntityExtension, IPurchaseDocumentLineExtension
+    {
+        public const string purchaseDocumentLineXpoPianoOid = "PianoOid";
+
+        #region Members 
+
+        /// <summary>
+        ///     Donne le piano.
+        /// </summary>
+        [NonPersistent]
+        public Piano Piano
+        {
+            get => (Piano)XpoTool.Instance.GetMemberValue(Entity, nameof(Piano));
+            set
+            {
+                if (value != Piano)
+                {
+
+                    // Set value
+                    XpoTool.Instance.SetMemberValue(Entity, nameof(Piano), value);
+                }
+            }
+        }
+
+        [NonPersistent]
+        public int PianoOid
+        {
+            get => Piano == null ? -1 : Piano.Oid;
+            set => Piano = Entity.Session.GetObjectByKey<Piano>(value);
+        }
+        #endregion
+
+        #region Methods 
+
+        /// <summary>
+        ///     Clone les données de l'extension.
+        /// </summary>
+        /// <param name="instanceSource">Instance source.</param>
+        /// <param name="instanceTarget">Instance cible.</param>
+        public override void Clone(in PXPBaseObject instanceSource, PXPBaseObject instanceTarget)
+        {
+            var piano = XpoTool.Instance.GetMemberValue(instanceSource, nameof(Piano)) as Piano;
+
+            //on réassigne notre variable si elle n'est pas null pour éuiter une exception sur la l'assignation
+            if (piano != null)
+            {
+                XpoTool.Instance.SetMemberValue(instanceTarget, nameof(Piano), instanceTarget.Session.GetObjectByKey<Piano>(((PXPBaseObject)piano).Oid));
+            }
+        }
+
+        /// <summary>
+        ///     Crée les propriétés spécifique de l'extension.
+        /// </summary>
+        public override void SetupNewProperties()
+        {
+            XpoTool.Instance.CreateProperty(EModelTables.PUDL, purchaseDocumentLineXpoPianoOid, typeof(int), true,
+                new System.Attribute[] {
+                    new DevExpress.Xpo.DisplayNameAttribute("Piano"),
+                    new ColumnVisibleAttribute(100)
+            });
+        }
+        #endregion
+    }
+}

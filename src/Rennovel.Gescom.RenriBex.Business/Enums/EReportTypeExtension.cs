@@ -1,0 +1,7 @@
+namespace Rennovel.Gescom.RenriBex.Enums
+{
+	internal enum EReportTypeExtension
+	{
+		LeasingSoldOrTaken = 1
+	}
+}
