@@ -1,0 +1,193 @@
+// Stand-in for the ERP (Rennovel.Framework): the extension host. At start it finds, in the extension's assembly,
+// the classes that implement the ERP's extension interfaces and calls each where the ERP would.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using DevExpress.Xpo;
+using Rennovel.Framework.API.Entities;
+using Rennovel.Framework.API.Extensions.Interfaces;
+using Rennovel.Framework.API.Extensions.Interfaces.Parameters;
+using Rennovel.Framework.API.Extensions.Menus.Interfaces;
+using Rennovel.Framework.Business.Menu;
+using Rennovel.Framework.Business.Menu.MenuItems;
+using Rennovel.Framework.Commons.Logs;
+using Rennovel.Framework.Commons.Security.Features;
+using Rennovel.Framework.Commons.XPO;
+using Rennovel.Framework.Models.Entities;
+using Rennovel.Framework.View;
+
+namespace Rennovel.Framework.Business.AppGescom
+{
+    /// <summary>The running ERP: its version, the loaded extension, its parameters and rights.</summary>
+    public static class AppGescom
+    {
+        public static int CoreVersion { get; set; } = 70;
+        public static Assembly Extension { get; internal set; }
+        public static IParameterExtension ExtensionParameters { get; internal set; }
+        public static List<FeatureBase> Features { get; } = new List<FeatureBase>();
+        public static Dictionary<string, FeatureData> FeatureData { get; } = new Dictionary<string, FeatureData>();
+    }
+}
+
+namespace Rennovel.Framework.Getway
+{
+    using Rennovel.Framework.Business.AppGescom;
+
+    public static class ExtensionHost
+    {
+        private static readonly Dictionary<Type, Type> ExtensionInterfaces = new Dictionary<Type, Type>
+        {
+            { typeof(IItemExtension), typeof(Item) }, { typeof(IPartnerExtension), typeof(Partner) },
+            { typeof(IManufacturerExtension), typeof(Manufacturer) }, { typeof(IBankExtension), typeof(Bank) },
+            { typeof(IContractExtension), typeof(Contract) }, { typeof(IContractLineExtension), typeof(ContractLineXpo) },
+            { typeof(ISalesDocumentExtension), typeof(SalesDocument) }, { typeof(ISalesDocumentLineExtension), typeof(SalesDocumentLineXpo) },
+            { typeof(IPurchaseDocumentExtension), typeof(PurchaseDocument) }, { typeof(IPurchaseDocumentLineExtension), typeof(PurchaseDocumentLineXpo) },
+            { typeof(IStockDocumentExtension), typeof(StockDocument) }, { typeof(IStockDocumentLineExtension), typeof(StockDocumentLineXpo) },
+            { typeof(IReportRepositoryExtension), typeof(ReportRepository) },
+        };
+
+        /// <summary>Entity type → the extension classes of that entity.</summary>
+        public static Dictionary<Type, List<Type>> EntityExtensions { get; } = new Dictionary<Type, List<Type>>();
+
+        /// <summary>The extension's classes that implement T (public, concrete, with a parameterless constructor).</summary>
+        public static IEnumerable<Type> Find<T>() => AppGescom.Extension == null ? Enumerable.Empty<Type>()
+            : AppGescom.Extension.GetTypes().Where(t => typeof(T).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && !t.ContainsGenericParameters);
+
+        public static IEnumerable<T> Create<T>() => Find<T>().Where(t => t.GetConstructor(Type.EmptyTypes) != null).Select(t => (T)Activator.CreateInstance(t));
+
+        /// <summary>The extension objects of an entity, created for it.</summary>
+        public static IEnumerable<EntityExtension> CreateExtensions(PXPBaseObject entity)
+        {
+            foreach (var pair in EntityExtensions.Where(p => p.Key.IsInstanceOfType(entity)))
+                foreach (Type type in pair.Value)
+                {
+                    var extension = (EntityExtension)Activator.CreateInstance(type, true);
+                    extension.Entity = entity;
+                    yield return extension;
+                }
+        }
+
+        /// <summary>Starts the ERP with the extension: loads it if the ERP's version is high enough, and returns the main window.</summary>
+        public static MainView Start(Assembly extension)
+        {
+            AppGescom.Extension = null;
+            EntityExtensions.Clear();
+            AppGescom.Features.Clear();
+            AppGescom.FeatureData.Clear();
+            if (extension != null && CanLoad(extension)) Load(extension);
+            return CreateMainView();
+        }
+
+        public static bool CanLoad(Assembly extension)
+        {
+            foreach (Type type in extension.GetTypes().Where(t => typeof(IApiUpdateExtension).IsAssignableFrom(t) && !t.IsAbstract))
+            {
+                var update = (IApiUpdateExtension)Activator.CreateInstance(type);
+                if (update.CoreMinimalVersion > AppGescom.CoreVersion)
+                {
+                    LogHelper.Error($"L'extension {extension.GetName().Name} demande la version {update.CoreMinimalVersion} du logiciel ({AppGescom.CoreVersion}) : elle n'est pas chargée.");
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        private static void Load(Assembly extension)
+        {
+            AppGescom.Extension = extension;
+
+            // Entity extensions and the extension's own entities add their run-time members before any data is used.
+            foreach (Type type in Find<IEntityExtension>())
+            {
+                foreach (var pair in ExtensionInterfaces.Where(p => p.Key.IsAssignableFrom(type)))
+                {
+                    if (!EntityExtensions.TryGetValue(pair.Value, out var list)) EntityExtensions[pair.Value] = list = new List<Type>();
+                    list.Add(type);
+                }
+                var instance = typeof(EntityExtension).IsAssignableFrom(type)
+                    ? (IEntityExtension)Activator.CreateInstance(type, true)
+                    : (IEntityExtension)FormatterServices.GetUninitializedObject(type);
+                instance.SetupNewProperties();
+            }
+
+            using (var uow = new PUnitOfWork())
+            {
+                CompanyParameter company = uow.FindObject<CompanyParameter>(null);
+                if (company == null)
+                {
+                    company = new CompanyParameter(uow);
+                    uow.CommitChanges();
+                }
+            }
+
+            IApiAppExtension app = Create<IApiAppExtension>().FirstOrDefault();
+            IParameterExtension parameters = Create<IParameterExtension>().FirstOrDefault();
+            if (parameters != null) LoadParameters(parameters);
+            AppGescom.ExtensionParameters = parameters;
+            if (app != null)
+            {
+                if (parameters != null)
+                {
+                    app.SetDefaultValueToParameters(parameters);
+                    app.SetParameterExtension(parameters);
+                }
+                using (var uow = new PUnitOfWork()) app.Initialize(uow);
+                app.Start();
+            }
+
+            foreach (IRightsExtension rights in Create<IRightsExtension>())
+                AppGescom.Features.AddRange(rights.GetExtensionFeatures("EXT", AppGescom.FeatureData));
+        }
+
+        /// <summary>Reads the company parameters of the extension from the store (name=value by property).</summary>
+        public static void LoadParameters(IParameterExtension parameters)
+        {
+            using (var uow = new PUnitOfWork())
+            {
+                string values = uow.FindObject<CompanyParameter>(null)?.ExtensionValues;
+                object target = parameters.CompanyParameterExtension;
+                if (string.IsNullOrEmpty(values) || target == null) return;
+                foreach (string pair in values.Split('\n'))
+                {
+                    int i = pair.IndexOf('=');
+                    if (i <= 0) continue;
+                    PropertyInfo property = target.GetType().GetProperty(pair.Substring(0, i));
+                    if (property != null && property.CanWrite)
+                        property.SetValue(target, Convert.ChangeType(pair.Substring(i + 1), property.PropertyType, CultureInfo.InvariantCulture));
+                }
+            }
+        }
+
+        /// <summary>Writes the company parameters of the extension to the store.</summary>
+        public static void SaveParameters(IParameterExtension parameters, Session session)
+        {
+            object source = parameters?.CompanyParameterExtension;
+            if (source == null) return;
+            CompanyParameter company = session.FindObject<CompanyParameter>(null) ?? new CompanyParameter(session);
+            company.ExtensionValues = string.Join("\n", source.GetType().GetProperties()
+                .Where(p => p.CanRead && p.CanWrite && (p.PropertyType.IsPrimitive || p.PropertyType == typeof(string) || p.PropertyType == typeof(decimal)))
+                .Select(p => p.Name + "=" + Convert.ToString(p.GetValue(source), CultureInfo.InvariantCulture)));
+        }
+
+        private static MainView CreateMainView()
+        {
+            MenuHelper.MenuItems.Clear();
+            MenuExtensionHelper.ExtensionMenus.Clear();
+            var data = new MenuItemGroup(1, "mnuData", "Données");
+            var treatments = new MenuItemGroup(2, "mnuTreatments", "Traitements");
+            foreach (var group in new[] { data, treatments }) MenuHelper.MenuItems[group.Name] = group;
+            void Add(MenuItemGroup group, MenuItemBase item) { group.AddItem(item); MenuHelper.MenuItems[item.Name] = item; }
+            Add(data, new MenuItemSimpleButton(10, "mnuDataMisc", "Divers"));
+            Add(treatments, new MenuItemSimpleButton(20, "mnuTreatmentContracts", "Contrats"));
+
+            foreach (IMenuExtension menu in Create<IMenuExtension>()) menu.Populate();
+            var view = new MainView();
+            view.BuildMenu(new[] { data, treatments });
+            foreach (IModuleExtension module in Create<IModuleExtension>()) module.Bind(view);
+            return view;
+        }
+    }
+}
