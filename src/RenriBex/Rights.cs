@@ -1,7 +1,6 @@
 using Rennovel.Framework.API.Extensions.Interfaces;
 using Rennovel.Framework.Commons.Security.Features;
 using Rennovel.Gescom.RenriBex.Models;
-using Rennovel.Gescom.RenriBex.Models.Parameters;
 using System.Collections.Generic;
 
 namespace Rennovel.Gescom.RenriBex

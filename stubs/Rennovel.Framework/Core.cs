@@ -168,3 +168,20 @@ namespace Rennovel.Framework.Commons.Logs
         public static string GetMethodName(MethodBase method, Exception ex) => method?.DeclaringType?.Name + "." + method?.Name;
     }
 }
+
+namespace Rennovel.Framework.Interfaces.Enums
+{
+    public enum EBlobType { Pdf = 1, Image = 2, Other = 3 }
+}
+
+namespace Rennovel.Framework.Commons.Binding
+{
+    /// <summary>The list of POCO lines a view edits.</summary>
+    public class InterfaceList<T> : System.ComponentModel.BindingList<T> { }
+}
+
+namespace Rennovel.Framework.Models.Classes
+{
+    /// <summary>Base of the POCO lines that the ERP copies to and from their XPO lines.</summary>
+    public abstract class BasePocoObject { }
+}

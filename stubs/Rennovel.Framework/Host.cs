@@ -13,6 +13,9 @@ using Rennovel.Framework.API.Extensions.Interfaces.Parameters;
 using Rennovel.Framework.API.Extensions.Menus.Interfaces;
 using Rennovel.Framework.Business.Menu;
 using Rennovel.Framework.Business.Menu.MenuItems;
+using Rennovel.Framework.Business.Parameters;
+using Rennovel.Framework.Navigation;
+using Rennovel.Framework.Interfaces.Interfaces.Menu;
 using Rennovel.Framework.Commons.Logs;
 using Rennovel.Framework.Commons.Security.Features;
 using Rennovel.Framework.Commons.XPO;
@@ -29,6 +32,44 @@ namespace Rennovel.Framework.Business.AppGescom
         public static IParameterExtension ExtensionParameters { get; internal set; }
         public static List<FeatureBase> Features { get; } = new List<FeatureBase>();
         public static Dictionary<string, FeatureData> FeatureData { get; } = new Dictionary<string, FeatureData>();
+    }
+}
+
+namespace Rennovel.Framework.Business.Parameters
+{
+    /// <summary>The extension's company parameters, kept in the company parameter entity by property name.</summary>
+    public static class ExtensionParameterStore
+    {
+        /// <summary>Reads the company parameters of the extension from the store (name=value by property).</summary>
+        public static void Load(IParameterExtension parameters)
+        {
+            using (var uow = new PUnitOfWork())
+            {
+                string values = uow.FindObject<CompanyParameter>(null)?.ExtensionValues;
+                object target = parameters.CompanyParameterExtension;
+                if (string.IsNullOrEmpty(values) || target == null) return;
+                foreach (string pair in values.Split('\n'))
+                {
+                    int i = pair.IndexOf('=');
+                    if (i <= 0) continue;
+                    PropertyInfo property = target.GetType().GetProperty(pair.Substring(0, i));
+                    if (property != null && property.CanWrite)
+                        property.SetValue(target, Convert.ChangeType(pair.Substring(i + 1), property.PropertyType, CultureInfo.InvariantCulture));
+                }
+            }
+        }
+
+        /// <summary>Writes the company parameters of the extension to the store.</summary>
+        public static void Save(IParameterExtension parameters, Session session)
+        {
+            object source = parameters?.CompanyParameterExtension;
+            if (source == null) return;
+            CompanyParameter company = session.FindObject<CompanyParameter>(null) ?? new CompanyParameter(session);
+            company.ExtensionValues = string.Join("\n", source.GetType().GetProperties()
+                .Where(p => p.CanRead && p.CanWrite && (p.PropertyType.IsPrimitive || p.PropertyType == typeof(string) || p.PropertyType == typeof(decimal)))
+                .Select(p => p.Name + "=" + Convert.ToString(p.GetValue(source), CultureInfo.InvariantCulture)));
+        }
+
     }
 }
 
@@ -125,7 +166,7 @@ namespace Rennovel.Framework.Getway
 
             IApiAppExtension app = Create<IApiAppExtension>().FirstOrDefault();
             IParameterExtension parameters = Create<IParameterExtension>().FirstOrDefault();
-            if (parameters != null) LoadParameters(parameters);
+            if (parameters != null) ExtensionParameterStore.Load(parameters);
             AppGescom.ExtensionParameters = parameters;
             if (app != null)
             {
@@ -140,36 +181,6 @@ namespace Rennovel.Framework.Getway
 
             foreach (IRightsExtension rights in Create<IRightsExtension>())
                 AppGescom.Features.AddRange(rights.GetExtensionFeatures("EXT", AppGescom.FeatureData));
-        }
-
-        /// <summary>Reads the company parameters of the extension from the store (name=value by property).</summary>
-        public static void LoadParameters(IParameterExtension parameters)
-        {
-            using (var uow = new PUnitOfWork())
-            {
-                string values = uow.FindObject<CompanyParameter>(null)?.ExtensionValues;
-                object target = parameters.CompanyParameterExtension;
-                if (string.IsNullOrEmpty(values) || target == null) return;
-                foreach (string pair in values.Split('\n'))
-                {
-                    int i = pair.IndexOf('=');
-                    if (i <= 0) continue;
-                    PropertyInfo property = target.GetType().GetProperty(pair.Substring(0, i));
-                    if (property != null && property.CanWrite)
-                        property.SetValue(target, Convert.ChangeType(pair.Substring(i + 1), property.PropertyType, CultureInfo.InvariantCulture));
-                }
-            }
-        }
-
-        /// <summary>Writes the company parameters of the extension to the store.</summary>
-        public static void SaveParameters(IParameterExtension parameters, Session session)
-        {
-            object source = parameters?.CompanyParameterExtension;
-            if (source == null) return;
-            CompanyParameter company = session.FindObject<CompanyParameter>(null) ?? new CompanyParameter(session);
-            company.ExtensionValues = string.Join("\n", source.GetType().GetProperties()
-                .Where(p => p.CanRead && p.CanWrite && (p.PropertyType.IsPrimitive || p.PropertyType == typeof(string) || p.PropertyType == typeof(decimal)))
-                .Select(p => p.Name + "=" + Convert.ToString(p.GetValue(source), CultureInfo.InvariantCulture)));
         }
 
         private static MainView CreateMainView()

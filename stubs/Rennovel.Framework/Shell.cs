@@ -3,9 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Rennovel.Framework.Business.Menu.MenuItems;
 
-namespace Rennovel.Framework.Business.Menu.MenuItems
+namespace Rennovel.Framework.Interfaces.Interfaces.Menu
 {
     public abstract class MenuItemBase
     {
@@ -14,6 +13,11 @@ namespace Rennovel.Framework.Business.Menu.MenuItems
         public string Name { get; }
         public string Caption { get; }
     }
+}
+
+namespace Rennovel.Framework.Business.Menu.MenuItems
+{
+    using Rennovel.Framework.Interfaces.Interfaces.Menu;
 
     public class MenuItemGroup : MenuItemBase
     {
@@ -36,13 +40,21 @@ namespace Rennovel.Framework.Business.Menu.MenuItems
     }
 }
 
-namespace Rennovel.Framework.Business.Menu
+namespace Rennovel.Framework.Navigation
 {
+    using Rennovel.Framework.Interfaces.Interfaces.Menu;
+
     /// <summary>Every menu item of the main window by name.</summary>
     public static class MenuHelper
     {
         public static Dictionary<string, MenuItemBase> MenuItems { get; } = new Dictionary<string, MenuItemBase>();
     }
+}
+
+namespace Rennovel.Framework.Business.Menu
+{
+    using Rennovel.Framework.Interfaces.Interfaces.Menu;
+    using Rennovel.Framework.Navigation;
 
     /// <summary>The menu items that extensions add.</summary>
     public static class MenuExtensionHelper
@@ -56,6 +68,10 @@ namespace Rennovel.Framework.Business.Menu
         public static string GetExtensionMenuName(string name) => name;
     }
 
+}
+
+namespace Rennovel.Framework.View.Documents
+{
     /// <summary>A module of the main window: a title, the view it opens, its group.</summary>
     public class MainModuleDescription
     {
@@ -82,7 +98,9 @@ namespace Rennovel.Framework.API.Extensions.Menus.Interfaces
 
 namespace Rennovel.Framework.View
 {
-    using Rennovel.Framework.Business.Menu;
+    using Rennovel.Framework.Business.Menu.MenuItems;
+    using Rennovel.Framework.Interfaces.Interfaces.Menu;
+    using Rennovel.Framework.View.Documents;
 
     public class MainViewModel
     {
