@@ -21,6 +21,8 @@ using Rennovel.Framework.Commons.Security.Features;
 using Rennovel.Framework.Commons.XPO;
 using Rennovel.Framework.Models.Entities;
 using Rennovel.Framework.View;
+using Rennovel.Framework.View.Documents;
+using Rennovel.Framework.Business;
 
 namespace Rennovel.Framework.Business.AppGescom
 {
@@ -191,12 +193,36 @@ namespace Rennovel.Framework.Getway
             var treatments = new MenuItemGroup(2, "mnuTreatments", "Traitements");
             foreach (var group in new[] { data, treatments }) MenuHelper.MenuItems[group.Name] = group;
             void Add(MenuItemGroup group, MenuItemBase item) { group.AddItem(item); MenuHelper.MenuItems[item.Name] = item; }
-            Add(data, new MenuItemSimpleButton(10, "mnuDataMisc", "Divers"));
-            Add(treatments, new MenuItemSimpleButton(20, "mnuTreatmentContracts", "Contrats"));
+            // The ERP's own screens that the extension's jobs need, in a menu of their own ("Gestion"), served by the
+            // generic list views (document type "<Entity>ListView"); the contracts under Traitements › Contrats.
+            var erp = new MenuItemGroup(3, "mnuErp", "Gestion");
+            MenuHelper.MenuItems[erp.Name] = erp;
+            var erpScreens = new List<(MenuItemGroup group, string menu, string caption, string view)>
+            {
+                (erp, "mnuErpPartners", "Partenaires", "PartnerListView"), (erp, "mnuErpItems", "Articles", "ItemListView"),
+                (erp, "mnuErpItemFamilies", "Familles d'articles", "ItemFamilyListView"), (erp, "mnuErpManufacturers", "Fabricants", "ManufacturerListView"),
+                (erp, "mnuErpBanks", "Banques", "BankListView"), (erp, "mnuErpSales", "Documents de vente", "SalesDocumentListView"),
+                (erp, "mnuErpPurchases", "Documents d'achat", "PurchaseDocumentListView"), (erp, "mnuErpStocks", "Documents de stock", "StockDocumentListView"),
+                (treatments, "mnuTreatmentContracts", "Contrats", "ContractListView"),
+            };
+            int id = 10;
+            Add(data, new MenuItemSimpleButton(id++, "mnuDataMisc", "Divers"));
+            foreach (var s in erpScreens) Add(s.group, new MenuItemSimpleButton(id++, s.menu, s.caption));
 
             foreach (IMenuExtension menu in Create<IMenuExtension>()) menu.Populate();
             var view = new MainView();
-            view.BuildMenu(new[] { data, treatments });
+            FrameworkServices.MessageBoxService = new MessageBoxService();
+            FrameworkServices.ValidationService = new ValidationService();
+            FrameworkServices.OpenFileDialogService = new OpenFileDialogService();
+            FrameworkServices.DocumentManagerService = new DocumentManagerService { MainView = view };
+            FrameworkServices.ModalDocumentManagerService = new DocumentManagerService(true) { MainView = view };
+            MainView.ShowModule = (main, module) => FrameworkServices.DocumentManagerService.CreateDocument(module.DocumentType, null, null, null).Show();
+            foreach (var s in erpScreens)
+            {
+                view.ViewModel.Modules.Add(new MainModuleDescription(s.caption, s.view, "ERP"));
+                view.BindCommand(s.menu, s.caption);
+            }
+            view.BuildMenu(new[] { data, treatments, erp });
             foreach (IModuleExtension module in Create<IModuleExtension>()) module.Bind(view);
             return view;
         }

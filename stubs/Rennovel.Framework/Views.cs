@@ -1,0 +1,432 @@
+// Stand-in for the ERP (Rennovel.Framework): its view bases (a view over its view model with the MVVMContext fluent
+// binding; an edit window with Save and the contextual actions; a list window with New/Edit/Delete/Refresh and the
+// actions) and its generic edit and list views that serve the ERP's own entities, written from the extension's views.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Windows.Forms;
+using DevExpress.Mvvm;
+using DevExpress.Utils.MVVM;
+using DevExpress.Xpo;
+using DevExpress.Xpo.Metadata;
+using DevExpress.XtraBars;
+using Rennovel.Framework.Business;
+using Rennovel.Framework.Business.Command;
+using Rennovel.Framework.Commons.XPO;
+
+namespace Rennovel.Framework.View
+{
+    /// <summary>Pre-loaded data the ERP hands to views (the designer's constructor takes it).</summary>
+    public class AppPerfPreLoad { }
+
+    /// <summary>A window over its view model: the document manager's view model (or a new one), the MVVMContext that binds
+    /// controls to it (Fluent), InitBindings once when the window loads.</summary>
+    public class BaseView<TViewModel> : Form where TViewModel : class
+    {
+        private bool _bound;
+
+        public BaseView()
+        {
+            MvvmContext = new MVVMContext { ContainerControl = this };
+            object vm = ViewTypes.TakePending() ?? CreateViewModel();
+            MvvmContext.SetViewModel(typeof(TViewModel), vm);
+            StartPosition = FormStartPosition.CenterScreen;
+        }
+
+        public BaseView(AppPerfPreLoad appPerfPreLoad) : this() { }
+
+        protected virtual object CreateViewModel() => ViewModelFactory.CreateInstance(typeof(TViewModel));
+
+        public MVVMContext MvvmContext { get; }
+        public MVVMContextFluentAPI<TViewModel> Fluent => MvvmContext.OfType<TViewModel>();
+        public MVVMContextFluentAPI<TViewModel> FluentAPI => Fluent;
+        public TViewModel ViewModel => MvvmContext.GetViewModel<TViewModel>();
+        /// <summary>The one local user and its group (column templates are per user).</summary>
+        public int CurrentUserOid => 1;
+        public int CurrentUserGroupOid => 1;
+
+        /// <summary>Binds the controls to the view model; called once, when the window loads.</summary>
+        protected virtual void InitBindings() { }
+
+        /// <summary>Runs InitBindings now (the window calls it on load; a test may call it without showing the window).</summary>
+        public void EnsureBindings()
+        {
+            if (_bound) return;
+            _bound = true;
+            InitBindings();
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            EnsureBindings();
+            base.OnLoad(e);
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            base.OnFormClosed(e);
+            (ViewModel as IDocumentContent)?.OnDestroy();
+        }
+    }
+
+    /// <summary>A contextual action shown as a bar button.</summary>
+    public class ActionBarItem
+    {
+        public ActionBarItem(ActionBase action, BarItem barItem) { Action = action; BarItem = barItem; }
+        public ActionBase Action { get; }
+        public BarItem BarItem { get; }
+    }
+
+    /// <summary>Common part of the edit and list windows: a tool bar (BarManager) with the window's buttons, then the
+    /// contextual actions of the view model, updated from their ActionUpdate.</summary>
+    public class BaseBarView<TViewModel> : BaseView<TViewModel> where TViewModel : class
+    {
+        public BaseBarView()
+        {
+            BarManager = new BarManager { Form = this };
+            MainBar = new Bar(BarManager, "Actions");
+            MainBar.ToolStrip.Dock = DockStyle.Top;
+            Controls.Add(MainBar.ToolStrip);
+        }
+        public BaseBarView(AppPerfPreLoad appPerfPreLoad) : this() { }
+
+        public BarManager BarManager { get; }
+        public Bar MainBar { get; }
+        public List<ActionBarItem> ActionBarItems { get; } = new List<ActionBarItem>();
+
+        protected BarButtonItem AddButton(string caption, Action click)
+        {
+            var item = new BarButtonItem(BarManager, caption);
+            item.ItemClick += (s, e) => click();
+            MainBar.AddItem(item);
+            return item;
+        }
+
+        /// <summary>Adds the view model's contextual actions to the bar.</summary>
+        protected void CreateActionButtons()
+        {
+            if (!(ViewModel is BaseViewModel vm)) return;
+            bool first = true;
+            foreach (ActionBase action in vm.ContextualActions.OfType<ActionBase>())
+            {
+                var item = new BarButtonItem(BarManager, action.Text);
+                item.ItemClick += (s, e) => { action.Execute(); UpdateAllActions(); };
+                action.Updated += (s, e) => { item.Enabled = action.Enabled; item.Visibility = action.Visible ? BarItemVisibility.Always : BarItemVisibility.Never; };
+                BarItemLink link = MainBar.AddItem(item);
+                link.BeginGroup = first;
+                first = false;
+                ActionBarItems.Add(new ActionBarItem(action, item));
+            }
+            UpdateAllActions();
+        }
+
+        /// <summary>Asks every action again whether it is enabled and visible.</summary>
+        public void UpdateAllActions() { foreach (var a in ActionBarItems) a.Action.Update(); }
+
+        /// <summary>Clicks the action of that text (what a user does; tests too).</summary>
+        public void ExecuteAction(string text) => ActionBarItems.First(a => a.Action.Text == text).BarItem.PerformClick();
+    }
+
+    /// <summary>The edit window of an entity: Save ("Enregistrer"), Save and close, the contextual actions; the title follows the view model.</summary>
+    public class BaseEditView<TViewModel, TEntity> : BaseBarView<TViewModel> where TViewModel : class where TEntity : PXPBaseObject
+    {
+        public BaseEditView()
+        {
+            BtnSave = AddButton("Enregistrer", () => Save());
+            BtnSaveAndClose = AddButton("Enregistrer et fermer", () => { if (Save()) Close(); });
+            CreateActionButtons();
+            Width = 1000; Height = 650;
+        }
+        public BaseEditView(AppPerfPreLoad appPerfPreLoad) : this() { }
+
+        public BarButtonItem BtnSave { get; }
+        public BarButtonItem BtnSaveAndClose { get; }
+        public SingleEntityViewModel<TEntity> EntityViewModel => ViewModel as SingleEntityViewModel<TEntity>;
+
+        protected override object CreateViewModel() => ViewModelFactory.CreateSingle(typeof(TViewModel), typeof(TEntity), null, null, null);
+
+        /// <summary>Validates the controls, saves through the view model, updates the title and the actions.</summary>
+        public bool Save()
+        {
+            ValidateChildren();
+            bool ok = EntityViewModel?.Save() ?? false;
+            if (ok) Text = EntityViewModel.Title?.ToString();
+            UpdateAllActions();
+            return ok;
+        }
+
+        /// <summary>Two-way binding of a control property to an entity member.</summary>
+        public void SetEntityBinding<TTarget, TValue>(TTarget target, Expression<Func<TTarget, TValue>> targetProperty, Expression<Func<TViewModel, TValue>> entityProperty)
+            where TTarget : class
+            => Fluent.SetBinding(target, targetProperty, entityProperty);
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if (ViewModel is BaseViewModel vm && vm.Title != null) Text = vm.Title.ToString();
+        }
+    }
+
+    /// <summary>The list window of an entity type: New/Edit/Delete/Refresh/Duplicate and the contextual actions over a grid
+    /// of the entities (double-click edits); tabs added by InitTabs.</summary>
+    public class BaseReadOnlyGridView<TViewModel, TEntity> : BaseBarView<TViewModel> where TViewModel : class where TEntity : PXPBaseObject
+    {
+        public BaseReadOnlyGridView()
+        {
+            BtnNew = AddButton("Nouveau", () => ListViewModel?.New());
+            BtnEdit = AddButton("Modifier", () => ListViewModel?.Edit());
+            BtnDelete = AddButton("Supprimer", () => { ListViewModel?.Delete(); RefreshGrid(); });
+            BtnRefresh = AddButton("Actualiser", () => { ListViewModel?.RefreshData(); RefreshGrid(); });
+            BtnDuplicate = AddButton("Dupliquer", () => ListViewModel?.Duplicate());
+            Grid = new DataGridView
+            {
+                Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, AllowUserToDeleteRows = false,
+                SelectionMode = DataGridViewSelectionMode.FullRowSelect, MultiSelect = true, AutoGenerateColumns = false,
+                AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill,
+            };
+            TabControl = new TabControl { Dock = DockStyle.Top, Height = 24 };
+            Controls.Add(Grid);
+            Controls.Add(TabControl);
+            Grid.BringToFront();
+            Grid.SelectionChanged += (s, e) => SyncSelection();
+            Grid.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) ListViewModel?.Edit(); };
+            TabControl.SelectedIndexChanged += (s, e) => OnSelectedTabChanged();
+            Width = 1000; Height = 600;
+        }
+        public BaseReadOnlyGridView(AppPerfPreLoad appPerfPreLoad) : this() { }
+
+        public BarButtonItem BtnNew { get; }
+        public BarButtonItem BtnEdit { get; }
+        public BarButtonItem BtnDelete { get; }
+        public BarButtonItem BtnRefresh { get; }
+        public BarButtonItem BtnDuplicate { get; }
+        public DataGridView Grid { get; }
+        public TabControl TabControl { get; }
+        public ListReadOnlyViewModel<TEntity> ListViewModel => ViewModel as ListReadOnlyViewModel<TEntity>;
+
+        /// <summary>Adds the tabs of the list (a derived list adds its own, then calls the base, which adds "Tous").</summary>
+        protected virtual void InitTabs() => AddPage(new TabPage("Tous") { Name = "ListAll" });
+        protected void AddPage(TabPage page) => TabControl.TabPages.Add(page);
+        protected virtual void OnSelectedTabChanged() { }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            InitTabs();
+            TabControl.Visible = TabControl.TabPages.Count > 1;
+            CreateActionButtons();
+            BtnDuplicate.Enabled = ListViewModel?.CanDuplicate() ?? false;
+            PopulateColumns();
+            RefreshGrid();
+        }
+
+        /// <summary>The entity's members that have a ColumnVisible attribute (else its plain members), in their order, with their display names.</summary>
+        protected virtual void PopulateColumns()
+        {
+            Grid.Columns.Clear();
+            foreach (var c in ListColumns.Of(typeof(TEntity)))
+                Grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = c.Name, HeaderText = c.Caption, Name = c.Name });
+        }
+
+        public void RefreshGrid()
+        {
+            var list = ListViewModel;
+            if (list == null) return;
+            Grid.DataSource = null;
+            Grid.DataSource = list.Entities;
+            UpdateAllActions();
+        }
+
+        private void SyncSelection()
+        {
+            var list = ListViewModel;
+            if (list == null || Grid.DataSource == null) return;
+            var selected = Grid.SelectedRows.Cast<DataGridViewRow>().Select(r => r.DataBoundItem).OfType<TEntity>().ToList();
+            list.FocusedEntity = Grid.CurrentRow?.DataBoundItem as TEntity ?? selected.FirstOrDefault();
+            list.Selection = selected;
+            UpdateAllActions();
+        }
+    }
+
+    /// <summary>Columns of a list: members with ColumnVisible (visible) in their order, else the plain members.</summary>
+    public static class ListColumns
+    {
+        public class Column { public string Name; public string Caption; }
+
+        public static List<Column> Of(Type type)
+        {
+            var props = type.GetProperties().Where(p => p.GetIndexParameters().Length == 0).ToList();
+            var visible = props.Select(p => new { p, a = p.GetCustomAttributes(typeof(Commons.Attributes.ColumnVisibleAttribute), true).Cast<Commons.Attributes.ColumnVisibleAttribute>().FirstOrDefault() })
+                .Where(x => x.a != null && x.a.IsVisible).OrderBy(x => x.a.Order).Select(x => x.p).ToList();
+            if (visible.Count == 0)
+                visible = props.Where(p => p.DeclaringType != typeof(object) && IsPlain(p.PropertyType) && p.Name != "Oid" && p.Name != "Notes" && p.DeclaringType.Assembly != typeof(XPObject).Assembly).ToList();
+            return visible.Select(p => new Column { Name = p.Name, Caption = Caption(p) }).ToList();
+        }
+
+        public static bool IsPlain(Type t)
+        {
+            t = Nullable.GetUnderlyingType(t) ?? t;
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime);
+        }
+
+        public static string Caption(System.Reflection.PropertyInfo p)
+            => p.GetCustomAttributes(true).Select(a => a.GetType().GetProperty("DisplayName")?.GetValue(a) as string).FirstOrDefault(n => !string.IsNullOrEmpty(n)) ?? p.Name;
+    }
+}
+
+namespace Rennovel.Framework.View
+{
+    using Rennovel.Framework.Business.Controllers;
+
+    /// <summary>The ERP's generic edit window of one of its own entities (partner, item, manufacturer…): one editor per
+    /// member (text, number, date, check, a list for references and enums; run-time members of extensions too), the
+    /// lines of a document or contract in a grid, Save, the contextual actions (the extension's view-model extensions'),
+    /// and the extension's view extensions (tabs).</summary>
+    public class GenericEditView : BaseBarView<BaseViewModel>
+    {
+        private readonly Dictionary<string, Control> _editors = new Dictionary<string, Control>();
+        private bool _pushing;
+
+        public GenericEditView()
+        {
+            AddButton("Enregistrer", () => Save());
+            AddButton("Enregistrer et fermer", () => { if (Save()) Close(); });
+            CreateActionButtons();
+            Tabs = new TabControl { Dock = DockStyle.Fill };
+            Controls.Add(Tabs);
+            Tabs.BringToFront();
+            Width = 900; Height = 600;
+            BuildEditors();
+        }
+
+        public TabControl Tabs { get; }
+        public ISingleEntityViewModel EntityViewModel => ViewModel as ISingleEntityViewModel;
+        public PXPBaseObject Entity => EntityViewModel?.EntityObject;
+        /// <summary>The editor of a member by name (tests and view extensions find them so).</summary>
+        public Control GetEditor(string member) => _editors.TryGetValue(member, out var c) ? c : null;
+
+        public bool Save()
+        {
+            ValidateChildren();
+            bool ok = EntityViewModel?.Save() ?? false;
+            if (ok) Text = ViewModel.Title?.ToString();
+            UpdateAllActions();
+            return ok;
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            Text = ViewModel?.Title?.ToString();
+        }
+
+        private void BuildEditors()
+        {
+            if (Entity == null) return;
+            var page = new TabPage("Général") { AutoScroll = true };
+            Tabs.TabPages.Add(page);
+            int y = 10;
+            foreach (XPMemberInfo m in Entity.ClassInfo.Members.Where(m => m.IsPersistent || m.MemberType.IsValueType && !m.IsCollection))
+            {
+                if (m.Name == "Oid" || m.IsCollection || m.Name == "ExtensionValues") continue;
+                Control editor = CreateEditor(m);
+                if (editor == null) continue;
+                page.Controls.Add(new Label { Text = MemberCaption(m), Left = 10, Top = y + 3, Width = 160 });
+                editor.Left = 180; editor.Top = y; editor.Width = 300; editor.Name = m.Name;
+                page.Controls.Add(editor);
+                _editors[m.Name] = editor;
+                y += editor.Height + 6;
+            }
+            foreach (XPMemberInfo m in Entity.ClassInfo.Members.Where(m => m.IsCollection && m.IsAggregated))
+            {
+                var grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, ReadOnly = true, Name = m.Name };
+                grid.DataSource = m.GetValue(Entity);
+                var lines = new TabPage(m.Name == "Lines" ? "Lignes" : m.Name);
+                lines.Controls.Add(grid);
+                Tabs.TabPages.Add(lines);
+                _editors[m.Name] = grid;
+            }
+            Entity.PropertyChanged += (s, e) => PushValues();
+            PushValues();
+        }
+
+        private static string MemberCaption(XPMemberInfo m)
+        {
+            string name = m.Name.Contains("_") ? m.Name.Substring(m.Name.IndexOf('_') + 1) : m.Name;
+            var names = new Dictionary<string, string> { { "Code", "Code" }, { "Name", "Nom" }, { "Description", "Description" }, { "Family", "Famille" }, { "Manufacturer", "Fabricant" }, { "Notes", "Notes" }, { "Type", "Type" } };
+            return names.TryGetValue(name, out string c) ? c : name;
+        }
+
+        private Control CreateEditor(XPMemberInfo m)
+        {
+            Type t = Nullable.GetUnderlyingType(m.MemberType) ?? m.MemberType;
+            Control c;
+            if (t == typeof(string)) c = new TextBox { Multiline = m.Name == "Notes" || m.Name == "Description", Height = m.Name == "Notes" || m.Name == "Description" ? 60 : 20 };
+            else if (t == typeof(bool)) c = new CheckBox();
+            else if (t == typeof(DateTime)) c = new DateTimePicker();
+            else if (t == typeof(int) || t == typeof(decimal) || t == typeof(double) || t == typeof(long))
+                c = new NumericUpDown { Minimum = -1000000000, Maximum = 1000000000, DecimalPlaces = t == typeof(int) || t == typeof(long) ? 0 : 2 };
+            else if (t.IsEnum) { var cb = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList }; cb.Items.AddRange(Enum.GetValues(t).Cast<object>().ToArray()); c = cb; }
+            else if (typeof(PXPBaseObject).IsAssignableFrom(t))
+            {
+                var cb = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+                cb.Items.Add(string.Empty);
+                foreach (object o in new XPCollection(Entity.Session, t)) cb.Items.Add(o);
+                c = cb;
+            }
+            else return null;
+            EventHandler pull = (s, e) => Pull(m, c);
+            if (c is CheckBox chk) chk.CheckedChanged += pull;
+            else if (c is ComboBox combo) combo.SelectedIndexChanged += pull;
+            else if (c is NumericUpDown num) num.ValueChanged += pull;
+            else if (c is DateTimePicker dtp) dtp.ValueChanged += pull;
+            else c.TextChanged += pull;
+            return c;
+        }
+
+        private void Pull(XPMemberInfo m, Control c)
+        {
+            if (_pushing) return;
+            Type t = Nullable.GetUnderlyingType(m.MemberType) ?? m.MemberType;
+            object value = c is CheckBox chk ? chk.Checked
+                : c is ComboBox combo ? (combo.SelectedItem as string == string.Empty ? null : combo.SelectedItem)
+                : c is NumericUpDown num ? Convert.ChangeType(num.Value, t)
+                : c is DateTimePicker dtp ? (object)dtp.Value
+                : c.Text;
+            Entity.SetMemberValue(m.Name, value);
+        }
+
+        private void PushValues()
+        {
+            _pushing = true;
+            try
+            {
+                foreach (var pair in _editors)
+                {
+                    XPMemberInfo m = Entity.ClassInfo.FindMember(pair.Key);
+                    object v = m.GetValue(Entity);
+                    switch (pair.Value)
+                    {
+                        case CheckBox chk: chk.Checked = v is bool b && b; break;
+                        case ComboBox combo: combo.SelectedItem = v ?? (object)string.Empty; break;
+                        case NumericUpDown num: num.Value = v == null ? 0 : Convert.ToDecimal(v); break;
+                        case DateTimePicker dtp: if (v is DateTime d && d >= dtp.MinDate) dtp.Value = d; break;
+                        case DataGridView _: break;
+                        default: if (pair.Value.Text != (v?.ToString() ?? string.Empty)) pair.Value.Text = v?.ToString() ?? string.Empty; break;
+                    }
+                }
+            }
+            finally { _pushing = false; }
+        }
+    }
+
+    /// <summary>The ERP's generic list window of one of its own entity types.</summary>
+    public class GenericListView<TEntity> : BaseReadOnlyGridView<EntityListViewModel<TEntity>, TEntity> where TEntity : PXPBaseObject
+    {
+        public GenericListView() { Text = "Liste : " + ErpTitles.Of(typeof(TEntity)); }
+    }
+}
