@@ -16,35 +16,132 @@ namespace DevExpress.Utils
     public enum ToolTipAnchor { Default, Object, Cursor }
     public enum HorzAlignment { Default, Near, Center, Far }
     public enum VertAlignment { Default, Top, Center, Bottom }
+    public enum WordWrap { Default, Wrap, NoWrap }
+    public enum FormatType { None, Numeric, DateTime, Custom }
 
     public class KeyShortcut
     {
         public KeyShortcut() { }
         public KeyShortcut(Keys key) { Key = key; }
         public Keys Key { get; }
+        public static KeyShortcut Empty => new KeyShortcut(Keys.None);
     }
 
     public class TextOptions
     {
         public HorzAlignment HAlignment { get; set; }
         public VertAlignment VAlignment { get; set; }
+        public WordWrap WordWrap { get; set; }
     }
 
+    public class FormatInfo
+    {
+        public FormatType FormatType { get; set; }
+        public string FormatString { get; set; } = "";
+    }
+
+    public class AppearanceOptions
+    {
+        public bool UseFont { get; set; }
+        public bool UseForeColor { get; set; }
+        public bool UseBackColor { get; set; }
+        public bool UseTextOptions { get; set; }
+    }
+
+    /// <summary>Style settings; grids and tree lists apply BackColor/ForeColor/Font set in their style events to the cell.</summary>
     public class AppearanceObject
     {
-        public Font Font { get; set; }
+        public Font Font { get; set; } = Control.DefaultFont;
         public Color ForeColor { get; set; }
         public Color BackColor { get; set; }
         public Color BackColor2 { get; set; }
         public Color BorderColor { get; set; }
-        public bool Options { get; set; }
+        public AppearanceOptions Options { get; } = new AppearanceOptions();
         public TextOptions TextOptions { get; } = new TextOptions();
-        public bool OptionsUseFont { get; set; }
+        public void Reset() { Font = Control.DefaultFont; ForeColor = BackColor = BackColor2 = BorderColor = Color.Empty; }
     }
 
     public class SerializableAppearanceObject : AppearanceObject { }
 
     public class ToolTipController : Component { }
+
+    public class SuperToolTip { public void Clear() { } }
+
+    public class ImageCollection : Component, ISupportInitialize
+    {
+        public ImageCollection() { }
+        public ImageCollection(IContainer container) { container?.Add(this); }
+        public List<Image> Images { get; } = new List<Image>();
+        public Size ImageSize { get; set; } = new Size(16, 16);
+        public void AddImage(Image image) => Images.Add(image);
+        public void BeginInit() { }
+        public void EndInit() { }
+    }
+
+    public class SvgImageCollection : Component, ISupportInitialize
+    {
+        readonly List<KeyValuePair<string, Svg.SvgImage>> items = new List<KeyValuePair<string, Svg.SvgImage>>();
+        public SvgImageCollection() { }
+        public SvgImageCollection(IContainer container) { container?.Add(this); }
+        public Size ImageSize { get; set; } = new Size(16, 16);
+        public int Count => items.Count;
+        public Svg.SvgImage this[int index] => items[index].Value;
+        public Svg.SvgImage this[string name] => items.FirstOrDefault(p => p.Key == name).Value;
+        public void Add(string name, Svg.SvgImage image) => items.Add(new KeyValuePair<string, Svg.SvgImage>(name, image));
+        public void Add(Svg.SvgImage image) => Add("", image);
+        public void BeginInit() { }
+        public void EndInit() { }
+    }
+
+    /// <summary>Data helper for the stand-in controls: reads a member of a data row (typed list, properties, indexer, dotted path).</summary>
+    internal static class DataHelper
+    {
+        public static object GetValue(object list, object row, string member)
+        {
+            if (row == null || string.IsNullOrEmpty(member)) return row;
+            if (list is ITypedList tl)
+            {
+                var pd = tl.GetItemProperties(null)?.Find(member, true);
+                if (pd != null) try { return pd.GetValue(row); } catch (Exception) { }
+            }
+            object o = row;
+            foreach (var part in member.Split('.'))
+            {
+                if (o == null) return null;
+                var pd = TypeDescriptor.GetProperties(o).Find(part, true);
+                if (pd != null) { o = pd.GetValue(o); continue; }
+                var idx = o.GetType().GetProperty("Item", new[] { typeof(string) });
+                if (idx != null) { o = idx.GetValue(o, new object[] { part }); continue; }
+                return null;
+            }
+            return o;
+        }
+
+        public static IEnumerable<object> Rows(object dataSource)
+        {
+            if (dataSource is IListSource ls) dataSource = ls.GetList();
+            if (dataSource is IEnumerable e) foreach (var x in e) yield return x;
+        }
+
+        public static Type ItemType(object dataSource)
+        {
+            if (dataSource is IListSource ls) dataSource = ls.GetList();
+            var t = dataSource?.GetType();
+            if (t == null) return null;
+            if (t.IsArray) return t.GetElementType();
+            var ie = t.GetInterfaces().Concat(new[] { t }).FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>));
+            return ie?.GetGenericArguments()[0] ?? Rows(dataSource).FirstOrDefault()?.GetType();
+        }
+
+        public static IEnumerable<string> FieldNames(object dataSource, Type type = null)
+        {
+            if (type == null && dataSource is ITypedList tl)
+                return tl.GetItemProperties(null).Cast<PropertyDescriptor>().Where(p => p.IsBrowsable).Select(p => p.Name).ToList();
+            type = type ?? ItemType(dataSource);
+            if (type == null) return Enumerable.Empty<string>();
+            return TypeDescriptor.GetProperties(type).Cast<PropertyDescriptor>().Where(p => p.IsBrowsable).Select(p => p.Name).ToList();
+        }
+    }
 }
 
 namespace DevExpress.Utils.Svg
@@ -52,120 +149,1044 @@ namespace DevExpress.Utils.Svg
     public class SvgImage { }
 }
 
-namespace DevExpress.XtraBars
+namespace DevExpress.Utils.Extensions
 {
-    public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
-
-    public class ItemClickEventArgs : EventArgs
+    public static class EnumerableExtensions
     {
-        public ItemClickEventArgs(BarItem item, BarItemLink link) { Item = item; Link = link; }
-        public BarItem Item { get; }
-        public BarItemLink Link { get; }
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action) { foreach (var x in source) action(x); }
     }
-    public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
+}
 
-    /// <summary>A command item; its ToolStripItem is what a Bar or PopupMenu shows.</summary>
-    public class BarItem : Component
+namespace DevExpress.XtraEditors.Mask
+{
+    public enum MaskType { None, DateTime, DateTimeAdvancingCaret, Numeric, RegEx, Regular, Simple, Custom, DateOnly, TimeOnly }
+
+    public class MaskProperties
     {
-        internal readonly List<ToolStripItem> Views = new List<ToolStripItem>();
-        string caption; bool enabled = true; BarItemVisibility visibility;
-        public BarItem() { }
-        public BarManager Manager { get; set; }
+        public string EditMask { get; set; } = "";
+        public MaskType MaskType { get; set; }
+        public bool UseMaskAsDisplayFormat { get; set; }
+        public bool SaveLiteral { get; set; } = true;
+        public bool ShowPlaceHolders { get; set; } = true;
+        public char PlaceHolder { get; set; } = '_';
+    }
+
+    public class MaskSettings
+    {
+        readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        public void Set(string name, object value) => values[name] = value;
+        public T Get<T>(string name) => values.TryGetValue(name, out var v) && v is T t ? t : default;
+        public string MaskExpression { get => Get<string>("mask") ?? ""; set => Set("mask", value); }
+        public string MaskManagerType { get; set; }
+    }
+}
+
+namespace DevExpress.XtraEditors.DXErrorProvider
+{
+    public enum ErrorType { None, Default, Information, Warning, Critical, User1, User2, User3, User4, User5, User6, User7, User8, User9 }
+
+    public class ErrorInfo
+    {
+        public ErrorInfo() { }
+        public ErrorInfo(string errorText, ErrorType errorType) { ErrorText = errorText; ErrorType = errorType; }
+        public string ErrorText { get; set; } = "";
+        public ErrorType ErrorType { get; set; }
+    }
+
+    public interface IDXDataErrorInfo
+    {
+        void GetPropertyError(string propertyName, ErrorInfo info);
+        void GetError(ErrorInfo info);
+    }
+
+    /// <summary>An ErrorProvider that knows error types.</summary>
+    public class DXErrorProvider : ErrorProvider
+    {
+        readonly Dictionary<Control, ErrorType> types = new Dictionary<Control, ErrorType>();
+        public DXErrorProvider() { }
+        public DXErrorProvider(IContainer container) : base(container) { }
+        public DXErrorProvider(ContainerControl parentControl) : base(parentControl) { }
+        public void SetError(Control control, string errorText, ErrorType errorType)
+        {
+            SetError(control, errorText);
+            if (string.IsNullOrEmpty(errorText)) types.Remove(control); else types[control] = errorType;
+        }
+        public ErrorType GetErrorType(Control control) => types.TryGetValue(control, out var t) ? t : ErrorType.None;
+        public bool HasErrors => types.Count > 0;
+        public void ClearErrors() { foreach (var c in types.Keys.ToList()) SetError(c, ""); types.Clear(); Clear(); }
+        public void UpdateBinding() { }
+        public void RefreshControls() { }
+    }
+}
+
+namespace DevExpress.XtraEditors.Controls
+{
+    using DevExpress.Utils;
+    public enum ButtonPredefines { Glyph, Close, Right, Left, Up, Down, OK, Plus, Minus, Redo, Undo, Ellipsis, Delete, Combo, DropDown, SpinUp, SpinDown, SpinRight, SpinLeft, Search, Clear, Separator }
+    public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
+    public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003 }
+    public enum BestFitMode { None, BestFit, BestFitResizePopup }
+    public enum SearchMode { OnlyInPopup, AutoComplete, AutoFilter, AutoSearch }
+    public enum PopupCloseMode { Normal, Cancel, Immediate, CloseUpKey, ButtonClick }
+    public enum CheckStyles { Standard, Radio }
+
+    public class EditorButton
+    {
+        public EditorButton() : this(ButtonPredefines.Ellipsis) { }
+        public EditorButton(ButtonPredefines kind) { Kind = kind; }
+        public EditorButton(ButtonPredefines kind, string caption) : this(kind) { Caption = caption; }
+        public EditorButton(ButtonPredefines kind, string caption, int width, bool enabled, bool visible, bool isLeft,
+            EditorButtonImageOptions imageOptions, KeyShortcut shortcut, AppearanceObject appearance, AppearanceObject appearanceHovered,
+            AppearanceObject appearancePressed, AppearanceObject appearanceDisabled, string toolTip, object tag, SuperToolTip superTip, ToolTipAnchor toolTipAnchor)
+            : this(kind)
+        {
+            Caption = caption; Width = width; Enabled = enabled; Visible = visible; IsLeft = isLeft; ImageOptions = imageOptions ?? new EditorButtonImageOptions();
+            Shortcut = shortcut; ToolTip = toolTip; Tag = tag;
+        }
+        public ButtonPredefines Kind { get; set; }
+        public string Caption { get; set; } = "";
+        public int Width { get; set; } = -1;
+        public bool Enabled { get; set; } = true;
+        public bool Visible { get; set; } = true;
+        public bool IsLeft { get; set; }
+        public bool IsDefaultButton { get; set; }
+        public object Tag { get; set; }
+        public string ToolTip { get; set; }
+        public KeyShortcut Shortcut { get; set; }
+        public EditorButtonImageOptions ImageOptions { get; set; } = new EditorButtonImageOptions();
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public int Index => Collection?.IndexOf(this) ?? -1;
+        internal EditorButtonCollection Collection;
+    }
+
+    public class EditorButtonCollection : System.Collections.ObjectModel.Collection<EditorButton>
+    {
+        protected override void InsertItem(int index, EditorButton item) { item.Collection = this; base.InsertItem(index, item); }
+        public void AddRange(EditorButton[] buttons) { foreach (var b in buttons) Add(b); }
+        public EditorButton this[string caption] => this.FirstOrDefault(b => b.Caption == caption);
+    }
+
+    public class ButtonPressedEventArgs : EventArgs
+    {
+        public ButtonPressedEventArgs(EditorButton button) { Button = button; }
+        public EditorButton Button { get; }
+    }
+    public delegate void ButtonPressedEventHandler(object sender, ButtonPressedEventArgs e);
+
+    public class ChangingEventArgs : CancelEventArgs
+    {
+        public ChangingEventArgs(object oldValue, object newValue) { OldValue = oldValue; NewValue = newValue; }
+        public object OldValue { get; }
+        public object NewValue { get; set; }
+    }
+    public delegate void ChangingEventHandler(object sender, ChangingEventArgs e);
+
+    public class CloseUpEventArgs : EventArgs
+    {
+        public CloseUpEventArgs(bool accept) { AcceptValue = accept; }
+        public bool AcceptValue { get; set; }
+        public object Value { get; set; }
+        public PopupCloseMode CloseMode { get; set; }
+    }
+    public delegate void CloseUpEventHandler(object sender, CloseUpEventArgs e);
+
+    public class ConvertEditValueEventArgs : EventArgs
+    {
+        public ConvertEditValueEventArgs(object value) { Value = value; }
+        public object Value { get; set; }
+        public bool Handled { get; set; }
+    }
+
+    public class CustomDisplayTextEventArgs : EventArgs
+    {
+        public CustomDisplayTextEventArgs(object value, string text) { Value = value; DisplayText = text; }
+        public object Value { get; }
+        public string DisplayText { get; set; }
+    }
+    public delegate void CustomDisplayTextEventHandler(object sender, CustomDisplayTextEventArgs e);
+
+    public class LookUpColumnInfo
+    {
+        public LookUpColumnInfo() { }
+        public LookUpColumnInfo(string fieldName) { FieldName = fieldName; }
+        public LookUpColumnInfo(string fieldName, string caption) : this(fieldName) { Caption = caption; }
+        public LookUpColumnInfo(string fieldName, string caption, int width) : this(fieldName, caption) { Width = width; }
+        public string FieldName { get; set; }
+        public string Caption { get; set; }
+        public int Width { get; set; }
+        public bool Visible { get; set; } = true;
+        public string FormatString { get; set; }
+        public FormatType FormatType { get; set; }
+    }
+
+    public class LookUpColumnInfoCollection : List<LookUpColumnInfo>
+    {
+        public LookUpColumnInfo this[string fieldName] => this.FirstOrDefault(c => c.FieldName == fieldName);
+        public void AddRange(LookUpColumnInfo[] columns) => base.AddRange(columns);
+        public int VisibleCount => this.Count(c => c.Visible);
+    }
+
+    /// <summary>Items of a ComboBoxEdit; changes are shown by the owning editor.</summary>
+    public class ComboBoxItemCollection : System.Collections.ObjectModel.Collection<object>
+    {
+        internal event Action Changed;
+        int updates;
+        protected override void InsertItem(int index, object item) { base.InsertItem(index, item); Notify(); }
+        protected override void RemoveItem(int index) { base.RemoveItem(index); Notify(); }
+        protected override void SetItem(int index, object item) { base.SetItem(index, item); Notify(); }
+        protected override void ClearItems() { base.ClearItems(); Notify(); }
+        void Notify() { if (updates == 0) Changed?.Invoke(); }
+        public void AddRange(IEnumerable items) { BeginUpdate(); foreach (var i in items) Add(i); EndUpdate(); }
+        public void BeginUpdate() => updates++;
+        public void EndUpdate() { if (--updates <= 0) { updates = 0; Changed?.Invoke(); } }
+    }
+
+    public class ImageComboBoxItem
+    {
+        public ImageComboBoxItem() { }
+        public ImageComboBoxItem(object value) { Value = value; Description = value?.ToString(); }
+        public ImageComboBoxItem(string description, object value) { Description = description; Value = value; }
+        public ImageComboBoxItem(string description, object value, int imageIndex) : this(description, value) { ImageIndex = imageIndex; }
+        public string Description { get; set; }
+        public object Value { get; set; }
+        public int ImageIndex { get; set; } = -1;
+        public override string ToString() => Description ?? Value?.ToString() ?? "";
+    }
+
+    public class ImageComboBoxItemCollection : ComboBoxItemCollection
+    {
+        public void Add(string description, object value, int imageIndex) => Add(new ImageComboBoxItem(description, value, imageIndex));
+        public ImageComboBoxItem GetItem(object value) => this.OfType<ImageComboBoxItem>().FirstOrDefault(i => Equals(i.Value, value));
+        public void AddEnum(Type enumType) { BeginUpdate(); foreach (var v in Enum.GetValues(enumType)) Add(new ImageComboBoxItem(v.ToString(), v)); EndUpdate(); }
+        public void AddEnum<T>() => AddEnum(typeof(T));
+    }
+}
+
+namespace DevExpress.XtraEditors
+{
+    using DevExpress.Utils;
+    using DevExpress.XtraEditors.Controls;
+    using DevExpress.XtraEditors.Repository;
+
+    /// <summary>What every editor has (the editors derive from different WinForms controls).</summary>
+    public interface BaseEdit
+    {
+        object EditValue { get; set; }
+        RepositoryItem Properties { get; }
+        bool ReadOnly { get; set; }
+        string Text { get; set; }
+        string Name { get; set; }
+        bool Enabled { get; set; }
+        object Tag { get; set; }
+        event EventHandler EditValueChanged;
+    }
+
+    public class EditorButtonImageOptions
+    {
+        public Image Image { get; set; }
+        public int ImageIndex { get; set; } = -1;
+        public object ImageList { get; set; }
+        public DevExpress.Utils.Svg.SvgImage SvgImage { get; set; }
+        public Size SvgImageSize { get; set; }
+    }
+
+    public class SimpleButtonImageOptions : EditorButtonImageOptions
+    {
+        public ImageAlignToText ImageToTextAlignment { get; set; }
+        public Padding ImageToTextIndent { get; set; }
+    }
+    public enum ImageAlignToText { None, LeftTop, LeftCenter, LeftBottom, RightTop, RightCenter, RightBottom, TopLeft, TopCenter, TopRight, BottomLeft, BottomCenter, BottomRight }
+    public enum LabelAutoSizeMode { Default, None, Horizontal, Vertical }
+
+    internal static class EditHelper
+    {
+        public static void MoveNext(Control c, KeyEventArgs e, bool enterMoveNext)
+        {
+            if (enterMoveNext && e.KeyCode == Keys.Enter && !e.Control && !e.Alt)
+            {
+                c.Parent?.SelectNextControl(c, !e.Shift, true, true, true);
+                e.Handled = true;
+            }
+        }
+    }
+
+    /// <summary>TextEdit: a TextBox; EditValue keeps the value given (Text shows it) and becomes the text when the user types.</summary>
+    public class TextEdit : TextBox, BaseEdit, ISupportInitialize
+    {
+        RepositoryItem properties;
+        object editValue;
+        bool settingValue;
+        public TextEdit() { }
+        protected virtual RepositoryItem CreateRepositoryItem() => new RepositoryItemTextEdit();
+        RepositoryItem BaseEdit.Properties => GetProperties();
+        protected RepositoryItem GetProperties()
+        {
+            if (properties == null) { properties = CreateRepositoryItem(); properties.SetOwner(this); properties.Changed += OnPropertiesChanged; OnPropertiesChanged(); }
+            return properties;
+        }
+        public RepositoryItemTextEdit Properties => (RepositoryItemTextEdit)GetProperties();
+        protected virtual void OnPropertiesChanged()
+        {
+            if (GetProperties() is RepositoryItemTextEdit p)
+            {
+                if (p.MaxLength > 0) MaxLength = p.MaxLength;
+                base.ReadOnly = p.ReadOnly;
+                if (p.PasswordChar != '\0') PasswordChar = p.PasswordChar;
+                if (p.UseSystemPasswordChar) UseSystemPasswordChar = true;
+                CharacterCasing = p.CharacterCasing;
+            }
+        }
+        [Bindable(true)]
+        public virtual object EditValue
+        {
+            get => editValue;
+            set
+            {
+                if (Equals(editValue, value) && Text == (value?.ToString() ?? "")) return;
+                editValue = value;
+                settingValue = true;
+                try { Text = FormatValue(value); } finally { settingValue = false; }
+                OnEditValueChanged();
+            }
+        }
+        protected virtual string FormatValue(object value)
+        {
+            if (value == null || value is DBNull) return "";
+            var f = (GetProperties() as RepositoryItemTextEdit)?.DisplayFormat;
+            if (f != null && !string.IsNullOrEmpty(f.FormatString) && value is IFormattable fm) return fm.ToString(f.FormatString.Replace("{0:", "").Replace("}", ""), null);
+            return value.ToString();
+        }
+        public new bool ReadOnly { get => base.ReadOnly; set { base.ReadOnly = value; GetProperties().ReadOnly = value; } }
+        public bool EnterMoveNextControl { get; set; }
+        public string ErrorText { get; set; }
+        public bool IsModified { get; set; }
+        public object OldEditValue { get; private set; }
+        public event EventHandler EditValueChanged;
+        public event ChangingEventHandler EditValueChanging;
+        protected override void OnTextChanged(EventArgs e)
+        {
+            base.OnTextChanged(e);
+            if (settingValue) return;
+            if (Equals(editValue?.ToString() ?? "", Text)) return;
+            editValue = Text;
+            IsModified = true;
+            OnEditValueChanged();
+        }
+        protected virtual void OnEditValueChanged() => EditValueChanged?.Invoke(this, EventArgs.Empty);
+        protected override void OnKeyDown(KeyEventArgs e) { EditHelper.MoveNext(this, e, EnterMoveNextControl); base.OnKeyDown(e); }
+        public void BeginInit() { }
+        public void EndInit() { }
+        public virtual void DoValidate() => OnValidating(new CancelEventArgs());
+    }
+
+    public class MemoEdit : TextEdit
+    {
+        public MemoEdit() { Multiline = true; ScrollBars = ScrollBars.Vertical; AcceptsReturn = true; }
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemMemoEdit();
+        public new RepositoryItemMemoEdit Properties => (RepositoryItemMemoEdit)GetProperties();
+    }
+
+    /// <summary>A TextEdit with Properties.Buttons; there are no drawn side buttons: PerformClick(button) raises ButtonPressed then ButtonClick.</summary>
+    public class ButtonEdit : TextEdit
+    {
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemButtonEdit();
+        public new RepositoryItemButtonEdit Properties => (RepositoryItemButtonEdit)GetProperties();
+        public event ButtonPressedEventHandler ButtonClick;
+        public event ButtonPressedEventHandler ButtonPressed;
+        public void PerformClick(EditorButton button)
+        {
+            button = button ?? Properties.Buttons.FirstOrDefault();
+            var e = new ButtonPressedEventArgs(button);
+            ButtonPressed?.Invoke(this, e); Properties.RaiseButtonPressed(this, e);
+            ButtonClick?.Invoke(this, e); Properties.RaiseButtonClick(this, e);
+        }
+        protected override void OnPropertiesChanged()
+        {
+            base.OnPropertiesChanged();
+            if (GetProperties() is RepositoryItemButtonEdit p && p.TextEditStyle != TextEditStyles.Standard) base.ReadOnly = true;
+        }
+    }
+
+    public class HyperLinkEdit : ButtonEdit { }
+
+    /// <summary>ComboBox-based editors: the value of the selected item, or the value given when no item has it.</summary>
+    public abstract class ComboEditBase : ComboBox, BaseEdit, ISupportInitialize
+    {
+        RepositoryItem properties;
+        protected object editValue;
+        protected bool filling;
+        protected ComboEditBase() { DropDownStyle = ComboBoxStyle.DropDownList; }
+        protected abstract RepositoryItem CreateRepositoryItem();
+        RepositoryItem BaseEdit.Properties => GetProperties();
+        protected RepositoryItem GetProperties()
+        {
+            if (properties == null) { properties = CreateRepositoryItem(); properties.SetOwner(this); properties.Changed += () => { OnPropertiesChanged(); }; OnPropertiesChanged(); }
+            return properties;
+        }
+        protected virtual void OnPropertiesChanged() { }
+        protected abstract object ValueOf(object item);
+        [Bindable(true)]
+        public virtual object EditValue
+        {
+            get => editValue;
+            set
+            {
+                if (value is DBNull) value = null;
+                bool changed = !Equals(editValue, value);
+                editValue = value;
+                SelectValue();
+                if (changed) OnEditValueChanged();
+            }
+        }
+        protected void SelectValue()
+        {
+            filling = true;
+            try
+            {
+                int index = -1;
+                for (int i = 0; i < Items.Count; i++) if (Equals(ValueOf(Items[i]), editValue)) { index = i; break; }
+                if (SelectedIndex != index) SelectedIndex = index;
+                if (index < 0 && DropDownStyle != ComboBoxStyle.DropDownList) Text = editValue?.ToString() ?? "";
+            }
+            finally { filling = false; }
+        }
+        protected override void OnSelectedIndexChanged(EventArgs e)
+        {
+            base.OnSelectedIndexChanged(e);
+            if (filling || SelectedIndex < 0) return;
+            var v = ValueOf(SelectedItem);
+            if (Equals(v, editValue)) return;
+            editValue = v;
+            OnEditValueChanged();
+        }
+        protected override void OnTextChanged(EventArgs e)
+        {
+            base.OnTextChanged(e);
+            if (filling || DropDownStyle == ComboBoxStyle.DropDownList || SelectedIndex >= 0 || Equals(editValue?.ToString() ?? "", Text)) return;
+            editValue = Text;
+            OnEditValueChanged();
+        }
+        bool readOnly;
+        public bool ReadOnly { get => readOnly; set { readOnly = value; GetProperties().ReadOnly = value; } }
+        protected override void OnKeyPress(KeyPressEventArgs e) { if (readOnly) e.Handled = true; base.OnKeyPress(e); }
+        protected override void OnDropDown(EventArgs e)
+        {
+            base.OnDropDown(e);
+            if (readOnly) { DroppedDown = false; return; }
+            (GetProperties() as RepositoryItemPopupBase)?.RaisePopup(this);
+        }
+        protected override void OnDropDownClosed(EventArgs e) { base.OnDropDownClosed(e); (GetProperties() as RepositoryItemPopupBase)?.RaiseClosed(this); }
+        public bool EnterMoveNextControl { get; set; }
+        public string ErrorText { get; set; }
+        public bool IsPopupOpen => DroppedDown;
+        public void ShowPopup() => DroppedDown = true;
+        public void ClosePopup() => DroppedDown = false;
+        public event EventHandler EditValueChanged;
+        public event ButtonPressedEventHandler ButtonClick;
+        public event ButtonPressedEventHandler ButtonPressed;
+        public void PerformClick(EditorButton button)
+        {
+            var bp = GetProperties() as RepositoryItemButtonEdit;
+            button = button ?? bp?.Buttons.FirstOrDefault();
+            var e = new ButtonPressedEventArgs(button);
+            ButtonPressed?.Invoke(this, e); bp?.RaiseButtonPressed(this, e);
+            ButtonClick?.Invoke(this, e); bp?.RaiseButtonClick(this, e);
+        }
+        protected virtual void OnEditValueChanged() => EditValueChanged?.Invoke(this, EventArgs.Empty);
+        protected override void OnKeyDown(KeyEventArgs e) { EditHelper.MoveNext(this, e, EnterMoveNextControl); base.OnKeyDown(e); }
+        public void BeginInit() { }
+        public void EndInit() { }
+    }
+
+    public class PopupBaseEdit : ComboEditBase
+    {
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemPopupBase();
+        public RepositoryItemPopupBase Properties => (RepositoryItemPopupBase)GetProperties();
+        protected override object ValueOf(object item) => item;
+    }
+
+    /// <summary>LookUpEdit: the rows of Properties.DataSource are the items (DisplayMember shown); EditValue is the ValueMember of the selected row.</summary>
+    public class LookUpEditBase : PopupBaseEdit
+    {
+        internal sealed class Entry
+        {
+            public object Row, Value; public string Display;
+            public override string ToString() => Display;
+        }
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemLookUpEditBase();
+        public new RepositoryItemLookUpEditBase Properties => (RepositoryItemLookUpEditBase)GetProperties();
+        protected override object ValueOf(object item) => item is Entry en ? en.Value : item;
+        object shownSource; string shownDisplay, shownValue;
+        protected override void OnPropertiesChanged()
+        {
+            var p = GetProperties() as RepositoryItemLookUpEditBase;
+            if (p == null) return;
+            if (ReferenceEquals(shownSource, p.DataSource) && shownDisplay == p.DisplayMember && shownValue == p.ValueMember && !p.ConsumeRefresh()) return;
+            shownSource = p.DataSource; shownDisplay = p.DisplayMember; shownValue = p.ValueMember;
+            filling = true;
+            try
+            {
+                BeginUpdate();
+                Items.Clear();
+                foreach (var row in DataHelper.Rows(p.DataSource))
+                    Items.Add(new Entry { Row = row, Value = string.IsNullOrEmpty(p.ValueMember) ? row : DataHelper.GetValue(p.DataSource, row, p.ValueMember), Display = Convert.ToString(string.IsNullOrEmpty(p.DisplayMember) ? row : DataHelper.GetValue(p.DataSource, row, p.DisplayMember)) });
+                EndUpdate();
+            }
+            finally { filling = false; }
+            SelectValue();
+        }
+        public object GetSelectedDataRow() => (SelectedItem as Entry)?.Row;
+        public int ItemIndex { get => SelectedIndex; set { if (value >= 0 && value < Items.Count) EditValue = ValueOf(Items[value]); else EditValue = null; } }
+    }
+
+    public class LookUpEdit : LookUpEditBase
+    {
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemLookUpEdit();
+        public new RepositoryItemLookUpEdit Properties => (RepositoryItemLookUpEdit)GetProperties();
+    }
+
+    public class GridLookUpEdit : LookUpEditBase
+    {
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemGridLookUpEdit();
+        public new RepositoryItemGridLookUpEdit Properties => (RepositoryItemGridLookUpEdit)GetProperties();
+    }
+
+    public class SearchLookUpEdit : GridLookUpEdit
+    {
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemSearchLookUpEdit();
+        public new RepositoryItemSearchLookUpEdit Properties => (RepositoryItemSearchLookUpEdit)GetProperties();
+    }
+
+    /// <summary>ComboBoxEdit: Properties.Items are the items; EditValue is the selected item (or the typed text).</summary>
+    public class ComboBoxEdit : PopupBaseEdit
+    {
+        public ComboBoxEdit() { DropDownStyle = ComboBoxStyle.DropDown; }
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemComboBox();
+        public new RepositoryItemComboBox Properties => (RepositoryItemComboBox)GetProperties();
+        protected override object ValueOf(object item) => item is ImageComboBoxItem i ? i.Value : item;
+        bool hooked;
+        protected override void OnPropertiesChanged()
+        {
+            var p = GetProperties() as RepositoryItemComboBox;
+            if (p == null) return;
+            if (!hooked) { hooked = true; p.Items.Changed += Refill; Refill(); }
+            DropDownStyle = p.TextEditStyle == TextEditStyles.Standard && !(this is ImageComboBoxEdit) ? ComboBoxStyle.DropDown : ComboBoxStyle.DropDownList;
+        }
+        void Refill()
+        {
+            filling = true;
+            try { BeginUpdate(); Items.Clear(); foreach (var i in Properties.Items) Items.Add(i); EndUpdate(); }
+            finally { filling = false; }
+            SelectValue();
+        }
+    }
+
+    public class ImageComboBoxEdit : ComboBoxEdit
+    {
+        public ImageComboBoxEdit() { DropDownStyle = ComboBoxStyle.DropDownList; }
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemImageComboBox();
+        public new RepositoryItemImageComboBox Properties => (RepositoryItemImageComboBox)GetProperties();
+    }
+
+    public class CheckedComboBoxEdit : ComboBoxEdit { }
+
+    /// <summary>SpinEdit: a NumericUpDown; EditValue is Value (decimal).</summary>
+    public class SpinEdit : NumericUpDown, BaseEdit, ISupportInitialize
+    {
+        RepositoryItem properties;
+        bool setting;
+        public SpinEdit() { Minimum = -1000000000000m; Maximum = 1000000000000m; }
+        protected virtual RepositoryItem CreateRepositoryItem() => new RepositoryItemSpinEdit();
+        RepositoryItem BaseEdit.Properties => GetProperties();
+        protected RepositoryItem GetProperties()
+        {
+            if (properties == null) { properties = CreateRepositoryItem(); properties.SetOwner(this); properties.Changed += OnPropertiesChanged; OnPropertiesChanged(); }
+            return properties;
+        }
+        public RepositoryItemSpinEdit Properties => (RepositoryItemSpinEdit)GetProperties();
+        protected virtual void OnPropertiesChanged()
+        {
+            if (!(GetProperties() is RepositoryItemSpinEdit p)) return;
+            bool limits = p.MinValue != 0 || p.MaxValue != 0;
+            Minimum = limits ? p.MinValue : -1000000000000m;
+            Maximum = limits ? Math.Max(p.MaxValue, p.MinValue) : 1000000000000m;
+            if (p.Increment > 0) Increment = p.Increment;
+            DecimalPlaces = p.IsFloatValue ? Math.Max(DecimalPlaces, Decimals(p.Increment)) : 0;
+            base.ReadOnly = p.ReadOnly;
+        }
+        static int Decimals(decimal d) => Math.Min(10, (decimal.GetBits(d)[3] >> 16) & 0xFF);
+        [Bindable(true)]
+        public object EditValue
+        {
+            get => Value;
+            set
+            {
+                decimal d = 0;
+                if (value != null && !(value is DBNull)) try { d = Convert.ToDecimal(value); } catch (Exception) { }
+                d = Math.Max(Minimum, Math.Min(Maximum, d));
+                if (d == Value) return;
+                setting = true;
+                try { Value = d; } finally { setting = false; }
+                EditValueChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+        protected override void OnValueChanged(EventArgs e)
+        {
+            base.OnValueChanged(e);
+            if (!setting) EditValueChanged?.Invoke(this, EventArgs.Empty);
+        }
+        public new bool ReadOnly { get => base.ReadOnly; set { base.ReadOnly = value; GetProperties().ReadOnly = value; } }
+        public bool EnterMoveNextControl { get; set; }
+        public string ErrorText { get; set; }
+        public event EventHandler EditValueChanged;
+        public event ButtonPressedEventHandler ButtonClick;
+        protected override void OnKeyDown(KeyEventArgs e) { EditHelper.MoveNext(this, e, EnterMoveNextControl); base.OnKeyDown(e); }
+        public new void BeginInit() => base.BeginInit();
+        public new void EndInit() => base.EndInit();
+    }
+
+    /// <summary>DateEdit: a DateTimePicker; EditValue is a DateTime or null (shown blank).</summary>
+    public class DateEdit : DateTimePicker, BaseEdit, ISupportInitialize
+    {
+        RepositoryItem properties;
+        object editValue;
+        bool setting;
+        public DateEdit() { Format = DateTimePickerFormat.Short; ShowBlank(); }
+        protected virtual RepositoryItem CreateRepositoryItem() => new RepositoryItemDateEdit();
+        RepositoryItem BaseEdit.Properties => GetProperties();
+        protected RepositoryItem GetProperties()
+        {
+            if (properties == null) { properties = CreateRepositoryItem(); properties.SetOwner(this); }
+            return properties;
+        }
+        public RepositoryItemDateEdit Properties => (RepositoryItemDateEdit)GetProperties();
+        void ShowBlank() { Format = DateTimePickerFormat.Custom; CustomFormat = " "; }
+        [Bindable(true)]
+        public object EditValue
+        {
+            get => editValue;
+            set
+            {
+                if (value is DBNull) value = null;
+                if (value != null && !(value is DateTime)) try { value = Convert.ToDateTime(value); } catch (Exception) { value = null; }
+                if (Equals(editValue, value)) return;
+                editValue = value;
+                setting = true;
+                try
+                {
+                    if (value is DateTime d && d >= MinDate && d <= MaxDate) { Format = DateTimePickerFormat.Short; Value = d; }
+                    else ShowBlank();
+                }
+                finally { setting = false; }
+                EditValueChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+        public DateTime DateTime { get => editValue is DateTime d ? d : DateTime.MinValue; set => EditValue = value; }
+        protected override void OnValueChanged(EventArgs e)
+        {
+            base.OnValueChanged(e);
+            if (setting) return;
+            Format = DateTimePickerFormat.Short;
+            editValue = Value;
+            EditValueChanged?.Invoke(this, EventArgs.Empty);
+        }
+        bool readOnly;
+        public bool ReadOnly { get => readOnly; set { readOnly = value; GetProperties().ReadOnly = value; } }
+        public bool EnterMoveNextControl { get; set; }
+        public string ErrorText { get; set; }
+        public event EventHandler EditValueChanged;
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            if (readOnly) { e.SuppressKeyPress = true; return; }
+            if ((e.KeyCode == Keys.Delete || e.KeyCode == Keys.Back) && GetProperties().AllowNullInput != DefaultBoolean.False) { EditValue = null; e.Handled = true; return; }
+            EditHelper.MoveNext(this, e, EnterMoveNextControl); base.OnKeyDown(e);
+        }
+        public void BeginInit() { }
+        public void EndInit() { }
+    }
+
+    public class TimeEdit : DateEdit { }
+
+    /// <summary>CheckEdit: a CheckBox; EditValue is Checked; Properties.Caption is the text.</summary>
+    public class CheckEdit : CheckBox, BaseEdit, ISupportInitialize
+    {
+        RepositoryItem properties;
+        protected virtual RepositoryItem CreateRepositoryItem() => new RepositoryItemCheckEdit();
+        RepositoryItem BaseEdit.Properties => GetProperties();
+        protected RepositoryItem GetProperties()
+        {
+            if (properties == null) { properties = CreateRepositoryItem(); properties.SetOwner(this); properties.Changed += OnPropertiesChanged; }
+            return properties;
+        }
+        public RepositoryItemCheckEdit Properties => (RepositoryItemCheckEdit)GetProperties();
+        protected virtual void OnPropertiesChanged() { if (GetProperties() is RepositoryItemCheckEdit p && p.Caption != null) Text = p.Caption; }
+        [Bindable(true)]
+        public object EditValue
+        {
+            get => Checked;
+            set => Checked = value is bool b ? b : value != null && !(value is DBNull) && Convert.ToBoolean(value);
+        }
+        protected override void OnCheckedChanged(EventArgs e) { base.OnCheckedChanged(e); EditValueChanged?.Invoke(this, EventArgs.Empty); }
+        bool readOnly;
+        public bool ReadOnly { get => readOnly; set { readOnly = value; AutoCheck = !value; GetProperties().ReadOnly = value; } }
+        public bool EnterMoveNextControl { get; set; }
+        public event EventHandler EditValueChanged;
+        public void BeginInit() { }
+        public void EndInit() { }
+    }
+
+    public class ToggleSwitch : CheckEdit { public bool IsOn { get => Checked; set => Checked = value; } }
+
+    public class LabelControl : Label
+    {
+        public LabelControl() { AutoSize = true; }
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public LabelAutoSizeMode AutoSizeMode { get; set; }
+        public bool AllowHtmlString { get; set; }
+        public bool ShowLineShadow { get; set; }
+        public LabelControl.LineOrientationKind LineOrientation { get; set; }
+        public enum LineOrientationKind { Default, Horizontal, Vertical }
+    }
+
+    public class HyperlinkLabelControl : LabelControl { public event EventHandler HyperlinkClick; }
+
+    public class PanelControl : Panel, ISupportInitialize
+    {
+        public new BorderStyles BorderStyle { get; set; }
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public LookAndFeel LookAndFeel { get; } = new LookAndFeel();
+        public void BeginInit() { }
+        public void EndInit() { }
+    }
+
+    public class LookAndFeel
+    {
+        public string SkinName { get; set; }
+        public bool UseDefaultLookAndFeel { get; set; } = true;
+        public void SetSkinStyle(string skinName) => SkinName = skinName;
+    }
+
+    public class GroupControl : GroupBox, ISupportInitialize
+    {
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public AppearanceObject AppearanceCaption { get; } = new AppearanceObject();
+        public bool ShowCaption { get; set; } = true;
+        public BorderStyles BorderStyle { get; set; }
+        public void BeginInit() { }
+        public void EndInit() { }
+    }
+
+    public class SimpleButton : Button
+    {
+        public SimpleButtonImageOptions ImageOptions { get; } = new SimpleButtonImageOptions();
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public Keys Shortcut { get; set; }
+        public bool AllowFocus { get; set; } = true;
+        public new Image Image { get => ImageOptions.Image; set => ImageOptions.Image = value; }
+    }
+
+    public class CheckButton : SimpleButton { public bool Checked { get; set; } }
+
+    public class XtraUserControl : UserControl
+    {
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public LookAndFeel LookAndFeel { get; } = new LookAndFeel();
+    }
+
+    public class XtraForm : Form
+    {
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public LookAndFeel LookAndFeel { get; } = new LookAndFeel();
+        public object IconOptions { get; set; }
+    }
+
+    public class XtraScrollableControl : ScrollableControl
+    {
+        public XtraScrollableControl() { AutoScroll = true; }
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+    }
+
+    public class SplitContainerControl : SplitContainer
+    {
+        public SplitterPanel Panel1Control => Panel1;
+        public int SplitterPosition { get => SplitterDistance; set => SplitterDistance = value; }
+        public bool Horizontal { get => Orientation == Orientation.Vertical; set => Orientation = value ? Orientation.Vertical : Orientation.Horizontal; }
+    }
+
+    public static class XtraMessageBox
+    {
+        public static DialogResult Show(string text) => MessageBox.Show(text);
+        public static DialogResult Show(string text, string caption) => MessageBox.Show(text, caption);
+        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons) => MessageBox.Show(text, caption, buttons);
+        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon) => MessageBox.Show(text, caption, buttons, icon);
+        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton) => MessageBox.Show(text, caption, buttons, icon, defaultButton);
+        public static DialogResult Show(IWin32Window owner, string text) => MessageBox.Show(owner, text);
+        public static DialogResult Show(IWin32Window owner, string text, string caption) => MessageBox.Show(owner, text, caption);
+        public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons) => MessageBox.Show(owner, text, caption, buttons);
+        public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon) => MessageBox.Show(owner, text, caption, buttons, icon);
+        public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton) => MessageBox.Show(owner, text, caption, buttons, icon, defaultButton);
+    }
+}
+
+namespace DevExpress.XtraEditors.Repository
+{
+    using DevExpress.Utils;
+    using DevExpress.XtraEditors.Controls;
+    using DevExpress.XtraEditors.Mask;
+
+    /// <summary>Editor settings; shared by a standalone editor (its Properties) or by grid columns (ColumnEdit). Events are raised by the editor or via the Raise… methods.</summary>
+    public class RepositoryItem : Component, ISupportInitialize
+    {
+        internal event Action Changed;
+        protected void OnChanged() => Changed?.Invoke();
+        internal void SetOwner(BaseEdit owner) => OwnerEdit = owner;
+        public BaseEdit OwnerEdit { get; private set; }
         public string Name { get; set; }
         public object Tag { get; set; }
-        public int Id { get; set; }
-        public string Caption { get => caption; set { caption = value; foreach (var v in Views) v.Text = value; } }
-        public bool Enabled { get => enabled; set { enabled = value; foreach (var v in Views) v.Enabled = value; } }
-        public BarItemVisibility Visibility { get => visibility; set { visibility = value; foreach (var v in Views) v.Visible = value != BarItemVisibility.Never; } }
-        public string Hint { get; set; }
-        public object ImageOptions { get; set; }
-        public Image Glyph { get; set; }
-        public int ImageIndex { get; set; } = -1;
-        public event ItemClickEventHandler ItemClick;
-        public void PerformClick() => OnClick(null);
-        protected internal virtual void OnClick(BarItemLink link) => ItemClick?.Invoke(this, new ItemClickEventArgs(this, link));
-        internal virtual ToolStripItem CreateView()
-        {
-            var b = new ToolStripButton(caption) { Enabled = enabled, Visible = visibility != BarItemVisibility.Never, Tag = this };
-            b.Click += (s, e) => OnClick(null);
-            Views.Add(b);
-            return b;
-        }
-    }
-
-    public class BarButtonItem : BarItem
-    {
-        public BarButtonItem() { }
-        public BarButtonItem(BarManager manager, string caption) { Manager = manager; Caption = caption; manager?.Items.Add(this); }
-    }
-
-    public class BarItemLink
-    {
-        public BarItemLink(BarItem item) { Item = item; }
-        public BarItem Item { get; }
-        public bool BeginGroup { get; set; }
-        public string Caption => Item.Caption;
-    }
-
-    public class BarItemLinkCollection : List<BarItemLink> { }
-
-    public class BarItems : List<BarItem> { }
-
-    public class Bar : Component
-    {
-        public Bar() { }
-        public Bar(BarManager manager, string name) { Manager = manager; BarName = name; manager?.Bars.Add(this); }
-        public ToolStrip ToolStrip { get; } = new ToolStrip();
-        public BarManager Manager { get; set; }
-        public string BarName { get; set; }
-        public string Text { get; set; }
-        public bool Visible { get => ToolStrip.Visible; set => ToolStrip.Visible = value; }
-        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
-        public BarItemLink AddItem(BarItem item)
-        {
-            var link = new BarItemLink(item); ItemLinks.Add(link);
-            ToolStrip.Items.Add(item.CreateView());
-            return link;
-        }
-    }
-
-    public class Bars : List<Bar> { }
-
-    public class BarManager : Component
-    {
-        public BarManager() { }
-        public BarManager(IContainer container) { container?.Add(this); }
-        public Bars Bars { get; } = new Bars();
-        public BarItems Items { get; } = new BarItems();
-        public Control Form { get; set; }
-        public object Images { get; set; }
-        public int MaxItemId { get; set; }
-        public Bar MainMenu { get; set; }
-        public Bar StatusBar { get; set; }
+        bool readOnly;
+        public bool ReadOnly { get => readOnly; set { if (readOnly == value) return; readOnly = value; OnChanged(); } }
+        public DefaultBoolean AllowNullInput { get; set; } = DefaultBoolean.Default;
+        public bool AllowFocused { get; set; } = true;
+        public bool AutoHeight { get; set; } = true;
+        public BorderStyles BorderStyle { get; set; }
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public AppearanceObject AppearanceReadOnly { get; } = new AppearanceObject();
+        public AppearanceObject AppearanceFocused { get; } = new AppearanceObject();
+        public AppearanceObject AppearanceDisabled { get; } = new AppearanceObject();
+        public FormatInfo DisplayFormat { get; } = new FormatInfo();
+        public FormatInfo EditFormat { get; } = new FormatInfo();
+        public string NullText { get; set; } = "";
+        public bool ValidateOnEnterKey { get; set; }
+        public virtual string EditorTypeName => GetType().Name.Replace("RepositoryItem", "");
+        public event EventHandler EditValueChanged;
+        public event ChangingEventHandler EditValueChanging;
+        public event CustomDisplayTextEventHandler CustomDisplayText;
+        public event EventHandler Enter;
+        public event EventHandler Leave;
+        public void RaiseEditValueChanged(object sender) => EditValueChanged?.Invoke(sender, EventArgs.Empty);
+        public virtual void Assign(RepositoryItem item) { if (item == null) return; ReadOnly = item.ReadOnly; NullText = item.NullText; AllowNullInput = item.AllowNullInput; }
+        public virtual string GetDisplayText(object value) => value?.ToString() ?? NullText;
+        public void BeginInit() { }
+        public void EndInit() { OnChanged(); }
         public void BeginUpdate() { }
-        public void EndUpdate() { }
+        public void EndUpdate() { OnChanged(); }
     }
 
-    public class BarDockControl : Control
+    public class RepositoryItemTextEdit : RepositoryItem
     {
-        public BarManager Manager { get; set; }
+        int maxLength; char passwordChar; bool useSystemPasswordChar; CharacterCasing casing;
+        public int MaxLength { get => maxLength; set { maxLength = value; OnChanged(); } }
+        public char PasswordChar { get => passwordChar; set { passwordChar = value; OnChanged(); } }
+        public bool UseSystemPasswordChar { get => useSystemPasswordChar; set { useSystemPasswordChar = value; OnChanged(); } }
+        public CharacterCasing CharacterCasing { get => casing; set { casing = value; OnChanged(); } }
+        public MaskProperties Mask { get; } = new MaskProperties();
+        public MaskSettings MaskSettings { get; } = new MaskSettings();
+        public string EditMask { get => Mask.EditMask; set => Mask.EditMask = value; }
+        public bool UseMaskAsDisplayFormat { get => Mask.UseMaskAsDisplayFormat; set => Mask.UseMaskAsDisplayFormat = value; }
+        public HorzAlignment TextAlignment { get; set; }
     }
 
-    public class PopupMenu : Component
+    public class RepositoryItemMemoEdit : RepositoryItemTextEdit
     {
-        public PopupMenu() { }
-        public PopupMenu(BarManager manager) { Manager = manager; }
-        public PopupMenu(IContainer container) { container?.Add(this); }
-        public BarManager Manager { get; set; }
-        public ContextMenuStrip Menu { get; } = new ContextMenuStrip();
-        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
-        public BarItemLink AddItem(BarItem item)
+        public ScrollBars ScrollBars { get; set; } = ScrollBars.Vertical;
+        public bool WordWrap { get; set; } = true;
+        public bool AcceptsReturn { get; set; } = true;
+        public int LinesCount { get; set; }
+    }
+
+    public class RepositoryItemButtonEdit : RepositoryItemTextEdit
+    {
+        TextEditStyles style;
+        public RepositoryItemButtonEdit() { Buttons.Add(new EditorButton(ButtonPredefines.Ellipsis)); }
+        public EditorButtonCollection Buttons { get; } = new EditorButtonCollection();
+        public TextEditStyles TextEditStyle { get => style; set { style = value; OnChanged(); } }
+        public event ButtonPressedEventHandler ButtonClick;
+        public event ButtonPressedEventHandler ButtonPressed;
+        public void RaiseButtonClick(object sender, ButtonPressedEventArgs e) => ButtonClick?.Invoke(sender, e);
+        public void RaiseButtonPressed(object sender, ButtonPressedEventArgs e) => ButtonPressed?.Invoke(sender, e);
+        /// <summary>Raises ButtonPressed then ButtonClick with this item as sender (for editors inside grids).</summary>
+        public void PerformClick(EditorButton button)
         {
-            var link = new BarItemLink(item); ItemLinks.Add(link);
-            Menu.Items.Add(item.CreateView());
-            return link;
+            var e = new ButtonPressedEventArgs(button ?? Buttons.FirstOrDefault());
+            RaiseButtonPressed(OwnerEdit ?? (object)this, e); RaiseButtonClick(OwnerEdit ?? (object)this, e);
         }
-        public void ShowPopup(Point p) => Menu.Show(p);
-        public void HidePopup() => Menu.Close();
+    }
+
+    public class RepositoryItemHyperLinkEdit : RepositoryItemButtonEdit { public event EventHandler OpenLink; }
+
+    public class RepositoryItemPopupBase : RepositoryItemButtonEdit
+    {
+        public RepositoryItemPopupBase() { Buttons.Clear(); Buttons.Add(new EditorButton(ButtonPredefines.Combo)); }
+        public bool CloseOnOuterMouseClick { get; set; } = true;
+        public Size PopupFormSize { get; set; }
+        public Size PopupFormMinSize { get; set; }
+        public event EventHandler Popup;
+        public event CancelEventHandler QueryPopUp;
+        public event CloseUpEventHandler CloseUp;
+        public event EventHandler Closed;
+        /// <summary>Raised when the editor opens its list (sender is the editor).</summary>
+        public void RaisePopup(object sender)
+        {
+            QueryPopUp?.Invoke(sender, new CancelEventArgs());
+            Popup?.Invoke(sender, EventArgs.Empty);
+        }
+        public void RaiseClosed(object sender)
+        {
+            CloseUp?.Invoke(sender, new CloseUpEventArgs(true) { Value = OwnerEdit?.EditValue });
+            Closed?.Invoke(sender, EventArgs.Empty);
+        }
+    }
+
+    public class RepositoryItemLookUpEditBase : RepositoryItemPopupBase
+    {
+        object dataSource; string displayMember = "", valueMember = "";
+        bool refresh;
+        public object DataSource { get => dataSource; set { dataSource = value; refresh = true; OnChanged(); } }
+        public string DisplayMember { get => displayMember; set { displayMember = value ?? ""; OnChanged(); } }
+        public string ValueMember { get => valueMember; set { valueMember = value ?? ""; OnChanged(); } }
+        public BestFitMode BestFitMode { get; set; }
+        public SearchMode SearchMode { get; set; }
+        public int DropDownRows { get; set; } = 7;
+        public bool ImmediatePopup { get; set; }
+        public event ProcessNewValueEventHandler ProcessNewValue;
+        internal bool ConsumeRefresh() { bool r = refresh; refresh = false; return r; }
+        /// <summary>Shows the rows of the data source again (e.g. after the list changed in place).</summary>
+        public void ForceRefresh() { refresh = true; OnChanged(); }
+        public object GetDataSourceRowByKeyValue(object keyValue)
+            => DataHelper.Rows(DataSource).FirstOrDefault(r => Equals(string.IsNullOrEmpty(ValueMember) ? r : DataHelper.GetValue(DataSource, r, ValueMember), keyValue));
+        public object GetDisplayValueByKeyValue(object keyValue)
+        {
+            var row = GetDataSourceRowByKeyValue(keyValue);
+            return row == null ? null : string.IsNullOrEmpty(DisplayMember) ? row : DataHelper.GetValue(DataSource, row, DisplayMember);
+        }
+        public override string GetDisplayText(object value) => GetDisplayValueByKeyValue(value)?.ToString() ?? NullText;
+    }
+
+    public class ProcessNewValueEventArgs : EventArgs
+    {
+        public ProcessNewValueEventArgs(object value) { DisplayValue = value; }
+        public object DisplayValue { get; set; }
+        public bool Handled { get; set; }
+    }
+    public delegate void ProcessNewValueEventHandler(object sender, ProcessNewValueEventArgs e);
+
+    public class RepositoryItemLookUpEdit : RepositoryItemLookUpEditBase
+    {
+        public LookUpColumnInfoCollection Columns { get; } = new LookUpColumnInfoCollection();
+        public bool ShowHeader { get; set; } = true;
+        public bool ShowFooter { get; set; } = true;
+        public bool ShowLines { get; set; } = true;
+        /// <summary>One column per field of the data source.</summary>
+        public void PopulateColumns() { Columns.Clear(); foreach (var f in DataHelper.FieldNames(DataSource)) Columns.Add(new LookUpColumnInfo(f, f)); }
+    }
+
+    public class RepositoryItemGridLookUpEdit : RepositoryItemLookUpEditBase
+    {
+        public object View { get; set; }
+        public object PopupView { get => View; set => View = value; }
+    }
+
+    public class RepositoryItemSearchLookUpEdit : RepositoryItemGridLookUpEdit { }
+
+    public class RepositoryItemComboBox : RepositoryItemPopupBase
+    {
+        public RepositoryItemComboBox() : this(new ComboBoxItemCollection()) { }
+        protected RepositoryItemComboBox(ComboBoxItemCollection items) { Items = items; }
+        public ComboBoxItemCollection Items { get; }
+        public int DropDownRows { get; set; } = 7;
+        public bool Sorted { get; set; }
+    }
+
+    public class RepositoryItemImageComboBox : RepositoryItemComboBox
+    {
+        public RepositoryItemImageComboBox() : base(new ImageComboBoxItemCollection()) { TextEditStyle = TextEditStyles.DisableTextEditor; }
+        public new ImageComboBoxItemCollection Items => (ImageComboBoxItemCollection)base.Items;
+        public object SmallImages { get; set; }
+        public object LargeImages { get; set; }
+        public HorzAlignment GlyphAlignment { get; set; }
+        public void AddEnum(Type enumType) => Items.AddEnum(enumType);
+        public void AddEnum<T>() => Items.AddEnum<T>();
+        public override string GetDisplayText(object value) => Items.GetItem(value)?.Description ?? base.GetDisplayText(value);
+    }
+
+    public class RepositoryItemCheckedComboBoxEdit : RepositoryItemComboBox { public char SeparatorChar { get; set; } = ','; }
+
+    public class RepositoryItemSpinEdit : RepositoryItemButtonEdit
+    {
+        decimal min, max, inc = 1; bool isFloat = true;
+        public RepositoryItemSpinEdit() { Buttons.Clear(); Buttons.Add(new EditorButton(ButtonPredefines.SpinUp)); }
+        public decimal MinValue { get => min; set { min = value; OnChanged(); } }
+        public decimal MaxValue { get => max; set { max = value; OnChanged(); } }
+        public decimal Increment { get => inc; set { inc = value; OnChanged(); } }
+        public bool IsFloatValue { get => isFloat; set { isFloat = value; OnChanged(); } }
+        public bool AllowMouseWheel { get; set; } = true;
+    }
+
+    public class RepositoryItemTimeEdit : RepositoryItemButtonEdit { public string TimeEditStyle { get; set; } }
+
+    public class RepositoryItemDateEdit : RepositoryItemPopupBase
+    {
+        public DateTime MinValue { get; set; }
+        public DateTime MaxValue { get; set; }
+        public RepositoryItemTimeEdit CalendarTimeProperties { get; } = new RepositoryItemTimeEdit();
+        public DefaultBoolean CalendarTimeEditing { get; set; }
+        public DateTime NullDate { get; set; }
+        public bool ShowClear { get; set; } = true;
+        public bool ShowToday { get; set; } = true;
+    }
+
+    public class RepositoryItemCheckEdit : RepositoryItem
+    {
+        string caption;
+        public string Caption { get => caption; set { caption = value; OnChanged(); } }
+        public CheckStyles CheckStyle { get; set; }
+        public object ValueChecked { get; set; } = true;
+        public object ValueUnchecked { get; set; } = false;
+        public bool AllowGrayed { get; set; }
+        public HorzAlignment GlyphAlignment { get; set; }
+        public event EventHandler CheckedChanged;
+        public void RaiseCheckedChanged(object sender) => CheckedChanged?.Invoke(sender, EventArgs.Empty);
+    }
+
+    public class RepositoryItemPictureEdit : RepositoryItem { public PictureBoxSizeMode SizeMode { get; set; } }
+    public class RepositoryItemProgressBar : RepositoryItem { public int Minimum { get; set; } public int Maximum { get; set; } = 100; }
+
+    public class RepositoryItemCollection : System.Collections.ObjectModel.Collection<RepositoryItem>
+    {
+        public void AddRange(RepositoryItem[] items) { foreach (var i in items) Add(i); }
+        public RepositoryItem this[string name] => this.FirstOrDefault(i => i.Name == name);
+    }
+
+    public class PersistentRepository : Component
+    {
+        public PersistentRepository() { }
+        public PersistentRepository(IContainer container) { container?.Add(this); }
+        public RepositoryItemCollection Items { get; } = new RepositoryItemCollection();
+    }
+}
+
+namespace DevExpress.XtraEditors.Container
+{
+    using DevExpress.XtraEditors.Repository;
+
+    /// <summary>Base of the grid-like controls: a DataGridView with the repository items its columns edit with.</summary>
+    public class EditorContainer : DataGridView, ISupportInitialize
+    {
+        public EditorContainer()
+        {
+            AutoGenerateColumns = false;
+            AllowUserToAddRows = false;
+            AllowUserToDeleteRows = false;
+            SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+            RowHeadersWidth = 24;
+        }
+        public RepositoryItemCollection RepositoryItems { get; } = new RepositoryItemCollection();
+        public PersistentRepository ExternalRepository { get; set; }
+        public DevExpress.Utils.ToolTipController ToolTipController { get; set; }
+        /// <summary>The editor of the cell being edited, when it is a DevExpress-style editor.</summary>
+        public BaseEdit ActiveEditor => EditingControl as BaseEdit;
+        public DevExpress.XtraEditors.LookAndFeel LookAndFeel { get; } = new DevExpress.XtraEditors.LookAndFeel();
+        public virtual void BeginInit() { }
+        public virtual void EndInit() { }
     }
 }
