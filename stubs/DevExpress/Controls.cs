@@ -1190,3 +1190,815 @@ namespace DevExpress.XtraEditors.Container
         public virtual void EndInit() { }
     }
 }
+
+namespace DevExpress.XtraTab
+{
+    using DevExpress.Utils;
+
+    public class TabPageChangedEventArgs : EventArgs
+    {
+        public TabPageChangedEventArgs(XtraTabPage prevPage, XtraTabPage page) { PrevPage = prevPage; Page = page; }
+        public XtraTabPage Page { get; }
+        public XtraTabPage PrevPage { get; }
+    }
+    public delegate void TabPageChangedEventHandler(object sender, TabPageChangedEventArgs e);
+    public class TabPageChangingEventArgs : TabPageChangedEventArgs
+    {
+        public TabPageChangingEventArgs(XtraTabPage prevPage, XtraTabPage page) : base(prevPage, page) { }
+        public bool Cancel { get; set; }
+    }
+    public delegate void TabPageChangingEventHandler(object sender, TabPageChangingEventArgs e);
+    public enum TabHeaderLocation { Top, Bottom, Left, Right }
+
+    /// <summary>A TabPage; PageVisible = false takes it out of the tab control, true puts it back at its place.</summary>
+    public class XtraTabPage : TabPage
+    {
+        bool pageVisible = true;
+        internal XtraTabControl Owner;
+        public XtraTabPage() { UseVisualStyleBackColor = true; }
+        public XtraTabControl TabControl => Owner ?? Parent as XtraTabControl;
+        public bool PageVisible
+        {
+            get => pageVisible;
+            set { if (pageVisible == value) return; pageVisible = value; TabControl?.TabPages.UpdateVisibility(this); }
+        }
+        public bool PageEnabled { get => Enabled; set => Enabled = value; }
+        public string Tooltip { get; set; }
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public DevExpress.XtraEditors.EditorButtonImageOptions ImageOptions { get; } = new DevExpress.XtraEditors.EditorButtonImageOptions();
+    }
+
+    /// <summary>All pages in order, hidden ones included; the visible ones are the TabControl's own pages.</summary>
+    public class XtraTabPageCollection : IEnumerable<XtraTabPage>
+    {
+        readonly XtraTabControl owner;
+        readonly List<XtraTabPage> all = new List<XtraTabPage>();
+        internal XtraTabPageCollection(XtraTabControl owner) { this.owner = owner; }
+        public int Count => all.Count;
+        public XtraTabPage this[int index] => all[index];
+        public XtraTabPage this[string name] => all.FirstOrDefault(p => p.Name == name);
+        public XtraTabPage Add(string text) { var p = new XtraTabPage { Text = text }; Add(p); return p; }
+        public void Add(XtraTabPage page) => Insert(all.Count, page);
+        public void AddRange(XtraTabPage[] pages) { foreach (var p in pages) Add(p); }
+        public void Insert(int index, XtraTabPage page)
+        {
+            if (all.Contains(page)) all.Remove(page);
+            all.Insert(Math.Max(0, Math.Min(index, all.Count)), page);
+            page.Owner = owner;
+            UpdateVisibility(page);
+        }
+        public void Remove(XtraTabPage page)
+        {
+            if (!all.Remove(page)) return;
+            ((TabControl)owner).TabPages.Remove(page);
+            page.Owner = null;
+        }
+        public void RemoveAt(int index) => Remove(all[index]);
+        public void Clear() { foreach (var p in all.ToList()) Remove(p); }
+        public int IndexOf(XtraTabPage page) => all.IndexOf(page);
+        public bool Contains(XtraTabPage page) => all.Contains(page);
+        internal void UpdateVisibility(XtraTabPage page)
+        {
+            var basePages = ((TabControl)owner).TabPages;
+            bool shown = basePages.Contains(page);
+            if (page.PageVisible && !shown)
+            {
+                int at = all.TakeWhile(p => p != page).Count(p => basePages.Contains(p));
+                basePages.Insert(at, page);
+            }
+            else if (!page.PageVisible && shown) basePages.Remove(page);
+            owner.CheckSelection();
+        }
+        public IEnumerator<XtraTabPage> GetEnumerator() => all.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class XtraTabControl : TabControl, ISupportInitialize
+    {
+        XtraTabPage current;
+        public XtraTabControl() { TabPages = new XtraTabPageCollection(this); }
+        public new XtraTabPageCollection TabPages { get; }
+        public XtraTabPage SelectedTabPage
+        {
+            get => SelectedTab as XtraTabPage;
+            set { if (value != null && !value.PageVisible) return; SelectedTab = value; CheckSelection(); }
+        }
+        public int SelectedTabPageIndex { get => SelectedTabPage == null ? -1 : TabPages.IndexOf(SelectedTabPage); set { if (value >= 0 && value < TabPages.Count) SelectedTabPage = TabPages[value]; } }
+        public DefaultBoolean ShowHeaderFocus { get; set; }
+        public DefaultBoolean ShowTabHeader { get; set; }
+        public TabHeaderLocation HeaderLocation { get; set; }
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public AppearanceObject AppearancePage { get; } = new AppearanceObject();
+        public event TabPageChangedEventHandler SelectedPageChanged;
+        public event TabPageChangingEventHandler SelectedPageChanging;
+        protected override void OnSelecting(TabControlCancelEventArgs e)
+        {
+            base.OnSelecting(e);
+            if (SelectedPageChanging == null || e.Action != TabControlAction.Selecting) return;
+            var args = new TabPageChangingEventArgs(current, e.TabPage as XtraTabPage);
+            SelectedPageChanging(this, args);
+            e.Cancel = args.Cancel;
+        }
+        protected override void OnSelectedIndexChanged(EventArgs e) { base.OnSelectedIndexChanged(e); CheckSelection(); }
+        internal void CheckSelection()
+        {
+            var now = SelectedTabPage;
+            if (now == current) return;
+            var prev = current; current = now;
+            SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(prev, now));
+        }
+        public void BeginInit() { }
+        public void EndInit() { }
+    }
+}
+
+namespace DevExpress.XtraRichEdit
+{
+    public enum DocumentFormat { Undefined, PlainText, Rtf, Html, OpenXml, Mht, WordML, OpenDocument, Doc, ePub }
+    public enum RichEditBaseValueSource { Auto, Document, Control }
+    public enum RichEditViewType { Simple, Draft, PrintLayout }
+
+    internal static class RtfHelper
+    {
+        public static void SetRtf(RichTextBox box, string rtf)
+        {
+            if (string.IsNullOrEmpty(rtf)) { box.Clear(); return; }
+            if (!rtf.TrimStart().StartsWith("{\\rtf")) { box.Text = rtf; return; }
+            try { box.Rtf = rtf; } catch (ArgumentException) { box.Text = rtf; }
+        }
+    }
+
+    /// <summary>A RichTextBox; RtfText is its RTF, ContentChanged follows TextChanged.</summary>
+    public class RichEditControl : RichTextBox
+    {
+        public string RtfText { get => Rtf; set { if (value == RtfText) return; RtfHelper.SetRtf(this, value); } }
+        public string HtmlText { get => Text; set => Text = value; }
+        public RichEditViewType ActiveViewType { get; set; }
+        public DevExpress.XtraEditors.LookAndFeel LookAndFeel { get; } = new DevExpress.XtraEditors.LookAndFeel();
+        public event EventHandler ContentChanged;
+        public event EventHandler RtfTextChanged;
+        protected override void OnTextChanged(EventArgs e) { base.OnTextChanged(e); ContentChanged?.Invoke(this, e); RtfTextChanged?.Invoke(this, e); }
+        public void CreateNewDocument() => Clear();
+    }
+
+    /// <summary>Plain text ↔ RTF through a hidden RichTextBox.</summary>
+    public class RichEditDocumentServer : IDisposable
+    {
+        readonly RichTextBox box = new RichTextBox();
+        public string Text { get => box.Text; set => box.Text = value ?? ""; }
+        public string RtfText { get => box.Rtf; set => RtfHelper.SetRtf(box, value); }
+        public string HtmlText { get => box.Text; set => box.Text = value ?? ""; }
+        public void CreateNewDocument() => box.Clear();
+        public void Dispose() => box.Dispose();
+    }
+}
+
+namespace DevExpress.XtraRichEdit.Repository
+{
+    public class RichTextEditBehaviorOptions { public RichEditBaseValueSource FontSource { get; set; } }
+    public class RepositoryItemRichTextEdit : DevExpress.XtraEditors.Repository.RepositoryItem
+    {
+        public int MaxHeight { get; set; }
+        public DocumentFormat DocumentFormat { get; set; } = DocumentFormat.Rtf;
+        public RichTextEditBehaviorOptions OptionsBehavior { get; } = new RichTextEditBehaviorOptions();
+        public override string GetDisplayText(object value)
+        {
+            var s = value as string;
+            if (s == null || !s.TrimStart().StartsWith("{\\rtf")) return base.GetDisplayText(value);
+            using (var server = new RichEditDocumentServer { RtfText = s }) return server.Text;
+        }
+    }
+}
+
+namespace DevExpress.XtraGrid
+{
+    using DevExpress.XtraGrid.Views.Base;
+    using DevExpress.XtraGrid.Views.Grid;
+
+    /// <summary>A DataGridView; MainView (a GridView) holds the columns, focus, selection and events.</summary>
+    public class GridControl : DevExpress.XtraEditors.Container.EditorContainer
+    {
+        public const int InvalidRowHandle = int.MinValue;
+        public const int NewItemRowHandle = int.MinValue + 1;
+        public const int AutoFilterRowHandle = int.MinValue + 2;
+        BaseView mainView;
+        public GridControl() { }
+        public BaseView MainView
+        {
+            get { if (mainView == null) MainView = new GridView(); return mainView; }
+            set { mainView = value; if (value != null) { if (!ViewCollection.Contains(value)) ViewCollection.Add(value); value.Attach(this); } }
+        }
+        public BaseView DefaultView => MainView;
+        public BaseView FocusedView { get => MainView; set => MainView = value; }
+        public List<BaseView> ViewCollection { get; } = new List<BaseView>();
+        public List<BaseView> Views => ViewCollection;
+        public bool UseEmbeddedNavigator { get; set; }
+        public bool ShowOnlyPredefinedDetails { get; set; }
+        public new object DataSource
+        {
+            get => base.DataSource;
+            set { base.DataSource = value; (MainView as ColumnView)?.OnDataSourceChanged(); }
+        }
+        public void ForceInitialize() { var v = MainView; }
+        public void RefreshDataSource() => (MainView as ColumnView)?.RefreshData();
+        public void BeginUpdate() => SuspendLayout();
+        public void EndUpdate() { ResumeLayout(); Refresh(); }
+    }
+}
+
+namespace DevExpress.XtraGrid.Columns
+{
+    using DevExpress.Utils;
+    using DevExpress.XtraEditors.Repository;
+    using DevExpress.XtraGrid.Views.Base;
+
+    public class OptionsColumn
+    {
+        public bool AllowEdit { get; set; } = true;
+        public bool ReadOnly { get; set; }
+        public bool AllowFocus { get; set; } = true;
+        public bool AllowSort { get; set; } = true;
+        public bool AllowMove { get; set; } = true;
+        public bool AllowSize { get; set; } = true;
+        public bool ShowInCustomizationForm { get; set; } = true;
+        public bool FixedWidth { get; set; }
+    }
+    public class OptionsColumnFilter { public bool AllowFilter { get; set; } = true; public bool AllowAutoFilter { get; set; } = true; }
+
+    public class GridColumn
+    {
+        string fieldName = "", caption; bool visible = true; int visibleIndex = -1, width = 75;
+        RepositoryItem columnEdit;
+        internal ColumnView OwnerView;
+        public GridColumn() { }
+        public string Name { get; set; } = "";
+        public string FieldName { get => fieldName; set { fieldName = value ?? ""; Changed(); } }
+        public string Caption { get => caption ?? fieldName; set { caption = value; Changed(); } }
+        public string CustomizationCaption { get; set; }
+        public bool Visible { get => visible; set { visible = value; if (value && visibleIndex < 0) visibleIndex = OwnerView?.Columns.Count(c => c.Visible && c != this) ?? 0; if (!value) visibleIndex = -1; Changed(); } }
+        public int VisibleIndex { get => visible ? visibleIndex : -1; set { visibleIndex = value; visible = value >= 0; Changed(); } }
+        public int Width { get => width; set { width = value; Changed(); } }
+        public RepositoryItem ColumnEdit { get => columnEdit; set { columnEdit = value; Changed(); } }
+        public RepositoryItem RealColumnEdit => columnEdit;
+        /// <summary>A DevExpress.Data.ColumnSortOrder.</summary>
+        public object SortOrder { get; set; }
+        public int SortIndex { get; set; } = -1;
+        public int GroupIndex { get; set; } = -1;
+        public int AbsoluteIndex => OwnerView?.Columns.IndexOf(this) ?? -1;
+        public ColumnView View => OwnerView;
+        public Type ColumnType { get; internal set; } = typeof(object);
+        public string ToolTip { get; set; }
+        public object Tag { get; set; }
+        public object UnboundType { get; set; }
+        public string UnboundExpression { get; set; }
+        public object Fixed { get; set; }
+        public FormatInfo DisplayFormat { get; } = new FormatInfo();
+        public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
+        public OptionsColumnFilter OptionsFilter { get; } = new OptionsColumnFilter();
+        public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
+        public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
+        public void BestFit() { }
+        void Changed() => OwnerView?.SyncColumns();
+    }
+
+    public class GridColumnCollection : IEnumerable<GridColumn>
+    {
+        readonly List<GridColumn> items = new List<GridColumn>();
+        readonly ColumnView view;
+        internal GridColumnCollection(ColumnView view) { this.view = view; }
+        public int Count => items.Count;
+        public GridColumn this[int index] => items[index];
+        /// <summary>The column with this field name (or name), null if none.</summary>
+        public GridColumn this[string fieldName] => ColumnByFieldName(fieldName) ?? ColumnByName(fieldName);
+        public GridColumn ColumnByFieldName(string fieldName) => items.FirstOrDefault(c => c.FieldName == fieldName);
+        public GridColumn ColumnByName(string name) => items.FirstOrDefault(c => c.Name == name);
+        public void Add(GridColumn column) { column.OwnerView = view; if (column.Visible && column.VisibleIndex < 0) column.VisibleIndex = items.Count(c => c.Visible); items.Add(column); view.SyncColumns(); }
+        public GridColumn AddField(string fieldName) { var c = new GridColumn { FieldName = fieldName, Name = "col" + fieldName, Visible = false }; Add(c); return c; }
+        public GridColumn AddVisible(string fieldName) => AddVisible(fieldName, fieldName);
+        public GridColumn AddVisible(string fieldName, string caption) { var c = new GridColumn { FieldName = fieldName, Caption = caption, Name = "col" + fieldName }; Add(c); return c; }
+        public void AddRange(GridColumn[] columns) { foreach (var c in columns) Add(c); }
+        public void Remove(GridColumn column) { items.Remove(column); view.SyncColumns(); }
+        public void Clear() { items.Clear(); view.SyncColumns(); }
+        public int IndexOf(GridColumn column) => items.IndexOf(column);
+        public bool Contains(GridColumn column) => items.Contains(column);
+        public IEnumerator<GridColumn> GetEnumerator() => items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}
+
+namespace DevExpress.XtraGrid.Views.Base
+{
+    using DevExpress.Utils;
+    using DevExpress.XtraEditors.Repository;
+    using DevExpress.XtraGrid.Columns;
+
+    public class FocusedRowChangedEventArgs : EventArgs
+    {
+        public FocusedRowChangedEventArgs(int prevFocusedRowHandle, int focusedRowHandle) { PrevFocusedRowHandle = prevFocusedRowHandle; FocusedRowHandle = focusedRowHandle; }
+        public int PrevFocusedRowHandle { get; }
+        public int FocusedRowHandle { get; }
+    }
+    public delegate void FocusedRowChangedEventHandler(object sender, FocusedRowChangedEventArgs e);
+    public class FocusedRowObjectChangedEventArgs : EventArgs
+    {
+        public FocusedRowObjectChangedEventArgs(int focusedRowHandle, object row) { FocusedRowHandle = focusedRowHandle; Row = row; }
+        public int FocusedRowHandle { get; }
+        public object Row { get; }
+    }
+    public delegate void FocusedRowObjectChangedEventHandler(object sender, FocusedRowObjectChangedEventArgs e);
+    public class FocusedColumnChangedEventArgs : EventArgs
+    {
+        public FocusedColumnChangedEventArgs(GridColumn prev, GridColumn focused) { PrevFocusedColumn = prev; FocusedColumn = focused; }
+        public GridColumn PrevFocusedColumn { get; }
+        public GridColumn FocusedColumn { get; }
+    }
+    public delegate void FocusedColumnChangedEventHandler(object sender, FocusedColumnChangedEventArgs e);
+    public class CellValueChangedEventArgs : EventArgs
+    {
+        public CellValueChangedEventArgs(int rowHandle, GridColumn column, object value) { RowHandle = rowHandle; Column = column; Value = value; }
+        public int RowHandle { get; }
+        public GridColumn Column { get; }
+        public object Value { get; }
+    }
+    public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
+    public class CustomColumnDisplayTextEventArgs : EventArgs
+    {
+        public GridColumn Column { get; internal set; }
+        public object Value { get; internal set; }
+        public string DisplayText { get; set; }
+        public int ListSourceRowIndex { get; internal set; }
+    }
+    public delegate void CustomColumnDisplayTextEventHandler(object sender, CustomColumnDisplayTextEventArgs e);
+    public class RowObjectEventArgs : EventArgs { public int RowHandle { get; internal set; } public object Row { get; internal set; } }
+
+    public class ColumnViewOptionsBehavior
+    {
+        internal Action Changed;
+        bool editable = true, readOnly;
+        public bool Editable { get => editable; set { editable = value; Changed?.Invoke(); } }
+        public bool ReadOnly { get => readOnly; set { readOnly = value; Changed?.Invoke(); } }
+        public bool AllowIncrementalSearch { get; set; }
+        public bool AutoPopulateColumns { get; set; } = true;
+    }
+    public class ColumnViewOptionsSelection
+    {
+        internal Action Changed;
+        bool multiSelect;
+        public bool MultiSelect { get => multiSelect; set { multiSelect = value; Changed?.Invoke(); } }
+        public DevExpress.XtraGrid.Views.Grid.GridMultiSelectMode MultiSelectMode { get; set; }
+        public bool EnableAppearanceFocusedCell { get; set; } = true;
+        public bool EnableAppearanceFocusedRow { get; set; } = true;
+        public bool EnableAppearanceHideSelection { get; set; } = true;
+    }
+    public class ColumnViewOptionsFind { public bool AlwaysVisible { get; set; } public bool ShowFindButton { get; set; } = true; public bool AllowFindPanel { get; set; } = true; }
+
+    /// <summary>A view of a GridControl.</summary>
+    public abstract class BaseView : Component, ISupportInitialize
+    {
+        public DevExpress.XtraGrid.GridControl GridControl { get; private set; }
+        public string Name { get; set; }
+        public string ViewCaption { get; set; }
+        public object Tag { get; set; }
+        internal virtual void Attach(DevExpress.XtraGrid.GridControl grid) => GridControl = grid;
+        public virtual void RefreshData() { }
+        public void BeginUpdate() => GridControl?.SuspendLayout();
+        public void EndUpdate() { GridControl?.ResumeLayout(); GridControl?.Invalidate(); }
+        public void BeginDataUpdate() => BeginUpdate();
+        public void EndDataUpdate() { EndUpdate(); RefreshData(); }
+        public void BeginInit() { }
+        public void EndInit() { }
+        public bool IsFocusedView => true;
+        public event EventHandler Click;
+        public event EventHandler DoubleClick;
+        public event KeyEventHandler KeyDown;
+        public event MouseEventHandler MouseDown;
+        public event MouseEventHandler MouseUp;
+        protected void RaiseClick(EventArgs e) => Click?.Invoke(this, e);
+        protected void RaiseDoubleClick(EventArgs e) => DoubleClick?.Invoke(this, e);
+        protected void RaiseKeyDown(KeyEventArgs e) => KeyDown?.Invoke(this, e);
+        protected void RaiseMouseDown(MouseEventArgs e) => MouseDown?.Invoke(this, e);
+        protected void RaiseMouseUp(MouseEventArgs e) => MouseUp?.Invoke(this, e);
+    }
+
+    /// <summary>Columns, row handles (= row indexes of the DataGridView), focus and selection.</summary>
+    public abstract class ColumnView : BaseView
+    {
+        protected DataGridView Grid => GridControl;
+        int lastFocused = DevExpress.XtraGrid.GridControl.InvalidRowHandle;
+        bool syncing;
+        protected ColumnView()
+        {
+            Columns = new GridColumnCollection(this);
+            OptionsBehavior.Changed = ApplyOptions; OptionsSelection.Changed = ApplyOptions;
+        }
+        public GridColumnCollection Columns { get; }
+        public ColumnViewOptionsBehavior OptionsBehavior { get; } = new ColumnViewOptionsBehavior();
+        public ColumnViewOptionsSelection OptionsSelection { get; } = new ColumnViewOptionsSelection();
+        public ColumnViewOptionsFind OptionsFind { get; } = new ColumnViewOptionsFind();
+        public bool Editable => OptionsBehavior.Editable && !OptionsBehavior.ReadOnly;
+        public string ActiveFilterString { get; set; } = "";
+        /// <summary>A DevExpress.Data.Filtering.CriteriaOperator.</summary>
+        public object ActiveFilterCriteria { get; set; }
+        public bool ActiveFilterEnabled { get; set; } = true;
+        public void ClearColumnsFilter() { ActiveFilterString = ""; ActiveFilterCriteria = null; }
+        public void ClearSorting() { foreach (var c in Columns) c.SortOrder = null; }
+
+        internal override void Attach(DevExpress.XtraGrid.GridControl grid)
+        {
+            base.Attach(grid);
+            grid.CurrentCellChanged += (s, e) => CheckFocusedRow();
+            grid.SelectionChanged += (s, e) => SelectionChanged?.Invoke(this, EventArgs.Empty);
+            grid.DataBindingComplete += (s, e) => CheckFocusedRow();
+            grid.CellValueChanged += (s, e) => { if (e.RowIndex >= 0) CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(e.RowIndex, ColumnOf(e.ColumnIndex), GetRowCellValue(e.RowIndex, ColumnOf(e.ColumnIndex)))); };
+            grid.CellFormatting += (s, e) => OnCellFormatting(e);
+            grid.Click += (s, e) => RaiseClick(e);
+            grid.DoubleClick += (s, e) => RaiseDoubleClick(e);
+            grid.KeyDown += (s, e) => RaiseKeyDown(e);
+            grid.MouseDown += (s, e) => RaiseMouseDown(e);
+            grid.MouseUp += (s, e) => RaiseMouseUp(e);
+            AttachMore(grid);
+            ApplyOptions(); SyncColumns();
+        }
+        protected virtual void AttachMore(DataGridView grid) { }
+        void ApplyOptions()
+        {
+            if (Grid == null) return;
+            Grid.ReadOnly = !Editable;
+            Grid.MultiSelect = OptionsSelection.MultiSelect;
+        }
+        protected GridColumn ColumnOf(int columnIndex) => columnIndex < 0 || Grid == null || columnIndex >= Grid.Columns.Count ? null : Grid.Columns[columnIndex].Tag as GridColumn;
+
+        internal void OnDataSourceChanged()
+        {
+            if (Columns.Count == 0 && OptionsBehavior.AutoPopulateColumns) PopulateColumns();
+            else SyncColumns();
+            CheckFocusedRow();
+        }
+        /// <summary>One visible column per field of the data source.</summary>
+        public void PopulateColumns() => PopulateColumns(GridControl?.DataSource);
+        public void PopulateColumns(object dataSource) => Populate(DataHelper.FieldNames(dataSource is Type ? null : dataSource, dataSource as Type));
+        void Populate(IEnumerable<string> fields)
+        {
+            syncing = true;
+            try { Columns.Clear(); foreach (var f in fields) Columns.AddVisible(f); }
+            finally { syncing = false; }
+            SyncColumns();
+        }
+        /// <summary>Rebuilds the DataGridView columns from Columns (visible ones by VisibleIndex).</summary>
+        internal void SyncColumns()
+        {
+            if (syncing || Grid == null) return;
+            syncing = true;
+            try
+            {
+                Grid.Columns.Clear();
+                foreach (var c in Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex))
+                {
+                    DataGridViewColumn col = c.ColumnEdit is DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit ? (DataGridViewColumn)new DataGridViewCheckBoxColumn() : new DataGridViewTextBoxColumn();
+                    col.Name = string.IsNullOrEmpty(c.Name) ? c.FieldName : c.Name;
+                    col.HeaderText = c.Caption; col.Width = c.Width; col.Tag = c;
+                    col.DataPropertyName = c.FieldName.Contains(".") ? "" : c.FieldName;
+                    col.ReadOnly = !c.OptionsColumn.AllowEdit || c.OptionsColumn.ReadOnly;
+                    Grid.Columns.Add(col);
+                }
+            }
+            finally { syncing = false; }
+        }
+        protected virtual void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
+        {
+            var c = ColumnOf(e.ColumnIndex);
+            if (c == null || e.RowIndex < 0) return;
+            if (c.FieldName.Contains(".")) e.Value = GetRowCellValue(e.RowIndex, c);
+            if (c.ColumnEdit != null && !(c.ColumnEdit is RepositoryItemCheckEdit) && e.Value != null && !(e.Value is bool)) { e.Value = c.ColumnEdit.GetDisplayText(e.Value); e.FormattingApplied = true; }
+            if (CustomColumnDisplayText != null)
+            {
+                var a = new CustomColumnDisplayTextEventArgs { Column = c, Value = GetRowCellValue(e.RowIndex, c), DisplayText = Convert.ToString(e.Value), ListSourceRowIndex = e.RowIndex };
+                CustomColumnDisplayText(this, a);
+                e.Value = a.DisplayText; e.FormattingApplied = true;
+            }
+        }
+
+        void CheckFocusedRow()
+        {
+            int now = FocusedRowHandle;
+            if (now == lastFocused) return;
+            int prev = lastFocused; lastFocused = now;
+            FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(prev, now));
+            FocusedRowObjectChanged?.Invoke(this, new FocusedRowObjectChangedEventArgs(now, GetRow(now)));
+        }
+
+        public int RowCount => Grid?.Rows.Count ?? 0;
+        public int DataRowCount => RowCount;
+        public bool IsValidRowHandle(int rowHandle) => rowHandle >= 0 && rowHandle < RowCount;
+        public bool IsDataRow(int rowHandle) => IsValidRowHandle(rowHandle);
+        public bool IsGroupRow(int rowHandle) => false;
+        public bool IsNewItemRow(int rowHandle) => rowHandle == DevExpress.XtraGrid.GridControl.NewItemRowHandle;
+        public int GetDataSourceRowIndex(int rowHandle) => rowHandle;
+        public int GetRowHandle(int dataSourceIndex) => dataSourceIndex;
+        public int GetVisibleIndex(int rowHandle) => rowHandle;
+        public int GetVisibleRowHandle(int visibleIndex) => visibleIndex;
+        public int FocusedRowHandle
+        {
+            get => Grid?.CurrentCell != null ? Grid.CurrentCell.RowIndex : Grid != null && Grid.SelectedRows.Count > 0 && !Grid.MultiSelect ? Grid.SelectedRows[0].Index : DevExpress.XtraGrid.GridControl.InvalidRowHandle;
+            set
+            {
+                if (Grid == null) return;
+                if (!IsValidRowHandle(value)) { try { Grid.CurrentCell = null; } catch (InvalidOperationException) { } CheckFocusedRow(); return; }
+                var cell = Grid.Rows[value].Cells.Cast<DataGridViewCell>().FirstOrDefault(c => c.Visible);
+                try { if (cell != null) Grid.CurrentCell = cell; else { Grid.ClearSelection(); Grid.Rows[value].Selected = true; } } catch (InvalidOperationException) { }
+                CheckFocusedRow();
+            }
+        }
+        public GridColumn FocusedColumn
+        {
+            get => Grid?.CurrentCell == null ? null : ColumnOf(Grid.CurrentCell.ColumnIndex);
+            set
+            {
+                int r = FocusedRowHandle;
+                if (!IsValidRowHandle(r) || value == null) return;
+                var col = Grid.Columns.Cast<DataGridViewColumn>().FirstOrDefault(c => c.Tag == value);
+                if (col != null) Grid.CurrentCell = Grid.Rows[r].Cells[col.Index];
+            }
+        }
+        public object GetRow(int rowHandle) => IsValidRowHandle(rowHandle) ? Grid.Rows[rowHandle].DataBoundItem : null;
+        public object GetFocusedRow() => GetRow(FocusedRowHandle);
+        public object GetDataRow(int rowHandle) => GetRow(rowHandle);
+        public object GetFocusedDataRow() => GetFocusedRow();
+        public int FindRow(object row)
+        {
+            if (row == null || Grid == null) return DevExpress.XtraGrid.GridControl.InvalidRowHandle;
+            for (int i = 0; i < Grid.Rows.Count; i++) if (Equals(Grid.Rows[i].DataBoundItem, row)) return i;
+            return DevExpress.XtraGrid.GridControl.InvalidRowHandle;
+        }
+        public int LocateByValue(string fieldName, object value)
+        {
+            for (int i = 0; i < RowCount; i++) if (Equals(GetRowCellValue(i, fieldName), value)) return i;
+            return DevExpress.XtraGrid.GridControl.InvalidRowHandle;
+        }
+        public object GetRowCellValue(int rowHandle, GridColumn column) => column == null ? null : GetRowCellValue(rowHandle, column.FieldName);
+        public object GetRowCellValue(int rowHandle, string fieldName) => IsValidRowHandle(rowHandle) ? DataHelper.GetValue(GridControl.DataSource, GetRow(rowHandle), fieldName) : null;
+        public string GetRowCellDisplayText(int rowHandle, GridColumn column) { var v = GetRowCellValue(rowHandle, column); return column?.ColumnEdit?.GetDisplayText(v) ?? v?.ToString() ?? ""; }
+        public string GetRowCellDisplayText(int rowHandle, string fieldName) => GetRowCellDisplayText(rowHandle, Columns[fieldName]);
+        public object GetFocusedRowCellValue(GridColumn column) => GetRowCellValue(FocusedRowHandle, column);
+        public object GetFocusedRowCellValue(string fieldName) => GetRowCellValue(FocusedRowHandle, fieldName);
+        public void SetRowCellValue(int rowHandle, GridColumn column, object value) { if (column != null) SetRowCellValue(rowHandle, column.FieldName, value); }
+        public void SetRowCellValue(int rowHandle, string fieldName, object value)
+        {
+            var row = GetRow(rowHandle);
+            if (row == null) return;
+            var pd = TypeDescriptor.GetProperties(row).Find(fieldName, true);
+            if (pd == null) return;
+            pd.SetValue(row, value);
+            Grid.InvalidateRow(rowHandle);
+            CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, Columns[fieldName], value));
+        }
+        public void SetFocusedRowCellValue(string fieldName, object value) => SetRowCellValue(FocusedRowHandle, fieldName, value);
+        public int[] GetSelectedRows()
+        {
+            if (Grid == null) return new int[0];
+            var rows = Grid.SelectedRows.Cast<DataGridViewRow>().Select(r => r.Index)
+                .Concat(Grid.SelectedCells.Cast<DataGridViewCell>().Select(c => c.RowIndex)).Distinct().OrderBy(i => i).ToArray();
+            return rows.Length == 0 && IsValidRowHandle(FocusedRowHandle) ? new[] { FocusedRowHandle } : rows;
+        }
+        public int SelectedRowsCount => GetSelectedRows().Length;
+        public bool IsRowSelected(int rowHandle) => GetSelectedRows().Contains(rowHandle);
+        public void SelectRow(int rowHandle) { if (IsValidRowHandle(rowHandle)) Grid.Rows[rowHandle].Selected = true; }
+        public void UnselectRow(int rowHandle) { if (IsValidRowHandle(rowHandle)) Grid.Rows[rowHandle].Selected = false; }
+        public void SelectRows(int startRowHandle, int endRowHandle) { for (int i = startRowHandle; i <= endRowHandle; i++) SelectRow(i); }
+        public void SelectAll() => Grid?.SelectAll();
+        public void ClearSelection() => Grid?.ClearSelection();
+        public void MoveFirst() => FocusedRowHandle = 0;
+        public void MoveLast() => FocusedRowHandle = RowCount - 1;
+        public void MoveNext() => FocusedRowHandle = Math.Min(RowCount - 1, FocusedRowHandle + 1);
+        public void MovePrev() => FocusedRowHandle = Math.Max(0, FocusedRowHandle - 1);
+        IList DataList => (GridControl?.DataSource as IListSource)?.GetList() ?? GridControl?.DataSource as IList;
+        public void DeleteRow(int rowHandle) { var r = GetRow(rowHandle); if (r != null) DataList?.Remove(r); RefreshData(); }
+        public void DeleteSelectedRows() { foreach (var r in GetSelectedRows().Select(GetRow).ToList()) DataList?.Remove(r); RefreshData(); }
+        public override void RefreshData()
+        {
+            if (Grid == null) return;
+            if (Grid.BindingContext != null && Grid.DataSource != null && Grid.BindingContext[Grid.DataSource, Grid.DataMember] is CurrencyManager cm) cm.Refresh();
+            Grid.Invalidate();
+            CheckFocusedRow();
+        }
+        public void RefreshRow(int rowHandle) { if (IsValidRowHandle(rowHandle)) Grid.InvalidateRow(rowHandle); }
+        public void LayoutChanged() => Grid?.Invalidate();
+        public void BestFitColumns() => Grid?.AutoResizeColumns();
+        public void ShowEditor() => Grid?.BeginEdit(true);
+        public void HideEditor() => Grid?.CancelEdit();
+        public void CloseEditor() => Grid?.EndEdit();
+        public bool PostEditor() => Grid?.EndEdit() ?? true;
+        public bool UpdateCurrentRow() => PostEditor();
+        public void CancelUpdateCurrentRow() => Grid?.CancelEdit();
+        public bool IsEditing => Grid?.IsCurrentCellInEditMode ?? false;
+        public DevExpress.XtraEditors.BaseEdit ActiveEditor => GridControl?.ActiveEditor;
+        public GridColumn GetVisibleColumn(int index) => Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex).ElementAtOrDefault(index);
+        public IEnumerable<GridColumn> VisibleColumns => Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex).ToList();
+
+        public event FocusedRowChangedEventHandler FocusedRowChanged;
+        public event FocusedRowObjectChangedEventHandler FocusedRowObjectChanged;
+        public event FocusedColumnChangedEventHandler FocusedColumnChanged;
+        /// <summary>DevExpress raises a DevExpress.Data.SelectionChangedEventArgs here; this stand-in passes EventArgs.Empty.</summary>
+        public event EventHandler SelectionChanged;
+        public event CellValueChangedEventHandler CellValueChanged;
+        public event CellValueChangedEventHandler CellValueChanging;
+        public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
+        public event CancelEventHandler ShowingEditor;
+        public event EventHandler ShownEditor;
+        public event EventHandler HiddenEditor;
+        public event EventHandler DataSourceChanged;
+        protected bool RaiseShowingEditor() { var e = new CancelEventArgs(); ShowingEditor?.Invoke(this, e); return !e.Cancel; }
+        protected void RaiseShownEditor() => ShownEditor?.Invoke(this, EventArgs.Empty);
+        protected void RaiseHiddenEditor() => HiddenEditor?.Invoke(this, EventArgs.Empty);
+    }
+}
+
+namespace DevExpress.XtraGrid.Views.Grid
+{
+    using DevExpress.Utils;
+    using DevExpress.XtraEditors.Repository;
+    using DevExpress.XtraGrid.Columns;
+    using DevExpress.XtraGrid.Views.Base;
+
+    public enum GridMultiSelectMode { RowSelect, CellSelect, CheckBoxRowSelect }
+    public enum GridMenuType { User, Summary, Column, Group, Row, AutoFilter }
+    public enum NewItemRowPosition { None, Top, Bottom }
+
+    public class GridHitInfo
+    {
+        public int RowHandle { get; internal set; } = DevExpress.XtraGrid.GridControl.InvalidRowHandle;
+        public GridColumn Column { get; internal set; }
+        public bool InRow => RowHandle >= 0;
+        public bool InRowCell => InRow && Column != null;
+        public bool InDataRow => InRow;
+        public bool InColumn { get; internal set; }
+        public bool InColumnPanel => InColumn;
+        public Point HitPoint { get; internal set; }
+    }
+
+    public class RowClickEventArgs : MouseEventArgs
+    {
+        public RowClickEventArgs(MouseEventArgs e, int rowHandle) : base(e.Button, e.Clicks, e.X, e.Y, e.Delta) { RowHandle = rowHandle; }
+        public int RowHandle { get; }
+        public bool Handled { get; set; }
+    }
+    public delegate void RowClickEventHandler(object sender, RowClickEventArgs e);
+    public class RowCellClickEventArgs : MouseEventArgs
+    {
+        public RowCellClickEventArgs(MouseEventArgs e, int rowHandle, GridColumn column, object cellValue) : base(e.Button, e.Clicks, e.X, e.Y, e.Delta) { RowHandle = rowHandle; Column = column; CellValue = cellValue; }
+        public int RowHandle { get; }
+        public GridColumn Column { get; }
+        public object CellValue { get; }
+        public bool Handled { get; set; }
+    }
+    public delegate void RowCellClickEventHandler(object sender, RowCellClickEventArgs e);
+    public class RowCellStyleEventArgs : EventArgs
+    {
+        public RowCellStyleEventArgs(int rowHandle, GridColumn column, AppearanceObject appearance, object cellValue) { RowHandle = rowHandle; Column = column; Appearance = appearance; CellValue = cellValue; }
+        public int RowHandle { get; }
+        public GridColumn Column { get; }
+        public AppearanceObject Appearance { get; }
+        public object CellValue { get; }
+    }
+    public delegate void RowCellStyleEventHandler(object sender, RowCellStyleEventArgs e);
+    public class RowStyleEventArgs : EventArgs
+    {
+        public RowStyleEventArgs(int rowHandle, AppearanceObject appearance) { RowHandle = rowHandle; Appearance = appearance; }
+        public int RowHandle { get; }
+        public AppearanceObject Appearance { get; }
+        public bool HighPriority { get; set; }
+    }
+    public delegate void RowStyleEventHandler(object sender, RowStyleEventArgs e);
+    public class CustomRowCellEditEventArgs : EventArgs
+    {
+        public CustomRowCellEditEventArgs(int rowHandle, GridColumn column, RepositoryItem item) { RowHandle = rowHandle; Column = column; RepositoryItem = item; }
+        public int RowHandle { get; }
+        public GridColumn Column { get; }
+        public RepositoryItem RepositoryItem { get; set; }
+        public object CellValue { get; internal set; }
+    }
+    public delegate void CustomRowCellEditEventHandler(object sender, CustomRowCellEditEventArgs e);
+    public class PopupMenuShowingEventArgs : EventArgs
+    {
+        public PopupMenuShowingEventArgs(GridMenuType menuType, GridHitInfo hitInfo, Point point) { MenuType = menuType; HitInfo = hitInfo; Point = point; }
+        public GridMenuType MenuType { get; }
+        public GridHitInfo HitInfo { get; }
+        public Point Point { get; }
+        public bool Allow { get; set; } = true;
+        public object Menu { get; set; }
+    }
+    public delegate void PopupMenuShowingEventHandler(object sender, PopupMenuShowingEventArgs e);
+
+    public class GridOptionsView
+    {
+        public bool ShowGroupPanel { get; set; } = true;
+        public bool ShowAutoFilterRow { get; set; }
+        public bool ShowFooter { get; set; }
+        public bool ShowIndicator { get; set; } = true;
+        public bool ShowColumnHeaders { get; set; } = true;
+        public bool ColumnAutoWidth { get; set; } = true;
+        public bool RowAutoHeight { get; set; }
+        public bool EnableAppearanceEvenRow { get; set; }
+        public bool EnableAppearanceOddRow { get; set; }
+        public NewItemRowPosition NewItemRowPosition { get; set; }
+        public DefaultBoolean ShowHorizontalLines { get; set; }
+        public DefaultBoolean ShowVerticalLines { get; set; }
+    }
+    public class GridOptionsCustomization { public bool AllowFilter { get; set; } = true; public bool AllowSort { get; set; } = true; public bool AllowGroup { get; set; } = true; public bool AllowColumnMoving { get; set; } = true; public bool AllowQuickHideColumns { get; set; } = true; }
+    public class GridOptionsMenu { public bool EnableColumnMenu { get; set; } = true; public bool EnableGroupPanelMenu { get; set; } = true; public bool EnableFooterMenu { get; set; } = true; }
+    public class GridOptionsNavigation { public bool EnterMoveNextColumn { get; set; } public bool AutoFocusNewRow { get; set; } }
+    public class GridViewAppearances
+    {
+        public AppearanceObject Row { get; } = new AppearanceObject();
+        public AppearanceObject FocusedRow { get; } = new AppearanceObject();
+        public AppearanceObject SelectedRow { get; } = new AppearanceObject();
+        public AppearanceObject HeaderPanel { get; } = new AppearanceObject();
+        public AppearanceObject EvenRow { get; } = new AppearanceObject();
+        public AppearanceObject OddRow { get; } = new AppearanceObject();
+        public AppearanceObject FooterPanel { get; } = new AppearanceObject();
+    }
+
+    /// <summary>The table view: its events come from the DataGridView's own (clicks, formatting, editing, right click).</summary>
+    public class GridView : ColumnView
+    {
+        public GridView() { }
+        public GridView(DevExpress.XtraGrid.GridControl grid) { grid.MainView = this; }
+        public GridOptionsView OptionsView { get; } = new GridOptionsView();
+        public GridOptionsCustomization OptionsCustomization { get; } = new GridOptionsCustomization();
+        public GridOptionsMenu OptionsMenu { get; } = new GridOptionsMenu();
+        public GridOptionsNavigation OptionsNavigation { get; } = new GridOptionsNavigation();
+        public GridViewAppearances Appearance { get; } = new GridViewAppearances();
+        public int RowHeight { get; set; } = -1;
+        public string GroupPanelText { get; set; }
+        public bool IsFindPanelVisible => false;
+        public void ExpandAllGroups() { }
+        public void CollapseAllGroups() { }
+        public void ShowFindPanel() { }
+        public void HideFindPanel() { }
+        public void ShowCustomization() { }
+        public GridHitInfo CalcHitInfo(Point pt)
+        {
+            var info = new GridHitInfo { HitPoint = pt };
+            if (Grid == null) return info;
+            var h = Grid.HitTest(pt.X, pt.Y);
+            if (h.RowIndex >= 0) info.RowHandle = h.RowIndex;
+            info.Column = ColumnOf(h.ColumnIndex);
+            info.InColumn = h.Type == DataGridViewHitTestType.ColumnHeader;
+            return info;
+        }
+
+        public event RowClickEventHandler RowClick;
+        public event RowCellClickEventHandler RowCellClick;
+        public event RowCellStyleEventHandler RowCellStyle;
+        public event RowStyleEventHandler RowStyle;
+        public event CustomRowCellEditEventHandler CustomRowCellEdit;
+        public event CustomRowCellEditEventHandler CustomRowCellEditForEditing;
+        public event PopupMenuShowingEventHandler PopupMenuShowing;
+
+        protected override void AttachMore(DataGridView grid)
+        {
+            grid.CellMouseClick += (s, e) =>
+            {
+                if (e.RowIndex < 0) return;
+                var me = new MouseEventArgs(e.Button, e.Clicks, e.X, e.Y, e.Delta);
+                RowCellClick?.Invoke(this, new RowCellClickEventArgs(me, e.RowIndex, ColumnOf(e.ColumnIndex), GetRowCellValue(e.RowIndex, ColumnOf(e.ColumnIndex))));
+                RowClick?.Invoke(this, new RowClickEventArgs(me, e.RowIndex));
+            };
+            grid.CellMouseDoubleClick += (s, e) =>
+            {
+                if (e.RowIndex < 0) return;
+                var me = new MouseEventArgs(e.Button, 2, e.X, e.Y, e.Delta);
+                RowCellClick?.Invoke(this, new RowCellClickEventArgs(me, e.RowIndex, ColumnOf(e.ColumnIndex), GetRowCellValue(e.RowIndex, ColumnOf(e.ColumnIndex))));
+                RowClick?.Invoke(this, new RowClickEventArgs(me, e.RowIndex));
+            };
+            grid.MouseUp += (s, e) =>
+            {
+                if (e.Button != MouseButtons.Right || PopupMenuShowing == null) return;
+                var hit = CalcHitInfo(e.Location);
+                if (hit.InRow && !IsRowSelected(hit.RowHandle)) FocusedRowHandle = hit.RowHandle;
+                PopupMenuShowing(this, new PopupMenuShowingEventArgs(hit.InColumn ? GridMenuType.Column : hit.InRow ? GridMenuType.Row : GridMenuType.User, hit, e.Location));
+            };
+            grid.CellBeginEdit += (s, e) =>
+            {
+                if (!RaiseShowingEditor()) { e.Cancel = true; return; }
+                CustomRowCellEdit?.Invoke(this, new CustomRowCellEditEventArgs(e.RowIndex, ColumnOf(e.ColumnIndex), ColumnOf(e.ColumnIndex)?.ColumnEdit));
+                CustomRowCellEditForEditing?.Invoke(this, new CustomRowCellEditEventArgs(e.RowIndex, ColumnOf(e.ColumnIndex), ColumnOf(e.ColumnIndex)?.ColumnEdit));
+            };
+            grid.EditingControlShowing += (s, e) => RaiseShownEditor();
+            grid.CellEndEdit += (s, e) => RaiseHiddenEditor();
+        }
+
+        protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
+        {
+            base.OnCellFormatting(e);
+            if (e.RowIndex < 0 || (RowCellStyle == null && RowStyle == null)) return;
+            var app = new AppearanceObject { Font = e.CellStyle.Font ?? Control.DefaultFont };
+            RowStyle?.Invoke(this, new RowStyleEventArgs(e.RowIndex, app));
+            var c = ColumnOf(e.ColumnIndex);
+            RowCellStyle?.Invoke(this, new RowCellStyleEventArgs(e.RowIndex, c, app, GetRowCellValue(e.RowIndex, c)));
+            if (!app.BackColor.IsEmpty) e.CellStyle.BackColor = app.BackColor;
+            if (!app.ForeColor.IsEmpty) e.CellStyle.ForeColor = app.ForeColor;
+            if (app.Font != null && app.Font != (e.CellStyle.Font ?? Control.DefaultFont)) e.CellStyle.Font = app.Font;
+        }
+    }
+}
