@@ -2002,3 +2002,376 @@ namespace DevExpress.XtraGrid.Views.Grid
         }
     }
 }
+
+namespace DevExpress.XtraTreeList.Nodes
+{
+    /// <summary>A node = a row of the TreeList's DataGridView (the data is shown flat).</summary>
+    public class TreeListNode
+    {
+        internal TreeListNode(TreeList treeList, int id) { TreeList = treeList; Id = id; }
+        public TreeList TreeList { get; }
+        public int Id { get; }
+        public object Tag { get; set; }
+        public TreeListNode ParentNode => null;
+        public TreeListNodes Nodes { get; } = new TreeListNodes();
+        public bool HasChildren => false;
+        public int Level => 0;
+        public bool Expanded { get; set; }
+        public bool Checked { get; set; }
+        public bool Visible { get; set; } = true;
+        public bool Selected { get => TreeList.RowOf(this)?.Selected ?? false; set { var r = TreeList.RowOf(this); if (r != null) r.Selected = value; } }
+        public object GetValue(object column) => TreeList.GetNodeValue(this, column);
+        public string GetDisplayText(object column) => Convert.ToString(GetValue(column));
+        public void SetValue(object column, object value) => TreeList.SetNodeValue(this, column, value);
+        public object this[object column] { get => GetValue(column); set => SetValue(column, value); }
+        public void ExpandAll() { }
+    }
+
+    public class TreeListNodes : List<TreeListNode>
+    {
+        public TreeListNode FirstNode => Count > 0 ? this[0] : null;
+        public TreeListNode LastNode => Count > 0 ? this[Count - 1] : null;
+    }
+}
+
+namespace DevExpress.XtraTreeList.Columns
+{
+    using DevExpress.Utils;
+    using DevExpress.XtraEditors.Repository;
+
+    public class TreeListOptionsColumn
+    {
+        public bool AllowEdit { get; set; } = true;
+        public bool ReadOnly { get; set; }
+        public bool AllowFocus { get; set; } = true;
+        public bool AllowSort { get; set; } = true;
+        public bool AllowMove { get; set; } = true;
+        public bool ShowInCustomizationForm { get; set; } = true;
+        public bool FixedWidth { get; set; }
+    }
+
+    public class TreeListColumn
+    {
+        string fieldName = "", caption; bool visible = true; int visibleIndex = -1, width = 75;
+        RepositoryItem columnEdit;
+        internal TreeList Owner;
+        public string Name { get; set; } = "";
+        public string FieldName { get => fieldName; set { fieldName = value ?? ""; Changed(); } }
+        public string Caption { get => caption ?? fieldName; set { caption = value; Changed(); } }
+        public bool Visible { get => visible; set { visible = value; if (value && visibleIndex < 0) visibleIndex = Owner?.Columns.Count(c => c.Visible && c != this) ?? 0; if (!value) visibleIndex = -1; Changed(); } }
+        public int VisibleIndex { get => visible ? visibleIndex : -1; set { visibleIndex = value; visible = value >= 0; Changed(); } }
+        public int Width { get => width; set { width = value; Changed(); } }
+        public RepositoryItem ColumnEdit { get => columnEdit; set { columnEdit = value; Changed(); } }
+        public TreeList TreeList => Owner;
+        public int AbsoluteIndex => Owner?.Columns.IndexOf(this) ?? -1;
+        public object SortOrder { get; set; }
+        public object Tag { get; set; }
+        public string ToolTip { get; set; }
+        public object UnboundType { get; set; }
+        public FormatInfo Format { get; } = new FormatInfo();
+        public TreeListOptionsColumn OptionsColumn { get; } = new TreeListOptionsColumn();
+        public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
+        public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
+        public void BestFit() { }
+        void Changed() => Owner?.SyncColumns();
+    }
+
+    public class TreeListColumnCollection : IEnumerable<TreeListColumn>
+    {
+        readonly List<TreeListColumn> items = new List<TreeListColumn>();
+        internal TreeListColumnCollection(TreeList treeList) { TreeList = treeList; }
+        public TreeList TreeList { get; }
+        public int Count => items.Count;
+        public TreeListColumn this[int index] => items[index];
+        public TreeListColumn this[string fieldName] => ColumnByFieldName(fieldName) ?? ColumnByName(fieldName);
+        public TreeListColumn ColumnByFieldName(string fieldName) => items.FirstOrDefault(c => c.FieldName == fieldName);
+        public TreeListColumn ColumnByName(string name) => items.FirstOrDefault(c => c.Name == name);
+        public TreeListColumn Add() { var c = new TreeListColumn(); Add(c); return c; }
+        public void Add(TreeListColumn column) { column.Owner = TreeList; if (column.Visible && column.VisibleIndex < 0) column.VisibleIndex = items.Count(c => c.Visible); items.Add(column); TreeList.SyncColumns(); }
+        public TreeListColumn AddField(string fieldName) { var c = new TreeListColumn { FieldName = fieldName, Name = "col" + fieldName, Visible = false }; Add(c); return c; }
+        public TreeListColumn AddVisible(string fieldName) => AddVisible(fieldName, fieldName);
+        public TreeListColumn AddVisible(string fieldName, string caption) { var c = new TreeListColumn { FieldName = fieldName, Caption = caption, Name = "col" + fieldName }; Add(c); return c; }
+        public void AddRange(TreeListColumn[] columns) { foreach (var c in columns) Add(c); }
+        public void Remove(TreeListColumn column) { items.Remove(column); TreeList.SyncColumns(); }
+        public void Clear() { items.Clear(); TreeList.SyncColumns(); }
+        public int IndexOf(TreeListColumn column) => items.IndexOf(column);
+        public IEnumerator<TreeListColumn> GetEnumerator() => items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}
+
+namespace DevExpress.XtraTreeList
+{
+    using DevExpress.Utils;
+    using DevExpress.XtraEditors.Repository;
+    using DevExpress.XtraTreeList.Columns;
+    using DevExpress.XtraTreeList.Nodes;
+
+    public class NodeEventArgs : EventArgs { public NodeEventArgs(TreeListNode node) { Node = node; } public TreeListNode Node { get; } }
+    public delegate void NodeEventHandler(object sender, NodeEventArgs e);
+    public class FocusedNodeChangedEventArgs : NodeEventArgs
+    {
+        public FocusedNodeChangedEventArgs(TreeListNode oldNode, TreeListNode node) : base(node) { OldNode = oldNode; }
+        public TreeListNode OldNode { get; }
+    }
+    public delegate void FocusedNodeChangedEventHandler(object sender, FocusedNodeChangedEventArgs e);
+    public class FocusedColumnChangedEventArgs : EventArgs
+    {
+        public FocusedColumnChangedEventArgs(TreeListColumn column, TreeListColumn oldColumn) { Column = column; OldColumn = oldColumn; }
+        public TreeListColumn Column { get; }
+        public TreeListColumn OldColumn { get; }
+    }
+    public delegate void FocusedColumnChangedEventHandler(object sender, FocusedColumnChangedEventArgs e);
+    public class CellValueChangedEventArgs : NodeEventArgs
+    {
+        public CellValueChangedEventArgs(TreeListColumn column, TreeListNode node, object value) : base(node) { Column = column; Value = value; }
+        public TreeListColumn Column { get; }
+        public object Value { get; }
+        public object OldValue { get; internal set; }
+    }
+    public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
+    public class CustomDrawNodeCellEventArgs : EventArgs
+    {
+        public CustomDrawNodeCellEventArgs(TreeListNode node, TreeListColumn column, AppearanceObject appearance, object cellValue, string cellText)
+        { Node = node; Column = column; Appearance = appearance; CellValue = cellValue; CellText = cellText; }
+        public TreeListNode Node { get; }
+        public TreeListColumn Column { get; }
+        public AppearanceObject Appearance { get; }
+        public object CellValue { get; }
+        public string CellText { get; set; }
+        public bool Handled { get; set; }
+        public bool Focused { get; internal set; }
+    }
+    public delegate void CustomDrawNodeCellEventHandler(object sender, CustomDrawNodeCellEventArgs e);
+    public class GetCustomNodeCellStyleEventArgs : EventArgs
+    {
+        public GetCustomNodeCellStyleEventArgs(TreeListNode node, TreeListColumn column, AppearanceObject appearance) { Node = node; Column = column; Appearance = appearance; }
+        public TreeListNode Node { get; }
+        public TreeListColumn Column { get; }
+        public AppearanceObject Appearance { get; }
+    }
+    public delegate void GetCustomNodeCellStyleEventHandler(object sender, GetCustomNodeCellStyleEventArgs e);
+    public class GetCustomNodeCellEditEventArgs : EventArgs
+    {
+        public GetCustomNodeCellEditEventArgs(TreeListNode node, TreeListColumn column, RepositoryItem item) { Node = node; Column = column; RepositoryItem = item; }
+        public TreeListNode Node { get; }
+        public TreeListColumn Column { get; }
+        public RepositoryItem RepositoryItem { get; set; }
+    }
+    public delegate void GetCustomNodeCellEditEventHandler(object sender, GetCustomNodeCellEditEventArgs e);
+
+    public class TreeListOptionsBehavior
+    {
+        internal Action Changed;
+        bool editable = true, readOnly;
+        public bool Editable { get => editable; set { editable = value; Changed?.Invoke(); } }
+        public bool ReadOnly { get => readOnly; set { readOnly = value; Changed?.Invoke(); } }
+        public bool PopulateServiceColumns { get; set; }
+        public bool AutoPopulateColumns { get; set; } = true;
+        public bool EnableFiltering { get; set; }
+        public bool ImmediateEditor { get; set; } = true;
+    }
+    public class TreeListOptionsSelection
+    {
+        internal Action Changed;
+        bool multi;
+        public bool MultiSelect { get => multi; set { multi = value; Changed?.Invoke(); } }
+        public bool EnableAppearanceFocusedCell { get; set; } = true;
+        public bool EnableAppearanceFocusedRow { get; set; } = true;
+        public bool InvertSelection { get; set; }
+    }
+    public class TreeListOptionsView
+    {
+        public bool ShowIndicator { get; set; } = true;
+        public bool ShowColumns { get; set; } = true;
+        public bool ShowHorzLines { get; set; } = true;
+        public bool ShowVertLines { get; set; } = true;
+        public bool ShowRoot { get; set; } = true;
+        public bool ShowAutoFilterRow { get; set; }
+        public bool ShowSummaryFooter { get; set; }
+        public bool AutoWidth { get; set; } = true;
+        public bool ShowCheckBoxes { get; set; }
+    }
+
+    /// <summary>A DataGridView showing the rows of DataSource flat; nodes are its rows.</summary>
+    public class TreeList : DevExpress.XtraEditors.Container.EditorContainer
+    {
+        readonly Dictionary<int, TreeListNode> nodes = new Dictionary<int, TreeListNode>();
+        TreeListNode lastFocused; TreeListColumn lastColumn;
+        bool syncing;
+        public TreeList()
+        {
+            Columns = new TreeListColumnCollection(this);
+            OptionsBehavior.Changed = ApplyOptions; OptionsSelection.Changed = ApplyOptions;
+            CurrentCellChanged += (s, e) => CheckFocus();
+            DataBindingComplete += (s, e) => { nodes.Clear(); CheckFocus(); };
+            CellBeginEdit += (s, e) =>
+            {
+                var a = new CancelEventArgs(); ShowingEditor?.Invoke(this, a);
+                if (a.Cancel) { e.Cancel = true; return; }
+                CustomNodeCellEdit?.Invoke(this, new GetCustomNodeCellEditEventArgs(NodeAt(e.RowIndex), ColumnOf(e.ColumnIndex), ColumnOf(e.ColumnIndex)?.ColumnEdit));
+            };
+            EditingControlShowing += (s, e) => ShownEditor?.Invoke(this, EventArgs.Empty);
+            CellEndEdit += (s, e) => HiddenEditor?.Invoke(this, EventArgs.Empty);
+            base.CellValueChanged += (s, e) => { if (e.RowIndex >= 0) CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(ColumnOf(e.ColumnIndex), NodeAt(e.RowIndex), Rows[e.RowIndex].Cells[e.ColumnIndex].Value)); };
+            CellFormatting += (s, e) => OnCellFormat(e);
+            CellMouseDoubleClick += (s, e) => { if (e.RowIndex >= 0) RowDoubleClick?.Invoke(this, e); };
+        }
+        public new TreeListColumnCollection Columns { get; }
+        public TreeListOptionsBehavior OptionsBehavior { get; } = new TreeListOptionsBehavior();
+        public TreeListOptionsSelection OptionsSelection { get; } = new TreeListOptionsSelection();
+        public TreeListOptionsView OptionsView { get; } = new TreeListOptionsView();
+        public string KeyFieldName { get; set; } = "ID";
+        public string ParentFieldName { get; set; } = "ParentID";
+        public object RootValue { get; set; }
+        public new object DataSource
+        {
+            get => base.DataSource;
+            set
+            {
+                base.DataSource = value; nodes.Clear();
+                if (Columns.Count == 0 && OptionsBehavior.AutoPopulateColumns) PopulateColumns(); else SyncColumns();
+                CheckFocus();
+            }
+        }
+        public TreeListNodes Nodes { get { var l = new TreeListNodes(); for (int i = 0; i < Rows.Count; i++) l.Add(NodeAt(i)); return l; } }
+        public int AllNodesCount => Rows.Count;
+        internal DataGridViewRow RowOf(TreeListNode node) => node != null && node.Id >= 0 && node.Id < Rows.Count ? Rows[node.Id] : null;
+        internal TreeListNode NodeAt(int rowIndex)
+        {
+            if (rowIndex < 0 || rowIndex >= Rows.Count) return null;
+            if (!nodes.TryGetValue(rowIndex, out var n)) nodes[rowIndex] = n = new TreeListNode(this, rowIndex);
+            return n;
+        }
+        TreeListColumn ColumnOf(int columnIndex) => columnIndex < 0 || columnIndex >= base.Columns.Count ? null : base.Columns[columnIndex].Tag as TreeListColumn;
+        TreeListColumn ColumnOf(object column) => column as TreeListColumn ?? (column is string s ? Columns[s] : column is int i && i >= 0 && i < Columns.Count ? Columns[i] : null);
+
+        public TreeListNode FocusedNode
+        {
+            get => CurrentCell == null ? (SelectedRows.Count > 0 ? NodeAt(SelectedRows[0].Index) : null) : NodeAt(CurrentCell.RowIndex);
+            set
+            {
+                var row = RowOf(value);
+                try
+                {
+                    if (row == null) CurrentCell = null;
+                    else { var cell = row.Cells.Cast<DataGridViewCell>().FirstOrDefault(c => c.Visible); if (cell != null) CurrentCell = cell; }
+                }
+                catch (InvalidOperationException) { }
+                CheckFocus();
+            }
+        }
+        public TreeListColumn FocusedColumn
+        {
+            get => CurrentCell == null ? null : ColumnOf(CurrentCell.ColumnIndex);
+            set
+            {
+                var row = RowOf(FocusedNode); if (row == null || value == null) return;
+                var col = base.Columns.Cast<DataGridViewColumn>().FirstOrDefault(c => c.Tag == value);
+                if (col != null) CurrentCell = row.Cells[col.Index];
+            }
+        }
+        public object GetDataRecordByNode(TreeListNode node) => RowOf(node)?.DataBoundItem;
+        public TreeListNode FindNodeByFieldValue(string fieldName, object value) { for (int i = 0; i < Rows.Count; i++) if (Equals(DataHelper.GetValue(base.DataSource, Rows[i].DataBoundItem, fieldName), value)) return NodeAt(i); return null; }
+        public TreeListNode FindNodeByKeyID(object key) => FindNodeByFieldValue(KeyFieldName, key);
+        public TreeListNode FindNodeByID(int id) => NodeAt(id);
+        public TreeListNode GetNodeByVisibleIndex(int index) => NodeAt(index);
+        public int GetVisibleIndexByNode(TreeListNode node) => node?.Id ?? -1;
+        public TreeListNode FindNode(Predicate<TreeListNode> match) { for (int i = 0; i < Rows.Count; i++) if (match(NodeAt(i))) return NodeAt(i); return null; }
+        internal object GetNodeValue(TreeListNode node, object column) { var c = ColumnOf(column); var f = c?.FieldName ?? column as string; return DataHelper.GetValue(base.DataSource, GetDataRecordByNode(node), f); }
+        internal void SetNodeValue(TreeListNode node, object column, object value)
+        {
+            var rec = GetDataRecordByNode(node); var c = ColumnOf(column); var f = c?.FieldName ?? column as string;
+            var pd = rec == null || f == null ? null : TypeDescriptor.GetProperties(rec).Find(f, true);
+            if (pd == null) return;
+            pd.SetValue(rec, value); InvalidateRow(node.Id);
+            CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(c, node, value));
+        }
+        public TreeListNode[] GetSelectedNodes() => SelectedRows.Cast<DataGridViewRow>().Select(r => NodeAt(r.Index)).OrderBy(n => n.Id).ToArray();
+        public List<TreeListNode> Selection => GetSelectedNodes().ToList();
+        public void SelectNode(TreeListNode node) { var r = RowOf(node); if (r != null) r.Selected = true; }
+        public void UnselectNode(TreeListNode node) { var r = RowOf(node); if (r != null) r.Selected = false; }
+        public void ExpandAll() { }
+        public void CollapseAll() { }
+        public void BestFitColumns() => AutoResizeColumns();
+        public void PopulateColumns()
+        {
+            syncing = true;
+            try { Columns.Clear(); foreach (var f in DataHelper.FieldNames(base.DataSource)) Columns.AddVisible(f); }
+            finally { syncing = false; }
+            SyncColumns();
+        }
+        public void RefreshDataSource()
+        {
+            if (BindingContext != null && base.DataSource != null && BindingContext[base.DataSource, DataMember] is CurrencyManager cm) cm.Refresh();
+            nodes.Clear(); Invalidate(); CheckFocus();
+        }
+        public void RefreshNode(TreeListNode node) { if (RowOf(node) != null) InvalidateRow(node.Id); }
+        public void BeginUpdate() => SuspendLayout();
+        public void EndUpdate() { ResumeLayout(); Invalidate(); }
+        public void BeginUnboundLoad() { }
+        public void EndUnboundLoad() { }
+        public void ShowEditor() => BeginEdit(true);
+        public void CloseEditor() => EndEdit();
+        public void HideEditor() => CancelEdit();
+        public bool PostEditor() => EndEdit();
+        public bool IsEditing => IsCurrentCellInEditMode;
+        public void ForceInitialize() { }
+
+        internal void SyncColumns()
+        {
+            if (syncing) return;
+            syncing = true;
+            try
+            {
+                base.Columns.Clear();
+                foreach (var c in Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex))
+                {
+                    DataGridViewColumn col = c.ColumnEdit is RepositoryItemCheckEdit ? (DataGridViewColumn)new DataGridViewCheckBoxColumn() : new DataGridViewTextBoxColumn();
+                    col.Name = string.IsNullOrEmpty(c.Name) ? c.FieldName : c.Name; col.HeaderText = c.Caption; col.Width = c.Width; col.Tag = c;
+                    col.DataPropertyName = c.FieldName.Contains(".") ? "" : c.FieldName;
+                    col.ReadOnly = !c.OptionsColumn.AllowEdit || c.OptionsColumn.ReadOnly;
+                    base.Columns.Add(col);
+                }
+            }
+            finally { syncing = false; }
+        }
+        void ApplyOptions() { ReadOnly = !OptionsBehavior.Editable || OptionsBehavior.ReadOnly; MultiSelect = OptionsSelection.MultiSelect; }
+        void CheckFocus()
+        {
+            var n = FocusedNode;
+            if (n?.Id != lastFocused?.Id) { var old = lastFocused; lastFocused = n; FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(old, n)); }
+            var c = FocusedColumn;
+            if (c != lastColumn) { var old = lastColumn; lastColumn = c; FocusedColumnChanged?.Invoke(this, new FocusedColumnChangedEventArgs(c, old)); }
+        }
+        void OnCellFormat(DataGridViewCellFormattingEventArgs e)
+        {
+            var c = ColumnOf(e.ColumnIndex);
+            if (c == null || e.RowIndex < 0) return;
+            var node = NodeAt(e.RowIndex);
+            object value = c.FieldName.Contains(".") ? GetNodeValue(node, c) : e.Value;
+            if (c.FieldName.Contains(".")) e.Value = value;
+            if (c.ColumnEdit != null && !(c.ColumnEdit is RepositoryItemCheckEdit) && value != null && !(value is bool)) { e.Value = c.ColumnEdit.GetDisplayText(value); e.FormattingApplied = true; }
+            if (CustomDrawNodeCell == null && NodeCellStyle == null) return;
+            var app = new AppearanceObject { Font = e.CellStyle.Font ?? Control.DefaultFont };
+            NodeCellStyle?.Invoke(this, new GetCustomNodeCellStyleEventArgs(node, c, app));
+            var a = new CustomDrawNodeCellEventArgs(node, c, app, value, Convert.ToString(e.Value)) { Focused = node.Id == FocusedNode?.Id };
+            CustomDrawNodeCell?.Invoke(this, a);
+            if (a.CellText != Convert.ToString(e.Value)) { e.Value = a.CellText; e.FormattingApplied = true; }
+            if (!app.BackColor.IsEmpty) e.CellStyle.BackColor = app.BackColor;
+            if (!app.ForeColor.IsEmpty) e.CellStyle.ForeColor = app.ForeColor;
+            if (app.Font != null && app.Font != (e.CellStyle.Font ?? Control.DefaultFont)) e.CellStyle.Font = app.Font;
+        }
+
+        public event FocusedNodeChangedEventHandler FocusedNodeChanged;
+        public event FocusedColumnChangedEventHandler FocusedColumnChanged;
+        public event CustomDrawNodeCellEventHandler CustomDrawNodeCell;
+        public event GetCustomNodeCellStyleEventHandler NodeCellStyle;
+        public event GetCustomNodeCellEditEventHandler CustomNodeCellEdit;
+        public event CancelEventHandler ShowingEditor;
+        public event EventHandler ShownEditor;
+        public event EventHandler HiddenEditor;
+        public new event CellValueChangedEventHandler CellValueChanged;
+        internal event DataGridViewCellMouseEventHandler RowDoubleClick;
+    }
+}
