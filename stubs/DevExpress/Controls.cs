@@ -2375,3 +2375,478 @@ namespace DevExpress.XtraTreeList
         internal event DataGridViewCellMouseEventHandler RowDoubleClick;
     }
 }
+
+namespace DevExpress.XtraVerticalGrid
+{
+    using DevExpress.Utils;
+    using DevExpress.XtraVerticalGrid.Rows;
+
+    public class VGridRows : List<BaseRow>
+    {
+        internal VGridControlBase Grid;
+        public new void Add(BaseRow row) { row.Grid = Grid; base.Add(row); Grid?.RefreshRows(); }
+        public void AddRange(BaseRow[] rows) { foreach (var r in rows) Add(r); }
+        public BaseRow this[string name] => this.FirstOrDefault(r => r.Name == name || r.Properties.FieldName == name);
+    }
+
+    /// <summary>A DataGridView of two columns (caption, value): one line per row, values from the focused record of DataSource.</summary>
+    public class VGridControlBase : DevExpress.XtraEditors.Container.EditorContainer
+    {
+        public VGridControlBase()
+        {
+            Rows = new VGridRows { Grid = this };
+            base.Columns.Add("Caption", ""); base.Columns.Add("Value", "");
+            base.Columns[0].ReadOnly = true;
+            ColumnHeadersVisible = false; RowHeadersVisible = false;
+            AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+            base.CellValueChanged += (s, e) =>
+            {
+                if (e.RowIndex < 0 || e.ColumnIndex != 1 || filling) return;
+                var row = base.Rows[e.RowIndex].Tag as BaseRow; var rec = GetRecordObject(FocusedRecord);
+                var pd = rec == null || row == null ? null : TypeDescriptor.GetProperties(rec).Find(row.Properties.FieldName, true);
+                if (pd == null) return;
+                try { pd.SetValue(rec, DevExpress.Utils.MVVM.ExpressionHelper.Convert(base.Rows[e.RowIndex].Cells[1].Value, pd.PropertyType)); } catch (Exception) { }
+                CellValueChanged?.Invoke(this, EventArgs.Empty);
+            };
+        }
+        bool filling;
+        object dataSource;
+        public new VGridRows Rows { get; }
+        public new object DataSource { get => dataSource; set { dataSource = value; RefreshRows(); } }
+        public int FocusedRecord { get; set; }
+        public BaseRow FocusedRow { get => CurrentCell == null ? null : base.Rows[CurrentCell.RowIndex].Tag as BaseRow; set { } }
+        public object GetRecordObject(int index) => DataHelper.Rows(dataSource).ElementAtOrDefault(index);
+        public object GetCellValue(BaseRow row, int record) => DataHelper.GetValue(dataSource, GetRecordObject(record), row.Properties.FieldName);
+        public void RefreshRows()
+        {
+            filling = true;
+            try
+            {
+                base.Rows.Clear();
+                foreach (var r in Rows.Where(r => r.Visible))
+                {
+                    int i = base.Rows.Add(r.Properties.Caption, FormatValue(r, GetCellValue(r, FocusedRecord)));
+                    base.Rows[i].Tag = r; base.Rows[i].ReadOnly = r.Properties.ReadOnly || !r.Properties.AllowEdit;
+                }
+            }
+            finally { filling = false; }
+        }
+        static object FormatValue(BaseRow r, object v) => r.Properties.RowEdit != null && v != null ? r.Properties.RowEdit.GetDisplayText(v) : v;
+        public void RefreshDataSource() => RefreshRows();
+        public void BeginUpdate() => SuspendLayout();
+        public void EndUpdate() { ResumeLayout(); RefreshRows(); }
+        public void CloseEditor() => EndEdit();
+        public bool PostEditor() => EndEdit();
+        public new event EventHandler CellValueChanged;
+    }
+
+    public class VGridControl : VGridControlBase { }
+    public class PropertyGridControl : VGridControlBase { public object SelectedObject { get => GetRecordObject(0); set => DataSource = value == null ? null : new[] { value }; } }
+}
+
+namespace DevExpress.XtraVerticalGrid.Rows
+{
+    using DevExpress.XtraEditors.Repository;
+
+    public class RowProperties
+    {
+        internal BaseRow Row;
+        string fieldName = "", caption; RepositoryItem rowEdit;
+        public string FieldName { get => fieldName; set { fieldName = value ?? ""; Row?.Grid?.RefreshRows(); } }
+        public string Caption { get => caption ?? fieldName; set { caption = value; Row?.Grid?.RefreshRows(); } }
+        public RepositoryItem RowEdit { get => rowEdit; set { rowEdit = value; Row?.Grid?.RefreshRows(); } }
+        public bool ReadOnly { get; set; }
+        public bool AllowEdit { get; set; } = true;
+        public int RowHandle => Row?.Grid?.Rows.IndexOf(Row) ?? -1;
+        public object Value => Row?.Grid?.GetCellValue(Row, Row.Grid.FocusedRecord);
+        public DevExpress.Utils.FormatInfo Format { get; } = new DevExpress.Utils.FormatInfo();
+        public string ToolTip { get; set; }
+    }
+
+    public class BaseRow
+    {
+        protected BaseRow() { Properties = new RowProperties { Row = this }; }
+        public string Name { get; set; }
+        public RowProperties Properties { get; }
+        public DevExpress.XtraVerticalGrid.VGridControlBase Grid { get; internal set; }
+        public bool Visible { get; set; } = true;
+        public int Height { get; set; } = -1;
+        public object Tag { get; set; }
+        public int Index => Grid?.Rows.IndexOf(this) ?? -1;
+        public DevExpress.XtraVerticalGrid.VGridRows ChildRows { get; } = new DevExpress.XtraVerticalGrid.VGridRows();
+    }
+    public class EditorRow : BaseRow
+    {
+        public EditorRow() { }
+        public EditorRow(string fieldName) { Properties.FieldName = fieldName; }
+    }
+    public class CategoryRow : BaseRow { public CategoryRow() { } public CategoryRow(string caption) { Properties.Caption = caption; } }
+}
+
+namespace DevExpress.XtraBars.Ribbon
+{
+    using DevExpress.XtraBars;
+
+    public class RibbonPageGroup
+    {
+        public RibbonPageGroup() { }
+        public RibbonPageGroup(string text) { Text = text; }
+        public string Text { get; set; }
+        public string Name { get; set; }
+        public bool Visible { get; set; } = true;
+        public bool AllowTextClipping { get; set; }
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+    }
+    public class RibbonPage
+    {
+        public RibbonPage() { }
+        public RibbonPage(string text) { Text = text; }
+        public string Text { get; set; }
+        public string Name { get; set; }
+        public bool Visible { get; set; } = true;
+        public List<RibbonPageGroup> Groups { get; } = new List<RibbonPageGroup>();
+    }
+
+    /// <summary>A ToolStrip showing the items of the groups of the selected page.</summary>
+    public class RibbonControl : ToolStrip, ISupportInitialize
+    {
+        public List<RibbonPage> Pages { get; } = new List<RibbonPage>();
+        public RibbonPage SelectedPage { get; set; }
+        public BarItems Items { get; } = new BarItems();
+        public int MaxItemId { get; set; }
+        public bool ShowApplicationButton { get; set; }
+        public bool ShowToolbarCustomizeItem { get; set; }
+        public bool ShowPageHeadersMode { get; set; }
+        public object ApplicationButtonDropDownControl { get; set; }
+        public BarManager Manager { get; } = new BarManager();
+        public void BeginInit() { }
+        public void EndInit() { }
+        public event ItemClickEventHandler ItemClick;
+        internal void RaiseItemClick(ItemClickEventArgs e) => ItemClick?.Invoke(this, e);
+    }
+
+    public class RibbonForm : DevExpress.XtraEditors.XtraForm { public RibbonControl Ribbon { get; set; } }
+    public class RibbonStatusBar : ToolStrip { public RibbonControl Ribbon { get; set; } public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection(); }
+}
+
+namespace DevExpress.XtraBars
+{
+    using DevExpress.Utils;
+    using DevExpress.XtraEditors.Repository;
+
+    public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
+    public enum BarButtonStyle { Default, Check, DropDown, CheckDropDown }
+    public enum BarDockStyle { None, Left, Top, Right, Bottom, Standalone }
+    public enum BarItemPaintStyle { Standard, Caption, CaptionInMenu, CaptionGlyph }
+
+    public class ItemClickEventArgs : EventArgs
+    {
+        public ItemClickEventArgs(BarItem item, BarItemLink link) { Item = item; Link = link; }
+        public BarItem Item { get; }
+        public BarItemLink Link { get; }
+    }
+    public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
+
+    public class BarShortcut
+    {
+        public BarShortcut() { }
+        public BarShortcut(Keys key) { Key = key; }
+        public Keys Key { get; }
+    }
+
+    public class BarItemImageOptions : DevExpress.XtraEditors.EditorButtonImageOptions
+    {
+        public Image LargeImage { get; set; }
+        public int LargeImageIndex { get; set; } = -1;
+    }
+
+    /// <summary>A command item; each link shows it as a ToolStripItem (in a Bar's ToolStrip or a PopupMenu's ContextMenuStrip).</summary>
+    public class BarItem : Component
+    {
+        internal readonly List<ToolStripItem> Views = new List<ToolStripItem>();
+        string caption = ""; bool enabled = true; BarItemVisibility visibility;
+        public BarItem() { }
+        public BarManager Manager { get; set; }
+        public string Name { get; set; }
+        public object Tag { get; set; }
+        public int Id { get; set; }
+        public string Caption { get => caption; set { caption = value ?? ""; foreach (var v in Views) v.Text = caption; } }
+        public bool Enabled { get => enabled; set { enabled = value; foreach (var v in Views) v.Enabled = value; } }
+        public BarItemVisibility Visibility { get => visibility; set { visibility = value; foreach (var v in Views) v.Visible = value != BarItemVisibility.Never; } }
+        public string Hint { get; set; }
+        public string Description { get; set; }
+        public BarItemImageOptions ImageOptions { get; } = new BarItemImageOptions();
+        public Image Glyph { get => ImageOptions.Image; set => ImageOptions.Image = value; }
+        public Image LargeGlyph { get => ImageOptions.LargeImage; set => ImageOptions.LargeImage = value; }
+        public int ImageIndex { get => ImageOptions.ImageIndex; set => ImageOptions.ImageIndex = value; }
+        public BarShortcut ItemShortcut { get; set; }
+        public BarItemPaintStyle PaintStyle { get; set; }
+        public SuperToolTip SuperTip { get; set; }
+        public AppearanceObject ItemAppearance { get; } = new AppearanceObject();
+        public List<BarItemLink> Links { get; } = new List<BarItemLink>();
+        public event ItemClickEventHandler ItemClick;
+        public event ItemClickEventHandler ItemDoubleClick;
+        /// <summary>Raises ItemClick (as a click on the item would).</summary>
+        public void PerformClick() => OnClick(Links.FirstOrDefault());
+        protected internal virtual void OnClick(BarItemLink link)
+        {
+            if (!enabled) return;
+            var e = new ItemClickEventArgs(this, link);
+            ItemClick?.Invoke(this, e);
+            Manager?.RaiseItemClick(e);
+        }
+        protected virtual ToolStripItem CreateViewCore() => new ToolStripButton();
+        internal ToolStripItem CreateView(BarItemLink link)
+        {
+            var v = CreateViewCore();
+            v.Text = caption; v.Enabled = enabled; v.Visible = visibility != BarItemVisibility.Never; v.Tag = this; v.Image = ImageOptions.Image;
+            v.Click += (s, e) => OnClick(link);
+            Views.Add(v); Links.Add(link);
+            return v;
+        }
+    }
+
+    public class BarButtonItem : BarItem
+    {
+        public BarButtonItem() { }
+        public BarButtonItem(BarManager manager, string caption) { Manager = manager; Caption = caption; manager?.Items.Add(this); }
+        public BarButtonItem(BarManager manager, string caption, int imageIndex) : this(manager, caption) { ImageIndex = imageIndex; }
+        public BarButtonStyle ButtonStyle { get; set; }
+        public bool Down { get; set; }
+        public bool AllowAllUp { get; set; }
+        public bool ActAsDropDown { get; set; }
+        public PopupMenu DropDownControl { get; set; }
+        public bool DropDownEnabled { get; set; } = true;
+    }
+    public class BarLargeButtonItem : BarButtonItem
+    {
+        public BarLargeButtonItem() { }
+        public BarLargeButtonItem(BarManager manager, string caption) : base(manager, caption) { }
+    }
+    public class BarStaticItem : BarItem
+    {
+        public BarStaticItem() { }
+        protected override ToolStripItem CreateViewCore() => new ToolStripLabel();
+    }
+    public class BarCheckItem : BarItem
+    {
+        bool isChecked;
+        public BarCheckItem() { }
+        public BarCheckItem(BarManager manager, bool isChecked) { Manager = manager; this.isChecked = isChecked; manager?.Items.Add(this); }
+        public bool Checked { get => isChecked; set { if (isChecked == value) return; isChecked = value; foreach (var v in Views.OfType<ToolStripButton>()) v.Checked = value; CheckedChanged?.Invoke(this, new ItemClickEventArgs(this, null)); } }
+        public event ItemClickEventHandler CheckedChanged;
+        protected internal override void OnClick(BarItemLink link) { Checked = !Checked; base.OnClick(link); }
+    }
+    public class BarToggleSwitchItem : BarCheckItem { }
+    public class BarSubItem : BarItem
+    {
+        public BarSubItem() { }
+        public BarSubItem(BarManager manager, string caption) { Manager = manager; Caption = caption; manager?.Items.Add(this); }
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+        public LinksInfo LinksPersistInfo { get; } = new LinksInfo();
+        protected override ToolStripItem CreateViewCore() => new ToolStripDropDownButton();
+        public BarItemLink AddItem(BarItem item)
+        {
+            var link = new BarItemLink(item);
+            ItemLinks.Add(link);
+            foreach (var v in Views.OfType<ToolStripDropDownItem>()) v.DropDownItems.Add(item.CreateView(link));
+            return link;
+        }
+        public void AddItems(BarItem[] items) { foreach (var i in items) AddItem(i); }
+        public void ClearLinks() { ItemLinks.Clear(); foreach (var v in Views.OfType<ToolStripDropDownItem>()) v.DropDownItems.Clear(); }
+        public event EventHandler Popup;
+    }
+    /// <summary>An editor in a bar: its value is EditValue (shown as text); Edit holds the settings.</summary>
+    public class BarEditItem : BarItem
+    {
+        object editValue;
+        public BarEditItem() { }
+        public BarEditItem(BarManager manager, RepositoryItem edit) { Manager = manager; Edit = edit; manager?.Items.Add(this); }
+        public RepositoryItem Edit { get; set; }
+        public int EditWidth { get; set; }
+        public object EditValue { get => editValue; set { if (Equals(editValue, value)) return; editValue = value; foreach (var v in Views.OfType<ToolStripTextBox>()) v.Text = Edit?.GetDisplayText(value) ?? value?.ToString(); EditValueChanged?.Invoke(this, EventArgs.Empty); } }
+        public event EventHandler EditValueChanged;
+        protected override ToolStripItem CreateViewCore()
+        {
+            var t = new ToolStripTextBox { Text = editValue?.ToString() };
+            t.TextChanged += (s, e) => { if (t.Text != (editValue?.ToString() ?? "")) { editValue = t.Text; EditValueChanged?.Invoke(this, EventArgs.Empty); } };
+            return t;
+        }
+    }
+    public class BarHeaderItem : BarStaticItem { }
+
+    public class BarItemLink
+    {
+        bool beginGroup;
+        internal ToolStripItem View;
+        public BarItemLink(BarItem item) { Item = item; }
+        public BarItem Item { get; }
+        public string Caption => Item.Caption;
+        public bool Visible { get => View?.Visible ?? true; set { if (View != null) View.Visible = value; } }
+        public bool BeginGroup
+        {
+            get => beginGroup;
+            set
+            {
+                if (beginGroup == value) return;
+                beginGroup = value;
+                var items = View?.Owner?.Items;
+                if (items == null) return;
+                int i = items.IndexOf(View);
+                if (value) items.Insert(i, new ToolStripSeparator());
+                else if (i > 0 && items[i - 1] is ToolStripSeparator) items.RemoveAt(i - 1);
+            }
+        }
+    }
+
+    public class BarItemLinkCollection : List<BarItemLink>
+    {
+        internal Func<BarItem, BarItemLink> Adder;
+        public BarItemLink Add(BarItem item) { if (Adder != null) return Adder(item); var l = new BarItemLink(item); base.Add(l); return l; }
+    }
+
+    public class LinkPersistInfo
+    {
+        public LinkPersistInfo(BarItem item) { Item = item; }
+        public LinkPersistInfo(BarItem item, bool beginGroup) : this(item) { BeginGroup = beginGroup; }
+        public BarItem Item { get; }
+        public bool BeginGroup { get; }
+    }
+    public class LinksInfo : List<LinkPersistInfo> { }
+
+    public class BarItems : List<BarItem>
+    {
+        public BarItem this[string name] => this.FirstOrDefault(i => i.Name == name);
+        public new void AddRange(IEnumerable<BarItem> items) => base.AddRange(items);
+    }
+
+    public class OptionsBar
+    {
+        public bool DrawDragBorder { get; set; } = true;
+        public bool UseWholeRow { get; set; }
+        public bool AllowQuickCustomization { get; set; } = true;
+        public bool MultiLine { get; set; }
+        public bool DrawBorder { get; set; } = true;
+        public bool AllowRename { get; set; }
+    }
+
+    /// <summary>A ToolStrip; shown on the manager's Form.</summary>
+    public class Bar : Component
+    {
+        BarManager manager;
+        public Bar() { ItemLinks.Adder = AddItem; }
+        public Bar(BarManager manager) : this() { Manager = manager; manager?.Bars.Add(this); }
+        public Bar(BarManager manager, string name) : this(manager) { BarName = name; }
+        public ToolStrip ToolStrip { get; } = new ToolStrip();
+        public BarManager Manager { get => manager; set { manager = value; manager?.Show(this); } }
+        public string BarName { get; set; }
+        public string Text { get => ToolStrip.Text; set => ToolStrip.Text = value; }
+        public bool Visible { get => ToolStrip.Visible; set => ToolStrip.Visible = value; }
+        public BarDockStyle DockStyle { get; set; } = BarDockStyle.Top;
+        public int DockCol { get; set; }
+        public int DockRow { get; set; }
+        public OptionsBar OptionsBar { get; } = new OptionsBar();
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+        public LinksInfo LinksPersistInfo { get; } = new LinksInfo();
+        public BarItemLink AddItem(BarItem item)
+        {
+            var link = new BarItemLink(item);
+            ItemLinks.Insert(ItemLinks.Count, link);
+            link.View = item.CreateView(link);
+            ToolStrip.Items.Add(link.View);
+            return link;
+        }
+        public void AddItems(BarItem[] items) { foreach (var i in items) AddItem(i); }
+        public BarItemLink InsertItem(BarItemLink before, BarItem item)
+        {
+            var link = new BarItemLink(item);
+            int at = before == null ? ItemLinks.Count : Math.Max(0, ItemLinks.IndexOf(before));
+            ItemLinks.Insert(at, link);
+            link.View = item.CreateView(link);
+            int viewAt = before?.View != null ? ToolStrip.Items.IndexOf(before.View) : ToolStrip.Items.Count;
+            ToolStrip.Items.Insert(Math.Max(0, viewAt), link.View);
+            return link;
+        }
+        public void RemoveLink(BarItemLink link) { ItemLinks.Remove(link); if (link.View != null) ToolStrip.Items.Remove(link.View); }
+        public void ClearLinks() { ItemLinks.Clear(); ToolStrip.Items.Clear(); }
+    }
+
+    public class Bars : List<Bar>
+    {
+        public Bar this[string name] => this.FirstOrDefault(b => b.BarName == name);
+    }
+
+    public class BarDockControls : List<BarDockControl> { }
+
+    /// <summary>Holds bars and items; Form is where the bars' ToolStrips are docked.</summary>
+    public class BarManager : Component, ISupportInitialize
+    {
+        Control form;
+        public BarManager() { }
+        public BarManager(IContainer container) { container?.Add(this); }
+        public Bars Bars { get; } = new Bars();
+        public BarItems Items { get; } = new BarItems();
+        public BarDockControls DockControls { get; } = new BarDockControls();
+        public Control Form { get => form; set { form = value; foreach (var b in Bars) Show(b); } }
+        public object Images { get; set; }
+        public object LargeImages { get; set; }
+        public int MaxItemId { get; set; }
+        public Bar MainMenu { get; set; }
+        public Bar StatusBar { get; set; }
+        public bool AllowCustomization { get; set; } = true;
+        public bool AllowQuickCustomization { get; set; } = true;
+        public bool AllowShowToolbarsPopup { get; set; } = true;
+        public bool ShowFullMenus { get; set; }
+        public DevExpress.XtraEditors.Repository.RepositoryItemCollection RepositoryItems { get; } = new DevExpress.XtraEditors.Repository.RepositoryItemCollection();
+        public event ItemClickEventHandler ItemClick;
+        internal void RaiseItemClick(ItemClickEventArgs e) => ItemClick?.Invoke(this, e);
+        internal void Show(Bar bar)
+        {
+            if (form == null || bar.ToolStrip.Parent == form) return;
+            bar.ToolStrip.Dock = bar.DockStyle == BarDockStyle.Bottom ? DockStyle.Bottom : bar.DockStyle == BarDockStyle.Left ? DockStyle.Left : bar.DockStyle == BarDockStyle.Right ? DockStyle.Right : DockStyle.Top;
+            form.Controls.Add(bar.ToolStrip);
+        }
+        public void BeginUpdate() { }
+        public void EndUpdate() { }
+        public void BeginInit() { }
+        public void EndInit() { foreach (var b in Bars) Show(b); }
+        public void ForceInitialize() { }
+    }
+
+    public class BarDockControl : Control
+    {
+        public BarManager Manager { get; set; }
+    }
+
+    public class BarAndDockingController : Component { }
+
+    /// <summary>A ContextMenuStrip of bar items.</summary>
+    public class PopupMenu : Component
+    {
+        public PopupMenu() { ItemLinks.Adder = AddItem; }
+        public PopupMenu(BarManager manager) : this() { Manager = manager; }
+        public PopupMenu(IContainer container) : this() { container?.Add(this); }
+        public BarManager Manager { get; set; }
+        public string Name { get; set; }
+        public ContextMenuStrip Menu { get; } = new ContextMenuStrip();
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+        public LinksInfo LinksPersistInfo { get; } = new LinksInfo();
+        public bool Visible => Menu.Visible;
+        public BarItemLink AddItem(BarItem item)
+        {
+            var link = new BarItemLink(item);
+            ItemLinks.Insert(ItemLinks.Count, link);
+            link.View = item.CreateView(link);
+            Menu.Items.Add(link.View);
+            return link;
+        }
+        public void AddItems(BarItem[] items) { foreach (var i in items) AddItem(i); }
+        public void ClearLinks() { ItemLinks.Clear(); Menu.Items.Clear(); }
+        public void ShowPopup(Point screenPoint) { BeforePopup?.Invoke(this, new CancelEventArgs()); Menu.Show(screenPoint); Popup?.Invoke(this, EventArgs.Empty); }
+        public void ShowPopup(BarManager manager, Point screenPoint) => ShowPopup(screenPoint);
+        public void HidePopup() => Menu.Close();
+        public event CancelEventHandler BeforePopup;
+        public event EventHandler Popup;
+        public event EventHandler CloseUp;
+    }
+}
