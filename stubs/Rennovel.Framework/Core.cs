@@ -107,8 +107,11 @@ namespace Rennovel.Framework.Business.XPO
         public string GetFullPropertyName(string name) => ExtensionsHelper.GetExtensionPrefix(Assembly.GetCallingAssembly()) + name;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public CriteriaOperator GetBinaryCriteria(string name, object value, BinaryOperatorType type)
+        public CriteriaOperator GetBinaryCriteria(string name, object value, BinaryOperatorType type = BinaryOperatorType.Equal)
             => new BinaryOperator(ExtensionsHelper.GetExtensionPrefix(Assembly.GetCallingAssembly()) + name, value, type);
+
+        /// <summary>The name of an extension's company parameter (a counter) as the ERP stores it.</summary>
+        public string GetFormattedName(string name) => name;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public CriteriaOperator GetNullCriteria(string name)

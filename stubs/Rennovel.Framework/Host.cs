@@ -26,6 +26,12 @@ using Rennovel.Framework.Business;
 
 namespace Rennovel.Framework.Business.AppGescom
 {
+    /// <summary>The ERP's running state is Rennovel.Framework.Models.Entities.AppGescom (the extension reaches it from both namespaces).</summary>
+    internal static class NamespaceMarker { }
+}
+
+namespace Rennovel.Framework.Models.Entities
+{
     /// <summary>The running ERP: its version, the loaded extension, its parameters and rights.</summary>
     public static class AppGescom
     {
@@ -34,6 +40,8 @@ namespace Rennovel.Framework.Business.AppGescom
         public static IParameterExtension ExtensionParameters { get; internal set; }
         public static List<FeatureBase> Features { get; } = new List<FeatureBase>();
         public static Dictionary<string, FeatureData> FeatureData { get; } = new Dictionary<string, FeatureData>();
+        /// <summary>The one local user has every right.</summary>
+        public static bool HasRights(string featureCode, Business.EPermissionDocumentAction action) => true;
     }
 }
 
@@ -77,7 +85,6 @@ namespace Rennovel.Framework.Business.Parameters
 
 namespace Rennovel.Framework.Getway
 {
-    using Rennovel.Framework.Business.AppGescom;
 
     public static class ExtensionHost
     {
@@ -105,7 +112,7 @@ namespace Rennovel.Framework.Getway
         public static IEnumerable<EntityExtension> CreateExtensions(PXPBaseObject entity)
         {
             foreach (var pair in EntityExtensions.Where(p => p.Key.IsInstanceOfType(entity)))
-                foreach (Type type in pair.Value)
+                foreach (Type type in pair.Value.Where(t => typeof(EntityExtension).IsAssignableFrom(t)))
                 {
                     var extension = (EntityExtension)Activator.CreateInstance(type, true);
                     extension.Entity = entity;

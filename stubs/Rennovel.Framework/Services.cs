@@ -8,8 +8,8 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.Mvvm;
-using Rennovel.Framework.Business.AppGescom;
 using Rennovel.Framework.Business.Controllers;
+using Rennovel.Framework.Business.Controllers.Singles;
 using Rennovel.Framework.Commons.Logs;
 using Rennovel.Framework.Commons.XPO;
 using Rennovel.Framework.Models.Entities;
@@ -145,7 +145,7 @@ namespace Rennovel.Framework.Business
              : typeof(EntityViewModel<>).MakeGenericType(entityType);
 
         public static Type FindExtensionView(string name)
-            => AppGescom.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Control).IsAssignableFrom(t));
+            => Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Control).IsAssignableFrom(t));
 
         public IDocument CreateDocument(string documentType, object viewModel, object parameter, object parentViewModel)
             => CreateEntityDocument(documentType, null, null, viewModel, parameter, parentViewModel);

@@ -61,7 +61,7 @@ namespace Rennovel.Framework.Business
         public static IOpenFileDialogService OpenFileDialogService { get; set; }
     }
 
-    public abstract class BaseViewModel : INotifyPropertyChanged, ISupportParameter, ISupportParentViewModel, IDocumentContent
+    public abstract class BaseViewModel : Rennovel.Framework.Interfaces.ITitle, INotifyPropertyChanged, ISupportParameter, ISupportParentViewModel, IDocumentContent
     {
         private object _parameter;
         public event PropertyChangedEventHandler PropertyChanged;
@@ -175,6 +175,7 @@ namespace Rennovel.Framework.Business
             var results = new List<ValidationResult>();
             Validator.TryValidateObject(Entity, new ValidationContext(Entity), results, true);
             ValidationErrors.AddRange(results.Select(r => r.ErrorMessage ?? string.Join(", ", r.MemberNames) + " est obligatoire"));
+            ValidationErrors.AddRange(EntityValidation.GetErrors(Entity));
             return ValidationErrors.Count == 0;
         }
 
@@ -474,7 +475,6 @@ namespace Rennovel.Framework.Business
 
 namespace Rennovel.Framework.Business.Controllers.Helper
 {
-    using Rennovel.Framework.Business.AppGescom;
     using Rennovel.Framework.Business.Parameters;
 
     /// <summary>Helpers the view models share: counters, new/edit documents of an entity type, XPViews.</summary>
@@ -484,7 +484,7 @@ namespace Rennovel.Framework.Business.Controllers.Helper
         /// stores the next one (PIA000002) in the same unit of work, committed with the entity.</summary>
         public static string GetCodeAndUpdate(string counterName, Session session)
         {
-            var parameters = Rennovel.Framework.Business.AppGescom.AppGescom.ExtensionParameters;
+            var parameters = Rennovel.Framework.Models.Entities.AppGescom.ExtensionParameters;
             object target = parameters?.CompanyParameterExtension ?? throw new InvalidOperationException("Pas de paramètres d'extension");
             PropertyInfo property = target.GetType().GetProperty(counterName)
                 ?? target.GetType().GetProperty(counterName.Substring(counterName.IndexOf('_') + 1))
@@ -562,7 +562,6 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
 {
     using Rennovel.Framework.API.Entities;
     using Rennovel.Framework.Business;
-    using Rennovel.Framework.Business.AppGescom;
 
     /// <summary>What the ERP calls on an edit view model's extensions.</summary>
     public interface ISingleViewModelExtension
@@ -590,7 +589,10 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
     {
         public SingleEntityViewModel<TEntity> ViewModel { get; internal set; }
         public IEntityExtension EntityExtension { get; internal set; }
-        public TEntity Entity => ViewModel?.Entity;
+        /// <summary>The edited entity (an extension class that is also the entity's extension, IPartnerExtension…, gets it here).</summary>
+        public PXPBaseObject Entity { get; set; }
+        public virtual void Clone(in PXPBaseObject instanceSource, PXPBaseObject instanceTarget) { }
+        public virtual void SetupNewProperties() { }
         public PUnitOfWork UnitOfWork => ViewModel?.UnitOfWork;
         public virtual void OnAfterEntityLoaded() { }
         public virtual void InitializeNewEntity() { }
@@ -693,11 +695,6 @@ namespace Rennovel.Framework.Business.Controllers
         public static new PartnerViewModel Create(Partner entity) => new PartnerViewModel(entity);
     }
 
-    public class ManufacturerViewModel : EntityViewModel<Manufacturer>
-    {
-        protected ManufacturerViewModel(Manufacturer entity) : base(entity) { }
-        public static new ManufacturerViewModel Create(Manufacturer entity) => new ManufacturerViewModel(entity);
-    }
 
     /// <summary>The ERP's list view model of an entity type.</summary>
     public class EntityListViewModel<TEntity> : ListReadOnlyViewModel<TEntity> where TEntity : PXPBaseObject
@@ -726,5 +723,14 @@ namespace Rennovel.Framework.Business.Controllers.Helper
         /// <summary>Code, else Name, else the key.</summary>
         public static string Of(PXPBaseObject e)
             => (e.ClassInfo.FindMember("Code")?.GetValue(e) ?? e.ClassInfo.FindMember("Name")?.GetValue(e) ?? e.Oid)?.ToString();
+    }
+}
+
+namespace Rennovel.Framework.Business.Controllers.Singles
+{
+    public class ManufacturerViewModel : EntityViewModel<Manufacturer>
+    {
+        protected ManufacturerViewModel(Manufacturer entity) : base(entity) { }
+        public static new ManufacturerViewModel Create(Manufacturer entity) => new ManufacturerViewModel(entity);
     }
 }

@@ -13,7 +13,6 @@ using DevExpress.Mvvm;
 using DevExpress.Utils.MVVM;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
-using DevExpress.XtraBars;
 using Rennovel.Framework.Business;
 using Rennovel.Framework.Business.Command;
 using Rennovel.Framework.Commons.XPO;
@@ -76,33 +75,30 @@ namespace Rennovel.Framework.View
     /// <summary>A contextual action shown as a bar button.</summary>
     public class ActionBarItem
     {
-        public ActionBarItem(ActionBase action, BarItem barItem) { Action = action; BarItem = barItem; }
+        public ActionBarItem(ActionBase action, ToolStripItem barItem) { Action = action; BarItem = barItem; }
         public ActionBase Action { get; }
-        public BarItem BarItem { get; }
+        public ToolStripItem BarItem { get; }
     }
 
-    /// <summary>Common part of the edit and list windows: a tool bar (BarManager) with the window's buttons, then the
+    /// <summary>Common part of the edit and list windows: a tool bar (ToolStrip until the DevExpress bars stand-in is back) with the window's buttons, then the
     /// contextual actions of the view model, updated from their ActionUpdate.</summary>
     public class BaseBarView<TViewModel> : BaseView<TViewModel> where TViewModel : class
     {
         public BaseBarView()
         {
-            BarManager = new BarManager { Form = this };
-            MainBar = new Bar(BarManager, "Actions");
-            MainBar.ToolStrip.Dock = DockStyle.Top;
-            Controls.Add(MainBar.ToolStrip);
+            MainBar = new ToolStrip { Dock = DockStyle.Top };
+            Controls.Add(MainBar);
         }
         public BaseBarView(AppPerfPreLoad appPerfPreLoad) : this() { }
 
-        public BarManager BarManager { get; }
-        public Bar MainBar { get; }
+        public ToolStrip MainBar { get; }
         public List<ActionBarItem> ActionBarItems { get; } = new List<ActionBarItem>();
 
-        protected BarButtonItem AddButton(string caption, Action click)
+        protected ToolStripButton AddButton(string caption, Action click)
         {
-            var item = new BarButtonItem(BarManager, caption);
-            item.ItemClick += (s, e) => click();
-            MainBar.AddItem(item);
+            var item = new ToolStripButton(caption);
+            item.Click += (s, e) => click();
+            MainBar.Items.Add(item);
             return item;
         }
 
@@ -113,11 +109,11 @@ namespace Rennovel.Framework.View
             bool first = true;
             foreach (ActionBase action in vm.ContextualActions.OfType<ActionBase>())
             {
-                var item = new BarButtonItem(BarManager, action.Text);
-                item.ItemClick += (s, e) => { action.Execute(); UpdateAllActions(); };
-                action.Updated += (s, e) => { item.Enabled = action.Enabled; item.Visibility = action.Visible ? BarItemVisibility.Always : BarItemVisibility.Never; };
-                BarItemLink link = MainBar.AddItem(item);
-                link.BeginGroup = first;
+                var item = new ToolStripButton(action.Text);
+                item.Click += (s, e) => { action.Execute(); UpdateAllActions(); };
+                action.Updated += (s, e) => { item.Enabled = action.Enabled; item.Visible = action.Visible; };
+                if (first) MainBar.Items.Add(new ToolStripSeparator());
+                MainBar.Items.Add(item);
                 first = false;
                 ActionBarItems.Add(new ActionBarItem(action, item));
             }
@@ -143,8 +139,8 @@ namespace Rennovel.Framework.View
         }
         public BaseEditView(AppPerfPreLoad appPerfPreLoad) : this() { }
 
-        public BarButtonItem BtnSave { get; }
-        public BarButtonItem BtnSaveAndClose { get; }
+        public ToolStripButton BtnSave { get; }
+        public ToolStripButton BtnSaveAndClose { get; }
         public SingleEntityViewModel<TEntity> EntityViewModel => ViewModel as SingleEntityViewModel<TEntity>;
 
         protected override object CreateViewModel() => ViewModelFactory.CreateSingle(typeof(TViewModel), typeof(TEntity), null, null, null);
@@ -199,11 +195,11 @@ namespace Rennovel.Framework.View
         }
         public BaseReadOnlyGridView(AppPerfPreLoad appPerfPreLoad) : this() { }
 
-        public BarButtonItem BtnNew { get; }
-        public BarButtonItem BtnEdit { get; }
-        public BarButtonItem BtnDelete { get; }
-        public BarButtonItem BtnRefresh { get; }
-        public BarButtonItem BtnDuplicate { get; }
+        public ToolStripButton BtnNew { get; }
+        public ToolStripButton BtnEdit { get; }
+        public ToolStripButton BtnDelete { get; }
+        public ToolStripButton BtnRefresh { get; }
+        public ToolStripButton BtnDuplicate { get; }
         public DataGridView Grid { get; }
         public TabControl TabControl { get; }
         public ListReadOnlyViewModel<TEntity> ListViewModel => ViewModel as ListReadOnlyViewModel<TEntity>;

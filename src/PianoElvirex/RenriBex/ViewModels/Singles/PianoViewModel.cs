@@ -43,9 +43,7 @@ using Rennovel.Framework.Business.Controllers.Singles;
 using Rennovel.Framework.Business.Controllers.Helper;
 using Rennovel.Framework.Business.Command;
 using Rennovel.Framework.Commons.CustomEventArgs;
-using Rennovel.Gescom.RenriBex.ViewModels.Data;
 using Rennovel.Framework.Models.Datas;
-using Rennovel.Gescom.RenriBex.Commons.Models.Entities;
 
 namespace Rennovel.Gescom.RenriBex.ViewModels.Singles
 {
