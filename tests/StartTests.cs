@@ -66,6 +66,8 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var sale = new SalesDocument(uow) { Code = "FA1" };
                 var saleLine = new SalesDocumentLineXpo(uow) { Document = sale };
                 XpoTool.Instance.SetMemberValue(saleLine, "Piano", piano);
+                var bank = new Bank(uow) { Code = "BNP", LeasingPartner = partner };
+                XpoTool.Instance.SetMemberValue(partner, "LeasingBank", bank);
                 var item = new Item(uow) { Code = "CORDE1" };
                 XpoTool.Instance.SetMemberValue(item, "RopeNote", "La");
                 XpoTool.Instance.SetMemberValue(item, "CopperLength", 470);
@@ -80,6 +82,8 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 Assert.Equal("PIA1", ((Piano)XpoTool.Instance.GetMemberValue(uow.GetObjectByKey<SalesDocumentLineXpo>(lineOid), "Piano")).Code);
                 var pianos = (XPCollection<Piano>)XpoTool.Instance.GetMemberValue(uow.GetObjectByKey<Partner>(partnerOid), "Pianos");
                 Assert.Equal("PIA1", pianos.Single().Code);
+                var bank = (Bank)XpoTool.Instance.GetMemberValue(pianos.Single().Partner, "LeasingBank");
+                Assert.Equal("C1", bank.LeasingPartner.Code);
                 Assert.Equal(470, XpoTool.Instance.GetMemberValue(uow.GetObjectByKey<Item>(itemOid), "CopperLength"));
 
                 string prefix = ExtensionsHelper.GetExtensionPrefix(TestHost.Extension);

@@ -5,7 +5,7 @@ namespace Rennovel.Gescom.RenriBex.Helpers
 {
     internal static class ItemHelper
     {
-        public static bool IsOccasion(Item item)
+        public static bool IsOccasion(this Item item)
         {
             if (item == null
            || item.Code.Length < 4)

@@ -89,6 +89,7 @@ namespace Rennovel.Framework.Models.Entities
     public partial class Bank : CodeNameEntity
     {
         public Bank(Session session) : base(session) { }
+        [NonPersistent] public Partner LeasingPartner { get => Business.XPO.XpoTool.Instance.GetMemberValue(this, nameof(LeasingPartner)) as Partner; set => Business.XPO.XpoTool.Instance.SetMemberValue(this, nameof(LeasingPartner), value); }
     }
 
     [Persistent("Contracts")]
