@@ -10,6 +10,7 @@ using DevExpress.Xpo;
 using Rennovel.Framework.API.Entities;
 using Rennovel.Framework.API.Extensions.Interfaces;
 using Rennovel.Framework.API.Extensions.Interfaces.Parameters;
+using Rennovel.Framework.API.Extensions.ViewModels.Interfaces;
 using Rennovel.Framework.API.Extensions.Menus.Interfaces;
 using Rennovel.Framework.Business.Menu;
 using Rennovel.Framework.Business.Menu.MenuItems;
@@ -25,7 +26,7 @@ using Rennovel.Framework.View;
 namespace Rennovel.Framework.Business.AppGescom
 {
     /// <summary>The running ERP: its version, the loaded extension, its parameters and rights.</summary>
-    public static class AppGescom
+    public static partial class AppGescom
     {
         public static int CoreVersion { get; set; } = 70;
         public static Assembly Extension { get; internal set; }
@@ -60,9 +61,11 @@ namespace Rennovel.Framework.Business.Parameters
         }
 
         /// <summary>Writes the company parameters of the extension to the store.</summary>
-        public static void Save(IParameterExtension parameters, Session session)
+        public static void Save(IParameterExtension parameters, Session session) => Save(parameters?.CompanyParameterExtension, session);
+
+        /// <summary>Writes a company parameter object of the extension to the store.</summary>
+        public static void Save(object source, Session session)
         {
-            object source = parameters?.CompanyParameterExtension;
             if (source == null) return;
             CompanyParameter company = session.FindObject<CompanyParameter>(null) ?? new CompanyParameter(session);
             company.ExtensionValues = string.Join("\n", source.GetType().GetProperties()
@@ -159,8 +162,11 @@ namespace Rennovel.Framework.Getway
                 CompanyParameter company = uow.FindObject<CompanyParameter>(null);
                 if (company == null)
                 {
+                    // A new company profile: the extension's Setup runs inside its transaction.
+                    TransactionHandler.BeginTransaction(uow);
                     company = new CompanyParameter(uow);
-                    uow.CommitChanges();
+                    foreach (IApiCreateProfileViewModel profile in Create<IApiCreateProfileViewModel>()) profile.Setup(uow, null);
+                    TransactionHandler.EndTransaction(uow, true);
                 }
             }
 
