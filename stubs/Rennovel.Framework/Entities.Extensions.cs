@@ -7,7 +7,7 @@ using Rennovel.Framework.Models.Entities;
 
 namespace Rennovel.Framework.Interfaces.Enums
 {
-    public enum EPartnerType { Customer = 0, Supplier = 1, Bank = 2 }
+    public enum EPartnerType { Customer = 0, Supplier = 1, Bank = 2, ClientFournisseur = 3, Client = Customer, SUP = Supplier, Partnercustomer = ClientFournisseur }
 }
 
 namespace Rennovel.Framework.Models.Entities
@@ -68,11 +68,11 @@ namespace Rennovel.Framework.Business.Parameters
     }
 }
 
-namespace Rennovel.Framework.Business.AppGescom
+namespace Rennovel.Framework.Models.Entities
 {
     public static partial class AppGescom
     {
         /// <summary>The ERP's parameters (company parameters…).</summary>
-        public static Parameters.GescomParameters Parameters { get; } = new Parameters.GescomParameters();
+        public static Business.Parameters.GescomParameters Parameters { get; } = new Business.Parameters.GescomParameters();
     }
 }

@@ -9,7 +9,6 @@ namespace Rennovel.Framework.Interfaces.Enums
 {
     public enum EDocumentCategoryType { S, P, K }
     public enum EDocumentType { Quote, Order, Delivery, Invoice, CreditNote, StockEntry, StockExit }
-    public enum EPartnerType { Client, SUP, ClientFournisseur, Customer = Client }
 }
 
 namespace Rennovel.Framework.Interfaces.Interfaces.Model

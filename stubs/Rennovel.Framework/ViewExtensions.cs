@@ -88,7 +88,7 @@ namespace Rennovel.Framework.Business.Controllers
         }
 
         /// <summary>The extension's company parameters that the screen edits.</summary>
-        public object ExtensionParameters => AppGescom.AppGescom.ExtensionParameters?.CompanyParameterExtension;
+        public object ExtensionParameters => Models.Entities.AppGescom.ExtensionParameters?.CompanyParameterExtension;
 
         public List<IParameterViewModelExtension> ParameterExtensions { get; } = Getway.ExtensionHost.Find<IParameterViewModelExtension>()
             .Where(t => typeof(ParameterViewModelExtension<CompanyParameter>).IsAssignableFrom(t))

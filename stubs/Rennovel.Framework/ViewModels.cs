@@ -107,6 +107,8 @@ namespace Rennovel.Framework.Business
         /// callback gets them (templateOid: the user's column template, unused by the stand-in).</summary>
         public void GetXPView(Type type, CriteriaOperator criteria, int? templateOid, Action<XPView> callback)
             => callback?.Invoke(GeneralViewModelHelper.CreateXPView(GetSession(), type, criteria));
+        /// <summary>The list's own criteria joined to the criteria the lookup adds (either may be null).</summary>
+        protected CriteriaOperator ManageXpViewCriteria(CriteriaOperator criteria, CriteriaOperator lookupCriteria) => CriteriaOperator.And(criteria, lookupCriteria);
 
         protected virtual Session GetSession() => new PUnitOfWork();
     }
