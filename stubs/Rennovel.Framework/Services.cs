@@ -144,6 +144,11 @@ namespace Rennovel.Framework.Business
              : entityType == typeof(Manufacturer) ? typeof(ManufacturerViewModel) : entityType == typeof(ItemFamily) ? typeof(ItemFamilyViewModel)
              : typeof(EntityViewModel<>).MakeGenericType(entityType);
 
+        /// <summary>The extension's view model of an entity type (its own entities shown by a generic view when their view is not there).</summary>
+        public static Type FindExtensionViewModel(Type openBase, Type entityType)
+            => Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType
+                   && t.BaseType.GetGenericTypeDefinition() == openBase && t.BaseType.GetGenericArguments()[0] == entityType);
+
         public static Type FindExtensionView(string name)
             => Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Control).IsAssignableFrom(t));
 
@@ -161,12 +166,14 @@ namespace Rennovel.Framework.Business
                     : documentType.EndsWith("EditView") ? documentType.Substring(0, documentType.Length - 8)
                     : documentType.EndsWith("ListView") ? documentType.Substring(0, documentType.Length - 8) : null;
                 isList = documentType != null && documentType.EndsWith("ListView");
-                entityType = entityType ?? ErpEntityTypes.FirstOrDefault(t => t.Name == entityName);
+                entityType = entityType ?? ErpEntityTypes.FirstOrDefault(t => t.Name == entityName)
+                    ?? Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == entityName && typeof(PXPBaseObject).IsAssignableFrom(t));
                 if (entityType == null) throw new ArgumentException("Vue inconnue : " + documentType);
             }
 
             Type viewModelType = viewType == null
-                ? (isList ? typeof(EntityListViewModel<>).MakeGenericType(entityType) : GetErpViewModelType(entityType))
+                ? (isList ? FindExtensionViewModel(typeof(ListReadOnlyViewModel<>), entityType) ?? typeof(EntityListViewModel<>).MakeGenericType(entityType)
+                          : FindExtensionViewModel(typeof(SingleEntityViewModel<>), entityType) ?? GetErpViewModelType(entityType))
                 : ViewTypes.GetViewModelType(viewType);
             Type viewEntityType = viewType == null ? entityType : ViewTypes.GetEntityType(viewType) ?? entityType;
 

@@ -175,6 +175,10 @@ namespace Rennovel.Framework.Business
             var results = new List<ValidationResult>();
             Validator.TryValidateObject(Entity, new ValidationContext(Entity), results, true);
             ValidationErrors.AddRange(results.Select(r => r.ErrorMessage ?? string.Join(", ", r.MemberNames) + " est obligatoire"));
+            // A [Required] key of a reference (ManufacturerOid…) is missing when it is not a saved object's key (-1).
+            foreach (var p in Entity.GetType().GetProperties().Where(p => p.PropertyType == typeof(int) && p.Name.EndsWith("Oid") && p.IsDefined(typeof(RequiredAttribute), true)))
+                if ((int)p.GetValue(Entity) <= 0)
+                    ValidationErrors.Add(p.GetCustomAttribute<RequiredAttribute>(true).ErrorMessage ?? $"Le champ {p.Name.Substring(0, p.Name.Length - 3)} est obligatoire");
             ValidationErrors.AddRange(EntityValidation.GetErrors(Entity));
             return ValidationErrors.Count == 0;
         }

@@ -1,0 +1,238 @@
+using System.Collections.Generic;
+using System.Linq;
+using DevExpress.Data.Filtering;
+using DevExpress.Mvvm;
+using DevExpress.Xpo;
+using Rennovel.Framework.Business;
+using Rennovel.Framework.Business.Controllers;
+using Rennovel.Framework.Business.XPO;
+using Rennovel.Framework.Commons.XPO;
+using Rennovel.Framework.Models.Entities;
+using Rennovel.Gescom.RenriBex.Models;
+using Rennovel.Gescom.RenriBex.Models.NewEntities;
+using Rennovel.Gescom.RenriBex.ViewModels.Collections;
+using Rennovel.Gescom.RenriBex.ViewModels.Singles;
+using Xunit;
+
+namespace Rennovel.Gescom.RenriBex.Tests
+{
+    /// <summary>Issue 3: the pianos list and the piano screen, driven through their view models as the ERP's document manager makes them.</summary>
+    public class PianoTests
+    {
+        private class Messages : IMessageBoxService, IValidationService
+        {
+            public readonly List<string> Shown = new List<string>();
+            public MessageResult Answer = MessageResult.Yes;
+            public MessageResult ShowMessage(string text, string caption, MessageButton button, MessageIcon icon, MessageResult def) { Shown.Add(text); return Answer; }
+            public void ShowAndLog(string message) => Shown.Add(message);
+        }
+
+        private static Messages Start()
+        {
+            TestHost.Start().Dispose();
+            var messages = new Messages();
+            FrameworkServices.MessageBoxService = messages;
+            FrameworkServices.ValidationService = messages;
+            FrameworkServices.DocumentManagerService = new DocumentManagerService { CreateViews = false };
+            return messages;
+        }
+
+        private static (int partner, int item, int manufacturer) Data()
+        {
+            using (var uow = new PUnitOfWork())
+            {
+                var manufacturer = new Manufacturer(uow) { Code = "YAM", Name = "Yamaha" };
+                var item = new Item(uow) { Code = "U3", Description = "Yamaha U3\nnoir", Manufacturer = manufacturer, Family = uow.FindObject<ItemFamily>(new BinaryOperator("Code", "PiaAcou")) };
+                new Item(uow) { Code = "CORDE", Family = uow.FindObject<ItemFamily>(new BinaryOperator("Code", "Cordes")) };
+                var partner = new Partner(uow) { Code = "C1", Name = "Client" };
+                uow.CommitChanges();
+                return (partner.Oid, item.Oid, manufacturer.Oid);
+            }
+        }
+
+        private static PianoViewModel NewPiano() => ViewModelFactory.CreateSingle<PianoViewModel>(typeof(Piano), null);
+
+        [Fact]
+        public void PianoScreen_NewPianoGetsItsCodeFromTheCounter_AndItemFillsManufacturerAndModel()
+        {
+            Start();
+            var d = Data();
+            var vm = NewPiano();
+            Assert.Equal("Nouveau Piano", vm.Title);
+            vm.Entity.PartnerOid = d.partner;
+            vm.Entity.ItemOid = d.item;
+            Assert.Equal(d.manufacturer, vm.Entity.ManufacturerOid);
+            Assert.Equal("Yamaha U3", vm.Entity.Model);
+            vm.Entity.Notes = "notes"; vm.Entity.Comment = "commentaire";
+            Assert.True(vm.Save());
+            Assert.Equal("PIA000001", vm.Entity.Code);
+            Assert.Equal("Piano - PIA000001", vm.Title);
+
+            var second = NewPiano();
+            second.Entity.PartnerOid = d.partner; second.Entity.ItemOid = d.item;
+            Assert.True(second.Save());
+            Assert.Equal("PIA000002", second.Entity.Code);
+            using (var uow = new PUnitOfWork())
+            {
+                var saved = uow.GetObjectByKey<Piano>(vm.PrimaryKey);
+                Assert.Equal(new[] { "notes", "commentaire" }, new[] { saved.Notes, saved.Comment });
+            }
+        }
+
+        [Fact]
+        public void PianoScreen_RequiresModelManufacturerAndCustomer()
+        {
+            var messages = Start();
+            var vm = NewPiano();
+            Assert.False(vm.Save());
+            Assert.Contains("Veulliez sélectionner un client !", vm.ValidationErrors);
+            Assert.Equal(3, vm.ValidationErrors.Count);
+            Assert.Contains(messages.Shown, m => m.Contains("Veulliez sélectionner un client !"));
+            using (var uow = new PUnitOfWork()) Assert.Empty(new XPCollection<Piano>(uow));
+        }
+
+        [Fact]
+        public void PianoScreen_LookupsOfferPianoItemsAndTheCustomersLocations()
+        {
+            Start();
+            var d = Data();
+            int other;
+            using (var uow = new PUnitOfWork())
+            {
+                var p2 = new Partner(uow) { Code = "C2" };
+                new PianoLocation(uow) { Code = "L1", PartnerOid = d.partner };
+                uow.CommitChanges();
+                new PianoLocation(uow) { Code = "L2", PartnerOid = p2.Oid };
+                uow.CommitChanges();
+                other = p2.Oid;
+            }
+            var vm = NewPiano();
+            XPView items = null, locations = null;
+            vm.ItemsGenerated += (s, e) => items = e.XpView;
+            vm.LocationsGenerated += (s, e) => locations = e.XpView;
+            vm.GenerateItems(null, null);
+            Assert.Equal(new[] { "U3" }, items.Cast<ViewRecord>().Select(r => r["Code"]));
+
+            vm.Entity.PartnerOid = d.partner;
+            vm.GenerateLocations(null, null);
+            Assert.Equal(new[] { "L1" }, locations.Cast<ViewRecord>().Select(r => r["Code"]));
+            vm.Entity.LocationOid = (int)locations.Cast<ViewRecord>().Single()["Oid"];
+            vm.Entity.PartnerOid = other;
+            Assert.Null(vm.Entity.Location);
+        }
+
+        [Fact]
+        public void PianoScreen_LookupButtonsOpenTheErpScreens_AndASavedNewEntryIsSelected()
+        {
+            Start();
+            var vm = NewPiano();
+            vm.AddNewManufacturer();
+            var doc = FrameworkServices.DocumentManagerService.Documents.Last();
+            var manufacturer = Assert.IsAssignableFrom<SingleEntityViewModel<Manufacturer>>(doc.Content);
+            manufacturer.Entity.Code = "STE"; manufacturer.Entity.Name = "Steinway";
+            Assert.True(manufacturer.Save());
+            Assert.Equal(manufacturer.PrimaryKey, vm.Entity.ManufacturerOid);
+
+            vm.AddNewCustomer();
+            var partner = (PartnerViewModel)FrameworkServices.DocumentManagerService.Documents.Last().Content;
+            partner.Entity.Code = "C9";
+            Assert.True(partner.Save());
+            Assert.Equal(partner.PrimaryKey, vm.Entity.PartnerOid);
+
+            vm.EditCustomer();
+            Assert.Equal(partner.PrimaryKey, ((PartnerViewModel)FrameworkServices.DocumentManagerService.Documents.Last().Content).PrimaryKey);
+        }
+
+        [Fact]
+        public void PianoScreen_HistoryListsTheLinesNamingThePiano_AndOpensTheirDocument()
+        {
+            Start();
+            var d = Data();
+            int pianoOid;
+            using (var uow = new PUnitOfWork())
+            {
+                var piano = new Piano(uow) { Code = "P1", Model = "U3", PartnerOid = d.partner, ManufacturerOid = d.manufacturer };
+                var tuner = new Tuner(uow) { FirstName = "Jean", LastName = "Dupont" };
+                var tune = new Tune(uow) { Piano = piano, Tuner = tuner, DateVisit = new System.DateTime(2024, 5, 2) };
+                var sale = new SalesDocumentLineXpo(uow) { Document = new SalesDocument(uow) { Code = "FA1" }, Description = "Accord" };
+                XpoTool.Instance.SetMemberValue(sale, "Piano", piano);
+                XpoTool.Instance.SetMemberValue(sale, "Tune", tune);
+                var purchase = new PurchaseDocumentLineXpo(uow) { Document = new PurchaseDocument(uow) { Code = "AC1" } };
+                XpoTool.Instance.SetMemberValue(purchase, "Piano", piano);
+                var stock = new StockDocumentLineXpo(uow) { Document = new StockDocument(uow) { Code = "ST1" } };
+                XpoTool.Instance.SetMemberValue(stock, "Piano", piano);
+                new SalesDocumentLineXpo(uow) { Document = new SalesDocument(uow) { Code = "FA2" } };
+                uow.CommitChanges();
+                pianoOid = piano.Oid;
+            }
+            var vm = ViewModelFactory.CreateSingle<PianoViewModel>(typeof(Piano), pianoOid);
+            Assert.Equal(new[] { "Achat:AC1", "Vente:FA1", "Stock:ST1" }, vm.RopeDocs.Select(r => r.Type + ":" + r.DocumentCode));
+            var sold = vm.RopeDocs.Single(r => r.Type == "Vente");
+            Assert.Equal("Jean Dupont", sold.TunerName);
+            Assert.Equal(new System.DateTime(2024, 5, 2), sold.DateFixed);
+
+            vm.FocusedLine = sold;
+            var open = vm.ContextualActions.OfType<Rennovel.Framework.Business.Command.ActionBase>().Single(a => a.Text == "Ouvrir le document");
+            open.Execute();
+            var doc = FrameworkServices.DocumentManagerService.Documents.Last();
+            Assert.Equal("FA1", ((SingleEntityViewModel<SalesDocument>)doc.Content).Entity.Code);
+        }
+
+        private static int SavePiano(int partner, int manufacturer, string code, int tunes)
+        {
+            using (var uow = new PUnitOfWork())
+            {
+                var piano = new Piano(uow) { Code = code, Model = "M", PartnerOid = partner, ManufacturerOid = manufacturer };
+                for (int i = 0; i < tunes; i++) new Tune(uow) { Piano = piano };
+                uow.CommitChanges();
+                return piano.Oid;
+            }
+        }
+
+        [Fact]
+        public void PianosList_ShowsThePianos_AndItsButtonsOpenThePianoScreen()
+        {
+            Start();
+            var d = Data();
+            SavePiano(d.partner, d.manufacturer, "P1", 0);
+            var list = ViewModelFactory.CreateInstance<PianoListReadOnlyViewModel>();
+            Assert.Equal("P1", list.Entities.Single().Code);
+            Assert.Equal("Code,Brand,Model,TrackingNumber,CommentClear", string.Join(",", Rennovel.Framework.View.ListColumns.Of(typeof(Piano)).Select(c => c.Name)));
+
+            list.New();
+            Assert.Equal("Nouveau Piano", FrameworkServices.DocumentManagerService.Documents.Last().Title);
+            list.FocusedEntity = list.Entities.Single();
+            list.Selection = new[] { list.FocusedEntity };
+            list.Edit();
+            Assert.Equal("Piano - P1", FrameworkServices.DocumentManagerService.Documents.Last().Title);
+
+            list.ContextualActions.OfType<Rennovel.Framework.Business.Command.ActionBase>().Single(a => a.Text == "Afficher le client").Execute();
+            Assert.Equal(d.partner, ((PartnerViewModel)FrameworkServices.DocumentManagerService.Documents.Last().Content).PrimaryKey);
+        }
+
+        [Fact]
+        public void PianosList_DeleteChecksTheSelectionAndTheTunes()
+        {
+            var messages = Start();
+            var d = Data();
+            SavePiano(d.partner, d.manufacturer, "P1", 2);
+            SavePiano(d.partner, d.manufacturer, "P2", 0);
+            var list = ViewModelFactory.CreateInstance<PianoListReadOnlyViewModel>();
+            list.FocusedEntity = list.Entities.First(p => p.Code == "P1");
+            list.Selection = list.Entities.ToList();
+            list.Delete();
+            Assert.StartsWith("Impossible de supprimer plus d'un piano à la fois", messages.Shown.Single());
+            Assert.Equal(2, list.Entities.Count);
+
+            list.Selection = new[] { list.FocusedEntity };
+            messages.Answer = MessageResult.No;
+            list.Delete();
+            Assert.Equal(2, list.Entities.Count);
+
+            messages.Answer = MessageResult.Yes;
+            list.Delete();
+            Assert.Equal("P2", list.Entities.Single().Code);
+            using (var uow = new PUnitOfWork()) Assert.Empty(new XPCollection<Tune>(uow));
+        }
+    }
+}
