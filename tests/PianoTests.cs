@@ -234,5 +234,20 @@ namespace Rennovel.Gescom.RenriBex.Tests
             Assert.Equal("P2", list.Entities.Single().Code);
             using (var uow = new PUnitOfWork()) Assert.Empty(new XPCollection<Tune>(uow));
         }
+    
+        [Fact]
+        public void Menu_DataPianos_OpensThePianosListWindow()
+        {
+            using (var main = TestHost.Start())
+            {
+                main.FindMenu("mnuDataPianos").PerformClick();
+                var doc = FrameworkServices.DocumentManagerService.Documents.Last();
+                var view = Assert.IsType<Rennovel.Gescom.RenriBex.Views.List.PianoListView>(((ViewDocument)doc).View);
+                Assert.IsType<PianoListReadOnlyViewModel>(doc.Content);
+                main.FindMenu("mnuErpPartners").PerformClick();
+                Assert.IsType<Rennovel.Framework.View.GenericListView<Partner>>(((ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last()).View);
+                foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
+            }
+        }
     }
 }
