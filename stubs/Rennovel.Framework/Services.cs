@@ -160,6 +160,7 @@ namespace Rennovel.Framework.Business
         {
             Type viewType = documentType == null ? null : FindExtensionView(documentType);
             bool isList = false;
+            Type namedViewModel = null;
             if (viewType == null)
             {
                 string entityName = documentType == null ? null
@@ -168,13 +169,15 @@ namespace Rennovel.Framework.Business
                 isList = documentType != null && documentType.EndsWith("ListView");
                 entityType = entityType ?? ErpEntityTypes.FirstOrDefault(t => t.Name == entityName)
                     ?? Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == entityName && typeof(PXPBaseObject).IsAssignableFrom(t));
-                if (entityType == null) throw new ArgumentException("Vue inconnue : " + documentType);
+                // A dialog of the extension whose view is not in the build yet: its view model "<documentType>ViewModel", in a generic view.
+                namedViewModel = entityType != null || documentType == null ? null : Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == documentType + "ViewModel" && typeof(BaseViewModel).IsAssignableFrom(t));
+                if (entityType == null && namedViewModel == null) throw new ArgumentException("Vue inconnue : " + documentType);
             }
 
-            Type viewModelType = viewType == null
+            Type viewModelType = namedViewModel ?? (viewType == null
                 ? (isList ? FindExtensionViewModel(typeof(ListReadOnlyViewModel<>), entityType) ?? typeof(EntityListViewModel<>).MakeGenericType(entityType)
                           : FindExtensionViewModel(typeof(SingleEntityViewModel<>), entityType) ?? GetErpViewModelType(entityType))
-                : ViewTypes.GetViewModelType(viewType);
+                : ViewTypes.GetViewModelType(viewType));
             Type viewEntityType = viewType == null ? entityType : ViewTypes.GetEntityType(viewType) ?? entityType;
 
             if (viewModel == null && viewModelType != null)

@@ -1,0 +1,232 @@
+using System.Collections.Generic;
+using System.Linq;
+using DevExpress.Data.Filtering;
+using DevExpress.Mvvm;
+using DevExpress.Xpo;
+using Rennovel.Framework.Business;
+using Rennovel.Framework.Business.Command;
+using Rennovel.Framework.Business.XPO;
+using Rennovel.Framework.Commons.XPO;
+using Rennovel.Framework.Interfaces.Enums;
+using Rennovel.Framework.Models.Entities;
+using Rennovel.Gescom.RenriBex.Models;
+using Rennovel.Gescom.RenriBex.Models.NewEntities;
+using Rennovel.Gescom.RenriBex.ViewModels.Actions;
+using Rennovel.Gescom.RenriBex.ViewModels.Collections;
+using Rennovel.Gescom.RenriBex.ViewModels.Singles;
+using Xunit;
+
+namespace Rennovel.Gescom.RenriBex.Tests
+{
+    /// <summary>Issue 4: tuners, tunes, piano locations and the piano transfer, through their view models as the ERP's document manager makes them.</summary>
+    public class TunerTests
+    {
+        private class Messages : IMessageBoxService, IValidationService
+        {
+            public readonly List<string> Shown = new List<string>();
+            public MessageResult ShowMessage(string text, string caption, MessageButton button, MessageIcon icon, MessageResult def) { Shown.Add(text); return MessageResult.Yes; }
+            public void ShowAndLog(string message) => Shown.Add(message);
+        }
+
+        private static Messages Start()
+        {
+            TestHost.Start().Dispose();
+            var messages = new Messages();
+            FrameworkServices.MessageBoxService = messages;
+            FrameworkServices.ValidationService = messages;
+            FrameworkServices.DocumentManagerService = new DocumentManagerService { CreateViews = false };
+            FrameworkServices.ModalDocumentManagerService = new DocumentManagerService { CreateViews = false };
+            return messages;
+        }
+
+        private static IDocument LastDocument(IDocumentManagerService service = null) => (service ?? FrameworkServices.DocumentManagerService).Documents.Last();
+
+        /// <summary>A customer C1 (and a supplier S1) with a piano P1; returns the keys.</summary>
+        private static (int customer, int supplier, int piano) Data()
+        {
+            using (var uow = new PUnitOfWork())
+            {
+                var customer = new Partner(uow) { Code = "C1", Name = "Client", Type = EPartnerType.Customer };
+                var supplier = new Partner(uow) { Code = "S1", Name = "Fournisseur", Type = EPartnerType.Supplier };
+                var piano = new Piano(uow) { Code = "P1", Model = "U3", Partner = customer };
+                uow.CommitChanges();
+                return (customer.Oid, supplier.Oid, piano.Oid);
+            }
+        }
+
+        private static T Single<T>(int oid) where T : PXPBaseObject => new PUnitOfWork().GetObjectByKey<T>(oid);
+        private static void Run(BaseViewModel vm, string action) => vm.ContextualActions.OfType<ActionBase>().Single(a => a.Text == action).Execute();
+
+        [Fact]
+        public void Tuners_ListShowsThem_NewIsActive_AndAddingATuneFromTheTunerFillsIt()
+        {
+            Start();
+            Assert.Equal("LastName,FirstName,Mail,PhoneNumber,IsActive", string.Join(",", Rennovel.Framework.View.ListColumns.Of(typeof(Tuner)).Select(c => c.Name)));
+            var tuner = ViewModelFactory.CreateSingle<TunerViewModel>(typeof(Tuner), null);
+            Assert.Equal("Nouvel accordeur", tuner.Title);
+            Assert.True(tuner.Entity.IsActive);
+            tuner.Entity.LastName = "Dupont";
+            Assert.True(tuner.Save());
+            Assert.Equal("Accordeur - Dupont", tuner.Title);
+            Assert.Equal("Dupont", ViewModelFactory.CreateInstance<TunerListReadOnlyViewModel>().Entities.Single().LastName);
+
+            tuner.AddTune();
+            var tune = Assert.IsType<TuneViewModel>(LastDocument().Content);
+            Assert.Equal(tuner.PrimaryKey, tune.Entity.TunerOid);
+        }
+
+        [Fact]
+        public void Tunes_OpenedFromThePianosList_SavedShowInThePianoAndTunerTabs()
+        {
+            Start();
+            var d = Data();
+            var pianos = ViewModelFactory.CreateInstance<PianoListReadOnlyViewModel>();
+            pianos.FocusedEntity = pianos.Entities.Single();
+            pianos.Selection = new[] { pianos.FocusedEntity };
+            Run(pianos, "Ajouter un accord");
+            var tune = Assert.IsType<TuneViewModel>(LastDocument().Content);
+            Assert.Equal("Nouvel accord", tune.Title);
+            Assert.Equal(d.piano, tune.Entity.PianoOid);
+
+            tune.AddNewTuner();
+            var tuner = Assert.IsType<TunerViewModel>(LastDocument().Content);
+            tuner.Entity.LastName = "Martin";
+            Assert.True(tuner.Save());
+            Assert.Equal(tuner.PrimaryKey, tune.Entity.TunerOid);
+            tune.Entity.DateVisit = new System.DateTime(2024, 3, 1);
+            Assert.True(tune.Save());
+
+            Assert.Equal("DateVisit,CommentClear", string.Join(",", Rennovel.Framework.View.ListColumns.Of(typeof(Tune)).Select(c => c.Name)));
+            Assert.Single(ViewModelFactory.CreateInstance<TuneListReadOnlyViewModel>().Entities);
+            Assert.Equal(tune.PrimaryKey, ViewModelFactory.CreateSingle<PianoViewModel>(typeof(Piano), d.piano).TuneDetails.Entities.Single().Oid);
+            Assert.Equal(tune.PrimaryKey, ViewModelFactory.CreateSingle<TunerViewModel>(typeof(Tuner), tuner.PrimaryKey).TuneDetails.Entities.Single().Oid);
+
+            tune.EditPiano();
+            Assert.Equal(d.piano, ((PianoViewModel)LastDocument().Content).PrimaryKey);
+        }
+
+        [Fact]
+        public void RequiredFields_TunerLastName_TunePianoAndTuner()
+        {
+            var messages = Start();
+            var tuner = ViewModelFactory.CreateSingle<TunerViewModel>(typeof(Tuner), null);
+            Assert.False(tuner.Save());
+            Assert.Single(tuner.ValidationErrors);
+
+            var tune = ViewModelFactory.CreateSingle<TuneViewModel>(typeof(Tune), null);
+            Assert.False(tune.Save());
+            Assert.Equal(new[] { "Veulliez sélectionner un accordeur", "Veulliez sélectionner un piano" }, tune.ValidationErrors.OrderBy(e => e));
+            Assert.Contains(messages.Shown, m => m.Contains("Veulliez sélectionner un piano"));
+            using (var uow = new PUnitOfWork()) Assert.Empty(new XPCollection<Tune>(uow));
+        }
+
+        [Fact]
+        public void Locations_OpenedFromAPiano_TakeItsCustomer_AndThePianoScreenOffersThem()
+        {
+            Start();
+            var d = Data();
+            var piano = ViewModelFactory.CreateSingle<PianoViewModel>(typeof(Piano), d.piano);
+            piano.AddNewLocation();
+            var location = Assert.IsType<PianoLocationViewModel>(LastDocument().Content);
+            Assert.Equal("Nouvel Emplacement Piano", location.Title);
+            Assert.Equal(d.customer, location.Entity.PartnerOid);
+            Assert.True(location.LockPartner);
+
+            XPView customers = null;
+            location.CustomersGenerated += (s, e) => customers = e.XpView;
+            location.GenerateCustomers(null, null);
+            Assert.Equal(new[] { "C1" }, customers.Cast<ViewRecord>().Select(r => r["Code"]));
+
+            location.Entity.Code = "SALON"; location.Entity.Label = "Salon";
+            Assert.True(location.Save());
+            Assert.Equal("Emplacement Piano - SALON", location.Title);
+            Assert.Equal(location.PrimaryKey, piano.Entity.LocationOid);
+            Assert.Equal("Code,Label", string.Join(",", Rennovel.Framework.View.ListColumns.Of(typeof(PianoLocation)).Select(c => c.Name)));
+            Assert.Equal("SALON", ViewModelFactory.CreateInstance<PianoLocationListReadOnlyViewModel>().Entities.Single().Code);
+
+            XPView locations = null;
+            piano.LocationsGenerated += (s, e) => locations = e.XpView;
+            piano.GenerateLocations(null, null);
+            Assert.Equal(new[] { "SALON" }, locations.Cast<ViewRecord>().Select(r => r["Code"]));
+        }
+
+        [Fact]
+        public void Locations_NeedACodeNoOtherLocationHas()
+        {
+            Start();
+            var d = Data();
+            var first = ViewModelFactory.CreateSingle<PianoLocationViewModel>(typeof(PianoLocation), null);
+            Assert.False(first.LockPartner);
+            Assert.False(first.Save());
+            Assert.Contains("Veulliez sélectionner un client !", first.ValidationErrors);
+            first.Entity.Code = "L1"; first.Entity.PartnerOid = d.customer;
+            Assert.True(first.Save());
+
+            var second = ViewModelFactory.CreateSingle<PianoLocationViewModel>(typeof(PianoLocation), null);
+            second.Entity.Code = "L1"; second.Entity.PartnerOid = d.customer;
+            Assert.False(second.Save());
+            Assert.Contains("Le code L1 existe déjà", second.ValidationErrors);
+            second.Entity.Code = "L2";
+            Assert.True(second.Save());
+            Assert.True(first.Save());
+        }
+
+        [Fact]
+        public void Transfer_FromThePianosList_ValidateMovesThePiano()
+        {
+            Start();
+            var d = Data();
+            int other;
+            using (var uow = new PUnitOfWork()) { var p = new Partner(uow) { Code = "C2", Type = EPartnerType.ClientFournisseur }; uow.CommitChanges(); other = p.Oid; }
+            var pianos = ViewModelFactory.CreateInstance<PianoListReadOnlyViewModel>();
+            pianos.FocusedEntity = pianos.Entities.Single();
+            pianos.Selection = new[] { pianos.FocusedEntity };
+            Run(pianos, "Transférer le piano");
+            var doc = LastDocument(FrameworkServices.ModalDocumentManagerService);
+            var picker = Assert.IsType<CustomerPickerPianoViewModel>(doc.Content);
+            Assert.Equal("Transfert du piano P1", doc.Title);
+            Assert.Equal(d.customer, picker.CustomerOid);
+
+            XPView customers = null;
+            picker.CustomersGenerated += (s, e) => customers = e.XpView;
+            picker.GenerateCustomers(null, null);
+            Assert.Equal(new[] { "C1", "C2" }, customers.Cast<ViewRecord>().Select(r => (string)r["Code"]).OrderBy(c => c));
+
+            picker.CustomerOid = other;
+            picker.Validate();
+            Assert.True(((ViewDocument)doc).IsClosed);
+            Assert.Equal(other, Single<Piano>(d.piano).PartnerOid);
+            pianos.RefreshData();
+            Assert.Equal(other, pianos.Entities.Single().PartnerOid);
+        }
+
+        [Fact]
+        public void Transfer_CancelClosesWithNoChange()
+        {
+            Start();
+            var d = Data();
+            var doc = FrameworkServices.ModalDocumentManagerService.CreateDocument("CustomerPickerPiano", Single<Piano>(d.piano), null);
+            var picker = (CustomerPickerPianoViewModel)doc.Content;
+            picker.CustomerOid = d.supplier;
+            picker.Close();
+            Assert.True(((ViewDocument)doc).IsClosed);
+            Assert.Equal(d.customer, Single<Piano>(d.piano).PartnerOid);
+        }
+
+        [Fact]
+        public void Menu_DataTunersTunesLocations_OpenTheirListWindows()
+        {
+            using (var main = TestHost.Start())
+            {
+                main.FindMenu("mnuDataTuners").PerformClick();
+                Assert.IsType<Rennovel.Gescom.RenriBex.Views.List.TunerListView>(((ViewDocument)LastDocument()).View);
+                Assert.IsType<TunerListReadOnlyViewModel>(LastDocument().Content);
+                main.FindMenu("mnuDataTunes").PerformClick();
+                Assert.IsType<Rennovel.Gescom.RenriBex.Views.List.TuneListView>(((ViewDocument)LastDocument()).View);
+                main.FindMenu("mnuDataPianoLocations").PerformClick();
+                Assert.IsType<Rennovel.Gescom.RenriBex.Views.List.PianoLocationListView>(((ViewDocument)LastDocument()).View);
+                foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
+            }
+        }
+    }
+}
