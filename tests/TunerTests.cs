@@ -214,6 +214,42 @@ namespace Rennovel.Gescom.RenriBex.Tests
         }
 
         [Fact]
+        public void Screens_TunerTuneAndLocationWindowsShowTheirEntity()
+        {
+            Start();
+            var d = Data();
+            var service = new DocumentManagerService();
+            FrameworkServices.DocumentManagerService = service;
+            var errors = new List<string>();
+            System.Threading.ThreadExceptionEventHandler onError = (s, e) => errors.Add(e.Exception.ToString());
+            System.Windows.Forms.Application.ThreadException += onError;
+            var tunerDoc = service.ShowNewEntityDocument<Tuner>(null);
+            var tunerView = Assert.IsType<Rennovel.Gescom.RenriBex.Views.Edit.TunerEditView>(((ViewDocument)tunerDoc).View);
+            var tuner = (TunerViewModel)tunerDoc.Content;
+            Assert.Equal("Nouvel accordeur", tunerView.Text);
+            tuner.Entity.LastName = "Dupont";
+            Assert.True(tunerView.Save());
+            Assert.Equal("Accordeur - Dupont", tunerView.Text);
+
+            tuner.AddTune();
+            var tuneView = Assert.IsType<Rennovel.Gescom.RenriBex.Views.Edit.TuneEditView>(((ViewDocument)LastDocument()).View);
+            var tune = (TuneViewModel)LastDocument().Content;
+            Assert.Equal(tuner.PrimaryKey, tune.Entity.TunerOid);
+            tune.Entity.PianoOid = d.piano;
+            Assert.True(tuneView.Save());
+            tuner.Refresh();
+            Assert.Single(tuner.TuneDetails.Entities);
+
+            var piano = ViewModelFactory.CreateSingle<PianoViewModel>(typeof(Piano), d.piano);
+            piano.AddNewLocation();
+            var locationView = Assert.IsType<Rennovel.Gescom.RenriBex.Views.Edit.PianoLocationEditView>(((ViewDocument)LastDocument()).View);
+            Assert.False(locationView.Controls.Find("lookupCustomer", true).Single().Enabled);
+            foreach (var doc in service.Documents.ToList()) doc.Close();
+            System.Windows.Forms.Application.ThreadException -= onError;
+            Assert.Equal("", string.Join("\n", errors));
+        }
+
+        [Fact]
         public void Menu_DataTunersTunesLocations_OpenTheirListWindows()
         {
             using (var main = TestHost.Start())

@@ -6,7 +6,7 @@ using Rennovel.Framework.Commons.XPO;
 
 namespace Rennovel.Framework.Models.Entities
 {
-    public abstract class EntityBase : PXPBaseObject
+    public abstract partial class EntityBase : PXPBaseObject
     {
         protected EntityBase() { }
         protected EntityBase(Session session) : base(session) { }

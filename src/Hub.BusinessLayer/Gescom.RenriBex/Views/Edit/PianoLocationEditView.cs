@@ -10,7 +10,6 @@ using Rennovel.Framework.Models.Entities;
 using Rennovel.Gescom.RenriBex.Models.NewEntities;
 using Rennovel.Gescom.RenriBex.ViewModels.Singles;
 using Rennovel.Framework.View;
-using Rennovel.Gescom.RenriBex.ViewModels.Grids;
 using System;
 using Rennovel.Framework.Controls.Grid;
 
