@@ -1,8 +1,17 @@
+using System.Collections.Generic;
 using System.Linq;
+using DevExpress.Data.Filtering;
+using DevExpress.Mvvm;
 using DevExpress.Xpo;
+using Rennovel.Framework.Business;
+using Rennovel.Framework.Business.Command;
 using Rennovel.Framework.Business.Controllers;
+using Rennovel.Framework.Business.XPO;
 using Rennovel.Framework.Commons.XPO;
+using Rennovel.Framework.Interfaces.Enums;
 using Rennovel.Framework.Models.Entities;
+using Rennovel.Gescom.RenriBex.Models.Extensions;
+using Rennovel.Gescom.RenriBex.Models.NewEntities;
 using Xunit;
 
 namespace Rennovel.Gescom.RenriBex.Tests
@@ -10,10 +19,204 @@ namespace Rennovel.Gescom.RenriBex.Tests
     /// <summary>Issue 6: the extension's additions to the ERP's item, partner, bank and parameter screens.</summary>
     public class ExtensionTests
     {
+        /// <summary>Messages shown, and the answer to questions.</summary>
+        private class Messages : IMessageBoxService, IValidationService
+        {
+            public readonly List<string> Shown = new List<string>();
+            public MessageResult Answer = MessageResult.No;
+            public MessageResult ShowMessage(string text, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult) { Shown.Add(text); return Answer; }
+            public void ShowAndLog(string message) => Shown.Add(message);
+        }
+
+        private static Messages Start()
+        {
+            TestHost.Start().Dispose();
+            var messages = new Messages();
+            FrameworkServices.MessageBoxService = messages;
+            FrameworkServices.ValidationService = messages;
+            FrameworkServices.DocumentManagerService = new DocumentManagerService { CreateViews = false };
+            return messages;
+        }
+
+        private static ItemViewModel NewString(out ItemExtension rope, string family = "Cordes")
+        {
+            var vm = ViewModelFactory.CreateSingle<ItemViewModel>(typeof(Item), null);
+            vm.Entity.Code = "C" + family;
+            vm.Entity.Family = vm.UnitOfWork.FindObject<ItemFamily>(new BinaryOperator("Code", family));
+            rope = (ItemExtension)vm.Extensions.OfType<ViewModels.Extensions.ItemViewModelExtension>().Single().EntityExtension;
+            return vm;
+        }
+
+        [Fact]
+        public void StringSave_StoresTheRopeValues_WhichComeBackWhenOpenedAgain()
+        {
+            Start();
+            var vm = NewString(out ItemExtension rope);
+            rope.RopeNote = "La3";
+            rope.CopperEyelet = 40;
+            rope.CopperLength = 600;
+            rope.EyeletType = "Français";
+            rope.EyeletDimension = 30;
+            Assert.True(vm.Save());
+
+            var again = ViewModelFactory.CreateSingle<ItemViewModel>(typeof(Item), vm.Entity.Oid);
+            var stored = (ItemExtension)again.Extensions.OfType<ViewModels.Extensions.ItemViewModelExtension>().Single().EntityExtension;
+            Assert.Equal(("La3", 40, 600, 640, "Français", 30m), (stored.RopeNote, stored.CopperEyelet, stored.CopperLength, stored.TotalLength, stored.EyeletType, stored.EyeletDimension));
+        }
+
+        [Fact]
+        public void StringSave_IsRefusedWithoutNote_OrWithAFrenchEyeletOutside20To65()
+        {
+            var messages = Start();
+            var vm = NewString(out ItemExtension rope);
+            Assert.False(vm.Save());
+            Assert.Equal("Vous devez renseigner la note de la corde !", messages.Shown.Last());
+
+            rope.RopeNote = "Do";
+            rope.EyeletType = "Français";
+            rope.EyeletDimension = 66;
+            Assert.False(vm.Save());
+            Assert.Equal("Lorsque le type d'oeillet est français, la dimension doit être comprise entre 20 et 65 mm", messages.Shown.Last());
+            rope.EyeletDimension = 65;
+            Assert.True(vm.Save());
+
+            rope.EyeletType = "Allemand";   // no dimension for a German eyelet
+            Assert.Equal(0m, rope.EyeletDimension);
+            Assert.True(vm.Save());
+        }
+
+        [Fact]
+        public void ItemOfAnotherFamily_HasItsRopeFieldsClearedOnSave()
+        {
+            Start();
+            var vm = NewString(out ItemExtension rope, "Acces");
+            rope.CopperEyelet = 30; rope.CopperLength = 470; rope.Core = 0.5m; rope.EyeletType = "Français";
+            Assert.True(vm.Save());
+            Assert.Equal((0, 0m, 0m, ""), (rope.CopperEyelet, rope.Core, rope.EyeletDimension, rope.EyeletType));
+            // The lengths are cleared too, but the total length's rule (at least 500) brings them back to 500.
+            Assert.Equal((500, 500), (rope.CopperLength, rope.TotalLength));
+        }
+
+        [Fact]
+        public void TotalLength_FollowsCopperLengthAndEyelet_AndIsAtLeast500()
+        {
+            Start();
+            NewString(out ItemExtension rope);
+            rope.CopperEyelet = 30;
+            rope.CopperLength = 470;
+            Assert.Equal(500, rope.TotalLength);
+            rope.CopperEyelet = 50;
+            Assert.Equal(520, rope.TotalLength);
+            rope.TotalLength = 450;     // below 500: the copper length makes it 500 again
+            Assert.Equal((450, 500), (rope.CopperLength, rope.TotalLength));
+        }
+
+        private static int NewBank(string code, string name, bool withAddress = true)
+        {
+            using (var uow = new PUnitOfWork())
+            {
+                var bank = new Bank(uow) { Code = code, Name = name };
+                if (withAddress) bank.Address = new Address(uow) { Street = "16 bd des Italiens", ZipCode = "75009", City = "Paris", Bank = bank };
+                uow.CommitChanges();
+                return bank.Oid;
+            }
+        }
+
+        [Fact]
+        public void BankScreen_CreatesTheLeasingPartner_AndThenShowsIt()
+        {
+            var messages = Start();
+            messages.Answer = MessageResult.Yes;
+            int bankOid = NewBank("BNP", "BNP Paribas");
+            var vm = ViewModelFactory.CreateSingle<EntityViewModel<Bank>>(typeof(Bank), bankOid);
+            var create = vm.ContextualActions.OfType<ActionBase>().Single(a => a.Text == "Créer un partenaire leasing");
+            var show = vm.ContextualActions.OfType<ActionBase>().Single(a => a.Text == "Afficher le partenaire leasing");
+            vm.UpdateActions();
+            Assert.True(create.Visible);
+            Assert.False(show.Visible);
+
+            create.Execute();
+
+            using (var uow = new PUnitOfWork())
+            {
+                var bank = uow.GetObjectByKey<Bank>(bankOid);
+                Partner partner = bank.LeasingPartner;
+                Assert.Equal(("BNP_LEASING", true, "BNP Paribas"), (partner.Code, partner.IsCompany, partner.LastName));
+                Assert.Equal(("16 bd des Italiens", "Paris", partner, null), (partner.DefaultBillingAddress.Street, partner.DefaultBillingAddress.City, partner.DefaultBillingAddress.Partner, partner.DefaultBillingAddress.Bank));
+                Assert.Same(bank, XpoTool.Instance.GetMemberValue(partner, "LeasingBank"));
+                Assert.NotSame(bank.Address, partner.DefaultBillingAddress);
+            }
+            Assert.Contains("Le partenaire BNP_LEASING lié à la banque BNP Paribas a été correctement créé !", messages.Shown);
+            Assert.Equal("Souhaitez-vous afficher le partenaire créé ?", messages.Shown.Last());
+            var opened = (PartnerViewModel)FrameworkServices.DocumentManagerService.ActiveDocument.Content;
+            Assert.Equal("BNP_LEASING", opened.Entity.Code);
+
+            vm.UpdateActions();
+            Assert.False(create.Visible);
+            Assert.True(show.Visible);
+            show.Execute();
+            Assert.Equal("BNP_LEASING", ((PartnerViewModel)FrameworkServices.DocumentManagerService.ActiveDocument.Content).Entity.Code);
+        }
+
+        [Fact]
+        public void LeasingPartner_TakesNoCodeFromTheBank_WhenTheCustomerCounterIsUsed()
+        {
+            Start();
+            using (var uow = new PUnitOfWork()) { uow.FindObject<CompanyParameter>(null).IsCounterCustomerUsed = true; uow.CommitChanges(); }
+            int bankOid = NewBank("CIC", "CIC", withAddress: false);
+            var vm = ViewModelFactory.CreateSingle<EntityViewModel<Bank>>(typeof(Bank), bankOid);
+            vm.ContextualActions.OfType<ActionBase>().Single(a => a.Text == "Créer un partenaire leasing").Execute();
+            using (var uow = new PUnitOfWork())
+            {
+                Partner partner = uow.GetObjectByKey<Bank>(bankOid).LeasingPartner;
+                Assert.NotEqual("CIC_LEASING", partner.Code);
+                Assert.Null(partner.DefaultBillingAddress);
+            }
+        }
+
+        [Fact]
+        public void DeletingABankTypeLeasingPartner_IsRefused()
+        {
+            var messages = Start();
+            int bankOid = NewBank("LCL", "LCL");
+            using (var uow = new PUnitOfWork())
+            {
+                var bank = uow.GetObjectByKey<Bank>(bankOid);
+                var partner = new Partner(uow) { Code = "LCL_LEASING", Type = EPartnerType.Bank };
+                XpoTool.Instance.SetMemberValue(partner, "LeasingBank", bank);
+                new Partner(uow) { Code = "CLIENT1" };
+                uow.CommitChanges();
+            }
+            var list = EntityListViewModel<Partner>.Create();
+            list.Delete(list.Entities.Single(p => p.Code == "LCL_LEASING"));
+            Assert.Equal("Impossible de supprimer le client LCL_LEASING car il est lié à la banque LCL en tant que partenaire de leasing !", messages.Shown.Single());
+            list.Delete(list.Entities.Single(p => p.Code == "CLIENT1"));
+            Assert.Equal(new[] { "LCL_LEASING" }, list.Entities.Select(p => p.Code));
+        }
+
+        [Fact]
+        public void DeletingABankThatLeasingsUse_IsRefused_NamingUpToFive()
+        {
+            var messages = Start();
+            int bankOid = NewBank("SG", "Société Générale");
+            NewBank("FREE", "Banque libre");
+            using (var uow = new PUnitOfWork())
+            {
+                var bank = uow.GetObjectByKey<Bank>(bankOid);
+                for (int i = 1; i <= 6; i++) new Leasing(uow) { Code = "LEAS00000" + i, Bank = bank };
+                uow.CommitChanges();
+            }
+            var list = EntityListViewModel<Bank>.Create();
+            list.Delete(list.Entities.Single(b => b.Code == "SG"));
+            Assert.Equal("Impossible de supprimer la banque Société Générale car elle est liée à 6 leasing(s). Voici les leasings concernés :  LEAS000001,LEAS000002,LEAS000003,LEAS000004,LEAS000005!", messages.Shown.Single());
+            list.Delete(list.Entities.Single(b => b.Code == "FREE"));
+            Assert.Equal(new[] { "SG" }, list.Entities.Select(b => b.Code));
+        }
+
         [Fact]
         public void ParameterScreenSave_StoresTheCounters_ReadBackAtTheNextStart()
         {
-            TestHost.Start().Dispose();
+            Start();
             var vm = CompanyParameterViewModel.Create();
             Elvirex.ParametersExtensions.CompanyParameter.CounterPiano = "PIA000077";
             Elvirex.ParametersExtensions.CompanyParameter.CounterLeasing = "LEAS000005";
@@ -38,7 +241,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 new ViewModels.Extensions.CreateProfileViewModelExtension().Setup(uow, null);
             }
             using (var uow = new PUnitOfWork())
-                Assert.NotNull(uow.FindObject<ItemFamily>(new DevExpress.Data.Filtering.BinaryOperator("Code", "PROFIL")));
+                Assert.NotNull(uow.FindObject<ItemFamily>(new BinaryOperator("Code", "PROFIL")));
         }
     }
 }

@@ -21,7 +21,7 @@ namespace DevExpress.Mvvm
 
     public interface IMessageBoxService
     {
-        MessageResult ShowMessage(string messageBoxText, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult);
+        MessageResult ShowMessage(string messageBoxText, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult = MessageResult.None);
     }
 
     public static class MessageBoxServiceExtensions

@@ -1,6 +1,7 @@
 // Stand-in for the ERP (Rennovel.Framework): the partner, bank and address members, the ERP's parameters and
 // services that the extension's additions to the item, partner, bank and parameter screens use (issue 6).
 using DevExpress.Xpo;
+using Rennovel.Framework.Business;
 using Rennovel.Framework.Commons.XPO;
 using Rennovel.Framework.Interfaces.Enums;
 using Rennovel.Framework.Models.Entities;
@@ -74,5 +75,15 @@ namespace Rennovel.Framework.Business.AppGescom
     {
         /// <summary>The ERP's parameters (company parameters…).</summary>
         public static Parameters.GescomParameters Parameters { get; } = new Parameters.GescomParameters();
+        /// <summary>The ERP's validation messages (shown and logged).</summary>
+        public static IValidationService ValidationService => FrameworkServices.ValidationService;
+        /// <summary>The one local user, with every right.</summary>
+        public static ConnectedUserInfo ConnectedUser { get; } = new ConnectedUserInfo();
+    }
+
+    public class ConnectedUserInfo
+    {
+        public int Oid { get; } = 1;
+        public int GroupOid { get; } = 1;
     }
 }

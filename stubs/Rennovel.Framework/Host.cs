@@ -148,6 +148,7 @@ namespace Rennovel.Framework.Getway
             // Entity extensions and the extension's own entities add their run-time members before any data is used.
             foreach (Type type in Find<IEntityExtension>())
             {
+                if (API.Extensions.ViewModels.ViewExtensionHost.IsScreenExtension(type)) continue;
                 foreach (var pair in ExtensionInterfaces.Where(p => p.Key.IsAssignableFrom(type)))
                 {
                     if (!EntityExtensions.TryGetValue(pair.Value, out var list)) EntityExtensions[pair.Value] = list = new List<Type>();

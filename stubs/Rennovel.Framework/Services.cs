@@ -170,6 +170,8 @@ namespace Rennovel.Framework.Business
                 : ViewTypes.GetViewModelType(viewType);
             Type viewEntityType = viewType == null ? entityType : ViewTypes.GetEntityType(viewType) ?? entityType;
 
+            // An edit view opened with a saved entity as its parameter opens that entity.
+            if (key == null && parameter is PXPBaseObject opened && opened.Oid > 0 && viewEntityType != null && viewEntityType.IsInstanceOfType(opened)) { key = opened.Oid; parameter = null; }
             if (viewModel == null && viewModelType != null)
             {
                 bool single = viewEntityType != null && viewModelType.GetInterface(nameof(ISingleEntityViewModel)) != null;

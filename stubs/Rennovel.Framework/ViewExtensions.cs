@@ -58,6 +58,63 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
     }
 }
 
+namespace Rennovel.Framework.API.Extensions.ViewModels
+{
+    using System.Runtime.CompilerServices;
+    using DevExpress.Utils.MVVM;
+    using DevExpress.XtraEditors.DXErrorProvider;
+    using Rennovel.Framework.API.Entities;
+    using Rennovel.Framework.Business;
+
+    // The view-model extensions of an entity also name the entity's extension interface (IItemExtension…): the ERP
+    // does not treat them as entity extensions (ViewExtensionHost.IsScreenExtension), the members are answered here.
+    public abstract partial class SingleViewModelExtension<TEntity> : IEntityExtension
+    {
+        /// <summary>The edit view's MVVM context, set when the ERP's view opens with its view extensions.</summary>
+        public MVVMContext MvvmContext { get; set; }
+        public IValidationService ValidationService => ViewModel?.ValidationService;
+        PXPBaseObject IEntityExtension.Entity { get => ViewModel?.Entity; set { } }
+        void IEntityExtension.Clone(in PXPBaseObject instanceSource, PXPBaseObject instanceTarget) { }
+        void IEntityExtension.SetupNewProperties() { }
+    }
+
+    public abstract partial class ListReadOnlyViewModelExtension<TEntity> : IEntityExtension
+    {
+        PXPBaseObject IEntityExtension.Entity { get => ViewModel?.FocusedEntity; set { } }
+        void IEntityExtension.Clone(in PXPBaseObject instanceSource, PXPBaseObject instanceTarget) { }
+        void IEntityExtension.SetupNewProperties() { }
+    }
+
+    /// <summary>Checks one property of an entity: sets the ErrorInfo when the value is wrong.</summary>
+    public delegate void ValidationPropertyDelegate(object sender, string propertyName, ErrorInfo info);
+
+    public static class ScreenExtensionHelpers
+    {
+        private static readonly ConditionalWeakTable<PXPBaseObject, List<ValidationPropertyDelegate>> Validations = new ConditionalWeakTable<PXPBaseObject, List<ValidationPropertyDelegate>>();
+
+        /// <summary>Adds a property check of the entity (the error provider of its edit view asks them).</summary>
+        public static void AddValidationPropertyDelegate(this PXPBaseObject entity, ValidationPropertyDelegate check) => Validations.GetOrCreateValue(entity).Add(check);
+
+        /// <summary>The errors of the entity's property checks for that property.</summary>
+        public static ErrorInfo ValidateProperty(this PXPBaseObject entity, string propertyName)
+        {
+            var info = new ErrorInfo();
+            if (Validations.TryGetValue(entity, out var checks)) foreach (var c in checks) c(entity, propertyName, info);
+            return info;
+        }
+
+        /// <summary>Shows the message with its kind (information, warning, error) and logs it.</summary>
+        public static void ShowAndLog(this IValidationService service, string message, ErrorType type) => service.ShowAndLog(message);
+    }
+
+    /// <summary>Which classes of the extension are additions to the ERP's screens.</summary>
+    public static class ViewExtensionHost
+    {
+        public static bool IsScreenExtension(Type type)
+            => typeof(ISingleViewModelExtension).IsAssignableFrom(type) || typeof(IListReadOnlyViewModelExtension).IsAssignableFrom(type);
+    }
+}
+
 namespace Rennovel.Framework.Business.XPO
 {
     public static class XpoToolParameters

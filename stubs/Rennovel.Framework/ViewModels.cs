@@ -586,7 +586,7 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
 
     /// <summary>Base of the extension's additions to an ERP edit view model (one per view model, made by the ERP):
     /// ViewModel is the edit view model, EntityExtension the entity's extension object (its Entity is the edited entity).</summary>
-    public abstract class SingleViewModelExtension<TEntity> : ISingleViewModelExtension where TEntity : PXPBaseObject
+    public abstract partial class SingleViewModelExtension<TEntity> : ISingleViewModelExtension where TEntity : PXPBaseObject
     {
         public SingleEntityViewModel<TEntity> ViewModel { get; internal set; }
         public IEntityExtension EntityExtension { get; internal set; }
@@ -603,7 +603,7 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
     }
 
     /// <summary>Base of the extension's additions to an ERP list view model.</summary>
-    public abstract class ListReadOnlyViewModelExtension<TEntity> : IListReadOnlyViewModelExtension where TEntity : PXPBaseObject
+    public abstract partial class ListReadOnlyViewModelExtension<TEntity> : IListReadOnlyViewModelExtension where TEntity : PXPBaseObject
     {
         public ListReadOnlyViewModel<TEntity> ViewModel { get; internal set; }
         bool IListReadOnlyViewModelExtension.DeleteCore(object entity) => DeleteCore((TEntity)entity);
@@ -637,8 +637,8 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
             {
                 object ext = Make(t);
                 t.GetProperty("ViewModel").SetValue(ext, viewModel);
-                // The entity's extension object: the extension class itself when it is one (IPartnerExtension…), else a holder.
-                IEntityExtension holder = ext as IEntityExtension ?? new EntityHolder();
+                // The entity's extension object (ItemExtension…: its Entity is the edited entity), else a holder.
+                IEntityExtension holder = Getway.ExtensionHost.CreateExtensions(vm.EntityObject).FirstOrDefault() ?? (IEntityExtension)new EntityHolder();
                 holder.Entity = vm.EntityObject;
                 t.GetProperty("EntityExtension").SetValue(ext, holder);
                 yield return (ISingleViewModelExtension)ext;

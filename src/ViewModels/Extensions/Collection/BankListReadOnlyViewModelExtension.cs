@@ -3,6 +3,7 @@ using DevExpress.Xpo;
 using Rennovel.Framework.API.Extensions.Interfaces;
 using Rennovel.Framework.API.Extensions.ViewModels;
 using Rennovel.Framework.Business;
+using Rennovel.Framework.Business.AppGescom;
 using Rennovel.Framework.Commons.XPO;
 using Rennovel.Framework.Models.Entities;
 using Rennovel.Gescom.RenriBex.Models.NewEntities;

@@ -2,6 +2,7 @@ using DevExpress.Data.Filtering;
 using Rennovel.Framework.API.Extensions.Interfaces;
 using Rennovel.Framework.API.Extensions.ViewModels;
 using Rennovel.Framework.Business;
+using Rennovel.Framework.Business.AppGescom;
 using Rennovel.Framework.Business.XPO;
 using Rennovel.Framework.Interfaces.Enums;
 using Rennovel.Framework.Models.Entities;
