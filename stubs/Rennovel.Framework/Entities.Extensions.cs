@@ -6,11 +6,6 @@ using Rennovel.Framework.Commons.XPO;
 using Rennovel.Framework.Interfaces.Enums;
 using Rennovel.Framework.Models.Entities;
 
-namespace Rennovel.Framework.Interfaces.Enums
-{
-    public enum EPartnerType { Customer = 0, Supplier = 1, Bank = 2 }
-}
-
 namespace Rennovel.Framework.Models.Entities
 {
     public partial class Partner
@@ -69,12 +64,14 @@ namespace Rennovel.Framework.Business.Parameters
     }
 }
 
-namespace Rennovel.Framework.Business.AppGescom
+namespace Rennovel.Framework.IDs { internal static class NamespaceMarker { } }
+
+namespace Rennovel.Framework.Models.Entities
 {
     public static partial class AppGescom
     {
         /// <summary>The ERP's parameters (company parameters…).</summary>
-        public static Parameters.GescomParameters Parameters { get; } = new Parameters.GescomParameters();
+        public static Business.Parameters.GescomParameters Parameters { get; } = new Business.Parameters.GescomParameters();
         /// <summary>The ERP's validation messages (shown and logged).</summary>
         public static IValidationService ValidationService => FrameworkServices.ValidationService;
         /// <summary>The one local user, with every right.</summary>

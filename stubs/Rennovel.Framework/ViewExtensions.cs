@@ -60,7 +60,6 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
 
 namespace Rennovel.Framework.API.Extensions.ViewModels
 {
-    using System.Runtime.CompilerServices;
     using DevExpress.Utils.MVVM;
     using DevExpress.XtraEditors.DXErrorProvider;
     using Rennovel.Framework.API.Entities;
@@ -85,24 +84,8 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
         void IEntityExtension.SetupNewProperties() { }
     }
 
-    /// <summary>Checks one property of an entity: sets the ErrorInfo when the value is wrong.</summary>
-    public delegate void ValidationPropertyDelegate(object sender, string propertyName, ErrorInfo info);
-
     public static class ScreenExtensionHelpers
     {
-        private static readonly ConditionalWeakTable<PXPBaseObject, List<ValidationPropertyDelegate>> Validations = new ConditionalWeakTable<PXPBaseObject, List<ValidationPropertyDelegate>>();
-
-        /// <summary>Adds a property check of the entity (the error provider of its edit view asks them).</summary>
-        public static void AddValidationPropertyDelegate(this PXPBaseObject entity, ValidationPropertyDelegate check) => Validations.GetOrCreateValue(entity).Add(check);
-
-        /// <summary>The errors of the entity's property checks for that property.</summary>
-        public static ErrorInfo ValidateProperty(this PXPBaseObject entity, string propertyName)
-        {
-            var info = new ErrorInfo();
-            if (Validations.TryGetValue(entity, out var checks)) foreach (var c in checks) c(entity, propertyName, info);
-            return info;
-        }
-
         /// <summary>Shows the message with its kind (information, warning, error) and logs it.</summary>
         public static void ShowAndLog(this IValidationService service, string message, ErrorType type) => service.ShowAndLog(message);
     }
@@ -145,7 +128,7 @@ namespace Rennovel.Framework.Business.Controllers
         }
 
         /// <summary>The extension's company parameters that the screen edits.</summary>
-        public object ExtensionParameters => AppGescom.AppGescom.ExtensionParameters?.CompanyParameterExtension;
+        public object ExtensionParameters => Models.Entities.AppGescom.ExtensionParameters?.CompanyParameterExtension;
 
         public List<IParameterViewModelExtension> ParameterExtensions { get; } = Getway.ExtensionHost.Find<IParameterViewModelExtension>()
             .Where(t => typeof(ParameterViewModelExtension<CompanyParameter>).IsAssignableFrom(t))

@@ -2,6 +2,7 @@ using DevExpress.Mvvm;
 using DevExpress.XtraEditors.DXErrorProvider;
 using Rennovel.Framework.API.Extensions.ViewModels;
 using Rennovel.Framework.Business.XPO;
+using Rennovel.Framework.IDs;
 using Rennovel.Framework.Models.Entities;
 using Rennovel.Gescom.RenriBex.Models.Extensions;
 using System;
