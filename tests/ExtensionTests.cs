@@ -64,6 +64,57 @@ namespace Rennovel.Gescom.RenriBex.Tests
             Assert.Equal(("La3", 40, 600, 640, "Français", 30m), (stored.RopeNote, stored.CopperEyelet, stored.CopperLength, stored.TotalLength, stored.EyeletType, stored.EyeletDimension));
         }
 
+        /// <summary>What a user does in an editor: types the value, then leaves it (its bindings write on validation).</summary>
+        private static void Enter(DevExpress.XtraEditors.BaseEdit editor, object value)
+        {
+            editor.EditValue = value;
+            foreach (System.Windows.Forms.Binding b in ((System.Windows.Forms.Control)editor).DataBindings) b.WriteValue();
+        }
+
+        private static T Find<T>(System.Windows.Forms.Control root, string name) where T : System.Windows.Forms.Control => (T)root.Controls.Find(name, true).Single();
+
+        [Fact]
+        public void ItemScreen_ShowsTheStringsTab_ForTheStringFamily_WithANewStringsDefaults()
+        {
+            var messages = Start();
+            FrameworkServices.DocumentManagerService = new DocumentManagerService();
+            var doc = (ViewDocument)FrameworkServices.DocumentManagerService.CreateDocument("ItemEditView", null, null, null);
+            var view = (Rennovel.Framework.View.GenericEditView)doc.View;
+            doc.Show();
+            try
+            {
+                var tab = view.Tabs.TabPages["tabRope"];
+                Assert.Equal(new[] { "Cordes", "Détail" }, view.Tabs.TabPages.Take(2).Select(p => p.Text));
+                Assert.False(tab.PageVisible);
+                var item = (Item)view.Entity;
+                item.Family = item.Session.FindObject<ItemFamily>(new BinaryOperator("Code", "Cordes"));
+                Assert.True(tab.PageVisible);
+                view.Tabs.SelectedTabPage = view.Tabs.TabPages["tabDetail"];   // the user opens the Cordes tab
+                view.Tabs.SelectedTabPage = tab;
+
+                var rope = (ItemExtension)((ViewModels.Extensions.ItemViewModelExtension)((ItemViewModel)view.ViewModel).Extensions.Single()).EntityExtension;
+                Assert.Equal((0.6m, 30, 470, 500, 0.5m), (rope.CopperDiameter, rope.CopperEyelet, rope.CopperLength, rope.TotalLength, rope.Core));
+                var eyelet = Find<Rennovel.Framework.Controls.PLookUpEdit>(tab, "lookUpEyeletType");
+                var dimension = Find<Rennovel.Framework.Controls.PSpinEdit>(tab, "spinDimension");
+                Enter(eyelet, "Allemand");
+                Assert.False(dimension.Enabled);
+                Enter(eyelet, "Français");
+                Assert.True(dimension.Enabled);
+                Assert.True(20m == rope.EyeletDimension, rope.EyeletType + " " + rope.EyeletDimension + " " + dimension.EditValue);
+                Assert.Equal(20m, dimension.EditValue);
+                Enter(Find<Rennovel.Framework.Controls.PSpinEdit>(tab, "spinCopperLength"), 480m);
+                Assert.Equal(510m, Find<Rennovel.Framework.Controls.PSpinEdit>(tab, "spinTotalLength").EditValue);
+                Enter(Find<Rennovel.Framework.Controls.PTextEdit>(tab, "txtRopeNote"), "Mi");
+                item.Code = "CORDE-MI";
+                Assert.True(view.Save(), string.Join(" / ", messages.Shown));
+                Assert.Equal(("Français", 510, "Mi"), (rope.EyeletType, rope.TotalLength, rope.RopeNote));
+
+                item.Family = item.Session.FindObject<ItemFamily>(new BinaryOperator("Code", "Acces"));
+                Assert.False(tab.PageVisible);
+            }
+            finally { view.Close(); }
+        }
+
         [Fact]
         public void StringSave_IsRefusedWithoutNote_OrWithAFrenchEyeletOutside20To65()
         {

@@ -1305,6 +1305,9 @@ namespace DevExpress.XtraTab
             var now = SelectedTabPage;
             if (now == current) return;
             var prev = current; current = now;
+            // The shown page is the visible one (VisibleChanged, as the controls on it see it).
+            if (prev != null && prev.Visible) prev.Visible = false;
+            if (now != null && !now.Visible) now.Visible = true;
             SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(prev, now));
         }
         public void BeginInit() { }

@@ -23,7 +23,7 @@ namespace Rennovel.Framework.API.Entities
     }
 
     /// <summary>Extension of an ERP entity: one per entity object, created by the ERP.</summary>
-    public abstract class EntityExtension : IEntityExtension
+    public abstract partial class EntityExtension : IEntityExtension
     {
         public PXPBaseObject Entity { get; set; }
         public abstract void Clone(in PXPBaseObject instanceSource, PXPBaseObject instanceTarget);

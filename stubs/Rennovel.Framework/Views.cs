@@ -292,14 +292,17 @@ namespace Rennovel.Framework.View
             AddButton("Enregistrer", () => Save());
             AddButton("Enregistrer et fermer", () => { if (Save()) Close(); });
             CreateActionButtons();
-            Tabs = new TabControl { Dock = DockStyle.Fill };
+            Tabs = new DevExpress.XtraTab.XtraTabControl { Dock = DockStyle.Fill };
             Controls.Add(Tabs);
             Tabs.BringToFront();
             Width = 900; Height = 600;
             BuildEditors();
+            API.Views.EditViewExtensions.Attach(this);
         }
 
-        public TabControl Tabs { get; }
+        public DevExpress.XtraTab.XtraTabControl Tabs { get; }
+        /// <summary>The extension's view extensions of this view.</summary>
+        public List<API.Views.IEditViewExtension> ViewExtensions { get; } = new List<API.Views.IEditViewExtension>();
         public ISingleEntityViewModel EntityViewModel => ViewModel as ISingleEntityViewModel;
         public PXPBaseObject Entity => EntityViewModel?.EntityObject;
         /// <summary>The editor of a member by name (tests and view extensions find them so).</summary>
@@ -323,7 +326,7 @@ namespace Rennovel.Framework.View
         private void BuildEditors()
         {
             if (Entity == null) return;
-            var page = new TabPage("Général") { AutoScroll = true };
+            var page = new DevExpress.XtraTab.XtraTabPage { Text = "Général", AutoScroll = true };
             Tabs.TabPages.Add(page);
             int y = 10;
             foreach (XPMemberInfo m in Entity.ClassInfo.Members.Where(m => m.IsPersistent || m.MemberType.IsValueType && !m.IsCollection))
@@ -341,7 +344,7 @@ namespace Rennovel.Framework.View
             {
                 var grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, ReadOnly = true, Name = m.Name };
                 grid.DataSource = m.GetValue(Entity);
-                var lines = new TabPage(m.Name == "Lines" ? "Lignes" : m.Name);
+                var lines = new DevExpress.XtraTab.XtraTabPage { Text = m.Name == "Lines" ? "Lignes" : m.Name };
                 lines.Controls.Add(grid);
                 Tabs.TabPages.Add(lines);
                 _editors[m.Name] = grid;

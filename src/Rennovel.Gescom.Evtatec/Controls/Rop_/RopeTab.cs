@@ -4,8 +4,6 @@ using Rennovel.Framework.Commons.Exceptions;
 using Rennovel.Framework.Controls;
 using Rennovel.Framework.Controls.Tools;
 using Rennovel.Gescom.RenriBex.Enums;
-using Rennovel.Gescom.RenriBex.EventsArgs;
-using Rennovel.Gescom.RenriBex.Models;
 using Rennovel.Gescom.RenriBex.Models.Extensions;
 using System;
 using System.Collections.Generic;

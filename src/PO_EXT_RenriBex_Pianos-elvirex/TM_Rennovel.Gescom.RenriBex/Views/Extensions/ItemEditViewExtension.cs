@@ -44,7 +44,7 @@ namespace Rennovel.Gescom.RenriBex.Views.Extensions
 
             ViewModelExtension.EntityExtension.Entity.Changed += Entity_Changed;
 
-            ropeControl = new RopeTab(ViewModelExtension.EntityExtension);
+            ropeControl = new RopeTab((Models.Extensions.ItemExtension)ViewModelExtension.EntityExtension);
             ropeControl.Dock = System.Windows.Forms.DockStyle.Fill;
 
             tabControl.PageVisible = false;
@@ -61,7 +61,7 @@ namespace Rennovel.Gescom.RenriBex.Views.Extensions
                     }
                 };
 
-            if (ViewModelExtension.EntityExtension.Entity.Family != null && ViewModelExtension.EntityExtension.Entity.Family.Code == "Cordes")
+            if (((Framework.Models.Entities.Item)ViewModelExtension.EntityExtension.Entity).Family?.Code == "Cordes")
                 {
                   tabControl.PageVisible = true;
                 }
@@ -74,7 +74,7 @@ namespace Rennovel.Gescom.RenriBex.Views.Extensions
 
         private void Entity_Changed(object sender, ObjectChangeEventArgs e)
             {
-            var item = ViewModelExtension.EntityExtension.Entity;
+            var item = (Framework.Models.Entities.Item)ViewModelExtension.EntityExtension.Entity;
             if (e.PropertyName == "Family")
                 {
                 if (item.Family != null && item.Family.Code == "Cordes")
