@@ -115,6 +115,72 @@ namespace Rennovel.Gescom.RenriBex.Tests
             finally { view.Close(); }
         }
 
+        /// <summary>Records the documents opened.</summary>
+        private class OpenedDocuments : IDocumentManagerService
+        {
+            public readonly List<(string Type, object Parameter)> Opened = new List<(string, object)>();
+            public IDocument ActiveDocument { get; set; }
+            public IEnumerable<IDocument> Documents => Enumerable.Empty<IDocument>();
+            public IDocument CreateDocument(string documentType, object viewModel, object parameter, object parentViewModel)
+            {
+                Opened.Add((documentType, parameter));
+                return new ViewDocumentStub();
+            }
+            private class ViewDocumentStub : IDocument
+            {
+                public object Id { get; set; }
+                public object Title { get; set; } = "";
+                public object Content => null;
+                public bool DestroyOnClose { get; set; }
+                public void Show() { }
+                public void Hide() { }
+                public void Close(bool force = true) { }
+            }
+        }
+
+        [Fact]
+        public void PartnerScreen_ListsThePartnersPianos_AddsATuneToTheFocusedOne_NewPianoOnceSaved()
+        {
+            Start();
+            var manager = new DocumentManagerService();
+            FrameworkServices.DocumentManagerService = manager;
+            int partnerOid;
+            using (var uow = new PUnitOfWork())
+            {
+                var partner = new Partner(uow) { Code = "CLI1" };
+                new Models.Piano(uow) { Code = "PIA1", Partner = partner, Model = "U3" };
+                new Models.Piano(uow) { Code = "PIA2", Partner = new Partner(uow) { Code = "CLI2" }, Model = "C3" };
+                uow.CommitChanges();
+                partnerOid = partner.Oid;
+            }
+            var doc = (ViewDocument)manager.CreateEntityDocument("PartnerEditView", typeof(Partner), partnerOid, null, null, null);
+            var view = (Rennovel.Framework.View.GenericEditView)doc.View;
+            doc.Show();
+            try
+            {
+                Assert.Equal(new[] { "Pianos", "Coordonnées" }, view.Tabs.TabPages.Take(2).Select(p => p.Text));
+                view.Tabs.SelectedTabPage = view.Tabs.TabPages[1];
+                view.Tabs.SelectedTabPage = view.Tabs.TabPages[0];
+                var grid = (Rennovel.Framework.Controls.UserControls.Grid.GridWithBar)view.Controls.Find("gridWithBarPiano", true).Single();
+                Assert.Equal(1, grid.View.RowCount);
+                Assert.Equal("PIA1", grid.View.GetRowCellValue(0, "Code"));
+                Assert.True(grid.ToolBar.BtnAdd.Enabled);
+
+                grid.View.FocusedRowHandle = 0;
+                grid.View.SelectRow(0);
+                var documents = new OpenedDocuments();
+                FrameworkServices.DocumentManagerService = documents;
+                view.UpdateAllActions();
+                view.ExecuteAction("Ajouter un accord");
+                Assert.Equal("TuneEditView", documents.Opened.Single().Type);
+                Assert.Equal("PIA1", ((Models.Piano)documents.Opened.Single().Parameter).Code);
+
+                grid.ToolBar.BtnAdd.PerformClick();
+                Assert.Equal(("PianoEditView", "CLI1"), (documents.Opened.Last().Type, ((Partner)documents.Opened.Last().Parameter).Code));
+            }
+            finally { view.Close(); }
+        }
+
         [Fact]
         public void StringSave_IsRefusedWithoutNote_OrWithAFrenchEyeletOutside20To65()
         {

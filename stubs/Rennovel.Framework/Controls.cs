@@ -63,3 +63,120 @@ namespace Rennovel.Framework.API.Entities
         public bool InitializeDefaultValue { get; set; }
     }
 }
+
+namespace Rennovel.Framework.Controls
+{
+    using System.Collections;
+    using System.Linq;
+    using DevExpress.Data.Filtering;
+    using DevExpress.Xpo;
+    using DevExpress.Xpo.Metadata;
+    using Rennovel.Framework.Commons.XPO;
+
+    /// <summary>The ERP's grid: given entities of its template's class, it shows them as rows of an XPView (ViewRecord).</summary>
+    public class PGridControl : DevExpress.XtraGrid.GridControl
+    {
+        public PGridControl() { MainView = new DevExpress.XtraGrid.Views.Grid.GridView(); }
+        /// <summary>Several rows may be selected.</summary>
+        public bool ForceMultiSelect { get => ((DevExpress.XtraGrid.Views.Grid.GridView)MainView).OptionsSelection.MultiSelect; set => ((DevExpress.XtraGrid.Views.Grid.GridView)MainView).OptionsSelection.MultiSelect = value; }
+        public XPClassInfo TemplateClassInfo { get; set; }
+
+        public new object DataSource
+        {
+            get => base.DataSource;
+            set
+            {
+                var entities = (value as IEnumerable)?.OfType<PXPBaseObject>().ToList();
+                if (TemplateClassInfo == null || entities == null || entities.Count == 0 && !(value is IList)) { base.DataSource = value; return; }
+                Session session = entities.FirstOrDefault()?.Session ?? new PUnitOfWork();
+                var view = Business.Controllers.Helper.GeneralViewModelHelper.CreateXPView(session, TemplateClassInfo.ClassType,
+                    new InOperator("Oid", entities.Select(e => (object)e.Oid).ToArray()));
+                base.DataSource = view;
+            }
+        }
+    }
+}
+
+namespace Rennovel.Framework.Controls.Grid
+{
+    public class TemplateBarManagerEventArgs : EventArgs
+    {
+        public TemplateBarManagerEventArgs(int templateOid) { TemplateOid = templateOid; }
+        public int TemplateOid { get; }
+    }
+
+    /// <summary>The column templates of a grid (the stand-in keeps none: the class's plain members are its columns).</summary>
+    public class TemplateBarManager
+    {
+        public event EventHandler<TemplateBarManagerEventArgs> SelectedTemplateChanged;
+        public void SelectTemplate(int oid) => SelectedTemplateChanged?.Invoke(this, new TemplateBarManagerEventArgs(oid));
+    }
+}
+
+namespace Rennovel.Framework.Controls.UserControls.Grid
+{
+    using System.Collections.Generic;
+    using DevExpress.XtraBars;
+    using DevExpress.XtraGrid.Views.Grid;
+    using DevExpress.Xpo.Metadata;
+    using Rennovel.Framework.Controls.Grid;
+
+    /// <summary>The bar of a GridWithBar: add, edit, delete, refresh, close, and its templates.</summary>
+    public class GridToolBar
+    {
+        public GridToolBar()
+        {
+            Bar = new Bar();
+            foreach (var b in new[] { BtnAdd, BtnEdit, BtnDelete, BtnRefresh, BtnClose }) Bar.AddItem(b);
+        }
+        public Bar Bar { get; }
+        public BarButtonItem BtnAdd { get; } = new BarButtonItem { Caption = "Nouveau" };
+        public BarButtonItem BtnEdit { get; } = new BarButtonItem { Caption = "Modifier" };
+        public BarButtonItem BtnDelete { get; } = new BarButtonItem { Caption = "Supprimer" };
+        public BarButtonItem BtnRefresh { get; } = new BarButtonItem { Caption = "Actualiser" };
+        public BarButtonItem BtnClose { get; } = new BarButtonItem { Caption = "Fermer" };
+        public TemplateBarManager TemplateBarManager { get; } = new TemplateBarManager();
+    }
+
+    /// <summary>A grid with its bar, over a list view model of the template's class.</summary>
+    public class GridWithBar : PXtraUserControl
+    {
+        public GridWithBar()
+        {
+            Grid = new PGridControl { Dock = DockStyle.Fill };
+            Controls.Add(Grid);
+            ToolBar.Bar.ToolStrip.Dock = DockStyle.Top;
+            Controls.Add(ToolBar.Bar.ToolStrip);
+        }
+        public PGridControl Grid { get; }
+        public GridView View => (GridView)Grid.MainView;
+        public GridToolBar ToolBar { get; } = new GridToolBar();
+        /// <summary>Title of the grid's exports.</summary>
+        public string ExportText { get; set; }
+        public object TemplateViewModel { get; private set; }
+
+        public void SetTemplateInfos(XPClassInfo classInfo, int userOid, int groupOid, bool isLookup) => Grid.TemplateClassInfo = classInfo;
+        public void SetTemplateViewModel(object listViewModel) => TemplateViewModel = listViewModel;
+
+        /// <summary>When the grid is first shown, its list view model reads its entities (EntitiesLoaded).</summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            TemplateViewModel?.GetType().GetMethod("RefreshData", Type.EmptyTypes)?.Invoke(TemplateViewModel, null);
+        }
+    }
+}
+
+namespace Rennovel.Framework.API.DevX.Extensions
+{
+    using System.Collections.Generic;
+    using System.Linq;
+    using DevExpress.XtraGrid.Views.Grid;
+
+    public static class GridViewExtensions
+    {
+        /// <summary>The selected rows of the view as T.</summary>
+        public static List<T> GetSelectedEntities<T>(this GridView view) where T : class
+            => view.GetSelectedRows().Select(view.GetRow).OfType<T>().ToList();
+    }
+}

@@ -221,7 +221,10 @@ namespace Rennovel.Framework.API.Views
             {
                 object vmExt = vmExtensions.FirstOrDefault(e => ViewModelExtensionType(t)?.IsInstanceOfType(e) == true);
                 if (vmExt == null) continue;
-                var ext = (IEditViewExtension)Activator.CreateInstance(t, vmExt, view.MvvmContext);
+                // The view extension binds to its view-model extension: a context of its own over it.
+                var context = new MVVMContext { ContainerControl = view };
+                context.SetViewModel(vmExt.GetType(), vmExt);
+                var ext = (IEditViewExtension)Activator.CreateInstance(t, vmExt, context);
                 var tabs = new List<object>();
                 ext.CreateTabs(tabs);
                 foreach (XtraTabPage page in tabs.OfType<XtraTabPage>())
@@ -261,5 +264,29 @@ namespace Rennovel.Framework.API.Extensions.Views
         public string TabCoordonnesName => TabCoordonnes;
         /// <summary>The partner's type changed (isNotSupplier: it is not a supplier).</summary>
         public virtual void OnPartnerTypeChanged(bool isNotSupplier) { }
+    }
+}
+
+namespace Rennovel.Framework.Business
+{
+    using DevExpress.Xpo;
+
+    public abstract partial class ListReadOnlyViewModel<TEntity>
+    {
+        /// <summary>The grid's column template (the stand-in keeps none).</summary>
+        public int SelectedTemplateOid { get; set; }
+        /// <summary>The grid's focused row: focuses its entity.</summary>
+        public ViewRecord FocusedRecord { get => _focusedRecord; set { _focusedRecord = value; FocusedEntity = EntityOf(value); } }
+        private ViewRecord _focusedRecord;
+        /// <summary>The grid's selected rows: selects their entities.</summary>
+        public IEnumerable<ViewRecord> SelectedRecords { get => _selectedRecords; set { _selectedRecords = value ?? Enumerable.Empty<ViewRecord>(); Selection = _selectedRecords.Select(EntityOf).Where(e => e != null).ToList(); } }
+        private IEnumerable<ViewRecord> _selectedRecords = Enumerable.Empty<ViewRecord>();
+        private TEntity EntityOf(ViewRecord record) => record?.GetObject() is PXPBaseObject o ? Entities.FirstOrDefault(e => e.Oid == o.Oid) : null;
+    }
+
+    public static class EntityListExtensions
+    {
+        /// <summary>Reads the list again for the selected column template: the stand-in keeps no templates, its lists are current.</summary>
+        public static void Reload<T>(this IList<T> entities) { }
     }
 }

@@ -286,7 +286,7 @@ namespace Rennovel.Framework.Business
 
     /// <summary>A read-only list of entities: entities (filtered by ForeignKeyExpression == FilterValue when set), the focused one,
     /// the selection, New/Edit/Delete/Refresh through the document manager, contextual actions, list extensions.</summary>
-    public abstract class ListReadOnlyViewModel<TEntity> : BaseViewModel, IApiListReadOnlyViewModel<TEntity> where TEntity : PXPBaseObject
+    public abstract partial class ListReadOnlyViewModel<TEntity> : BaseViewModel, IApiListReadOnlyViewModel<TEntity> where TEntity : PXPBaseObject
     {
         private readonly Action<TEntity> _newEntityInitializer;
         private readonly Func<bool> _canCreateNewEntity;
@@ -559,6 +559,13 @@ namespace Rennovel.Framework.API.Extensions.ViewModels.Interfaces
         IList<TEntity> Entities { get; }
         object FilterValue { get; set; }
         void RefreshData();
+        // The list as a grid with a bar shows it (ViewExtensions.cs).
+        int SelectedTemplateOid { get; set; }
+        DevExpress.Xpo.ViewRecord FocusedRecord { get; set; }
+        IEnumerable<DevExpress.Xpo.ViewRecord> SelectedRecords { get; set; }
+        event EventHandler EntitiesLoaded;
+        void Edit();
+        void Delete();
     }
 }
 
