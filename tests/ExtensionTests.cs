@@ -177,8 +177,32 @@ namespace Rennovel.Gescom.RenriBex.Tests
 
                 grid.ToolBar.BtnAdd.PerformClick();
                 Assert.Equal(("PianoEditView", "CLI1"), (documents.Opened.Last().Type, ((Partner)documents.Opened.Last().Parameter).Code));
+
+                // A piano saved for this partner elsewhere shows after a refresh.
+                using (var uow = new PUnitOfWork())
+                {
+                    new Models.Piano(uow) { Code = "PIA3", Partner = uow.GetObjectByKey<Partner>(partnerOid), Model = "B" };
+                    uow.CommitChanges();
+                }
+                grid.ToolBar.BtnRefresh.PerformClick();
+                Assert.Equal(2, grid.View.RowCount);
             }
             finally { view.Close(); }
+
+            // A new partner: "Nouveau piano" once it is saved.
+            FrameworkServices.DocumentManagerService = manager;
+            var newDoc = (ViewDocument)manager.CreateDocument("PartnerEditView", null, null, null);
+            var newView = (Rennovel.Framework.View.GenericEditView)newDoc.View;
+            newDoc.Show();
+            try
+            {
+                var add = ((Rennovel.Framework.Controls.UserControls.Grid.GridWithBar)newView.Controls.Find("gridWithBarPiano", true).Single()).ToolBar.BtnAdd;
+                Assert.False(add.Enabled);
+                ((Partner)newView.Entity).Code = "CLI9";
+                Assert.True(newView.Save());
+                Assert.True(add.Enabled);
+            }
+            finally { newView.Close(); }
         }
 
         [Fact]
@@ -333,11 +357,16 @@ namespace Rennovel.Gescom.RenriBex.Tests
         [Fact]
         public void ParameterScreenSave_StoresTheCounters_ReadBackAtTheNextStart()
         {
-            Start();
-            var vm = CompanyParameterViewModel.Create();
-            Elvirex.ParametersExtensions.CompanyParameter.CounterPiano = "PIA000077";
-            Elvirex.ParametersExtensions.CompanyParameter.CounterLeasing = "LEAS000005";
-            Assert.True(vm.Save());
+            using (var main = TestHost.Start())
+            {
+                main.FindMenu("mnuErpParameters").PerformClick();
+                var view = (Rennovel.Framework.View.CompanyParameterView)((ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last()).View;
+                Assert.Same(Elvirex.ParametersExtensions.CompanyParameter, view.Grid.SelectedObject);
+                Elvirex.ParametersExtensions.CompanyParameter.CounterPiano = "PIA000077";
+                Elvirex.ParametersExtensions.CompanyParameter.CounterLeasing = "LEAS000005";
+                Assert.True(view.Save());
+                view.Close();
+            }
 
             TestHost.Start(freshStore: false).Dispose();
             Assert.Equal("PIA000077", Elvirex.ParametersExtensions.CompanyParameter.CounterPiano);

@@ -150,7 +150,8 @@ namespace Rennovel.Framework.Business
                    && t.BaseType.GetGenericTypeDefinition() == openBase && t.BaseType.GetGenericArguments()[0] == entityType);
 
         public static Type FindExtensionView(string name)
-            => Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Control).IsAssignableFrom(t));
+            => Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Control).IsAssignableFrom(t))
+            ?? typeof(DocumentManagerService).Assembly.GetType("Rennovel.Framework.View." + name);  // the ERP's own named screens
 
         public IDocument CreateDocument(string documentType, object viewModel, object parameter, object parentViewModel)
             => CreateEntityDocument(documentType, null, null, viewModel, parameter, parentViewModel);

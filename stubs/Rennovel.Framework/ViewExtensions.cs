@@ -290,3 +290,27 @@ namespace Rennovel.Framework.Business
         public static void Reload<T>(this IList<T> entities) { }
     }
 }
+
+namespace Rennovel.Framework.View
+{
+    using System.Windows.Forms;
+    using Rennovel.Framework.Business.Controllers;
+
+    /// <summary>The ERP's company parameter screen (menu Gestion › Paramètres société): the extension's company
+    /// parameters in a property grid, saved with "Enregistrer".</summary>
+    public class CompanyParameterView : BaseBarView<CompanyParameterViewModel>
+    {
+        public CompanyParameterView()
+        {
+            Text = "Paramètres société";
+            AddButton("Enregistrer", () => Save());
+            Grid = new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = ViewModel?.ExtensionParameters, ToolbarVisible = false };
+            Controls.Add(Grid);
+            Grid.BringToFront();
+            Width = 500; Height = 300;
+        }
+
+        public PropertyGrid Grid { get; }
+        public bool Save() { ValidateChildren(); return ViewModel.Save(); }
+    }
+}
