@@ -1,14 +1,10 @@
 // Stand-in for the ERP (Rennovel.Framework): the partner, bank and address members, the ERP's parameters and
 // services that the extension's additions to the item, partner, bank and parameter screens use (issue 6).
 using DevExpress.Xpo;
+using Rennovel.Framework.Business;
 using Rennovel.Framework.Commons.XPO;
 using Rennovel.Framework.Interfaces.Enums;
 using Rennovel.Framework.Models.Entities;
-
-namespace Rennovel.Framework.Interfaces.Enums
-{
-    public enum EPartnerType { Customer = 0, Supplier = 1, Bank = 2, ClientFournisseur = 3, Client = Customer, SUP = Supplier, Partnercustomer = ClientFournisseur }
-}
 
 namespace Rennovel.Framework.Models.Entities
 {
@@ -68,11 +64,23 @@ namespace Rennovel.Framework.Business.Parameters
     }
 }
 
+namespace Rennovel.Framework.IDs { internal static class NamespaceMarker { } }
+
 namespace Rennovel.Framework.Models.Entities
 {
     public static partial class AppGescom
     {
         /// <summary>The ERP's parameters (company parameters…).</summary>
         public static Business.Parameters.GescomParameters Parameters { get; } = new Business.Parameters.GescomParameters();
+        /// <summary>The ERP's validation messages (shown and logged).</summary>
+        public static IValidationService ValidationService => FrameworkServices.ValidationService;
+        /// <summary>The one local user, with every right.</summary>
+        public static ConnectedUserInfo ConnectedUser { get; } = new ConnectedUserInfo();
+    }
+
+    public class ConnectedUserInfo
+    {
+        public int Oid { get; } = 1;
+        public int GroupOid { get; } = 1;
     }
 }

@@ -9,6 +9,7 @@ namespace Rennovel.Framework.Interfaces.Enums
 {
     public enum EDocumentCategoryType { S, P, K }
     public enum EDocumentType { Quote, Order, Delivery, Invoice, CreditNote, StockEntry, StockExit }
+    public enum EPartnerType { Client, SUP, ClientFournisseur, Customer = Client, Supplier = SUP, Bank, Partnercustomer = ClientFournisseur }
 }
 
 namespace Rennovel.Framework.Interfaces.Interfaces.Model

@@ -155,6 +155,7 @@ namespace Rennovel.Framework.Getway
             // Entity extensions and the extension's own entities add their run-time members before any data is used.
             foreach (Type type in Find<IEntityExtension>())
             {
+                if (API.Extensions.ViewModels.ViewExtensionHost.IsScreenExtension(type)) continue;
                 foreach (var pair in ExtensionInterfaces.Where(p => p.Key.IsAssignableFrom(type)))
                 {
                     if (!EntityExtensions.TryGetValue(pair.Value, out var list)) EntityExtensions[pair.Value] = list = new List<Type>();
@@ -216,6 +217,7 @@ namespace Rennovel.Framework.Getway
                 (erp, "mnuErpItemFamilies", "Familles d'articles", "ItemFamilyListView"), (erp, "mnuErpManufacturers", "Fabricants", "ManufacturerListView"),
                 (erp, "mnuErpBanks", "Banques", "BankListView"), (erp, "mnuErpSales", "Documents de vente", "SalesDocumentListView"),
                 (erp, "mnuErpPurchases", "Documents d'achat", "PurchaseDocumentListView"), (erp, "mnuErpStocks", "Documents de stock", "StockDocumentListView"),
+                (erp, "mnuErpParameters", "Paramètres société", "CompanyParameterView"),
                 (treatments, "mnuTreatmentContracts", "Contrats", "ContractListView"),
             };
             int id = 10;
