@@ -305,6 +305,8 @@ namespace Rennovel.Framework.Controls.UserControls
 
 namespace Rennovel.Framework.Business.XPO
 {
+    using DevExpress.Data.Filtering;
+    using DevExpress.Xpo;
     using Rennovel.Framework.Commons.CustomEventArgs;
     using Rennovel.Framework.Commons.Delegates;
 
