@@ -89,8 +89,8 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var item = (Item)view.Entity;
                 item.Family = item.Session.FindObject<ItemFamily>(new BinaryOperator("Code", "Cordes"));
                 Assert.True(tab.PageVisible);
-                view.Tabs.SelectedTabPage = view.Tabs.TabPages["tabDetail"];   // the user opens the Cordes tab
-                view.Tabs.SelectedTabPage = tab;
+                Assert.Equal("Détail", view.Tabs.SelectedTabPage.Text);
+                view.Tabs.SelectedTabPage = tab;   // the user opens the Cordes tab
 
                 var rope = (ItemExtension)((ViewModels.Extensions.ItemViewModelExtension)((ItemViewModel)view.ViewModel).Extensions.Single()).EntityExtension;
                 Assert.Equal((0.6m, 30, 470, 500, 0.5m), (rope.CopperDiameter, rope.CopperEyelet, rope.CopperLength, rope.TotalLength, rope.Core));
@@ -159,7 +159,6 @@ namespace Rennovel.Gescom.RenriBex.Tests
             try
             {
                 Assert.Equal(new[] { "Pianos", "Coordonnées" }, view.Tabs.TabPages.Take(2).Select(p => p.Text));
-                view.Tabs.SelectedTabPage = view.Tabs.TabPages[1];
                 view.Tabs.SelectedTabPage = view.Tabs.TabPages[0];
                 var grid = (Rennovel.Framework.Controls.UserControls.Grid.GridWithBar)view.Controls.Find("gridWithBarPiano", true).Single();
                 Assert.Equal(1, grid.View.RowCount);

@@ -1264,7 +1264,9 @@ namespace DevExpress.XtraTab
             if (page.PageVisible && !shown)
             {
                 int at = all.TakeWhile(p => p != page).Count(p => basePages.Contains(p));
+                var selected = owner.SelectedTab;   // a page shown again does not take the selection
                 basePages.Insert(at, page);
+                if (selected != null && owner.SelectedTab != selected) owner.SelectedTab = selected;
             }
             else if (!page.PageVisible && shown) basePages.Remove(page);
             owner.CheckSelection();

@@ -240,7 +240,8 @@ namespace Rennovel.Framework.API.Views
                     partner.Changed += (s, e) => { if (e.PropertyName == nameof(Partner.Type)) partnerView.OnPartnerTypeChanged(partner.Type != Interfaces.Enums.EPartnerType.Supplier); };
                 result.Add(ext);
             }
-            if (view.Tabs.TabPages.Count > 0) view.Tabs.SelectedTabPage = view.Tabs.TabPages.FirstOrDefault(p => p.PageVisible);
+            // The view opens on the ERP's own first page, the extension's pages before it.
+            if (view.Tabs.TabPages.Count > 0) view.Tabs.SelectedTabPage = view.Tabs.TabPages[first.Name] ?? view.Tabs.TabPages.FirstOrDefault(p => p.PageVisible);
             view.ViewExtensions.AddRange(result);
             return result;
         }
