@@ -12,6 +12,8 @@ namespace Rennovel.Framework.Business
 {
     public abstract class BaseViewModel
     {
+        /// <summary>Set while a view model is made for an entity that is already loaded.</summary>
+        public static bool IsForceEntityLoaded { get; set; }
         /// <summary>Messages of the last failed validation.</summary>
         public List<string> ValidationErrors { get; } = new List<string>();
     }

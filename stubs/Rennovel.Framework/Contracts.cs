@@ -1,0 +1,267 @@
+// Stand-in for the ERP (Rennovel.Framework): the contract invoicing, document transfer and voucher hooks and the ERP
+// operations that call them (invoice a contract, transfer a delivery slip into an invoice, save a voucher); the run-time
+// members of POCO lines (DynamicPropertyHelper), transactions, the validation message, item and investment view models.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Windows.Forms;
+using DevExpress.Xpo;
+using DevExpress.Xpo.Metadata;
+using Rennovel.Framework.API.Extensions.Interfaces;
+using Rennovel.Framework.Commons.Logs;
+using Rennovel.Framework.Commons.XPO;
+using Rennovel.Framework.Getway;
+using Rennovel.Framework.Interfaces.Enums;
+using Rennovel.Framework.Interfaces.Interfaces.Model;
+using Rennovel.Framework.Interfaces.Interfaces.Operation;
+using Rennovel.Framework.Models.Classes;
+using Rennovel.Framework.Models.Classes.Documents;
+using Rennovel.Framework.Models.Classes.Documents.Interface;
+using Rennovel.Framework.Models.Entities;
+
+namespace Rennovel.Framework.API.Extensions.Interfaces
+{
+    /// <summary>Asked when the ERP invoices a contract: the extension may make the invoice's lines itself.</summary>
+    public interface IContractInvoicesGeneration
+    {
+        bool NeedCustomInvoiceLinesGeneration { get; }
+        List<object> GenerateLines(object contract, object invoice);
+    }
+
+    /// <summary>Called when a document is transferred into another, before the new document is saved.</summary>
+    public interface IApiDocumentTransfer
+    {
+        void BeforeSavingTransfer(object sourceObject, object destinationObject);
+    }
+
+    /// <summary>Called before a contract's voucher is saved.</summary>
+    public interface IApiLegacyContract
+    {
+        void BeforeSavingVoucher(object destinationObject);
+    }
+}
+
+namespace Rennovel.Framework.Business.Controllers.Helper
+{
+    /// <summary>A run-time member as a property of a POCO line: PropertyName with the extension's prefix, PropertyExtensionName without.</summary>
+    public class DynamicProperty
+    {
+        public DynamicProperty(string propertyName, string propertyExtensionName, Type propertyType)
+        {
+            PropertyName = propertyName; PropertyExtensionName = propertyExtensionName; PropertyType = propertyType;
+        }
+        public string PropertyName { get; }
+        public string PropertyExtensionName { get; }
+        public Type PropertyType { get; }
+    }
+
+    /// <summary>POCO line type → the run-time members of its XPO line, which a subclass made at run time declares as properties.</summary>
+    public static class DynamicPropertyHelper
+    {
+        public static readonly Dictionary<Type, Type> PocoTypes = new Dictionary<Type, Type>
+        {
+            { typeof(ContractLineXpo), typeof(ContractLine) }, { typeof(SalesDocumentLineXpo), typeof(SalesDocumentLine) },
+            { typeof(StockDocumentLineXpo), typeof(StockDocumentLine) },
+        };
+        private static readonly Dictionary<string, Type> RuntimeTypes = new Dictionary<string, Type>();
+
+        public static Dictionary<Type, List<DynamicProperty>> DynamicProperties
+            => PocoTypes.ToDictionary(p => p.Value, p => Members(p.Key).Select(m => new DynamicProperty(m.Name, Unprefixed(m.Name), m.MemberType)).ToList());
+
+        internal static IEnumerable<XPMemberInfo> Members(Type xpoType)
+            => XpoDefault.Dictionary.GetClassInfo(xpoType).Members.OfType<XPCustomMemberInfo>().Where(m => !m.IsCollection);
+
+        private static string Unprefixed(string name) => name.Contains("_") ? name.Substring(name.IndexOf('_') + 1) : name;
+
+        /// <summary>The subclass of the POCO type with one property per run-time member of the XPO type.</summary>
+        public static Type GetRuntimeType(Type xpoType)
+        {
+            Type pocoType = PocoTypes[xpoType];
+            List<DynamicProperty> properties = DynamicProperties[pocoType];
+            string key = pocoType.FullName + ":" + string.Join(",", properties.Select(p => p.PropertyName + " " + p.PropertyType.FullName));
+            lock (RuntimeTypes)
+            {
+                if (RuntimeTypes.TryGetValue(key, out Type type)) return type;
+                var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("RuntimeLines" + RuntimeTypes.Count), AssemblyBuilderAccess.Run);
+                TypeBuilder builder = assembly.DefineDynamicModule("Lines").DefineType(pocoType.Name + "Runtime" + RuntimeTypes.Count, TypeAttributes.Public | TypeAttributes.Class, pocoType);
+                builder.DefineDefaultConstructor(MethodAttributes.Public);
+                foreach (DynamicProperty p in properties)
+                {
+                    FieldBuilder field = builder.DefineField("_" + p.PropertyName, p.PropertyType, FieldAttributes.Private);
+                    PropertyBuilder property = builder.DefineProperty(p.PropertyName, PropertyAttributes.None, p.PropertyType, null);
+                    const MethodAttributes attributes = MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig;
+                    MethodBuilder get = builder.DefineMethod("get_" + p.PropertyName, attributes, p.PropertyType, Type.EmptyTypes);
+                    ILGenerator il = get.GetILGenerator();
+                    il.Emit(OpCodes.Ldarg_0); il.Emit(OpCodes.Ldfld, field); il.Emit(OpCodes.Ret);
+                    MethodBuilder set = builder.DefineMethod("set_" + p.PropertyName, attributes, null, new[] { p.PropertyType });
+                    il = set.GetILGenerator();
+                    il.Emit(OpCodes.Ldarg_0); il.Emit(OpCodes.Ldarg_1); il.Emit(OpCodes.Stfld, field); il.Emit(OpCodes.Ret);
+                    property.SetGetMethod(get); property.SetSetMethod(set);
+                }
+                return RuntimeTypes[key] = builder.CreateType();
+            }
+        }
+    }
+}
+
+namespace Rennovel.Framework.Business.XPO
+{
+    using Rennovel.Framework.Business.Controllers.Helper;
+
+    public static class DynamicPropertyModelHelper
+    {
+        /// <summary>A new POCO line (of the run-time subclass) of the document; read from the XPO line when one is given.</summary>
+        public static object CreationRuntimeProperty<TXpo>(object document, object sourceLine = null) where TXpo : PXPBaseObject
+        {
+            var line = (DocumentLinePoco)Activator.CreateInstance(DynamicPropertyHelper.GetRuntimeType(typeof(TXpo)));
+            line.Owner = (PXPBaseObject)document;
+            if (sourceLine is IDocumentLineXpo xpo)
+            {
+                line.Xpo = xpo;
+                line.Oid = xpo.Oid;
+                line.Item = xpo.Item;
+                line.DescriptionClear = xpo.DescriptionClear;
+                foreach (TrackingLineXpo t in xpo.TrackingLines) line.TrackingLinesPoco.Add(new TrackingLineDispatch { TrackingNumber = t.TrackingNumber });
+                foreach (XPMemberInfo m in DynamicPropertyHelper.Members(typeof(TXpo)))
+                {
+                    object value = m.GetValue(xpo);
+                    if (value != null || !m.MemberType.IsValueType) line.GetType().GetProperty(m.Name).SetValue(line, value);
+                }
+            }
+            return line;
+        }
+
+        /// <summary>Writes the run-time members of a POCO line to its XPO line.</summary>
+        public static void CopyToXpo(DocumentLinePoco line, PXPBaseObject xpo)
+        {
+            foreach (XPMemberInfo m in DynamicPropertyHelper.Members(xpo.GetType()))
+            {
+                PropertyInfo property = line.GetType().GetProperty(m.Name);
+                if (property != null) m.SetValue(xpo, property.GetValue(line));
+            }
+        }
+    }
+}
+
+namespace Rennovel.Framework.Commons.XPO
+{
+    public static class TransactionHandler
+    {
+        public static void BeginTransaction(Session session) { }
+        public static void EndTransaction(UnitOfWork uow, bool commit = true) { if (commit) uow.CommitChanges(); }
+        public static void RollbackTransaction(UnitOfWork uow) => uow.RollbackTransaction();
+    }
+
+    /// <summary>Shows a validation message to the user and logs it.</summary>
+    public static class ValidationService
+    {
+        public static Action<string> Show { get; set; } = message => MessageBox.Show(message, "Validation", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+        public static void ShowAndLog(string message)
+        {
+            LogHelper.Error(message);
+            Show(message);
+        }
+    }
+}
+
+namespace Rennovel.Framework.Commons
+{
+    public static class Misc
+    {
+        /// <summary>The code with its final number increased by one, keeping its width: OC1001 → OC1002.</summary>
+        public static string CreateNumber(string code)
+        {
+            int i = code.Length;
+            while (i > 0 && char.IsDigit(code[i - 1])) i--;
+            string digits = code.Substring(i);
+            if (digits.Length == 0) return code + "1";
+            return code.Substring(0, i) + (long.Parse(digits) + 1).ToString().PadLeft(digits.Length, '0');
+        }
+    }
+}
+
+namespace Rennovel.Framework.Business.Controllers
+{
+    public class ItemViewModel : SingleEntityViewModel<Item>
+    {
+        protected ItemViewModel(Item entity) : base(entity) { }
+        public static ItemViewModel Create(Item entity) => new ItemViewModel(entity);
+        public bool Save(bool close) => Save();
+    }
+
+    public class InvestmentViewModel : SingleEntityViewModel<Investment>
+    {
+        protected InvestmentViewModel(Investment entity) : base(entity) { }
+        public static InvestmentViewModel Create(Investment entity) => new InvestmentViewModel(entity);
+        public bool Save(bool close) => Save();
+    }
+}
+
+namespace Rennovel.Framework.Business.Documents
+{
+    /// <summary>The ERP's document operations that the extension's hooks take part in.</summary>
+    public static class DocumentOperations
+    {
+        /// <summary>Invoices a contract: the extension's lines when it asks to make them, else a copy of the contract's lines.</summary>
+        public static SalesDocument InvoiceContract(Contract contract)
+        {
+            Session session = contract.Session;
+            var invoice = new SalesDocument(session) { Type = EDocumentType.Invoice, Contract = contract };
+            IContractInvoicesGeneration generation = ExtensionHost.Create<IContractInvoicesGeneration>().FirstOrDefault(g => g.NeedCustomInvoiceLinesGeneration);
+            IEnumerable<object> lines = generation != null ? generation.GenerateLines(contract, invoice)
+                : contract.LinesPoco.Select(l => CopyLine<SalesDocumentLineXpo>(l, invoice));
+            foreach (SalesDocumentLine line in lines.Cast<SalesDocumentLine>())
+            {
+                line.Document = invoice;
+                invoice.LinesPoco.Add(line);
+            }
+            invoice.SaveLinesPoco();
+            ((UnitOfWork)session).CommitChanges();
+            return invoice;
+        }
+
+        /// <summary>Transfers a document into a new one of that type (a delivery slip into an invoice), the hooks called before it is saved.</summary>
+        public static SalesDocument Transfer(SalesDocument source, EDocumentType type)
+        {
+            Session session = source.Session;
+            var destination = new SalesDocument(session) { Type = type, Contract = source.Contract };
+            foreach (ILine line in source.LinesPoco) destination.LinesPoco.Add((ILine)CopyLine<SalesDocumentLineXpo>(line, destination));
+            foreach (IApiDocumentTransfer transfer in ExtensionHost.Create<IApiDocumentTransfer>()) transfer.BeforeSavingTransfer(source, destination);
+            destination.SaveLinesPoco();
+            ((UnitOfWork)session).CommitChanges();
+            return destination;
+        }
+
+        /// <summary>Saves a stock document; a contract's voucher goes through the extension's hooks first.</summary>
+        public static void SaveStockDocument(StockDocument document)
+        {
+            if (document.Type == EDocumentType.Voucher)
+                foreach (IApiLegacyContract legacy in ExtensionHost.Create<IApiLegacyContract>()) legacy.BeforeSavingVoucher(document);
+            document.SaveLinesPoco();
+            ((UnitOfWork)document.Session).CommitChanges();
+        }
+
+        private static DocumentLinePoco CopyLine<TXpo>(ILineBase source, PXPBaseObject document) where TXpo : PXPBaseObject
+        {
+            var from = (DocumentLinePoco)source;
+            var line = (DocumentLinePoco)Business.XPO.DynamicPropertyModelHelper.CreationRuntimeProperty<TXpo>(document);
+            line.Item = from.Item;
+            line.DescriptionClear = from.DescriptionClear;
+            foreach (ITrackingLineDispatch t in from.TrackingLinesPoco) line.TrackingLinesPoco.Add(new TrackingLineDispatch { TrackingNumber = t.TrackingNumber });
+            foreach (PropertyInfo property in line.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                if (from.GetType().GetProperty(property.Name) is PropertyInfo fromProperty && fromProperty.PropertyType == property.PropertyType)
+                    property.SetValue(line, fromProperty.GetValue(from));
+            return line;
+        }
+    }
+}
+
+// Namespaces that the extension's contract and transfer files import, with no type of them used there.
+namespace Rennovel.Framework.Needs.FrameworkSetting { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.API.Extensions.Misc { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Business.Configuration { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Business.Providers { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Models.Operations.Sales { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Models.Enums { internal static class NamespaceMarker { } }

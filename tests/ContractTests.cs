@@ -1,0 +1,160 @@
+using System.Collections.Generic;
+using System.Linq;
+using DevExpress.Data.Filtering;
+using DevExpress.Xpo;
+using Rennovel.Framework.Business.Documents;
+using Rennovel.Framework.Business.XPO;
+using Rennovel.Framework.Commons.XPO;
+using Rennovel.Framework.Interfaces.Enums;
+using Rennovel.Framework.Interfaces.Interfaces.Model;
+using Rennovel.Framework.Models.Classes;
+using Rennovel.Framework.Models.Classes.Documents;
+using Rennovel.Framework.Models.Entities;
+using Xunit;
+
+namespace Rennovel.Gescom.RenriBex.Tests
+{
+    /// <summary>Issue 8: contracts and second-hand items.</summary>
+    public class ContractTests
+    {
+        private readonly List<string> _messages = new List<string>();
+
+        public ContractTests()
+        {
+            TestHost.Start().Dispose();
+            ValidationService.Show = _messages.Add;
+        }
+
+        /// <summary>A contract "CT1" with one line of item <paramref name="itemCode"/> (family <paramref name="family"/>), serial S1, and a validated and a draft investment of that serial.</summary>
+        private static int NewContract(UnitOfWork uow, string itemCode = "P1", string family = "PiaAcou", bool inLeasing = false)
+        {
+            var item = new Item(uow) { Code = itemCode, Description = "Piano droit", TrackingType = EItemTrackingType.Individual, Family = uow.FindObject<ItemFamily>(new BinaryOperator("Code", family)) };
+            var contract = new Contract(uow) { Code = "CT1" };
+            var line = new ContractLineXpo(uow) { Item = item, DescriptionClear = "Piano droit U1" };
+            line.TrackingLines.Add(new TrackingLineXpo(uow) { TrackingNumber = "S1" });
+            contract.Lines.Add(line);
+            contract.MainLine = line;
+            contract.IsInActiveLeasing = inLeasing;
+            foreach (EInvestmentStatus status in new[] { EInvestmentStatus.Validated, EInvestmentStatus.Draft })
+                new Investment(uow) { Status = status }.Lines.Add(new InvestmentLineXpo(uow) { Item = item, TrackingNumber = "S1" });
+            uow.CommitChanges();
+            return contract.Oid;
+        }
+
+        private static SalesDocument NewDeliverySlip(UnitOfWork uow, Contract contract, params string[] serials)
+        {
+            var slip = new SalesDocument(uow) { Type = EDocumentType.DeliverySlip, Contract = contract };
+            var line = (SalesDocumentLine)DynamicPropertyModelHelper.CreationRuntimeProperty<SalesDocumentLineXpo>(slip);
+            line.Item = contract.Lines[0].Item;
+            foreach (string serial in serials) line.TrackingLinesPoco.Add(new TrackingLineDispatch { TrackingNumber = serial });
+            slip.LinesPoco.Add(line);
+            slip.SaveLinesPoco();
+            uow.CommitChanges();
+            return slip;
+        }
+
+        private static Item FindItem(string code) => new UnitOfWork().FindObject<Item>(new BinaryOperator("Code", code));
+
+        [Fact]
+        public void InvoicingAContract_MakesOneLineFromTheMainLine()
+        {
+            using (var uow = new UnitOfWork())
+            {
+                SalesDocument invoice = DocumentOperations.InvoiceContract(uow.GetObjectByKey<Contract>(NewContract(uow)));
+                var line = Assert.Single(new UnitOfWork().GetObjectByKey<SalesDocument>(invoice.Oid).Lines);
+                Assert.Equal("Piano droit U1" + System.Environment.NewLine + "    Numéro(s) de série : S1", line.DescriptionClear);
+            }
+        }
+
+        [Fact]
+        public void TransferringADeliverySlipIntoAnInvoice_MakesTheSecondHandItem()
+        {
+            using (var uow = new UnitOfWork())
+            {
+                Contract contract = uow.GetObjectByKey<Contract>(NewContract(uow));
+                SalesDocument invoice = DocumentOperations.Transfer(NewDeliverySlip(uow, contract, "S1"), EDocumentType.Invoice);
+
+                Item occasion = FindItem("OCP1001");
+                Assert.NotNull(occasion);
+                Assert.Equal("Piano droit", occasion.Description);
+                Assert.Equal(contract.Lines[0].Oid, ((ContractLineXpo)XpoTool.Instance.GetMemberValue(occasion, "OccasionContractLine")).Oid);
+                Assert.Equal(occasion.Oid, new UnitOfWork().GetObjectByKey<SalesDocument>(invoice.Oid).Lines.Single().Item.Oid);
+                var investments = new XPCollection<InvestmentLineXpo>(new UnitOfWork()).ToList();
+                Assert.Equal("OCP1001", investments.Single(l => l.Investment.Status == EInvestmentStatus.Validated).Item.Code);
+                Assert.Equal("P1", investments.Single(l => l.Investment.Status == EInvestmentStatus.Draft).Item.Code);
+            }
+        }
+
+        [Fact]
+        public void SavingAContractVoucher_MakesTheSecondHandItem()
+        {
+            using (var uow = new UnitOfWork())
+            {
+                Contract contract = uow.GetObjectByKey<Contract>(NewContract(uow));
+                var voucher = new StockDocument(uow) { Type = EDocumentType.Voucher, Contract = contract };
+                var line = (StockDocumentLine)DynamicPropertyModelHelper.CreationRuntimeProperty<StockDocumentLineXpo>(voucher);
+                line.Item = contract.Lines[0].Item;
+                line.TrackingLinesPoco.Add(new TrackingLineDispatch { TrackingNumber = "S1" });
+                voucher.LinesPoco.Add(line);
+                DocumentOperations.SaveStockDocument(voucher);
+                Assert.Equal("OCP1001", new UnitOfWork().GetObjectByKey<StockDocument>(voucher.Oid).Lines.Single().Item.Code);
+            }
+        }
+
+        [Theory]
+        [InlineData("P1", false, "OCP1001")]  // first second-hand item of that item
+        [InlineData("P1", true, "OLP1001")]   // contract in an active leasing
+        [InlineData("OCP1001", false, "OCP1002")] // an item that is already second-hand keeps its base code
+        public void SecondHandCode_PrefixAndNumber(string itemCode, bool inLeasing, string expected)
+        {
+            using (var uow = new UnitOfWork())
+            {
+                Contract contract = uow.GetObjectByKey<Contract>(NewContract(uow, itemCode, inLeasing: inLeasing));
+                DocumentOperations.Transfer(NewDeliverySlip(uow, contract, "S1"), EDocumentType.Invoice);
+                Assert.NotNull(FindItem(expected));
+            }
+        }
+
+        [Fact]
+        public void SecondHandCode_TakesTheNextNumberWhenSuchCodesExist()
+        {
+            using (var uow = new UnitOfWork())
+            {
+                Contract contract = uow.GetObjectByKey<Contract>(NewContract(uow));
+                new Item(uow) { Code = "OCP1001" }; new Item(uow) { Code = "OCP1007" }; new Item(uow) { Code = "OCP10070" };
+                uow.CommitChanges();
+                DocumentOperations.Transfer(NewDeliverySlip(uow, contract, "S1"), EDocumentType.Invoice);
+                Assert.NotNull(FindItem("OCP1008"));
+            }
+        }
+
+        [Fact]
+        public void ALineWithMoreThanOneSerial_IsRefused()
+        {
+            using (var uow = new UnitOfWork())
+            {
+                Contract contract = uow.GetObjectByKey<Contract>(NewContract(uow));
+                SalesDocument invoice = DocumentOperations.Transfer(NewDeliverySlip(uow, contract, "S1", "S2"), EDocumentType.Invoice);
+                Assert.Equal(new[] { "Erreur, le système actuel ne supporte la création des articles d'occasion pour un seul article à la fois." }, _messages);
+                Assert.Null(FindItem("OCP1001"));
+                Assert.Equal("P1", invoice.Lines.Single().Item.Code);
+            }
+        }
+
+        [Theory]
+        [InlineData("Acces", true)]      // not a piano family
+        [InlineData("PiaNum", false)]    // a slip without contract
+        [InlineData("PiaNum", true)]
+        public void OnlyPianoLinesOfAContract_Qualify(string family, bool withContract)
+        {
+            using (var uow = new UnitOfWork())
+            {
+                Contract contract = uow.GetObjectByKey<Contract>(NewContract(uow, family: family));
+                SalesDocument slip = NewDeliverySlip(uow, contract, "S1");
+                if (!withContract) { slip.Contract = null; uow.CommitChanges(); }
+                DocumentOperations.Transfer(slip, EDocumentType.Invoice);
+                Assert.Equal(family != "Acces" && withContract, FindItem("OCP1001") != null);
+            }
+        }
+    }
+}
