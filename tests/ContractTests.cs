@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo;
+using Rennovel.Framework.Business;
 using Rennovel.Framework.Business.Documents;
 using Rennovel.Framework.Business.XPO;
 using Rennovel.Framework.Commons.XPO;
@@ -19,10 +20,17 @@ namespace Rennovel.Gescom.RenriBex.Tests
     {
         private readonly List<string> _messages = new List<string>();
 
+        private class MessageLog : IValidationService
+        {
+            private readonly List<string> _messages;
+            public MessageLog(List<string> messages) { _messages = messages; }
+            public void ShowAndLog(string message) => _messages.Add(message);
+        }
+
         public ContractTests()
         {
             TestHost.Start().Dispose();
-            ValidationService.Show = _messages.Add;
+            FrameworkServices.ValidationService = new MessageLog(_messages);
         }
 
         /// <summary>A contract "CT1" with one line of item <paramref name="itemCode"/> (family <paramref name="family"/>), serial S1, and a validated and a draft investment of that serial.</summary>
@@ -31,12 +39,12 @@ namespace Rennovel.Gescom.RenriBex.Tests
             var item = new Item(uow) { Code = itemCode, Description = "Piano droit", TrackingType = EItemTrackingType.Individual, Family = uow.FindObject<ItemFamily>(new BinaryOperator("Code", family)) };
             var contract = new Contract(uow) { Code = "CT1" };
             var line = new ContractLineXpo(uow) { Item = item, DescriptionClear = "Piano droit U1" };
-            line.TrackingLines.Add(new TrackingLineXpo(uow) { TrackingNumber = "S1" });
+            line.TrackingLines.Add(new ContractTrackingLineDispatchXpo(uow) { TrackingNumber = "S1" });
             contract.Lines.Add(line);
             contract.MainLine = line;
             contract.IsInActiveLeasing = inLeasing;
-            foreach (EInvestmentStatus status in new[] { EInvestmentStatus.Validated, EInvestmentStatus.Draft })
-                new Investment(uow) { Status = status }.Lines.Add(new InvestmentLineXpo(uow) { Item = item, TrackingNumber = "S1" });
+            foreach (EInvestmentStatus status in new[] { EInvestmentStatus.Validated, EInvestmentStatus.Warehouse })
+                new Rennovel.Framework.Models.Entities.Concretes.Investment(uow) { Status = status }.Lines.Add(new InvestmentLineXpo(uow) { Item = item, TrackingNumber = "S1" });
             uow.CommitChanges();
             return contract.Oid;
         }
@@ -81,7 +89,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 Assert.Equal(occasion.Oid, new UnitOfWork().GetObjectByKey<SalesDocument>(invoice.Oid).Lines.Single().Item.Oid);
                 var investments = new XPCollection<InvestmentLineXpo>(new UnitOfWork()).ToList();
                 Assert.Equal("OCP1001", investments.Single(l => l.Investment.Status == EInvestmentStatus.Validated).Item.Code);
-                Assert.Equal("P1", investments.Single(l => l.Investment.Status == EInvestmentStatus.Draft).Item.Code);
+                Assert.Equal("P1", investments.Single(l => l.Investment.Status == EInvestmentStatus.Warehouse).Item.Code);
             }
         }
 

@@ -113,7 +113,7 @@ namespace Rennovel.Framework.Business.XPO
     public static class DynamicPropertyModelHelper
     {
         /// <summary>A new POCO line (of the run-time subclass) of the document; read from the XPO line when one is given.</summary>
-        public static object CreationRuntimeProperty<TXpo>(object document, object sourceLine = null) where TXpo : PXPBaseObject
+        public static BasePocoObject CreationRuntimeProperty<TXpo>(object document, object sourceLine = null)
         {
             var line = (DocumentLinePoco)Activator.CreateInstance(DynamicPropertyHelper.GetRuntimeType(typeof(TXpo)));
             line.Owner = (PXPBaseObject)document;
@@ -123,7 +123,7 @@ namespace Rennovel.Framework.Business.XPO
                 line.Oid = xpo.Oid;
                 line.Item = xpo.Item;
                 line.DescriptionClear = xpo.DescriptionClear;
-                foreach (TrackingLineXpo t in xpo.TrackingLines) line.TrackingLinesPoco.Add(new TrackingLineDispatch { TrackingNumber = t.TrackingNumber });
+                foreach (string number in xpo.TrackingNumbers) line.TrackingLinesPoco.Add(new TrackingLineDispatch { TrackingNumber = number, Line = (ILineBase)line });
                 foreach (XPMemberInfo m in DynamicPropertyHelper.Members(typeof(TXpo)))
                 {
                     object value = m.GetValue(xpo);
@@ -147,22 +147,19 @@ namespace Rennovel.Framework.Business.XPO
 
 namespace Rennovel.Framework.Commons.XPO
 {
+    /// <summary>The ERP's transactions over a unit of work: its changes reach the store at the end, or are dropped.
+    /// Declared as in the leasing area (Leasing.cs), with commit by default.</summary>
     public static class TransactionHandler
     {
-        public static void BeginTransaction(Session session) { }
-        public static void EndTransaction(UnitOfWork uow, bool commit = true) { if (commit) uow.CommitChanges(); }
-        public static void RollbackTransaction(UnitOfWork uow) => uow.RollbackTransaction();
+        public static void BeginTransaction(Session uow) { }
+        public static void EndTransaction(UnitOfWork uow, bool commit = true) { if (commit) uow.CommitChanges(); else uow.RollbackTransaction(); }
+        public static void RollbackTransaction(Session uow) => uow.RollbackTransaction();
     }
 
-    /// <summary>Shows a validation message to the user and logs it.</summary>
+    /// <summary>Shows a validation message to the user and logs it, where no view model is at hand.</summary>
     public static class ValidationService
     {
-        public static Action<string> Show { get; set; } = message => MessageBox.Show(message, "Validation", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-        public static void ShowAndLog(string message)
-        {
-            LogHelper.Error(message);
-            Show(message);
-        }
+        public static void ShowAndLog(string message) => Business.FrameworkServices.ValidationService.ShowAndLog(message);
     }
 }
 
@@ -184,18 +181,10 @@ namespace Rennovel.Framework.Commons
 
 namespace Rennovel.Framework.Business.Controllers
 {
-    public class ItemViewModel : SingleEntityViewModel<Item>
+    public class InvestmentViewModel : EntityViewModel<Models.Entities.Concretes.Investment>
     {
-        protected ItemViewModel(Item entity) : base(entity) { }
-        public static ItemViewModel Create(Item entity) => new ItemViewModel(entity);
-        public bool Save(bool close) => Save();
-    }
-
-    public class InvestmentViewModel : SingleEntityViewModel<Investment>
-    {
-        protected InvestmentViewModel(Investment entity) : base(entity) { }
-        public static InvestmentViewModel Create(Investment entity) => new InvestmentViewModel(entity);
-        public bool Save(bool close) => Save();
+        protected InvestmentViewModel(Models.Entities.Concretes.Investment entity) : base(entity) { }
+        public static new InvestmentViewModel Create(Models.Entities.Concretes.Investment entity) => new InvestmentViewModel(entity);
     }
 }
 
@@ -227,7 +216,7 @@ namespace Rennovel.Framework.Business.Documents
         {
             Session session = source.Session;
             var destination = new SalesDocument(session) { Type = type, Contract = source.Contract };
-            foreach (ILine line in source.LinesPoco) destination.LinesPoco.Add((ILine)CopyLine<SalesDocumentLineXpo>(line, destination));
+            foreach (ILine line in source.LinesPoco) destination.LinesPoco.Add((SalesDocumentLine)CopyLine<SalesDocumentLineXpo>(line, destination));
             foreach (IApiDocumentTransfer transfer in ExtensionHost.Create<IApiDocumentTransfer>()) transfer.BeforeSavingTransfer(source, destination);
             destination.SaveLinesPoco();
             ((UnitOfWork)session).CommitChanges();
@@ -249,7 +238,7 @@ namespace Rennovel.Framework.Business.Documents
             var line = (DocumentLinePoco)Business.XPO.DynamicPropertyModelHelper.CreationRuntimeProperty<TXpo>(document);
             line.Item = from.Item;
             line.DescriptionClear = from.DescriptionClear;
-            foreach (ITrackingLineDispatch t in from.TrackingLinesPoco) line.TrackingLinesPoco.Add(new TrackingLineDispatch { TrackingNumber = t.TrackingNumber });
+            foreach (ITrackingLineDispatch t in from.TrackingLinesPoco) line.TrackingLinesPoco.Add(new TrackingLineDispatch { TrackingNumber = t.TrackingNumber, Line = (ILineBase)line });
             foreach (PropertyInfo property in line.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
                 if (from.GetType().GetProperty(property.Name) is PropertyInfo fromProperty && fromProperty.PropertyType == property.PropertyType)
                     property.SetValue(line, fromProperty.GetValue(from));

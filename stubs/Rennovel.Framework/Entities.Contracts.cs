@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DescriptionAttribute = System.ComponentModel.DescriptionAttribute;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
 using Rennovel.Framework.Business.XPO;
@@ -20,10 +21,16 @@ using Rennovel.Framework.Models.Classes.Documents.Interface;
 
 namespace Rennovel.Framework.Interfaces.Enums
 {
-    public enum EDocumentType { None, DeliverySlip, Invoice, Voucher }
-    /// <summary>How an item's units are followed: not at all, one serial number per unit, or at the weighted average cost.</summary>
-    public enum EItemTrackingType { None, Individual, Pump }
-    public enum EInvestmentStatus { Draft, Validated }
+    // Declared identically by the reports and leasing areas (Entities.Reports.cs, Entities.Leasing.cs).
+    public enum EDocumentType
+    {
+        Invalid = 0, SalesInvoice = 1, Invoice = 2, Voucher = 3, DeliverySlip = 4, CustomerInvoiceAccounting = 5, SupplierCreditAccounting = 6,
+        PURCHASE = 10, PurchaseInvoice = 11
+    }
+    /// <summary>How an item's units are followed (as in Entities.Leasing.cs), plus Pump (weighted average cost, no number) and
+    /// Individual, the contract hooks' name for one serial number per unit.</summary>
+    public enum EItemTrackingType { [Description("Aucun")] None = 0, [Description("Numéro de série")] NumSerie = 1, [Description("Lot")] Lot = 2, [Description("PUMP")] Pump = 3, Individual = NumSerie }
+    public enum EInvestmentStatus { [Description("En stock")] Warehouse = 1, [Description("Validé")] Validated = 2 }
 }
 
 namespace Rennovel.Framework.Interfaces
@@ -45,7 +52,6 @@ namespace Rennovel.Framework.Interfaces.Interfaces.Model
 {
     public interface ILineBase
     {
-        int Oid { get; }
         Models.Entities.Item Item { get; }
         int ItemOid { get; set; }
         /// <summary>The serial numbers of the line, joined.</summary>
@@ -56,8 +62,9 @@ namespace Rennovel.Framework.Interfaces.Interfaces.Model
 
 namespace Rennovel.Framework.Models.Classes.Documents.Interface
 {
-    public interface ITrackingLineDispatch { string TrackingNumber { get; set; } }
-    public interface IContractLine : ILine { }
+    /// <summary>One serial number of a line (as in Entities.Leasing.cs / Entities.Reports.cs).</summary>
+    public interface ITrackingLineDispatch { string TrackingNumber { get; } ILineBase Line { get; } }
+    public interface IContractLine : ILine { int Oid { get; } }
 }
 
 namespace Rennovel.Framework.Models.Classes
@@ -67,6 +74,7 @@ namespace Rennovel.Framework.Models.Classes
     public class TrackingLineDispatch : ITrackingLineDispatch
     {
         public string TrackingNumber { get; set; }
+        public ILineBase Line { get; set; }
     }
 
     /// <summary>A document line as the ERP's screens edit it; the run-time members are properties of a subclass made at run time.</summary>
@@ -106,6 +114,24 @@ namespace Rennovel.Framework.Models.Classes.Documents
     }
 }
 
+namespace Rennovel.Framework.Models.Entities.Concretes
+{
+    using Rennovel.Framework.Models.Entities;
+
+    /// <summary>An investment (fixed asset) over items identified by serial number (declared identically in Entities.Leasing.cs).</summary>
+    [Persistent("Investments")]
+    public class Investment : EntityNotes
+    {
+        private string _code;
+        private EInvestmentStatus _status;
+        public Investment(Session session) : base(session) { }
+        [Size(30)] public string Code { get => _code; set => SetPropertyValue(nameof(Code), ref _code, value); }
+        public EInvestmentStatus Status { get => _status; set => SetPropertyValue(nameof(Status), ref _status, value); }
+        [Association("Investment-Lines"), Aggregated] public XPCollection<InvestmentLineXpo> Lines => GetCollection<InvestmentLineXpo>(nameof(Lines));
+        public override string ToString() => Code;
+    }
+}
+
 namespace Rennovel.Framework.Models.Entities
 {
     /// <summary>An XPO document line: what the ERP copies to and from its POCO line.</summary>
@@ -114,14 +140,14 @@ namespace Rennovel.Framework.Models.Entities
         int Oid { get; }
         Item Item { get; set; }
         string DescriptionClear { get; set; }
-        XPCollection<TrackingLineXpo> TrackingLines { get; }
+        List<string> TrackingNumbers { get; set; }
         PXPBaseObject Owner { get; set; }
     }
 
     public partial class Item
     {
         private EItemTrackingType _trackingType;
-        public EItemTrackingType TrackingType { get => _trackingType; set => SetPropertyValue(nameof(TrackingType), ref _trackingType, value); }
+        [DisplayName("Suivi")] public EItemTrackingType TrackingType { get => _trackingType; set => SetPropertyValue(nameof(TrackingType), ref _trackingType, value); }
 
         /// <summary>A new item in that session with this item's stored values (declared and run-time members).</summary>
         public object Duplicate(Session session)
@@ -135,49 +161,82 @@ namespace Rennovel.Framework.Models.Entities
         }
     }
 
-    /// <summary>A serial or batch number of a line.</summary>
-    [Persistent("TrackingLines")]
-    public class TrackingLineXpo : EntityBase
+    /// <summary>A serial number of a contract line (declared identically in Entities.Leasing.cs).</summary>
+    [Persistent("ContractTrackingLines")]
+    public class ContractTrackingLineDispatchXpo : EntityBase, ITrackingLineDispatch
     {
+        private ContractLineXpo _line;
         private string _trackingNumber;
-        private ContractLineXpo _contractLine;
-        private SalesDocumentLineXpo _salesLine;
-        private StockDocumentLineXpo _stockLine;
-        public TrackingLineXpo(Session session) : base(session) { }
-        [Size(50)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
-        [Association("ContractLine-TrackingLines")] public ContractLineXpo ContractLine { get => _contractLine; set => SetPropertyValue(nameof(ContractLine), ref _contractLine, value); }
-        [Association("SalesLine-TrackingLines")] public SalesDocumentLineXpo SalesLine { get => _salesLine; set => SetPropertyValue(nameof(SalesLine), ref _salesLine, value); }
-        [Association("StockLine-TrackingLines")] public StockDocumentLineXpo StockLine { get => _stockLine; set => SetPropertyValue(nameof(StockLine), ref _stockLine, value); }
+        public ContractTrackingLineDispatchXpo(Session session) : base(session) { }
+        [Association("ContractLine-TrackingLines")] public ContractLineXpo Line { get => _line; set => SetPropertyValue(nameof(Line), ref _line, value); }
+        [Size(100)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
+        ILineBase ITrackingLineDispatch.Line => Line;
+    }
+
+    [Persistent("SalesDocumentTrackingLines")]
+    public class SalesDocumentTrackingLineDispatchXpo : EntityBase, ITrackingLineDispatch
+    {
+        private SalesDocumentLineXpo _line;
+        private string _trackingNumber;
+        public SalesDocumentTrackingLineDispatchXpo(Session session) : base(session) { }
+        [Association("SalesDocumentLine-TrackingLines")] public SalesDocumentLineXpo Line { get => _line; set => SetPropertyValue(nameof(Line), ref _line, value); }
+        [Size(100)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
+        ILineBase ITrackingLineDispatch.Line => null;
+    }
+
+    [Persistent("StockDocumentTrackingLines")]
+    public class StockDocumentTrackingLineDispatchXpo : EntityBase, ITrackingLineDispatch
+    {
+        private StockDocumentLineXpo _line;
+        private string _trackingNumber;
+        public StockDocumentTrackingLineDispatchXpo(Session session) : base(session) { }
+        [Association("StockDocumentLine-TrackingLines")] public StockDocumentLineXpo Line { get => _line; set => SetPropertyValue(nameof(Line), ref _line, value); }
+        [Size(100)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
+        ILineBase ITrackingLineDispatch.Line => null;
     }
 
     public partial class Contract
     {
         private InterfaceList<IContractLine> _linesPoco;
         /// <summary>The lines as the contract screen edits them.</summary>
+        /// <summary>The sales documents made from the contract (as in Entities.Reports.cs).</summary>
+        [Association("Contract-Documents")] public XPCollection<SalesDocument> Documents => GetCollection<SalesDocument>(nameof(Documents));
         [NonPersistent] public InterfaceList<IContractLine> LinesPoco => _linesPoco ?? (_linesPoco = LinesPocoHelper.Load<IContractLine, ContractLineXpo>(this, Lines));
         public void SaveLinesPoco() { if (_linesPoco != null) LinesPocoHelper.Save(this, _linesPoco, Lines, () => new ContractLineXpo(Session)); }
     }
 
-    public partial class ContractLineXpo : IDocumentLineXpo
+    public partial class ContractLineXpo : IDocumentLineXpo, ILineBase
     {
         private string _descriptionClear;
         /// <summary>The contract of the line (the ERP's name for a line's owner).</summary>
         [NonPersistent] public Contract Document { get => Contract; set => Contract = value; }
+        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
         [Size(SizeAttribute.Unlimited)] public string DescriptionClear { get => _descriptionClear; set => SetPropertyValue(nameof(DescriptionClear), ref _descriptionClear, value); }
-        [Association("ContractLine-TrackingLines"), Aggregated] public XPCollection<TrackingLineXpo> TrackingLines => GetCollection<TrackingLineXpo>(nameof(TrackingLines));
-        [NonPersistent] public List<ITrackingLineDispatch> TrackingLinesPoco => TrackingLines.Select(t => (ITrackingLineDispatch)new TrackingLineDispatch { TrackingNumber = t.TrackingNumber }).ToList();
+        // Declared identically in Entities.Leasing.cs.
+        [Association("ContractLine-TrackingLines"), Aggregated]
+        public XPCollection<ContractTrackingLineDispatchXpo> TrackingLines => GetCollection<ContractTrackingLineDispatchXpo>(nameof(TrackingLines));
+        /// <summary>The line's serial numbers, joined.</summary>
         [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
+        [NonPersistent] public List<ITrackingLineDispatch> TrackingLinesPoco => TrackingLines.Cast<ITrackingLineDispatch>().ToList();
         PXPBaseObject IDocumentLineXpo.Owner { get => Contract; set => Contract = (Contract)value; }
+        List<string> IDocumentLineXpo.TrackingNumbers
+        {
+            get => TrackingLines.Select(t => t.TrackingNumber).ToList();
+            set { foreach (var t in TrackingLines.ToList()) t.Delete(); foreach (string n in value) TrackingLines.Add(new ContractTrackingLineDispatchXpo(Session) { TrackingNumber = n }); }
+        }
     }
 
     public partial class SalesDocument : IDocument
     {
         private EDocumentType _type;
         private Contract _contract;
-        private InterfaceList<ILine> _linesPoco;
+        private InterfaceList<SalesDocumentLine> _linesPoco;
+        // Type and Contract declared identically in Entities.Reports.cs.
         public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
-        public Contract Contract { get => _contract; set => SetPropertyValue(nameof(Contract), ref _contract, value); }
-        [NonPersistent] public InterfaceList<ILine> LinesPoco => _linesPoco ?? (_linesPoco = LinesPocoHelper.Load<ILine, SalesDocumentLineXpo>(this, Lines));
+        /// <summary>The contract the document was made from.</summary>
+        [Association("Contract-Documents")] public Contract Contract { get => _contract; set => SetPropertyValue(nameof(Contract), ref _contract, value); }
+        /// <summary>The lines as the screens edit them, read from Lines; SaveLinesPoco writes them back.</summary>
+        [NonPersistent] public InterfaceList<SalesDocumentLine> LinesPoco => _linesPoco ?? (_linesPoco = LinesPocoHelper.Load<SalesDocumentLine, SalesDocumentLineXpo>(this, Lines));
         public void SaveLinesPoco() { if (_linesPoco != null) LinesPocoHelper.Save(this, _linesPoco, Lines, () => new SalesDocumentLineXpo(Session)); }
     }
 
@@ -187,8 +246,13 @@ namespace Rennovel.Framework.Models.Entities
         private string _descriptionClear;
         public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
         [Size(SizeAttribute.Unlimited)] public string DescriptionClear { get => _descriptionClear; set => SetPropertyValue(nameof(DescriptionClear), ref _descriptionClear, value); }
-        [Association("SalesLine-TrackingLines"), Aggregated] public XPCollection<TrackingLineXpo> TrackingLines => GetCollection<TrackingLineXpo>(nameof(TrackingLines));
+        [Association("SalesDocumentLine-TrackingLines"), Aggregated] public XPCollection<SalesDocumentTrackingLineDispatchXpo> TrackingLines => GetCollection<SalesDocumentTrackingLineDispatchXpo>(nameof(TrackingLines));
         PXPBaseObject IDocumentLineXpo.Owner { get => Document; set => Document = (SalesDocument)value; }
+        List<string> IDocumentLineXpo.TrackingNumbers
+        {
+            get => TrackingLines.Select(t => t.TrackingNumber).ToList();
+            set { foreach (var t in TrackingLines.ToList()) t.Delete(); foreach (string n in value) TrackingLines.Add(new SalesDocumentTrackingLineDispatchXpo(Session) { TrackingNumber = n }); }
+        }
     }
 
     public partial class StockDocument : IDocumentBase
@@ -208,28 +272,24 @@ namespace Rennovel.Framework.Models.Entities
         private string _descriptionClear;
         public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
         [Size(SizeAttribute.Unlimited)] public string DescriptionClear { get => _descriptionClear; set => SetPropertyValue(nameof(DescriptionClear), ref _descriptionClear, value); }
-        [Association("StockLine-TrackingLines"), Aggregated] public XPCollection<TrackingLineXpo> TrackingLines => GetCollection<TrackingLineXpo>(nameof(TrackingLines));
+        [Association("StockDocumentLine-TrackingLines"), Aggregated] public XPCollection<StockDocumentTrackingLineDispatchXpo> TrackingLines => GetCollection<StockDocumentTrackingLineDispatchXpo>(nameof(TrackingLines));
         PXPBaseObject IDocumentLineXpo.Owner { get => Document; set => Document = (StockDocument)value; }
+        List<string> IDocumentLineXpo.TrackingNumbers
+        {
+            get => TrackingLines.Select(t => t.TrackingNumber).ToList();
+            set { foreach (var t in TrackingLines.ToList()) t.Delete(); foreach (string n in value) TrackingLines.Add(new StockDocumentTrackingLineDispatchXpo(Session) { TrackingNumber = n }); }
+        }
     }
 
-    /// <summary>An investment (fixed asset) over items identified by serial number.</summary>
-    [Persistent("Investments")]
-    public class Investment : EntityNotes
-    {
-        private EInvestmentStatus _status;
-        public Investment(Session session) : base(session) { }
-        public EInvestmentStatus Status { get => _status; set => SetPropertyValue(nameof(Status), ref _status, value); }
-        [Association("Investment-Lines"), Aggregated] public XPCollection<InvestmentLineXpo> Lines => GetCollection<InvestmentLineXpo>(nameof(Lines));
-    }
-
+    // Declared identically in Entities.Leasing.cs, plus ItemOid.
     [Persistent("InvestmentLines")]
     public class InvestmentLineXpo : EntityBase
     {
-        private Investment _investment;
+        private Concretes.Investment _investment;
         private Item _item;
         private string _trackingNumber;
         public InvestmentLineXpo(Session session) : base(session) { }
-        [Association("Investment-Lines")] public Investment Investment { get => _investment; set => SetPropertyValue(nameof(Investment), ref _investment, value); }
+        [Association("Investment-Lines")] public Concretes.Investment Investment { get => _investment; set => SetPropertyValue(nameof(Investment), ref _investment, value); }
         public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
         [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
         [Size(50)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
@@ -241,7 +301,7 @@ namespace Rennovel.Framework.Models.Entities
         public static InterfaceList<TLine> Load<TLine, TXpo>(PXPBaseObject owner, XPCollection<TXpo> lines) where TXpo : PXPBaseObject, IDocumentLineXpo
         {
             var list = new InterfaceList<TLine>();
-            foreach (TXpo line in lines.OrderBy(l => l.Oid)) list.Add((TLine)DynamicPropertyModelHelper.CreationRuntimeProperty<TXpo>(owner, line));
+            foreach (TXpo line in lines.OrderBy(l => l.Oid)) list.Add((TLine)(object)DynamicPropertyModelHelper.CreationRuntimeProperty<TXpo>(owner, line));
             return list;
         }
 
@@ -257,11 +317,7 @@ namespace Rennovel.Framework.Models.Entities
                 xpo.Item = poco.Item == null ? null : owner.Session.GetObjectByKey<Item>(poco.Item.Oid);
                 xpo.DescriptionClear = poco.DescriptionClear;
                 var numbers = poco.TrackingLinesPoco.Select(t => t.TrackingNumber).ToList();
-                if (!xpo.TrackingLines.Select(t => t.TrackingNumber).SequenceEqual(numbers))
-                {
-                    foreach (TrackingLineXpo t in xpo.TrackingLines.ToList()) t.Delete();
-                    foreach (string number in numbers) xpo.TrackingLines.Add(new TrackingLineXpo(owner.Session) { TrackingNumber = number });
-                }
+                if (!xpo.TrackingNumbers.SequenceEqual(numbers)) xpo.TrackingNumbers = numbers;
                 DynamicPropertyModelHelper.CopyToXpo(poco, xpo);
                 kept.Add(xpo);
             }
