@@ -1607,7 +1607,7 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             base.Attach(grid);
             grid.CurrentCellChanged += (s, e) => CheckFocusedRow();
-            grid.SelectionChanged += (s, e) => SelectionChanged?.Invoke(this, EventArgs.Empty);
+            grid.SelectionChanged += (s, e) => SelectionChanged?.Invoke(this, new DevExpress.Data.SelectionChangedEventArgs());
             grid.DataBindingComplete += (s, e) => CheckFocusedRow();
             grid.CellValueChanged += (s, e) => { if (e.RowIndex >= 0) CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(e.RowIndex, ColumnOf(e.ColumnIndex), GetRowCellValue(e.RowIndex, ColumnOf(e.ColumnIndex)))); };
             grid.CellFormatting += (s, e) => OnCellFormatting(e);
@@ -1798,8 +1798,7 @@ namespace DevExpress.XtraGrid.Views.Base
         public event FocusedRowChangedEventHandler FocusedRowChanged;
         public event FocusedRowObjectChangedEventHandler FocusedRowObjectChanged;
         public event FocusedColumnChangedEventHandler FocusedColumnChanged;
-        /// <summary>DevExpress raises a DevExpress.Data.SelectionChangedEventArgs here; this stand-in passes EventArgs.Empty.</summary>
-        public event EventHandler SelectionChanged;
+        public event DevExpress.Data.SelectionChangedEventHandler SelectionChanged;
         public event CellValueChangedEventHandler CellValueChanged;
         public event CellValueChangedEventHandler CellValueChanging;
         public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;

@@ -665,3 +665,10 @@ namespace DevExpress.Data.Filtering
         }
     }
 }
+
+namespace DevExpress.Data
+{
+    /// <summary>Raised by a grid view when its selected rows change.</summary>
+    public class SelectionChangedEventArgs : System.EventArgs { }
+    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
+}
