@@ -22,6 +22,7 @@ using Rennovel.Framework.Models.Classes.Documents.Interface;
 namespace Rennovel.Framework.Interfaces.Enums
 {
     // Declared identically by the reports and leasing areas (Entities.Reports.cs, Entities.Leasing.cs).
+    public enum EDocumentCategoryType { S, P, K }
     public enum EDocumentType
     {
         Invalid = 0, SalesInvoice = 1, Invoice = 2, Voucher = 3, DeliverySlip = 4, CustomerInvoiceAccounting = 5, SupplierCreditAccounting = 6,
@@ -35,7 +36,15 @@ namespace Rennovel.Framework.Interfaces.Enums
 
 namespace Rennovel.Framework.Interfaces
 {
-    public interface IDocumentBase { EDocumentType Type { get; } }
+    /// <summary>A sales (S), purchase (P) or stock (K) document as the ERP shows it in histories.</summary>
+    public interface IDocumentBase
+    {
+        int Oid { get; }
+        string Code { get; }
+        DateTime? Date { get; }
+        EDocumentCategoryType CategType { get; }
+        EDocumentType Type { get; }
+    }
 }
 
 namespace Rennovel.Framework.Interfaces.Application
@@ -52,12 +61,16 @@ namespace Rennovel.Framework.Interfaces.Interfaces.Model
 {
     public interface ILineBase
     {
+        int Oid { get; }
+        string Description { get; }
+        decimal Quantity { get; }
+        IDocumentBase Document { get; }
         Models.Entities.Item Item { get; }
         int ItemOid { get; set; }
         /// <summary>The serial numbers of the line, joined.</summary>
         string TrackingNumber { get; }
     }
-    public interface ILine : ILineBase { InterfaceList<ITrackingLineDispatch> TrackingLinesPoco { get; } }
+    public interface ILine : ILineBase { InterfaceList<ITrackingLineDispatch> TrackingLinesPoco { get; } decimal? TotalTTCNetDiscount { get; } }
 }
 
 namespace Rennovel.Framework.Models.Classes.Documents.Interface
@@ -78,8 +91,12 @@ namespace Rennovel.Framework.Models.Classes
     }
 
     /// <summary>A document line as the ERP's screens edit it; the run-time members are properties of a subclass made at run time.</summary>
-    public abstract class DocumentLinePoco : BasePocoObject
+    public abstract class DocumentLinePoco : BasePocoObject, ILineBase
     {
+        public string Description { get; set; }
+        public decimal Quantity { get; set; }
+        public decimal? TotalTTCNetDiscount { get; set; }
+        IDocumentBase ILineBase.Document => Owner as IDocumentBase;
         private Item _item;
         public int Oid { get; set; } = -1;
         /// <summary>The document (an XPO entity) the line belongs to.</summary>
@@ -210,6 +227,9 @@ namespace Rennovel.Framework.Models.Entities
         private string _descriptionClear;
         /// <summary>The contract of the line (the ERP's name for a line's owner).</summary>
         [NonPersistent] public Contract Document { get => Contract; set => Contract = value; }
+        string ILineBase.Description => DescriptionClear;
+        decimal ILineBase.Quantity => 1;
+        IDocumentBase ILineBase.Document => null;
         [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
         [Size(SizeAttribute.Unlimited)] public string DescriptionClear { get => _descriptionClear; set => SetPropertyValue(nameof(DescriptionClear), ref _descriptionClear, value); }
         // Declared identically in Entities.Leasing.cs.
