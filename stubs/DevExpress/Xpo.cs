@@ -584,6 +584,9 @@ namespace DevExpress.Xpo
                         o.IsLoading = true;
                         try { km.SetValue(o, Store.NextKey(o.GetType())); } finally { o.IsLoading = false; }
                     }
+                    // Deletions first: a new object may take the key of one deleted in the same commit.
+                    foreach (var o in deleting)
+                        if (Store.Tables.TryGetValue(o.GetType(), out var table)) table.Remove(KeyOf(o));
                     foreach (var o in saving)
                     {
                         var record = new Dictionary<string, object>();
@@ -591,9 +594,12 @@ namespace DevExpress.Xpo
                             if (!m.IsKey) record[m.Name] = Encode(m.GetValue(o));
                         Store.Table(o.GetType())[KeyOf(o)] = record;
                     }
-                    foreach (var o in deleting)
-                        if (Store.Tables.TryGetValue(o.GetType(), out var table)) table.Remove(KeyOf(o));
                     Store.Version++;
+                }
+                foreach (var o in deleting)
+                {
+                    deleted.Remove(o);
+                    if (identity.TryGetValue(o.GetType(), out var map)) map.Remove(KeyOf(o));
                 }
                 foreach (var o in saving)
                 {
@@ -601,11 +607,6 @@ namespace DevExpress.Xpo
                     changed.Remove(o);
                     if (!identity.TryGetValue(o.GetType(), out var map)) identity[o.GetType()] = map = new Dictionary<int, PersistentBase>();
                     map[KeyOf(o)] = o;
-                }
-                foreach (var o in deleting)
-                {
-                    deleted.Remove(o);
-                    if (identity.TryGetValue(o.GetType(), out var map)) map.Remove(KeyOf(o));
                 }
                 Stamp++;
             }

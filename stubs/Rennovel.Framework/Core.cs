@@ -154,7 +154,10 @@ namespace Rennovel.Framework.Interfaces.Interfaces.Model
 {
     /// <summary>An entity whose view refreshes from changes saved elsewhere.</summary>
     public interface ISupportSmartRefresh { }
-    public interface IBlobEntity { byte[] Content { get; set; } string Name { get; set; } }
+    public interface IBlobEntity : System.ComponentModel.INotifyPropertyChanged
+    {
+        byte[] Content { get; set; } string Name { get; set; } Rennovel.Framework.Interfaces.Enums.EBlobType BlobType { get; set; } string TechnicalName { get; set; }
+    }
 }
 
 namespace Rennovel.Framework.Commons.Logs

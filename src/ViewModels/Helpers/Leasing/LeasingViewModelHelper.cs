@@ -32,6 +32,7 @@ using Rennovel.Framework.InfraStructure;
 using Rennovel.Framework.Interfaces;
 using Rennovel.Framework.Interfaces.Classes.Intra;
 using Rennovel.Framework.Interfaces.Enums;
+using Rennovel.Framework.Models.Classes;
 using Rennovel.Framework.Models.Classes.Documents.Interface;
 using Rennovel.Framework.Models.Classes.Report;
 using Rennovel.Framework.Models.Entities;
@@ -60,7 +61,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Helpers
                     List<SalesDocument> createdSalesDocuments = new List<SalesDocument>();
                     foreach (var leasingLine in leasing.Lines)
                     {
-                        var contractMainLine = XpoTool.Instance.GetMemberValue(leasingLine.Contract, nameof(Models.Entities.Contract.MainLine)) as ContractLineXpo;
+                        var contractMainLine = XpoTool.Instance.GetMemberValue(leasingLine.Contract, nameof(Contract.MainLine)) as ContractLineXpo;
                         var purchaseTrackingLines = GetQueryPurchaseInvoiceTrackingLineBasedOnContract(contractMainLine, uow);
                         foreach (var trackingLine in contractMainLine.TrackingLines)
                         {
@@ -113,7 +114,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Helpers
                 leasingViewModel.Entity.DateAcceptedOrDenied = DateTime.Now;
                 foreach(var leasingLine in leasingViewModel.Entity.Lines.Where(x => x.Contract != null))
                 {
-                    XpoTool.Instance.SetMemberValue(leasingLine.Contract, nameof(Models.Entities.Contract.IsInActiveLeasing), false);
+                    XpoTool.Instance.SetMemberValue(leasingLine.Contract, nameof(Contract.IsInActiveLeasing), false);
                 }
                 leasingViewModel.Save();
                 leasingViewModel.ValidationService.ShowAndLog("Le leasing a bien été annulé.", ErrorType.Information);
@@ -217,7 +218,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Helpers
             foreach (LeasingLineXpo leasingLinePoco in leasing.Lines)
             {
                 ContractBlob signedContract = leasingLinePoco.Contract.ContractsBlobs.FirstOrDefault(x => x.Type == EBlobType.Pdf && x.TechnicalName == "SignedContract");
-                ContractLineXpo contractMainLine = XpoTool.Instance.GetMemberValue(leasingLinePoco.Contract, nameof(Models.Entities.Contract.MainLine)) as ContractLineXpo;
+                ContractLineXpo contractMainLine = XpoTool.Instance.GetMemberValue(leasingLinePoco.Contract, nameof(Contract.MainLine)) as ContractLineXpo;
                 var purchaseTrackingLines = GetQueryPurchaseInvoiceTrackingLineBasedOnContract(contractMainLine, uow);
                 foreach (var trackingLine in contractMainLine.TrackingLines)
                 {
@@ -337,7 +338,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Helpers
             }
             foreach (LeasingLineXpo leasingLine in leasing.Lines)
             {
-                var contractMainLine = XpoTool.Instance.GetMemberValue(leasingLine.Contract, nameof(Models.Entities.Contract.MainLine)) as ContractLineXpo;
+                var contractMainLine = XpoTool.Instance.GetMemberValue(leasingLine.Contract, nameof(Contract.MainLine)) as ContractLineXpo;
                 if (contractMainLine is null)
                 {
                     errors.Add(new PValidationResult($"Pas de ligne principale pour le contrat {leasingLine.Contract.Code} !"));

@@ -19,8 +19,8 @@ namespace Rennovel.Gescom.RenriBex.Models.Extensions
 
         public override void SetupNewProperties()
         {
-            _ = XpoTool.Instance.CreateProperty(EModelTables.Bank, "LeasingBank", typeof(Bank), false, new PersistentAttribute("LeasingBank"));
-            _ = XpoTool.Instance.CreateProperty(EModelTables.Partner, BANK_PARTNER_LEASING, typeof(Partner), false, new PersistentAttribute(BANK_PARTNER_LEASING));
+            _ = XpoTool.Instance.CreateProperty(EModelTables.Partner, "LeasingBank", typeof(Bank), false, new PersistentAttribute("LeasingBank"));
+            _ = XpoTool.Instance.CreateProperty(EModelTables.Bank, BANK_PARTNER_LEASING, typeof(Partner), false, new PersistentAttribute(BANK_PARTNER_LEASING));
         }
     }
 }

@@ -1,0 +1,220 @@
+// Stand-in for the ERP (Rennovel.Framework): the entity members that the leasing jobs go through (banks, contracts with
+// their state, tracking lines and PDFs, purchase invoices with tracking lines and PDFs, investments, report repository,
+// sales invoices), written from LeasingViewModel and LeasingViewModelHelper.
+using System;
+using System.Collections.Generic;
+using DescriptionAttribute = System.ComponentModel.DescriptionAttribute;
+using System.Linq;
+using DevExpress.Xpo;
+using Rennovel.Framework.Business.XPO;
+using Rennovel.Framework.Commons.Binding;
+using Rennovel.Framework.Interfaces.Enums;
+using Rennovel.Framework.Models.Classes;
+using Rennovel.Framework.Models.Classes.Documents.Interface;
+
+namespace Rennovel.Framework.Interfaces.Enums
+{
+    public enum EContractState { [Description("Brouillon")] Draft = 0, [Description("Complet")] Complete = 1, [Description("Approuvé")] Approved = 2, [Description("Clôturé")] Closed = 3 }
+    public enum EItemTrackingType { [Description("Aucun")] None = 0, [Description("Numéro de série")] NumSerie = 1, [Description("Lot")] Lot = 2 }
+    public enum DocumentType { SalesInvoice = 1, SalesCreditNote = 2, PurchaseInvoice = 11, PurchaseCreditNote = 12 }
+    public enum EInvestmentStatus { [Description("En stock")] Warehouse = 1, [Description("Validé")] Validated = 2 }
+    public enum EReportsRepositoryType { Invalid = 0, SalesDocument = 1, Leasing = 20 }
+}
+
+namespace Rennovel.Framework.Models.Classes.Documents.Interface
+{
+    /// <summary>A document line as its tracking lines see it.</summary>
+    public interface ILineBase { Models.Entities.Item Item { get; } string TrackingNumber { get; } }
+    /// <summary>One serial number of a line.</summary>
+    public interface ITrackingLineDispatch { string TrackingNumber { get; } ILineBase Line { get; } }
+}
+
+namespace Rennovel.Framework.Models.Entities
+{
+    public partial class Bank
+    {
+        private bool _isMain;
+        [DisplayName("Banque principale")] public bool IsMain { get => _isMain; set => SetPropertyValue(nameof(IsMain), ref _isMain, value); }
+        // The extension's run-time member (BankExtension): one member, the run-time one.
+        [NonPersistent] public Partner LeasingPartner { get => XpoTool.Instance.GetMemberValue(this, nameof(LeasingPartner)) as Partner; set => XpoTool.Instance.SetMemberValue(this, nameof(LeasingPartner), value); }
+    }
+
+    public partial class Item
+    {
+        private EItemTrackingType _trackingType;
+        [DisplayName("Suivi")] public EItemTrackingType TrackingType { get => _trackingType; set => SetPropertyValue(nameof(TrackingType), ref _trackingType, value); }
+    }
+
+    public partial class Contract
+    {
+        private EContractState _contractState;
+        [DisplayName("Etat")] public EContractState ContractState { get => _contractState; set => SetPropertyValue(nameof(ContractState), ref _contractState, value); }
+        [Association("Contract-Blobs"), Aggregated] public XPCollection<ContractBlob> ContractsBlobs => GetCollection<ContractBlob>(nameof(ContractsBlobs));
+    }
+
+    public partial class ContractLineXpo : ILineBase
+    {
+        [NonPersistent] public string ItemCode => Item?.Code;
+        [Association("ContractLine-TrackingLines"), Aggregated] public XPCollection<ContractTrackingLineDispatchXpo> TrackingLines => GetCollection<ContractTrackingLineDispatchXpo>(nameof(TrackingLines));
+        [NonPersistent] public List<ITrackingLineDispatch> TrackingLinesPoco => TrackingLines.Cast<ITrackingLineDispatch>().ToList();
+        /// <summary>The serial numbers of the line, joined.</summary>
+        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(x => x.TrackingNumber));
+    }
+
+    [Persistent("ContractTrackingLines")]
+    public class ContractTrackingLineDispatchXpo : EntityBase, ITrackingLineDispatch
+    {
+        private ContractLineXpo _line;
+        private string _trackingNumber;
+        public ContractTrackingLineDispatchXpo(Session session) : base(session) { }
+        [Association("ContractLine-TrackingLines")] public ContractLineXpo Line { get => _line; set => SetPropertyValue(nameof(Line), ref _line, value); }
+        [Size(50)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
+        ILineBase ITrackingLineDispatch.Line => Line;
+    }
+
+    /// <summary>A file kept with an ERP document (signed contract, invoice, proof of payment), found by its technical name.</summary>
+    public abstract class DocumentBlobBase : EntityBase
+    {
+        private byte[] _content;
+        private string _name, _technicalName;
+        private EBlobType _type;
+        protected DocumentBlobBase(Session session) : base(session) { }
+        public EBlobType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
+        [Size(100)] public string Name { get => _name; set => SetPropertyValue(nameof(Name), ref _name, value); }
+        [Size(100)] public string TechnicalName { get => _technicalName; set => SetPropertyValue(nameof(TechnicalName), ref _technicalName, value); }
+        public byte[] Content { get => _content; set => SetPropertyValue(nameof(Content), ref _content, value); }
+        public override string ToString() => TechnicalName + " " + Name;
+    }
+
+    [Persistent("ContractBlobs")]
+    public class ContractBlob : DocumentBlobBase
+    {
+        private Contract _contract;
+        public ContractBlob(Session session) : base(session) { }
+        [Association("Contract-Blobs")] public Contract Contract { get => _contract; set => SetPropertyValue(nameof(Contract), ref _contract, value); }
+    }
+
+    public partial class PurchaseDocument
+    {
+        private DateTime _date = DateTime.Today;
+        private DocumentType _type = DocumentType.PurchaseInvoice;
+        public DateTime Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
+        public DocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
+        [Association("PurchaseDocument-Blobs"), Aggregated] public XPCollection<PurchaseDocumentBlob> PurchaseDocumentBlobs => GetCollection<PurchaseDocumentBlob>(nameof(PurchaseDocumentBlobs));
+    }
+
+    [Persistent("PurchaseDocumentBlobs")]
+    public class PurchaseDocumentBlob : DocumentBlobBase
+    {
+        private PurchaseDocument _document;
+        public PurchaseDocumentBlob(Session session) : base(session) { }
+        [Association("PurchaseDocument-Blobs")] public PurchaseDocument PurchaseDocument { get => _document; set => SetPropertyValue(nameof(PurchaseDocument), ref _document, value); }
+    }
+
+    public partial class PurchaseDocumentLineXpo : ILineBase
+    {
+        private Item _item;
+        private decimal _vatRate, _sellPriceTTC;
+        public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
+        public decimal VatRate { get => _vatRate; set => SetPropertyValue(nameof(VatRate), ref _vatRate, value); }
+        public decimal SellPriceTTC { get => _sellPriceTTC; set => SetPropertyValue(nameof(SellPriceTTC), ref _sellPriceTTC, value); }
+        [Association("PurchaseLine-TrackingLines"), Aggregated] public XPCollection<PurchaseDocumentTrackingLineDispatchXpo> TrackingLines => GetCollection<PurchaseDocumentTrackingLineDispatchXpo>(nameof(TrackingLines));
+        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(x => x.TrackingNumber));
+    }
+
+    [Persistent("PurchaseTrackingLines")]
+    public class PurchaseDocumentTrackingLineDispatchXpo : EntityBase, ITrackingLineDispatch
+    {
+        private PurchaseDocumentLineXpo _line;
+        private string _trackingNumber;
+        public PurchaseDocumentTrackingLineDispatchXpo(Session session) : base(session) { }
+        [Association("PurchaseLine-TrackingLines")] public PurchaseDocumentLineXpo Line { get => _line; set => SetPropertyValue(nameof(Line), ref _line, value); }
+        [Size(50)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
+        ILineBase ITrackingLineDispatch.Line => Line;
+    }
+
+    [Persistent("InvestmentLines")]
+    public class InvestmentLineXpo : EntityBase
+    {
+        private Concretes.Investment _investment;
+        private Item _item;
+        private string _trackingNumber;
+        public InvestmentLineXpo(Session session) : base(session) { }
+        [Association("Investment-Lines")] public Concretes.Investment Investment { get => _investment; set => SetPropertyValue(nameof(Investment), ref _investment, value); }
+        public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
+        [Size(50)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
+    }
+
+    public partial class ReportRepository
+    {
+        private EReportsRepositoryType _type;
+        private bool _isDefault;
+        private string _content;
+        public EReportsRepositoryType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
+        [DisplayName("Par défaut")] public bool IsDefault { get => _isDefault; set => SetPropertyValue(nameof(IsDefault), ref _isDefault, value); }
+        /// <summary>The layout (XML), empty for the standard layout.</summary>
+        [Size(SizeAttribute.Unlimited)] public string Content { get => _content; set => SetPropertyValue(nameof(Content), ref _content, value); }
+    }
+
+    public partial class SalesDocument
+    {
+        private Partner _partner;
+        private DateTime _date = DateTime.Today;
+        private DocumentType _type = DocumentType.SalesInvoice;
+        private InterfaceList<SalesDocumentLine> _linesPoco;
+        public Partner Partner { get => _partner; set => SetPropertyValue(nameof(Partner), ref _partner, value); }
+        [NonPersistent] public int PartnerOid { get => Partner?.Oid ?? -1; set => Partner = Session.GetObjectByKey<Partner>(value); }
+        public DateTime Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
+        public DocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
+        /// <summary>The lines as the screens edit them; the sales view model writes them to Lines on save.</summary>
+        [NonPersistent] public InterfaceList<SalesDocumentLine> LinesPoco => _linesPoco ?? (_linesPoco = new InterfaceList<SalesDocumentLine>());
+    }
+
+    public partial class SalesDocumentLineXpo
+    {
+        private Item _item;
+        private string _description, _descriptionClear;
+        private decimal _vatRate, _sellPriceTTC, _marginPercent;
+        public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
+        [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
+        [Size(SizeAttribute.Unlimited)] public string DescriptionClear { get => _descriptionClear; set => SetPropertyValue(nameof(DescriptionClear), ref _descriptionClear, value); }
+        public decimal VatRate { get => _vatRate; set => SetPropertyValue(nameof(VatRate), ref _vatRate, value); }
+        public decimal SellPriceTTC { get => _sellPriceTTC; set => SetPropertyValue(nameof(SellPriceTTC), ref _sellPriceTTC, value); }
+        public decimal MarginPercent { get => _marginPercent; set => SetPropertyValue(nameof(MarginPercent), ref _marginPercent, value); }
+    }
+}
+
+namespace Rennovel.Framework.Models.Entities.Concretes
+{
+    using Rennovel.Framework.Models.Entities;
+
+    [Persistent("Investments")]
+    public class Investment : EntityNotes
+    {
+        private string _code;
+        private EInvestmentStatus _status;
+        public Investment(Session session) : base(session) { }
+        [Size(30)] public string Code { get => _code; set => SetPropertyValue(nameof(Code), ref _code, value); }
+        public EInvestmentStatus Status { get => _status; set => SetPropertyValue(nameof(Status), ref _status, value); }
+        [Association("Investment-Lines"), Aggregated] public XPCollection<InvestmentLineXpo> Lines => GetCollection<InvestmentLineXpo>(nameof(Lines));
+        public override string ToString() => Code;
+    }
+}
+
+namespace Rennovel.Framework.Models.Classes
+{
+    using Rennovel.Framework.Models.Entities;
+
+    /// <summary>A sales line as the screens edit it (POCO); the ERP copies it to a SalesDocumentLineXpo on save.</summary>
+    public class SalesDocumentLine : BasePocoObject
+    {
+        public SalesDocument Document { get; set; }
+        public Item Item { get; set; }
+        /// <summary>RTF text.</summary>
+        public string Description { get; set; }
+        public string DescriptionClear { get; set; }
+        public decimal VatRate { get; set; }
+        public decimal SellPriceTTC { get; set; }
+        public decimal MarginPercent { get; set; }
+    }
+}

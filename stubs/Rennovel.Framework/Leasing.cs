@@ -1,0 +1,99 @@
+// Stand-in for the ERP (Rennovel.Framework): the helpers the leasing jobs call (transactions, enum descriptions, report
+// lookup, blobs of a screen's file buttons, sales lines made for a document, partner defaults of a document).
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using DevExpress.Data.Filtering;
+using DevExpress.Xpo;
+using Rennovel.Framework.Commons.XPO;
+using Rennovel.Framework.Interfaces.Enums;
+using Rennovel.Framework.Interfaces.Interfaces.Model;
+using Rennovel.Framework.Models.Classes;
+using Rennovel.Framework.Models.Entities;
+
+namespace Rennovel.Framework.Commons.XPO
+{
+    /// <summary>The ERP's transactions over a unit of work: its changes reach the store at the end, or are dropped.</summary>
+    public static class TransactionHandler
+    {
+        public static void BeginTransaction(Session uow) { }
+        public static void EndTransaction(UnitOfWork uow, bool commit) { if (commit) uow.CommitChanges(); else uow.RollbackTransaction(); }
+        public static void RollbackTransaction(Session uow) => uow.RollbackTransaction();
+    }
+}
+
+namespace Rennovel.Framework.Commons.Utils
+{
+    public static class EnumExtensions
+    {
+        /// <summary>The [Description] of an enum value, else its name.</summary>
+        public static string GetDescription(this Enum value)
+            => (value.GetType().GetField(value.ToString())?.GetCustomAttributes(typeof(DescriptionAttribute), false).FirstOrDefault() as DescriptionAttribute)?.Description ?? value.ToString();
+    }
+}
+
+namespace Rennovel.Framework.Business.Reports
+{
+    public static class ReportsHelper
+    {
+        public static ReportRepository GetReportFromIdentifier(string identifier, Session uow)
+            => string.IsNullOrEmpty(identifier) ? null : uow.FindObject<ReportRepository>(new BinaryOperator(nameof(ReportRepository.Identifier), identifier));
+
+        /// <summary>The ERP's standard reports, created in an empty store: the leasing report is the default of its type.</summary>
+        public static void CreateDefaultReports()
+        {
+            using (var uow = new PUnitOfWork())
+            {
+                if (uow.FindObject<ReportRepository>(new BinaryOperator(nameof(ReportRepository.Type), EReportsRepositoryType.Leasing)) != null) return;
+                new ReportRepository(uow) { Identifier = "LEASING", Name = "Demande de leasing", Type = EReportsRepositoryType.Leasing, IsDefault = true };
+                new ReportRepository(uow) { Identifier = "FACTURE", Name = "Facture", Type = EReportsRepositoryType.SalesDocument, IsDefault = true };
+                uow.CommitChanges();
+            }
+        }
+    }
+}
+
+namespace Rennovel.Framework.Models.Classes.Blobs
+{
+    /// <summary>A file chosen on a screen (file button) before it is stored.</summary>
+    public class BlobEntity : IBlobEntity
+    {
+        private byte[] _content;
+        private string _name, _technicalName;
+        private EBlobType _blobType;
+        public event PropertyChangedEventHandler PropertyChanged;
+        public byte[] Content { get => _content; set => Set(ref _content, value); }
+        public string Name { get => _name; set => Set(ref _name, value); }
+        public EBlobType BlobType { get => _blobType; set => Set(ref _blobType, value); }
+        public string TechnicalName { get => _technicalName; set => Set(ref _technicalName, value); }
+        private void Set<T>(ref T field, T value, [CallerMemberName] string name = null)
+        {
+            if (Equals(field, value)) return;
+            field = value;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+        }
+    }
+}
+
+namespace Rennovel.Framework.Business.XPO
+{
+    public static class DynamicPropertyModelHelper
+    {
+        /// <summary>A new POCO line of the document for the XPO line type TXpo (with the extensions' run-time members).</summary>
+        public static BasePocoObject CreationRuntimeProperty<TXpo>(object document, object source = null)
+        {
+            if (typeof(TXpo) == typeof(SalesDocumentLineXpo)) return new SalesDocumentLine { Document = document as SalesDocument };
+            throw new NotSupportedException(typeof(TXpo).Name);
+        }
+    }
+}
+
+namespace Rennovel.Framework.Business.Controllers.Helper.Document
+{
+    public static class DocumentViewModelHelper
+    {
+        /// <summary>What the ERP does when a document's partner changes: the document takes the partner's defaults (none kept here).</summary>
+        public static void OnPartnerChanged(SalesDocument document, object messageBoxService, bool silent) { }
+    }
+}
