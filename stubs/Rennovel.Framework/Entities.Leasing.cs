@@ -16,9 +16,17 @@ namespace Rennovel.Framework.Interfaces.Enums
 {
     public enum EContractState { [Description("Brouillon")] Draft = 0, [Description("Complet")] Complete = 1, [Description("Approuvé")] Approved = 2, [Description("Clôturé")] Closed = 3 }
     public enum EItemTrackingType { [Description("Aucun")] None = 0, [Description("Numéro de série")] NumSerie = 1, [Description("Lot")] Lot = 2 }
-    public enum DocumentType { SalesInvoice = 1, SalesCreditNote = 2, PurchaseInvoice = 11, PurchaseCreditNote = 12 }
+    /// <summary>The document types by name.</summary>
+    public static class DocumentType { public const EDocumentType PurchaseInvoice = EDocumentType.PurchaseInvoice, SalesInvoice = EDocumentType.SalesInvoice; }
     public enum EInvestmentStatus { [Description("En stock")] Warehouse = 1, [Description("Validé")] Validated = 2 }
-    public enum EReportsRepositoryType { Invalid = 0, SalesDocument = 1, Leasing = 20 }
+    // Declared identically by the reports area (Entities.Reports.cs).
+    public enum EDocumentType
+    {
+        Invalid = 0, Voucher, DeliverySlip, Invoice, SalesInvoice, CustomerInvoiceAccounting, SupplierCreditAccounting,
+        PURCHASE, PurchaseInvoice
+    }
+
+    public enum EReportsRepositoryType { Invalid = 0, SalesDocument, Leasing }
 }
 
 namespace Rennovel.Framework.Models.Classes.Documents.Interface
@@ -55,12 +63,19 @@ namespace Rennovel.Framework.Models.Entities
     public partial class ContractLineXpo : ILineBase
     {
         [NonPersistent] public string ItemCode => Item?.Code;
-        [Association("ContractLine-TrackingLines"), Aggregated] public XPCollection<ContractTrackingLineDispatchXpo> TrackingLines => GetCollection<ContractTrackingLineDispatchXpo>(nameof(TrackingLines));
         [NonPersistent] public List<ITrackingLineDispatch> TrackingLinesPoco => TrackingLines.Cast<ITrackingLineDispatch>().ToList();
-        /// <summary>The serial numbers of the line, joined.</summary>
-        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(x => x.TrackingNumber));
     }
 
+    // Declared identically by the reports area (Entities.Reports.cs), which does not name the interface.
+    public partial class ContractLineXpo
+    {
+        [Association("ContractLine-TrackingLines"), Aggregated]
+        public XPCollection<ContractTrackingLineDispatchXpo> TrackingLines => GetCollection<ContractTrackingLineDispatchXpo>(nameof(TrackingLines));
+        /// <summary>The line's serial numbers, joined.</summary>
+        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
+    }
+
+    /// <summary>A serial number of a contract line.</summary>
     [Persistent("ContractTrackingLines")]
     public class ContractTrackingLineDispatchXpo : EntityBase, ITrackingLineDispatch
     {
@@ -68,7 +83,7 @@ namespace Rennovel.Framework.Models.Entities
         private string _trackingNumber;
         public ContractTrackingLineDispatchXpo(Session session) : base(session) { }
         [Association("ContractLine-TrackingLines")] public ContractLineXpo Line { get => _line; set => SetPropertyValue(nameof(Line), ref _line, value); }
-        [Size(50)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
+        [Size(100)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
         ILineBase ITrackingLineDispatch.Line => Line;
     }
 
@@ -96,10 +111,6 @@ namespace Rennovel.Framework.Models.Entities
 
     public partial class PurchaseDocument
     {
-        private DateTime _date = DateTime.Today;
-        private DocumentType _type = DocumentType.PurchaseInvoice;
-        public DateTime Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
-        public DocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
         [Association("PurchaseDocument-Blobs"), Aggregated] public XPCollection<PurchaseDocumentBlob> PurchaseDocumentBlobs => GetCollection<PurchaseDocumentBlob>(nameof(PurchaseDocumentBlobs));
     }
 
@@ -113,23 +124,38 @@ namespace Rennovel.Framework.Models.Entities
 
     public partial class PurchaseDocumentLineXpo : ILineBase
     {
-        private Item _item;
         private decimal _vatRate, _sellPriceTTC;
-        public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
         public decimal VatRate { get => _vatRate; set => SetPropertyValue(nameof(VatRate), ref _vatRate, value); }
         public decimal SellPriceTTC { get => _sellPriceTTC; set => SetPropertyValue(nameof(SellPriceTTC), ref _sellPriceTTC, value); }
-        [Association("PurchaseLine-TrackingLines"), Aggregated] public XPCollection<PurchaseDocumentTrackingLineDispatchXpo> TrackingLines => GetCollection<PurchaseDocumentTrackingLineDispatchXpo>(nameof(TrackingLines));
         [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(x => x.TrackingNumber));
     }
 
-    [Persistent("PurchaseTrackingLines")]
+    // Declared identically by the reports area (Entities.Reports.cs), which does not name the interface.
+    public partial class PurchaseDocument
+    {
+        private EDocumentType _type;
+        private DateTime _date;
+        public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
+        public DateTime Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
+    }
+
+    public partial class PurchaseDocumentLineXpo
+    {
+        private Item _item;
+        public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
+        [Association("PurchaseDocumentLine-TrackingLines"), Aggregated]
+        public XPCollection<PurchaseDocumentTrackingLineDispatchXpo> TrackingLines => GetCollection<PurchaseDocumentTrackingLineDispatchXpo>(nameof(TrackingLines));
+    }
+
+    /// <summary>A serial number of a purchase document line.</summary>
+    [Persistent("PurchaseDocumentTrackingLines")]
     public class PurchaseDocumentTrackingLineDispatchXpo : EntityBase, ITrackingLineDispatch
     {
         private PurchaseDocumentLineXpo _line;
         private string _trackingNumber;
         public PurchaseDocumentTrackingLineDispatchXpo(Session session) : base(session) { }
-        [Association("PurchaseLine-TrackingLines")] public PurchaseDocumentLineXpo Line { get => _line; set => SetPropertyValue(nameof(Line), ref _line, value); }
-        [Size(50)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
+        [Association("PurchaseDocumentLine-TrackingLines")] public PurchaseDocumentLineXpo Line { get => _line; set => SetPropertyValue(nameof(Line), ref _line, value); }
+        [Size(100)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
         ILineBase ITrackingLineDispatch.Line => Line;
     }
 
@@ -147,27 +173,37 @@ namespace Rennovel.Framework.Models.Entities
 
     public partial class ReportRepository
     {
-        private EReportsRepositoryType _type;
         private bool _isDefault;
+        [DisplayName("Par défaut")] public bool IsDefault { get => _isDefault; set => SetPropertyValue(nameof(IsDefault), ref _isDefault, value); }
+    }
+
+    // Declared identically by the reports area (Entities.Reports.cs).
+    public partial class ReportRepository
+    {
+        private EReportsRepositoryType _type;
         private string _content;
         public EReportsRepositoryType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
-        [DisplayName("Par défaut")] public bool IsDefault { get => _isDefault; set => SetPropertyValue(nameof(IsDefault), ref _isDefault, value); }
-        /// <summary>The layout (XML), empty for the standard layout.</summary>
+        /// <summary>The report's layout (XML).</summary>
         [Size(SizeAttribute.Unlimited)] public string Content { get => _content; set => SetPropertyValue(nameof(Content), ref _content, value); }
     }
 
     public partial class SalesDocument
     {
         private Partner _partner;
-        private DateTime _date = DateTime.Today;
-        private DocumentType _type = DocumentType.SalesInvoice;
         private InterfaceList<SalesDocumentLine> _linesPoco;
         public Partner Partner { get => _partner; set => SetPropertyValue(nameof(Partner), ref _partner, value); }
         [NonPersistent] public int PartnerOid { get => Partner?.Oid ?? -1; set => Partner = Session.GetObjectByKey<Partner>(value); }
-        public DateTime Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
-        public DocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
         /// <summary>The lines as the screens edit them; the sales view model writes them to Lines on save.</summary>
         [NonPersistent] public InterfaceList<SalesDocumentLine> LinesPoco => _linesPoco ?? (_linesPoco = new InterfaceList<SalesDocumentLine>());
+    }
+
+    // Declared identically by the reports area (Entities.Reports.cs), which adds the contract.
+    public partial class SalesDocument
+    {
+        private EDocumentType _type;
+        private DateTime _date;
+        public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
+        public DateTime Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
     }
 
     public partial class SalesDocumentLineXpo
