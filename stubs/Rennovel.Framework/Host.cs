@@ -118,6 +118,7 @@ namespace Rennovel.Framework.Getway
             EntityExtensions.Clear();
             AppGescom.Features.Clear();
             AppGescom.FeatureData.Clear();
+            Business.Reports.ReportsHelper.CreateDefaultReports();
             if (extension != null && CanLoad(extension)) Load(extension);
             return CreateMainView();
         }

@@ -1,0 +1,308 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using DevExpress.Mvvm;
+using DevExpress.Xpo;
+using DevExpress.XtraReports.UI;
+using Rennovel.Framework.Business;
+using Rennovel.Framework.Business.XPO;
+using Rennovel.Framework.Commons.XPO;
+using Rennovel.Framework.Interfaces.Enums;
+using Rennovel.Framework.Models.Entities;
+using Rennovel.Framework.Models.Entities.Concretes;
+using Rennovel.Gescom.RenriBex.Enums;
+using Rennovel.Gescom.RenriBex.Models.NewEntities;
+using Rennovel.Gescom.RenriBex.ViewModels.Collections;
+using Rennovel.Gescom.RenriBex.ViewModels.Helpers;
+using Rennovel.Gescom.RenriBex.ViewModels.Singles;
+using Xunit;
+
+namespace Rennovel.Gescom.RenriBex.Tests
+{
+    /// <summary>Issue 5: the leasing list, the leasing screen, send / accept / deny.</summary>
+    public class LeasingTests : IDisposable
+    {
+        private readonly Services _services = new Services();
+
+        public LeasingTests()
+        {
+            TestHost.Start().Dispose();
+            _services.Install();
+        }
+
+        public void Dispose() => _services.Uninstall();
+
+        // A main bank with its leasing partner, and a complete contract whose main line holds a piano with serial SN1,
+        // bought on a purchase invoice; the PDFs are there.
+        private static int MakeContract(Session uow, string code, string serial = "SN1", string itemCode = "PIA-U3", bool partner = true,
+            EContractState state = EContractState.Complete, bool signedPdf = true, bool invoicePdf = true, bool proofPdf = true)
+        {
+            var bank = uow.FindObject<Bank>(new DevExpress.Data.Filtering.BinaryOperator(nameof(Bank.IsMain), true))
+                       ?? new Bank(uow) { Code = "BNP", Name = "BNP", IsMain = true };
+            if (partner && bank.LeasingPartner == null) bank.LeasingPartner = new Partner(uow) { Code = "BNP_LEASING", Name = "BNP" };
+            var item = uow.FindObject<Item>(new DevExpress.Data.Filtering.BinaryOperator(nameof(Item.Code), itemCode))
+                       ?? new Item(uow) { Code = itemCode, Description = "Piano droit U3", TrackingType = EItemTrackingType.NumSerie, Manufacturer = new Manufacturer(uow) { Code = "YAM", Name = "Yamaha" } };
+            var contract = new Contract(uow) { Code = code, ContractState = state };
+            var line = new ContractLineXpo(uow) { Contract = contract, Item = item };
+            if (serial != null) new ContractTrackingLineDispatchXpo(uow) { Line = line, TrackingNumber = serial };
+            contract.MainLine = line;
+            if (signedPdf) new ContractBlob(uow) { Contract = contract, Type = EBlobType.Pdf, TechnicalName = "SignedContract", Content = Pdf() };
+            var invoice = new PurchaseDocument(uow) { Code = "FF-" + code, Type = EDocumentType.PurchaseInvoice, Date = DateTime.Today };
+            var purchaseLine = new PurchaseDocumentLineXpo(uow) { Document = invoice, Item = item, VatRate = 20, SellPriceTTC = 6000 };
+            new PurchaseDocumentTrackingLineDispatchXpo(uow) { Line = purchaseLine, TrackingNumber = serial ?? "" };
+            if (invoicePdf) new PurchaseDocumentBlob(uow) { PurchaseDocument = invoice, Type = EBlobType.Pdf, TechnicalName = "Invoice", Content = Pdf() };
+            if (proofPdf) new PurchaseDocumentBlob(uow) { PurchaseDocument = invoice, Type = EBlobType.Pdf, TechnicalName = "ProofOfPayment", Content = Pdf() };
+            ((UnitOfWork)uow).CommitChanges();
+            return contract.Oid;
+        }
+
+        private static byte[] Pdf() => Convert.FromBase64String(
+            "JVBERi0xLjQKMSAwIG9iajw8L1R5cGUvQ2F0YWxvZy9QYWdlcyAyIDAgUj4+ZW5kb2JqCjIgMCBvYmo8PC9UeXBlL1BhZ2VzL0tpZHNbMyAwIFJdL0NvdW50IDE+PmVuZG9iagozIDAgb2JqPDwvVHlwZS9QYWdlL1BhcmVudCAyIDAgUi9NZWRpYUJveFswIDAgMjAwIDIwMF0+PmVuZG9iagp0cmFpbGVyPDwvUm9vdCAxIDAgUj4+Cg==");
+
+        /// <summary>A leasing saved through its screen's view model with these contracts.</summary>
+        private static LeasingViewModel NewLeasing(params int[] contractOids)
+        {
+            var vm = LeasingViewModel.Create(null);
+            for (int i = 0; i < contractOids.Length; i++) vm.Entity.LinesPoco[i].ContractOid = contractOids[i];
+            Assert.True(vm.Save());
+            return vm;
+        }
+
+        private static Leasing Load(int oid) => new PUnitOfWork().GetObjectByKey<Leasing>(oid);
+
+        [Fact]
+        public void NewLeasing_StartsInTheStudyWithTheMainBankTheDefaultReportAndTwentyLines()
+        {
+            using (var uow = new PUnitOfWork()) MakeContract(uow, "CT1");
+            var vm = LeasingViewModel.Create(null);
+            Assert.Equal(ELeasingStatus.InTheStudy, vm.Entity.Status);
+            Assert.Equal("BNP", vm.Entity.Bank.Code);
+            Assert.Equal(EReportsRepositoryType.Leasing, vm.Entity.Report.Type);
+            Assert.Equal(20, vm.Entity.LinesPoco.Count);
+        }
+
+        [Fact]
+        public void Save_GivesTheCode_LinksTheContracts_StoresThePdfs_AndDropsTheEmptyLines()
+        {
+            int c1, c2;
+            using (var uow = new PUnitOfWork()) { c1 = MakeContract(uow, "CT1"); c2 = MakeContract(uow, "CT2", "SN2"); }
+            var vm = LeasingViewModel.Create(null);
+            vm.Entity.LinesPoco[0].ContractOid = c1;
+            vm.ContractBlob.Name = "contrat.pdf"; vm.ContractBlob.Content = Pdf(); vm.ContractBlob.BlobType = EBlobType.Pdf;
+            vm.AmortizationBlob.Name = "amortissement.pdf"; vm.AmortizationBlob.Content = Pdf(); vm.AmortizationBlob.BlobType = EBlobType.Pdf;
+            Assert.True(vm.Save());
+            Assert.Equal("LEAS000002", NewLeasing(c2).Entity.Code);
+
+            var leasing = Load(vm.Entity.Oid);
+            Assert.Equal("LEAS000001", leasing.Code);
+            var line = leasing.Lines.Single();
+            Assert.True(line.Contract.IsInActiveLeasing);
+            Assert.Same(line, line.Contract.LeasingLine);
+            Assert.Equal(new[] { LeasingViewModel.PDF_AMORTIZATION_NAME, LeasingViewModel.PDF_CONTRACT_NAME }, leasing.Blobs.Select(b => b.TechnicalName).OrderBy(n => n));
+            Assert.Equal(20, vm.Entity.LinesPoco.Count);
+        }
+
+        [Fact]
+        public void SameContractTwice_IsRefusedWithItsMessage()
+        {
+            int c1;
+            using (var uow = new PUnitOfWork()) c1 = MakeContract(uow, "CT1");
+            var vm = LeasingViewModel.Create(null);
+            vm.Entity.LinesPoco[0].ContractOid = c1;
+            vm.Entity.LinesPoco[1].ContractOid = c1;
+            Assert.False(vm.Save());
+            Assert.Contains(vm.ValidationErrors, e => e.Contains("Le contrat CT1 a été sélectionné 2 fois"));
+        }
+
+        [Fact]
+        public void ContractList_OffersFreeCompleteOrApprovedContractsWithoutSecondHandItems_AndTheLeasingsOwn()
+        {
+            int own;
+            using (var uow = new PUnitOfWork())
+            {
+                own = MakeContract(uow, "OWN");
+                MakeContract(uow, "APPROVED", "SN2", state: EContractState.Approved);
+                MakeContract(uow, "DRAFT", "SN3", state: EContractState.Draft);
+                MakeContract(uow, "OC", "SN4", itemCode: "OCPIA-U3");
+                MakeContract(uow, "OL", "SN5", itemCode: "OLPIA-U3");
+                MakeContract(uow, "TAKEN", "SN6");
+            }
+            NewLeasing(new PUnitOfWork().FindObject<Contract>(new DevExpress.Data.Filtering.BinaryOperator("Code", "TAKEN")).Oid);
+            var vm = NewLeasing(own);
+            XPView rows = null;
+            vm.ContractsGenerated += (s, e) => rows = e.XpView;
+            vm.GenerateContracts(null, null);
+            Assert.Equal(new[] { "APPROVED", "OWN" }, rows.Cast<ViewRecord>().Select(r => (string)r["Code"]).OrderBy(c => c));
+        }
+
+        [Fact]
+        public void DeleteLines_FreesTheirContracts_OnlyInTheStudy()
+        {
+            int c1;
+            using (var uow = new PUnitOfWork()) c1 = MakeContract(uow, "CT1");
+            var vm = NewLeasing(c1);
+            vm.SelectedLines = new List<Models.Classes.LeasingLine> { vm.Entity.LinesPoco[0] };
+            Assert.True(vm.CanDeleteLines());
+            vm.DeleteLines();
+            Assert.True(vm.Save());
+            Assert.Empty(Load(vm.Entity.Oid).Lines);
+            Assert.False(new PUnitOfWork().GetObjectByKey<Contract>(c1).IsInActiveLeasing);
+
+            vm.Entity.Status = ELeasingStatus.InAnalysis;
+            vm.SelectedLines = new List<Models.Classes.LeasingLine> { vm.Entity.LinesPoco[0] };
+            Assert.False(vm.CanDeleteLines());
+        }
+
+        [Fact]
+        public void Send_GoesInAnalysis_AndOpensTheJoinedReport()
+        {
+            int c1;
+            using (var uow = new PUnitOfWork()) c1 = MakeContract(uow, "CT1");
+            var vm = NewLeasing(c1);
+            LeasingViewModelHelper.SendLeasing(vm, vm.Entity);
+
+            var leasing = Load(vm.Entity.Oid);
+            Assert.Equal(ELeasingStatus.InAnalysis, leasing.Status);
+            Assert.NotNull(leasing.DateSent);
+            var (type, report) = _services.Opened.Single();
+            Assert.Equal("ReportViewer", type);
+            Assert.Equal(3, ((XtraReport)report).Bands.OfType<DetailReportBand>().Count());
+        }
+
+        [Theory]
+        [InlineData("partner", "Le partenaire de leasing pour la banque BNP n'existe pas")]
+        [InlineData("mainline", "Pas de ligne principale pour le contrat CT1")]
+        [InlineData("noserialitem", "ne contient pas d'article avec numéro de série mais un article de type Aucun")]
+        [InlineData("noserial", "contient un article sans numéro de série spécifié")]
+        [InlineData("nopurchase", "mais seulement 0 lié(s) à une facture d'achat. Numéro de série manquant : SN1")]
+        [InlineData("investment", "Impossible de créer une demande de leasing pour des contrats en investissement ! Investissements concernés : INV1")]
+        [InlineData("signed", "le contrat CT1 ne contient pas de document PDF")]
+        [InlineData("invoice", "ne contient pas le PDF de la facture d'achat")]
+        [InlineData("proof", "ne contient pas le PDF de la preuve de paiement")]
+        public void Send_ListsEachFailedCheck_AndChangesNothing(string fault, string message)
+        {
+            int c1;
+            using (var uow = new PUnitOfWork())
+            {
+                c1 = MakeContract(uow, "CT1", partner: fault != "partner", signedPdf: fault != "signed", invoicePdf: fault != "invoice", proofPdf: fault != "proof");
+                var contract = uow.GetObjectByKey<Contract>(c1);
+                if (fault == "mainline") contract.MainLine = null;
+                if (fault == "noserialitem") contract.MainLine.Item.TrackingType = EItemTrackingType.None;
+                if (fault == "noserial") contract.MainLine.TrackingLines.Single().Delete();
+                if (fault == "nopurchase") new XPCollection<PurchaseDocumentTrackingLineDispatchXpo>(uow).Single().TrackingNumber = "OTHER";
+                if (fault == "investment")
+                    new InvestmentLineXpo(uow) { Investment = new Investment(uow) { Code = "INV1", Status = EInvestmentStatus.Warehouse }, Item = contract.MainLine.Item, TrackingNumber = "SN1" };
+                uow.CommitChanges();
+            }
+            var vm = NewLeasing(c1);
+            LeasingViewModelHelper.SendLeasing(vm, vm.Entity);
+            Assert.Contains(_services.Messages, m => m.Contains(message));
+            Assert.Equal(ELeasingStatus.InTheStudy, Load(vm.Entity.Oid).Status);
+            Assert.Empty(_services.Opened);
+        }
+
+        [Fact]
+        public void Send_AsksFirst_AndNoStopsIt()
+        {
+            int c1;
+            using (var uow = new PUnitOfWork()) c1 = MakeContract(uow, "CT1");
+            var vm = NewLeasing(c1);
+            _services.Answer = MessageResult.No;
+            LeasingViewModelHelper.SendLeasing(vm, vm.Entity);
+            Assert.Equal(ELeasingStatus.InTheStudy, Load(vm.Entity.Oid).Status);
+        }
+
+        [Fact]
+        public void Accept_MakesOneSalesInvoicePerSerial_ToTheBanksLeasingPartner()
+        {
+            int c1, c2;
+            using (var uow = new PUnitOfWork()) { c1 = MakeContract(uow, "CT1"); c2 = MakeContract(uow, "CT2", "SN2"); }
+            var vm = NewLeasing(c1, c2);
+            LeasingViewModelHelper.SendLeasing(vm, vm.Entity);
+            LeasingViewModelHelper.AcceptLeasing(vm.Entity);
+
+            var leasing = Load(vm.Entity.Oid);
+            Assert.Equal(ELeasingStatus.Accepted, leasing.Status);
+            Assert.NotNull(leasing.DateAcceptedOrDenied);
+            Assert.Contains(_services.Messages, m => m.Contains("2 factures ont été générées."));
+            var invoice = leasing.Lines.First(l => l.Contract.Code == "CT1").SalesInvoices.Single();
+            Assert.Equal("BNP_LEASING", invoice.Partner.Code);
+            var line = invoice.Lines.Single();
+            Assert.Equal("VENTES PIANOS NEUFS VIA BNP\nYamaha\n\nPiano droit U3\nN° de série : SN1 ", line.DescriptionClear.Replace("\r", ""));
+            Assert.Equal(6000, line.SellPriceTTC);
+            Assert.Equal(20, line.VatRate);
+
+            _services.Opened.Clear();
+            LeasingViewModelHelper.ShowGeneratedDocuments(vm, leasing);
+            Assert.Equal(8, ((XtraReport)_services.Opened.Single().Item2).Bands.OfType<DetailReportBand>().Count());
+        }
+
+        [Fact]
+        public void Deny_FreesTheContracts()
+        {
+            int c1;
+            using (var uow = new PUnitOfWork()) c1 = MakeContract(uow, "CT1");
+            var vm = NewLeasing(c1);
+            LeasingViewModelHelper.SendLeasing(vm, vm.Entity);
+            LeasingViewModelHelper.DenyLeasing(vm.Entity);
+            var leasing = Load(vm.Entity.Oid);
+            Assert.Equal(ELeasingStatus.Denied, leasing.Status);
+            Assert.NotNull(leasing.DateAcceptedOrDenied);
+            Assert.False(leasing.Lines.Single().Contract.IsInActiveLeasing);
+        }
+
+        [Fact]
+        public void List_ListsEachStatusInItsTab_WithTheTabsActions()
+        {
+            int c1, c2;
+            using (var uow = new PUnitOfWork()) { c1 = MakeContract(uow, "CT1"); c2 = MakeContract(uow, "CT2", "SN2"); }
+            NewLeasing(c1);
+            var sent = NewLeasing(c2);
+            LeasingViewModelHelper.SendLeasing(sent, sent.Entity);
+
+            var list = LeasingListReadOnlyViewModel.Create();
+            list.FilterValue = (int)ELeasingStatus.InAnalysis;
+            Assert.Equal(new[] { "LEAS000002" }, list.Entities.Select(l => l.Code));
+            list.FilterValue = (int)ELeasingStatus.InTheStudy;
+            Assert.Equal(new[] { "LEAS000001" }, list.Entities.Select(l => l.Code));
+        }
+
+        /// <summary>The services the view models reach: answers Yes, keeps the messages and the documents opened.</summary>
+        private class Services : IMessageBoxService, IValidationService, IDocumentManagerService
+        {
+            public MessageResult Answer = MessageResult.Yes;
+            public readonly List<string> Messages = new List<string>();
+            public readonly List<(string, object)> Opened = new List<(string, object)>();
+            private IMessageBoxService _box; private IValidationService _validation; private IDocumentManagerService _documents;
+
+            public void Install()
+            {
+                _box = FrameworkServices.MessageBoxService; _validation = FrameworkServices.ValidationService; _documents = FrameworkServices.DocumentManagerService;
+                FrameworkServices.MessageBoxService = this; FrameworkServices.ValidationService = this; FrameworkServices.DocumentManagerService = this;
+            }
+            public void Uninstall() { FrameworkServices.MessageBoxService = _box; FrameworkServices.ValidationService = _validation; FrameworkServices.DocumentManagerService = _documents; }
+
+            public MessageResult ShowMessage(string text, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult) => Answer;
+            public void ShowAndLog(string message) => Messages.Add(message);
+            public IDocument CreateDocument(string documentType, object viewModel, object parameter, object parentViewModel)
+            {
+                Opened.Add((documentType, parameter));
+                return new Document();
+            }
+            public IDocument ActiveDocument { get; set; }
+            public IEnumerable<IDocument> Documents => Enumerable.Empty<IDocument>();
+
+            private class Document : IDocument
+            {
+                public object Id { get; set; }
+                public object Title { get; set; }
+                public object Content => null;
+                public bool DestroyOnClose { get; set; }
+                public void Show() { }
+                public void Hide() { }
+                public void Close(bool force = true) { }
+            }
+        }
+    }
+}
