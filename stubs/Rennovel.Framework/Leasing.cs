@@ -97,3 +97,11 @@ namespace Rennovel.Framework.Business.Controllers.Helper.Document
         public static void OnPartnerChanged(SalesDocument document, object messageBoxService, bool silent) { }
     }
 }
+
+// Namespaces that LeasingViewModelHelper imports and of which it uses no type: internal markers only make them exist.
+namespace Rennovel.Framework.API.Services { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Business.AppGeneric { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Business.ExcelPricingController { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Business.PContext { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.InfraStructure { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Interfaces.Classes.Intra { internal static class NamespaceMarker { } }

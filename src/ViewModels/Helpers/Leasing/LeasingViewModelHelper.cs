@@ -39,7 +39,6 @@ using Rennovel.Framework.Models.Entities;
 using Rennovel.Framework.Models.Entities.Concretes;
 using Rennovel.Gescom.RenriBex.Enums;
 using Rennovel.Gescom.RenriBex.Models.NewEntities;
-using Rennovel.Gescom.RenriBex.ViewModels.Documents;
 using Rennovel.Gescom.RenriBex.ViewModels.Singles;
 
 #endregion

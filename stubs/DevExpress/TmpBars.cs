@@ -1,0 +1,120 @@
+// Stand-in for DevExpress XtraBars: TEMPORARY copy of the ui branch's XtraBars (commit 6e45002), which its commit fc07979
+// dropped while the framework's views use it; delete this file when ui brings XtraBars back.
+using System; using System.Collections.Generic; using System.ComponentModel; using System.Drawing; using System.Windows.Forms; using System.Linq;
+namespace DevExpress.XtraBars
+{
+    public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
+
+    public class ItemClickEventArgs : EventArgs
+    {
+        public ItemClickEventArgs(BarItem item, BarItemLink link) { Item = item; Link = link; }
+        public BarItem Item { get; }
+        public BarItemLink Link { get; }
+    }
+    public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
+
+    /// <summary>A command item; its ToolStripItem is what a Bar or PopupMenu shows.</summary>
+    public class BarItem : Component
+    {
+        internal readonly List<ToolStripItem> Views = new List<ToolStripItem>();
+        string caption; bool enabled = true; BarItemVisibility visibility;
+        public BarItem() { }
+        public BarManager Manager { get; set; }
+        public string Name { get; set; }
+        public object Tag { get; set; }
+        public int Id { get; set; }
+        public string Caption { get => caption; set { caption = value; foreach (var v in Views) v.Text = value; } }
+        public bool Enabled { get => enabled; set { enabled = value; foreach (var v in Views) v.Enabled = value; } }
+        public BarItemVisibility Visibility { get => visibility; set { visibility = value; foreach (var v in Views) v.Visible = value != BarItemVisibility.Never; } }
+        public string Hint { get; set; }
+        public object ImageOptions { get; set; }
+        public Image Glyph { get; set; }
+        public int ImageIndex { get; set; } = -1;
+        public event ItemClickEventHandler ItemClick;
+        public void PerformClick() => OnClick(null);
+        protected internal virtual void OnClick(BarItemLink link) => ItemClick?.Invoke(this, new ItemClickEventArgs(this, link));
+        internal virtual ToolStripItem CreateView()
+        {
+            var b = new ToolStripButton(caption) { Enabled = enabled, Visible = visibility != BarItemVisibility.Never, Tag = this };
+            b.Click += (s, e) => OnClick(null);
+            Views.Add(b);
+            return b;
+        }
+    }
+
+    public class BarButtonItem : BarItem
+    {
+        public BarButtonItem() { }
+        public BarButtonItem(BarManager manager, string caption) { Manager = manager; Caption = caption; manager?.Items.Add(this); }
+    }
+
+    public class BarItemLink
+    {
+        public BarItemLink(BarItem item) { Item = item; }
+        public BarItem Item { get; }
+        public bool BeginGroup { get; set; }
+        public string Caption => Item.Caption;
+    }
+
+    public class BarItemLinkCollection : List<BarItemLink> { }
+
+    public class BarItems : List<BarItem> { }
+
+    public class Bar : Component
+    {
+        public Bar() { }
+        public Bar(BarManager manager, string name) { Manager = manager; BarName = name; manager?.Bars.Add(this); }
+        public ToolStrip ToolStrip { get; } = new ToolStrip();
+        public BarManager Manager { get; set; }
+        public string BarName { get; set; }
+        public string Text { get; set; }
+        public bool Visible { get => ToolStrip.Visible; set => ToolStrip.Visible = value; }
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+        public BarItemLink AddItem(BarItem item)
+        {
+            var link = new BarItemLink(item); ItemLinks.Add(link);
+            ToolStrip.Items.Add(item.CreateView());
+            return link;
+        }
+    }
+
+    public class Bars : List<Bar> { }
+
+    public class BarManager : Component
+    {
+        public BarManager() { }
+        public BarManager(IContainer container) { container?.Add(this); }
+        public Bars Bars { get; } = new Bars();
+        public BarItems Items { get; } = new BarItems();
+        public Control Form { get; set; }
+        public object Images { get; set; }
+        public int MaxItemId { get; set; }
+        public Bar MainMenu { get; set; }
+        public Bar StatusBar { get; set; }
+        public void BeginUpdate() { }
+        public void EndUpdate() { }
+    }
+
+    public class BarDockControl : Control
+    {
+        public BarManager Manager { get; set; }
+    }
+
+    public class PopupMenu : Component
+    {
+        public PopupMenu() { }
+        public PopupMenu(BarManager manager) { Manager = manager; }
+        public PopupMenu(IContainer container) { container?.Add(this); }
+        public BarManager Manager { get; set; }
+        public ContextMenuStrip Menu { get; } = new ContextMenuStrip();
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+        public BarItemLink AddItem(BarItem item)
+        {
+            var link = new BarItemLink(item); ItemLinks.Add(link);
+            Menu.Items.Add(item.CreateView());
+            return link;
+        }
+        public void ShowPopup(Point p) => Menu.Show(p);
+        public void HidePopup() => Menu.Close();
+    }
+}
