@@ -2002,3 +2002,851 @@ namespace DevExpress.XtraGrid.Views.Grid
         }
     }
 }
+
+namespace DevExpress.XtraTreeList.Nodes
+{
+    /// <summary>A node = a row of the TreeList's DataGridView (the data is shown flat).</summary>
+    public class TreeListNode
+    {
+        internal TreeListNode(TreeList treeList, int id) { TreeList = treeList; Id = id; }
+        public TreeList TreeList { get; }
+        public int Id { get; }
+        public object Tag { get; set; }
+        public TreeListNode ParentNode => null;
+        public TreeListNodes Nodes { get; } = new TreeListNodes();
+        public bool HasChildren => false;
+        public int Level => 0;
+        public bool Expanded { get; set; }
+        public bool Checked { get; set; }
+        public bool Visible { get; set; } = true;
+        public bool Selected { get => TreeList.RowOf(this)?.Selected ?? false; set { var r = TreeList.RowOf(this); if (r != null) r.Selected = value; } }
+        public object GetValue(object column) => TreeList.GetNodeValue(this, column);
+        public string GetDisplayText(object column) => Convert.ToString(GetValue(column));
+        public void SetValue(object column, object value) => TreeList.SetNodeValue(this, column, value);
+        public object this[object column] { get => GetValue(column); set => SetValue(column, value); }
+        public void ExpandAll() { }
+    }
+
+    public class TreeListNodes : List<TreeListNode>
+    {
+        public TreeListNode FirstNode => Count > 0 ? this[0] : null;
+        public TreeListNode LastNode => Count > 0 ? this[Count - 1] : null;
+    }
+}
+
+namespace DevExpress.XtraTreeList.Columns
+{
+    using DevExpress.Utils;
+    using DevExpress.XtraEditors.Repository;
+
+    public class TreeListOptionsColumn
+    {
+        public bool AllowEdit { get; set; } = true;
+        public bool ReadOnly { get; set; }
+        public bool AllowFocus { get; set; } = true;
+        public bool AllowSort { get; set; } = true;
+        public bool AllowMove { get; set; } = true;
+        public bool ShowInCustomizationForm { get; set; } = true;
+        public bool FixedWidth { get; set; }
+    }
+
+    public class TreeListColumn
+    {
+        string fieldName = "", caption; bool visible = true; int visibleIndex = -1, width = 75;
+        RepositoryItem columnEdit;
+        internal TreeList Owner;
+        public string Name { get; set; } = "";
+        public string FieldName { get => fieldName; set { fieldName = value ?? ""; Changed(); } }
+        public string Caption { get => caption ?? fieldName; set { caption = value; Changed(); } }
+        public bool Visible { get => visible; set { visible = value; if (value && visibleIndex < 0) visibleIndex = Owner?.Columns.Count(c => c.Visible && c != this) ?? 0; if (!value) visibleIndex = -1; Changed(); } }
+        public int VisibleIndex { get => visible ? visibleIndex : -1; set { visibleIndex = value; visible = value >= 0; Changed(); } }
+        public int Width { get => width; set { width = value; Changed(); } }
+        public RepositoryItem ColumnEdit { get => columnEdit; set { columnEdit = value; Changed(); } }
+        public TreeList TreeList => Owner;
+        public int AbsoluteIndex => Owner?.Columns.IndexOf(this) ?? -1;
+        public object SortOrder { get; set; }
+        public object Tag { get; set; }
+        public string ToolTip { get; set; }
+        public object UnboundType { get; set; }
+        public FormatInfo Format { get; } = new FormatInfo();
+        public TreeListOptionsColumn OptionsColumn { get; } = new TreeListOptionsColumn();
+        public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
+        public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
+        public void BestFit() { }
+        void Changed() => Owner?.SyncColumns();
+    }
+
+    public class TreeListColumnCollection : IEnumerable<TreeListColumn>
+    {
+        readonly List<TreeListColumn> items = new List<TreeListColumn>();
+        internal TreeListColumnCollection(TreeList treeList) { TreeList = treeList; }
+        public TreeList TreeList { get; }
+        public int Count => items.Count;
+        public TreeListColumn this[int index] => items[index];
+        public TreeListColumn this[string fieldName] => ColumnByFieldName(fieldName) ?? ColumnByName(fieldName);
+        public TreeListColumn ColumnByFieldName(string fieldName) => items.FirstOrDefault(c => c.FieldName == fieldName);
+        public TreeListColumn ColumnByName(string name) => items.FirstOrDefault(c => c.Name == name);
+        public TreeListColumn Add() { var c = new TreeListColumn(); Add(c); return c; }
+        public void Add(TreeListColumn column) { column.Owner = TreeList; if (column.Visible && column.VisibleIndex < 0) column.VisibleIndex = items.Count(c => c.Visible); items.Add(column); TreeList.SyncColumns(); }
+        public TreeListColumn AddField(string fieldName) { var c = new TreeListColumn { FieldName = fieldName, Name = "col" + fieldName, Visible = false }; Add(c); return c; }
+        public TreeListColumn AddVisible(string fieldName) => AddVisible(fieldName, fieldName);
+        public TreeListColumn AddVisible(string fieldName, string caption) { var c = new TreeListColumn { FieldName = fieldName, Caption = caption, Name = "col" + fieldName }; Add(c); return c; }
+        public void AddRange(TreeListColumn[] columns) { foreach (var c in columns) Add(c); }
+        public void Remove(TreeListColumn column) { items.Remove(column); TreeList.SyncColumns(); }
+        public void Clear() { items.Clear(); TreeList.SyncColumns(); }
+        public int IndexOf(TreeListColumn column) => items.IndexOf(column);
+        public IEnumerator<TreeListColumn> GetEnumerator() => items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}
+
+namespace DevExpress.XtraTreeList
+{
+    using DevExpress.Utils;
+    using DevExpress.XtraEditors.Repository;
+    using DevExpress.XtraTreeList.Columns;
+    using DevExpress.XtraTreeList.Nodes;
+
+    public class NodeEventArgs : EventArgs { public NodeEventArgs(TreeListNode node) { Node = node; } public TreeListNode Node { get; } }
+    public delegate void NodeEventHandler(object sender, NodeEventArgs e);
+    public class FocusedNodeChangedEventArgs : NodeEventArgs
+    {
+        public FocusedNodeChangedEventArgs(TreeListNode oldNode, TreeListNode node) : base(node) { OldNode = oldNode; }
+        public TreeListNode OldNode { get; }
+    }
+    public delegate void FocusedNodeChangedEventHandler(object sender, FocusedNodeChangedEventArgs e);
+    public class FocusedColumnChangedEventArgs : EventArgs
+    {
+        public FocusedColumnChangedEventArgs(TreeListColumn column, TreeListColumn oldColumn) { Column = column; OldColumn = oldColumn; }
+        public TreeListColumn Column { get; }
+        public TreeListColumn OldColumn { get; }
+    }
+    public delegate void FocusedColumnChangedEventHandler(object sender, FocusedColumnChangedEventArgs e);
+    public class CellValueChangedEventArgs : NodeEventArgs
+    {
+        public CellValueChangedEventArgs(TreeListColumn column, TreeListNode node, object value) : base(node) { Column = column; Value = value; }
+        public TreeListColumn Column { get; }
+        public object Value { get; }
+        public object OldValue { get; internal set; }
+    }
+    public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
+    public class CustomDrawNodeCellEventArgs : EventArgs
+    {
+        public CustomDrawNodeCellEventArgs(TreeListNode node, TreeListColumn column, AppearanceObject appearance, object cellValue, string cellText)
+        { Node = node; Column = column; Appearance = appearance; CellValue = cellValue; CellText = cellText; }
+        public TreeListNode Node { get; }
+        public TreeListColumn Column { get; }
+        public AppearanceObject Appearance { get; }
+        public object CellValue { get; }
+        public string CellText { get; set; }
+        public bool Handled { get; set; }
+        public bool Focused { get; internal set; }
+    }
+    public delegate void CustomDrawNodeCellEventHandler(object sender, CustomDrawNodeCellEventArgs e);
+    public class GetCustomNodeCellStyleEventArgs : EventArgs
+    {
+        public GetCustomNodeCellStyleEventArgs(TreeListNode node, TreeListColumn column, AppearanceObject appearance) { Node = node; Column = column; Appearance = appearance; }
+        public TreeListNode Node { get; }
+        public TreeListColumn Column { get; }
+        public AppearanceObject Appearance { get; }
+    }
+    public delegate void GetCustomNodeCellStyleEventHandler(object sender, GetCustomNodeCellStyleEventArgs e);
+    public class GetCustomNodeCellEditEventArgs : EventArgs
+    {
+        public GetCustomNodeCellEditEventArgs(TreeListNode node, TreeListColumn column, RepositoryItem item) { Node = node; Column = column; RepositoryItem = item; }
+        public TreeListNode Node { get; }
+        public TreeListColumn Column { get; }
+        public RepositoryItem RepositoryItem { get; set; }
+    }
+    public delegate void GetCustomNodeCellEditEventHandler(object sender, GetCustomNodeCellEditEventArgs e);
+
+    public class TreeListOptionsBehavior
+    {
+        internal Action Changed;
+        bool editable = true, readOnly;
+        public bool Editable { get => editable; set { editable = value; Changed?.Invoke(); } }
+        public bool ReadOnly { get => readOnly; set { readOnly = value; Changed?.Invoke(); } }
+        public bool PopulateServiceColumns { get; set; }
+        public bool AutoPopulateColumns { get; set; } = true;
+        public bool EnableFiltering { get; set; }
+        public bool ImmediateEditor { get; set; } = true;
+    }
+    public class TreeListOptionsSelection
+    {
+        internal Action Changed;
+        bool multi;
+        public bool MultiSelect { get => multi; set { multi = value; Changed?.Invoke(); } }
+        public bool EnableAppearanceFocusedCell { get; set; } = true;
+        public bool EnableAppearanceFocusedRow { get; set; } = true;
+        public bool InvertSelection { get; set; }
+    }
+    public class TreeListOptionsView
+    {
+        public bool ShowIndicator { get; set; } = true;
+        public bool ShowColumns { get; set; } = true;
+        public bool ShowHorzLines { get; set; } = true;
+        public bool ShowVertLines { get; set; } = true;
+        public bool ShowRoot { get; set; } = true;
+        public bool ShowAutoFilterRow { get; set; }
+        public bool ShowSummaryFooter { get; set; }
+        public bool AutoWidth { get; set; } = true;
+        public bool ShowCheckBoxes { get; set; }
+    }
+
+    /// <summary>A DataGridView showing the rows of DataSource flat; nodes are its rows.</summary>
+    public class TreeList : DevExpress.XtraEditors.Container.EditorContainer
+    {
+        readonly Dictionary<int, TreeListNode> nodes = new Dictionary<int, TreeListNode>();
+        TreeListNode lastFocused; TreeListColumn lastColumn;
+        bool syncing;
+        public TreeList()
+        {
+            Columns = new TreeListColumnCollection(this);
+            OptionsBehavior.Changed = ApplyOptions; OptionsSelection.Changed = ApplyOptions;
+            CurrentCellChanged += (s, e) => CheckFocus();
+            DataBindingComplete += (s, e) => { nodes.Clear(); CheckFocus(); };
+            CellBeginEdit += (s, e) =>
+            {
+                var a = new CancelEventArgs(); ShowingEditor?.Invoke(this, a);
+                if (a.Cancel) { e.Cancel = true; return; }
+                CustomNodeCellEdit?.Invoke(this, new GetCustomNodeCellEditEventArgs(NodeAt(e.RowIndex), ColumnOf(e.ColumnIndex), ColumnOf(e.ColumnIndex)?.ColumnEdit));
+            };
+            EditingControlShowing += (s, e) => ShownEditor?.Invoke(this, EventArgs.Empty);
+            CellEndEdit += (s, e) => HiddenEditor?.Invoke(this, EventArgs.Empty);
+            base.CellValueChanged += (s, e) => { if (e.RowIndex >= 0) CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(ColumnOf(e.ColumnIndex), NodeAt(e.RowIndex), Rows[e.RowIndex].Cells[e.ColumnIndex].Value)); };
+            CellFormatting += (s, e) => OnCellFormat(e);
+            CellMouseDoubleClick += (s, e) => { if (e.RowIndex >= 0) RowDoubleClick?.Invoke(this, e); };
+        }
+        public new TreeListColumnCollection Columns { get; }
+        public TreeListOptionsBehavior OptionsBehavior { get; } = new TreeListOptionsBehavior();
+        public TreeListOptionsSelection OptionsSelection { get; } = new TreeListOptionsSelection();
+        public TreeListOptionsView OptionsView { get; } = new TreeListOptionsView();
+        public string KeyFieldName { get; set; } = "ID";
+        public string ParentFieldName { get; set; } = "ParentID";
+        public object RootValue { get; set; }
+        public new object DataSource
+        {
+            get => base.DataSource;
+            set
+            {
+                base.DataSource = value; nodes.Clear();
+                if (Columns.Count == 0 && OptionsBehavior.AutoPopulateColumns) PopulateColumns(); else SyncColumns();
+                CheckFocus();
+            }
+        }
+        public TreeListNodes Nodes { get { var l = new TreeListNodes(); for (int i = 0; i < Rows.Count; i++) l.Add(NodeAt(i)); return l; } }
+        public int AllNodesCount => Rows.Count;
+        internal DataGridViewRow RowOf(TreeListNode node) => node != null && node.Id >= 0 && node.Id < Rows.Count ? Rows[node.Id] : null;
+        internal TreeListNode NodeAt(int rowIndex)
+        {
+            if (rowIndex < 0 || rowIndex >= Rows.Count) return null;
+            if (!nodes.TryGetValue(rowIndex, out var n)) nodes[rowIndex] = n = new TreeListNode(this, rowIndex);
+            return n;
+        }
+        TreeListColumn ColumnOf(int columnIndex) => columnIndex < 0 || columnIndex >= base.Columns.Count ? null : base.Columns[columnIndex].Tag as TreeListColumn;
+        TreeListColumn ColumnOf(object column) => column as TreeListColumn ?? (column is string s ? Columns[s] : column is int i && i >= 0 && i < Columns.Count ? Columns[i] : null);
+
+        public TreeListNode FocusedNode
+        {
+            get => CurrentCell == null ? (SelectedRows.Count > 0 ? NodeAt(SelectedRows[0].Index) : null) : NodeAt(CurrentCell.RowIndex);
+            set
+            {
+                var row = RowOf(value);
+                try
+                {
+                    if (row == null) CurrentCell = null;
+                    else { var cell = row.Cells.Cast<DataGridViewCell>().FirstOrDefault(c => c.Visible); if (cell != null) CurrentCell = cell; }
+                }
+                catch (InvalidOperationException) { }
+                CheckFocus();
+            }
+        }
+        public TreeListColumn FocusedColumn
+        {
+            get => CurrentCell == null ? null : ColumnOf(CurrentCell.ColumnIndex);
+            set
+            {
+                var row = RowOf(FocusedNode); if (row == null || value == null) return;
+                var col = base.Columns.Cast<DataGridViewColumn>().FirstOrDefault(c => c.Tag == value);
+                if (col != null) CurrentCell = row.Cells[col.Index];
+            }
+        }
+        public object GetDataRecordByNode(TreeListNode node) => RowOf(node)?.DataBoundItem;
+        public TreeListNode FindNodeByFieldValue(string fieldName, object value) { for (int i = 0; i < Rows.Count; i++) if (Equals(DataHelper.GetValue(base.DataSource, Rows[i].DataBoundItem, fieldName), value)) return NodeAt(i); return null; }
+        public TreeListNode FindNodeByKeyID(object key) => FindNodeByFieldValue(KeyFieldName, key);
+        public TreeListNode FindNodeByID(int id) => NodeAt(id);
+        public TreeListNode GetNodeByVisibleIndex(int index) => NodeAt(index);
+        public int GetVisibleIndexByNode(TreeListNode node) => node?.Id ?? -1;
+        public TreeListNode FindNode(Predicate<TreeListNode> match) { for (int i = 0; i < Rows.Count; i++) if (match(NodeAt(i))) return NodeAt(i); return null; }
+        internal object GetNodeValue(TreeListNode node, object column) { var c = ColumnOf(column); var f = c?.FieldName ?? column as string; return DataHelper.GetValue(base.DataSource, GetDataRecordByNode(node), f); }
+        internal void SetNodeValue(TreeListNode node, object column, object value)
+        {
+            var rec = GetDataRecordByNode(node); var c = ColumnOf(column); var f = c?.FieldName ?? column as string;
+            var pd = rec == null || f == null ? null : TypeDescriptor.GetProperties(rec).Find(f, true);
+            if (pd == null) return;
+            pd.SetValue(rec, value); InvalidateRow(node.Id);
+            CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(c, node, value));
+        }
+        public TreeListNode[] GetSelectedNodes() => SelectedRows.Cast<DataGridViewRow>().Select(r => NodeAt(r.Index)).OrderBy(n => n.Id).ToArray();
+        public List<TreeListNode> Selection => GetSelectedNodes().ToList();
+        public void SelectNode(TreeListNode node) { var r = RowOf(node); if (r != null) r.Selected = true; }
+        public void UnselectNode(TreeListNode node) { var r = RowOf(node); if (r != null) r.Selected = false; }
+        public void ExpandAll() { }
+        public void CollapseAll() { }
+        public void BestFitColumns() => AutoResizeColumns();
+        public void PopulateColumns()
+        {
+            syncing = true;
+            try { Columns.Clear(); foreach (var f in DataHelper.FieldNames(base.DataSource)) Columns.AddVisible(f); }
+            finally { syncing = false; }
+            SyncColumns();
+        }
+        public void RefreshDataSource()
+        {
+            if (BindingContext != null && base.DataSource != null && BindingContext[base.DataSource, DataMember] is CurrencyManager cm) cm.Refresh();
+            nodes.Clear(); Invalidate(); CheckFocus();
+        }
+        public void RefreshNode(TreeListNode node) { if (RowOf(node) != null) InvalidateRow(node.Id); }
+        public void BeginUpdate() => SuspendLayout();
+        public void EndUpdate() { ResumeLayout(); Invalidate(); }
+        public void BeginUnboundLoad() { }
+        public void EndUnboundLoad() { }
+        public void ShowEditor() => BeginEdit(true);
+        public void CloseEditor() => EndEdit();
+        public void HideEditor() => CancelEdit();
+        public bool PostEditor() => EndEdit();
+        public bool IsEditing => IsCurrentCellInEditMode;
+        public void ForceInitialize() { }
+
+        internal void SyncColumns()
+        {
+            if (syncing) return;
+            syncing = true;
+            try
+            {
+                base.Columns.Clear();
+                foreach (var c in Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex))
+                {
+                    DataGridViewColumn col = c.ColumnEdit is RepositoryItemCheckEdit ? (DataGridViewColumn)new DataGridViewCheckBoxColumn() : new DataGridViewTextBoxColumn();
+                    col.Name = string.IsNullOrEmpty(c.Name) ? c.FieldName : c.Name; col.HeaderText = c.Caption; col.Width = c.Width; col.Tag = c;
+                    col.DataPropertyName = c.FieldName.Contains(".") ? "" : c.FieldName;
+                    col.ReadOnly = !c.OptionsColumn.AllowEdit || c.OptionsColumn.ReadOnly;
+                    base.Columns.Add(col);
+                }
+            }
+            finally { syncing = false; }
+        }
+        void ApplyOptions() { ReadOnly = !OptionsBehavior.Editable || OptionsBehavior.ReadOnly; MultiSelect = OptionsSelection.MultiSelect; }
+        void CheckFocus()
+        {
+            var n = FocusedNode;
+            if (n?.Id != lastFocused?.Id) { var old = lastFocused; lastFocused = n; FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(old, n)); }
+            var c = FocusedColumn;
+            if (c != lastColumn) { var old = lastColumn; lastColumn = c; FocusedColumnChanged?.Invoke(this, new FocusedColumnChangedEventArgs(c, old)); }
+        }
+        void OnCellFormat(DataGridViewCellFormattingEventArgs e)
+        {
+            var c = ColumnOf(e.ColumnIndex);
+            if (c == null || e.RowIndex < 0) return;
+            var node = NodeAt(e.RowIndex);
+            object value = c.FieldName.Contains(".") ? GetNodeValue(node, c) : e.Value;
+            if (c.FieldName.Contains(".")) e.Value = value;
+            if (c.ColumnEdit != null && !(c.ColumnEdit is RepositoryItemCheckEdit) && value != null && !(value is bool)) { e.Value = c.ColumnEdit.GetDisplayText(value); e.FormattingApplied = true; }
+            if (CustomDrawNodeCell == null && NodeCellStyle == null) return;
+            var app = new AppearanceObject { Font = e.CellStyle.Font ?? Control.DefaultFont };
+            NodeCellStyle?.Invoke(this, new GetCustomNodeCellStyleEventArgs(node, c, app));
+            var a = new CustomDrawNodeCellEventArgs(node, c, app, value, Convert.ToString(e.Value)) { Focused = node.Id == FocusedNode?.Id };
+            CustomDrawNodeCell?.Invoke(this, a);
+            if (a.CellText != Convert.ToString(e.Value)) { e.Value = a.CellText; e.FormattingApplied = true; }
+            if (!app.BackColor.IsEmpty) e.CellStyle.BackColor = app.BackColor;
+            if (!app.ForeColor.IsEmpty) e.CellStyle.ForeColor = app.ForeColor;
+            if (app.Font != null && app.Font != (e.CellStyle.Font ?? Control.DefaultFont)) e.CellStyle.Font = app.Font;
+        }
+
+        public event FocusedNodeChangedEventHandler FocusedNodeChanged;
+        public event FocusedColumnChangedEventHandler FocusedColumnChanged;
+        public event CustomDrawNodeCellEventHandler CustomDrawNodeCell;
+        public event GetCustomNodeCellStyleEventHandler NodeCellStyle;
+        public event GetCustomNodeCellEditEventHandler CustomNodeCellEdit;
+        public event CancelEventHandler ShowingEditor;
+        public event EventHandler ShownEditor;
+        public event EventHandler HiddenEditor;
+        public new event CellValueChangedEventHandler CellValueChanged;
+        internal event DataGridViewCellMouseEventHandler RowDoubleClick;
+    }
+}
+
+namespace DevExpress.XtraVerticalGrid
+{
+    using DevExpress.Utils;
+    using DevExpress.XtraVerticalGrid.Rows;
+
+    public class VGridRows : List<BaseRow>
+    {
+        internal VGridControlBase Grid;
+        public new void Add(BaseRow row) { row.Grid = Grid; base.Add(row); Grid?.RefreshRows(); }
+        public void AddRange(BaseRow[] rows) { foreach (var r in rows) Add(r); }
+        public BaseRow this[string name] => this.FirstOrDefault(r => r.Name == name || r.Properties.FieldName == name);
+    }
+
+    /// <summary>A DataGridView of two columns (caption, value): one line per row, values from the focused record of DataSource.</summary>
+    public class VGridControlBase : DevExpress.XtraEditors.Container.EditorContainer
+    {
+        public VGridControlBase()
+        {
+            Rows = new VGridRows { Grid = this };
+            base.Columns.Add("Caption", ""); base.Columns.Add("Value", "");
+            base.Columns[0].ReadOnly = true;
+            ColumnHeadersVisible = false; RowHeadersVisible = false;
+            AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+            base.CellValueChanged += (s, e) =>
+            {
+                if (e.RowIndex < 0 || e.ColumnIndex != 1 || filling) return;
+                var row = base.Rows[e.RowIndex].Tag as BaseRow; var rec = GetRecordObject(FocusedRecord);
+                var pd = rec == null || row == null ? null : TypeDescriptor.GetProperties(rec).Find(row.Properties.FieldName, true);
+                if (pd == null) return;
+                try { pd.SetValue(rec, DevExpress.Utils.MVVM.ExpressionHelper.Convert(base.Rows[e.RowIndex].Cells[1].Value, pd.PropertyType)); } catch (Exception) { }
+                CellValueChanged?.Invoke(this, EventArgs.Empty);
+            };
+        }
+        bool filling;
+        object dataSource;
+        public new VGridRows Rows { get; }
+        public new object DataSource { get => dataSource; set { dataSource = value; RefreshRows(); } }
+        public int FocusedRecord { get; set; }
+        public BaseRow FocusedRow { get => CurrentCell == null ? null : base.Rows[CurrentCell.RowIndex].Tag as BaseRow; set { } }
+        public object GetRecordObject(int index) => DataHelper.Rows(dataSource).ElementAtOrDefault(index);
+        public object GetCellValue(BaseRow row, int record) => DataHelper.GetValue(dataSource, GetRecordObject(record), row.Properties.FieldName);
+        public void RefreshRows()
+        {
+            filling = true;
+            try
+            {
+                base.Rows.Clear();
+                foreach (var r in Rows.Where(r => r.Visible))
+                {
+                    int i = base.Rows.Add(r.Properties.Caption, FormatValue(r, GetCellValue(r, FocusedRecord)));
+                    base.Rows[i].Tag = r; base.Rows[i].ReadOnly = r.Properties.ReadOnly || !r.Properties.AllowEdit;
+                }
+            }
+            finally { filling = false; }
+        }
+        static object FormatValue(BaseRow r, object v) => r.Properties.RowEdit != null && v != null ? r.Properties.RowEdit.GetDisplayText(v) : v;
+        public void RefreshDataSource() => RefreshRows();
+        public void BeginUpdate() => SuspendLayout();
+        public void EndUpdate() { ResumeLayout(); RefreshRows(); }
+        public void CloseEditor() => EndEdit();
+        public bool PostEditor() => EndEdit();
+        public new event EventHandler CellValueChanged;
+    }
+
+    public class VGridControl : VGridControlBase { }
+    public class PropertyGridControl : VGridControlBase { public object SelectedObject { get => GetRecordObject(0); set => DataSource = value == null ? null : new[] { value }; } }
+}
+
+namespace DevExpress.XtraVerticalGrid.Rows
+{
+    using DevExpress.XtraEditors.Repository;
+
+    public class RowProperties
+    {
+        internal BaseRow Row;
+        string fieldName = "", caption; RepositoryItem rowEdit;
+        public string FieldName { get => fieldName; set { fieldName = value ?? ""; Row?.Grid?.RefreshRows(); } }
+        public string Caption { get => caption ?? fieldName; set { caption = value; Row?.Grid?.RefreshRows(); } }
+        public RepositoryItem RowEdit { get => rowEdit; set { rowEdit = value; Row?.Grid?.RefreshRows(); } }
+        public bool ReadOnly { get; set; }
+        public bool AllowEdit { get; set; } = true;
+        public int RowHandle => Row?.Grid?.Rows.IndexOf(Row) ?? -1;
+        public object Value => Row?.Grid?.GetCellValue(Row, Row.Grid.FocusedRecord);
+        public DevExpress.Utils.FormatInfo Format { get; } = new DevExpress.Utils.FormatInfo();
+        public string ToolTip { get; set; }
+    }
+
+    public class BaseRow
+    {
+        protected BaseRow() { Properties = new RowProperties { Row = this }; }
+        public string Name { get; set; }
+        public RowProperties Properties { get; }
+        public DevExpress.XtraVerticalGrid.VGridControlBase Grid { get; internal set; }
+        public bool Visible { get; set; } = true;
+        public int Height { get; set; } = -1;
+        public object Tag { get; set; }
+        public int Index => Grid?.Rows.IndexOf(this) ?? -1;
+        public DevExpress.XtraVerticalGrid.VGridRows ChildRows { get; } = new DevExpress.XtraVerticalGrid.VGridRows();
+    }
+    public class EditorRow : BaseRow
+    {
+        public EditorRow() { }
+        public EditorRow(string fieldName) { Properties.FieldName = fieldName; }
+    }
+    public class CategoryRow : BaseRow { public CategoryRow() { } public CategoryRow(string caption) { Properties.Caption = caption; } }
+}
+
+namespace DevExpress.XtraBars.Ribbon
+{
+    using DevExpress.XtraBars;
+
+    public class RibbonPageGroup
+    {
+        public RibbonPageGroup() { }
+        public RibbonPageGroup(string text) { Text = text; }
+        public string Text { get; set; }
+        public string Name { get; set; }
+        public bool Visible { get; set; } = true;
+        public bool AllowTextClipping { get; set; }
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+    }
+    public class RibbonPage
+    {
+        public RibbonPage() { }
+        public RibbonPage(string text) { Text = text; }
+        public string Text { get; set; }
+        public string Name { get; set; }
+        public bool Visible { get; set; } = true;
+        public List<RibbonPageGroup> Groups { get; } = new List<RibbonPageGroup>();
+    }
+
+    /// <summary>A ToolStrip showing the items of the groups of the selected page.</summary>
+    public class RibbonControl : ToolStrip, ISupportInitialize
+    {
+        public List<RibbonPage> Pages { get; } = new List<RibbonPage>();
+        public RibbonPage SelectedPage { get; set; }
+        public BarItems Items { get; } = new BarItems();
+        public int MaxItemId { get; set; }
+        public bool ShowApplicationButton { get; set; }
+        public bool ShowToolbarCustomizeItem { get; set; }
+        public bool ShowPageHeadersMode { get; set; }
+        public object ApplicationButtonDropDownControl { get; set; }
+        public BarManager Manager { get; } = new BarManager();
+        public void BeginInit() { }
+        public void EndInit() { }
+        public event ItemClickEventHandler ItemClick;
+        internal void RaiseItemClick(ItemClickEventArgs e) => ItemClick?.Invoke(this, e);
+    }
+
+    public class RibbonForm : DevExpress.XtraEditors.XtraForm { public RibbonControl Ribbon { get; set; } }
+    public class RibbonStatusBar : ToolStrip { public RibbonControl Ribbon { get; set; } public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection(); }
+}
+
+namespace DevExpress.XtraBars
+{
+    using DevExpress.Utils;
+    using DevExpress.XtraEditors.Repository;
+
+    public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
+    public enum BarButtonStyle { Default, Check, DropDown, CheckDropDown }
+    public enum BarDockStyle { None, Left, Top, Right, Bottom, Standalone }
+    public enum BarItemPaintStyle { Standard, Caption, CaptionInMenu, CaptionGlyph }
+
+    public class ItemClickEventArgs : EventArgs
+    {
+        public ItemClickEventArgs(BarItem item, BarItemLink link) { Item = item; Link = link; }
+        public BarItem Item { get; }
+        public BarItemLink Link { get; }
+    }
+    public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
+
+    public class BarShortcut
+    {
+        public BarShortcut() { }
+        public BarShortcut(Keys key) { Key = key; }
+        public Keys Key { get; }
+    }
+
+    public class BarItemImageOptions : DevExpress.XtraEditors.EditorButtonImageOptions
+    {
+        public Image LargeImage { get; set; }
+        public int LargeImageIndex { get; set; } = -1;
+    }
+
+    /// <summary>A command item; each link shows it as a ToolStripItem (in a Bar's ToolStrip or a PopupMenu's ContextMenuStrip).</summary>
+    public class BarItem : Component
+    {
+        internal readonly List<ToolStripItem> Views = new List<ToolStripItem>();
+        string caption = ""; bool enabled = true; BarItemVisibility visibility;
+        public BarItem() { }
+        public BarManager Manager { get; set; }
+        public string Name { get; set; }
+        public object Tag { get; set; }
+        public int Id { get; set; }
+        public string Caption { get => caption; set { caption = value ?? ""; foreach (var v in Views) v.Text = caption; } }
+        public bool Enabled { get => enabled; set { enabled = value; foreach (var v in Views) v.Enabled = value; } }
+        public BarItemVisibility Visibility { get => visibility; set { visibility = value; foreach (var v in Views) v.Visible = value != BarItemVisibility.Never; } }
+        public string Hint { get; set; }
+        public string Description { get; set; }
+        public BarItemImageOptions ImageOptions { get; } = new BarItemImageOptions();
+        public Image Glyph { get => ImageOptions.Image; set => ImageOptions.Image = value; }
+        public Image LargeGlyph { get => ImageOptions.LargeImage; set => ImageOptions.LargeImage = value; }
+        public int ImageIndex { get => ImageOptions.ImageIndex; set => ImageOptions.ImageIndex = value; }
+        public BarShortcut ItemShortcut { get; set; }
+        public BarItemPaintStyle PaintStyle { get; set; }
+        public SuperToolTip SuperTip { get; set; }
+        public AppearanceObject ItemAppearance { get; } = new AppearanceObject();
+        public List<BarItemLink> Links { get; } = new List<BarItemLink>();
+        public event ItemClickEventHandler ItemClick;
+        public event ItemClickEventHandler ItemDoubleClick;
+        /// <summary>Raises ItemClick (as a click on the item would).</summary>
+        public void PerformClick() => OnClick(Links.FirstOrDefault());
+        protected internal virtual void OnClick(BarItemLink link)
+        {
+            if (!enabled) return;
+            var e = new ItemClickEventArgs(this, link);
+            ItemClick?.Invoke(this, e);
+            Manager?.RaiseItemClick(e);
+        }
+        protected virtual ToolStripItem CreateViewCore() => new ToolStripButton();
+        internal ToolStripItem CreateView(BarItemLink link)
+        {
+            var v = CreateViewCore();
+            v.Text = caption; v.Enabled = enabled; v.Visible = visibility != BarItemVisibility.Never; v.Tag = this; v.Image = ImageOptions.Image;
+            v.Click += (s, e) => OnClick(link);
+            Views.Add(v); Links.Add(link);
+            return v;
+        }
+    }
+
+    public class BarButtonItem : BarItem
+    {
+        public BarButtonItem() { }
+        public BarButtonItem(BarManager manager, string caption) { Manager = manager; Caption = caption; manager?.Items.Add(this); }
+        public BarButtonItem(BarManager manager, string caption, int imageIndex) : this(manager, caption) { ImageIndex = imageIndex; }
+        public BarButtonStyle ButtonStyle { get; set; }
+        public bool Down { get; set; }
+        public bool AllowAllUp { get; set; }
+        public bool ActAsDropDown { get; set; }
+        public PopupMenu DropDownControl { get; set; }
+        public bool DropDownEnabled { get; set; } = true;
+    }
+    public class BarLargeButtonItem : BarButtonItem
+    {
+        public BarLargeButtonItem() { }
+        public BarLargeButtonItem(BarManager manager, string caption) : base(manager, caption) { }
+    }
+    public class BarStaticItem : BarItem
+    {
+        public BarStaticItem() { }
+        protected override ToolStripItem CreateViewCore() => new ToolStripLabel();
+    }
+    public class BarCheckItem : BarItem
+    {
+        bool isChecked;
+        public BarCheckItem() { }
+        public BarCheckItem(BarManager manager, bool isChecked) { Manager = manager; this.isChecked = isChecked; manager?.Items.Add(this); }
+        public bool Checked { get => isChecked; set { if (isChecked == value) return; isChecked = value; foreach (var v in Views.OfType<ToolStripButton>()) v.Checked = value; CheckedChanged?.Invoke(this, new ItemClickEventArgs(this, null)); } }
+        public event ItemClickEventHandler CheckedChanged;
+        protected internal override void OnClick(BarItemLink link) { Checked = !Checked; base.OnClick(link); }
+    }
+    public class BarToggleSwitchItem : BarCheckItem { }
+    public class BarSubItem : BarItem
+    {
+        public BarSubItem() { }
+        public BarSubItem(BarManager manager, string caption) { Manager = manager; Caption = caption; manager?.Items.Add(this); }
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+        public LinksInfo LinksPersistInfo { get; } = new LinksInfo();
+        protected override ToolStripItem CreateViewCore() => new ToolStripDropDownButton();
+        public BarItemLink AddItem(BarItem item)
+        {
+            var link = new BarItemLink(item);
+            ItemLinks.Add(link);
+            foreach (var v in Views.OfType<ToolStripDropDownItem>()) v.DropDownItems.Add(item.CreateView(link));
+            return link;
+        }
+        public void AddItems(BarItem[] items) { foreach (var i in items) AddItem(i); }
+        public void ClearLinks() { ItemLinks.Clear(); foreach (var v in Views.OfType<ToolStripDropDownItem>()) v.DropDownItems.Clear(); }
+        public event EventHandler Popup;
+    }
+    /// <summary>An editor in a bar: its value is EditValue (shown as text); Edit holds the settings.</summary>
+    public class BarEditItem : BarItem
+    {
+        object editValue;
+        public BarEditItem() { }
+        public BarEditItem(BarManager manager, RepositoryItem edit) { Manager = manager; Edit = edit; manager?.Items.Add(this); }
+        public RepositoryItem Edit { get; set; }
+        public int EditWidth { get; set; }
+        public object EditValue { get => editValue; set { if (Equals(editValue, value)) return; editValue = value; foreach (var v in Views.OfType<ToolStripTextBox>()) v.Text = Edit?.GetDisplayText(value) ?? value?.ToString(); EditValueChanged?.Invoke(this, EventArgs.Empty); } }
+        public event EventHandler EditValueChanged;
+        protected override ToolStripItem CreateViewCore()
+        {
+            var t = new ToolStripTextBox { Text = editValue?.ToString() };
+            t.TextChanged += (s, e) => { if (t.Text != (editValue?.ToString() ?? "")) { editValue = t.Text; EditValueChanged?.Invoke(this, EventArgs.Empty); } };
+            return t;
+        }
+    }
+    public class BarHeaderItem : BarStaticItem { }
+
+    public class BarItemLink
+    {
+        bool beginGroup;
+        internal ToolStripItem View;
+        public BarItemLink(BarItem item) { Item = item; }
+        public BarItem Item { get; }
+        public string Caption => Item.Caption;
+        public bool Visible { get => View?.Visible ?? true; set { if (View != null) View.Visible = value; } }
+        public bool BeginGroup
+        {
+            get => beginGroup;
+            set
+            {
+                if (beginGroup == value) return;
+                beginGroup = value;
+                var items = View?.Owner?.Items;
+                if (items == null) return;
+                int i = items.IndexOf(View);
+                if (value) items.Insert(i, new ToolStripSeparator());
+                else if (i > 0 && items[i - 1] is ToolStripSeparator) items.RemoveAt(i - 1);
+            }
+        }
+    }
+
+    public class BarItemLinkCollection : List<BarItemLink>
+    {
+        internal Func<BarItem, BarItemLink> Adder;
+        public BarItemLink Add(BarItem item) { if (Adder != null) return Adder(item); var l = new BarItemLink(item); base.Add(l); return l; }
+    }
+
+    public class LinkPersistInfo
+    {
+        public LinkPersistInfo(BarItem item) { Item = item; }
+        public LinkPersistInfo(BarItem item, bool beginGroup) : this(item) { BeginGroup = beginGroup; }
+        public BarItem Item { get; }
+        public bool BeginGroup { get; }
+    }
+    public class LinksInfo : List<LinkPersistInfo> { }
+
+    public class BarItems : List<BarItem>
+    {
+        public BarItem this[string name] => this.FirstOrDefault(i => i.Name == name);
+        public new void AddRange(IEnumerable<BarItem> items) => base.AddRange(items);
+    }
+
+    public class OptionsBar
+    {
+        public bool DrawDragBorder { get; set; } = true;
+        public bool UseWholeRow { get; set; }
+        public bool AllowQuickCustomization { get; set; } = true;
+        public bool MultiLine { get; set; }
+        public bool DrawBorder { get; set; } = true;
+        public bool AllowRename { get; set; }
+    }
+
+    /// <summary>A ToolStrip; shown on the manager's Form.</summary>
+    public class Bar : Component
+    {
+        BarManager manager;
+        public Bar() { ItemLinks.Adder = AddItem; }
+        public Bar(BarManager manager) : this() { Manager = manager; manager?.Bars.Add(this); }
+        public Bar(BarManager manager, string name) : this(manager) { BarName = name; }
+        public ToolStrip ToolStrip { get; } = new ToolStrip();
+        public BarManager Manager { get => manager; set { manager = value; manager?.Show(this); } }
+        public string BarName { get; set; }
+        public string Text { get => ToolStrip.Text; set => ToolStrip.Text = value; }
+        public bool Visible { get => ToolStrip.Visible; set => ToolStrip.Visible = value; }
+        public BarDockStyle DockStyle { get; set; } = BarDockStyle.Top;
+        public int DockCol { get; set; }
+        public int DockRow { get; set; }
+        public OptionsBar OptionsBar { get; } = new OptionsBar();
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+        public LinksInfo LinksPersistInfo { get; } = new LinksInfo();
+        public BarItemLink AddItem(BarItem item)
+        {
+            var link = new BarItemLink(item);
+            ItemLinks.Insert(ItemLinks.Count, link);
+            link.View = item.CreateView(link);
+            ToolStrip.Items.Add(link.View);
+            return link;
+        }
+        public void AddItems(BarItem[] items) { foreach (var i in items) AddItem(i); }
+        public BarItemLink InsertItem(BarItemLink before, BarItem item)
+        {
+            var link = new BarItemLink(item);
+            int at = before == null ? ItemLinks.Count : Math.Max(0, ItemLinks.IndexOf(before));
+            ItemLinks.Insert(at, link);
+            link.View = item.CreateView(link);
+            int viewAt = before?.View != null ? ToolStrip.Items.IndexOf(before.View) : ToolStrip.Items.Count;
+            ToolStrip.Items.Insert(Math.Max(0, viewAt), link.View);
+            return link;
+        }
+        public void RemoveLink(BarItemLink link) { ItemLinks.Remove(link); if (link.View != null) ToolStrip.Items.Remove(link.View); }
+        public void ClearLinks() { ItemLinks.Clear(); ToolStrip.Items.Clear(); }
+    }
+
+    public class Bars : List<Bar>
+    {
+        public Bar this[string name] => this.FirstOrDefault(b => b.BarName == name);
+    }
+
+    public class BarDockControls : List<BarDockControl> { }
+
+    /// <summary>Holds bars and items; Form is where the bars' ToolStrips are docked.</summary>
+    public class BarManager : Component, ISupportInitialize
+    {
+        Control form;
+        public BarManager() { }
+        public BarManager(IContainer container) { container?.Add(this); }
+        public Bars Bars { get; } = new Bars();
+        public BarItems Items { get; } = new BarItems();
+        public BarDockControls DockControls { get; } = new BarDockControls();
+        public Control Form { get => form; set { form = value; foreach (var b in Bars) Show(b); } }
+        public object Images { get; set; }
+        public object LargeImages { get; set; }
+        public int MaxItemId { get; set; }
+        public Bar MainMenu { get; set; }
+        public Bar StatusBar { get; set; }
+        public bool AllowCustomization { get; set; } = true;
+        public bool AllowQuickCustomization { get; set; } = true;
+        public bool AllowShowToolbarsPopup { get; set; } = true;
+        public bool ShowFullMenus { get; set; }
+        public DevExpress.XtraEditors.Repository.RepositoryItemCollection RepositoryItems { get; } = new DevExpress.XtraEditors.Repository.RepositoryItemCollection();
+        public event ItemClickEventHandler ItemClick;
+        internal void RaiseItemClick(ItemClickEventArgs e) => ItemClick?.Invoke(this, e);
+        internal void Show(Bar bar)
+        {
+            if (form == null || bar.ToolStrip.Parent == form) return;
+            bar.ToolStrip.Dock = bar.DockStyle == BarDockStyle.Bottom ? DockStyle.Bottom : bar.DockStyle == BarDockStyle.Left ? DockStyle.Left : bar.DockStyle == BarDockStyle.Right ? DockStyle.Right : DockStyle.Top;
+            form.Controls.Add(bar.ToolStrip);
+        }
+        public void BeginUpdate() { }
+        public void EndUpdate() { }
+        public void BeginInit() { }
+        public void EndInit() { foreach (var b in Bars) Show(b); }
+        public void ForceInitialize() { }
+    }
+
+    public class BarDockControl : Control
+    {
+        public BarManager Manager { get; set; }
+    }
+
+    public class BarAndDockingController : Component { }
+
+    /// <summary>A ContextMenuStrip of bar items.</summary>
+    public class PopupMenu : Component
+    {
+        public PopupMenu() { ItemLinks.Adder = AddItem; }
+        public PopupMenu(BarManager manager) : this() { Manager = manager; }
+        public PopupMenu(IContainer container) : this() { container?.Add(this); }
+        public BarManager Manager { get; set; }
+        public string Name { get; set; }
+        public ContextMenuStrip Menu { get; } = new ContextMenuStrip();
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+        public LinksInfo LinksPersistInfo { get; } = new LinksInfo();
+        public bool Visible => Menu.Visible;
+        public BarItemLink AddItem(BarItem item)
+        {
+            var link = new BarItemLink(item);
+            ItemLinks.Insert(ItemLinks.Count, link);
+            link.View = item.CreateView(link);
+            Menu.Items.Add(link.View);
+            return link;
+        }
+        public void AddItems(BarItem[] items) { foreach (var i in items) AddItem(i); }
+        public void ClearLinks() { ItemLinks.Clear(); Menu.Items.Clear(); }
+        public void ShowPopup(Point screenPoint) { BeforePopup?.Invoke(this, new CancelEventArgs()); Menu.Show(screenPoint); Popup?.Invoke(this, EventArgs.Empty); }
+        public void ShowPopup(BarManager manager, Point screenPoint) => ShowPopup(screenPoint);
+        public void HidePopup() => Menu.Close();
+        public event CancelEventHandler BeforePopup;
+        public event EventHandler Popup;
+        public event EventHandler CloseUp;
+    }
+}
