@@ -48,7 +48,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
             if (serial != null) new ContractTrackingLineDispatchXpo(uow) { Line = line, TrackingNumber = serial };
             contract.MainLine = line;
             if (signedPdf) new ContractBlob(uow) { Contract = contract, Type = EBlobType.Pdf, TechnicalName = "SignedContract", Content = Pdf() };
-            var invoice = new PurchaseDocument(uow) { Code = "FF-" + code, Type = EDocumentType.PurchaseInvoice, Date = DateTime.Today };
+            var invoice = new PurchaseDocument(uow) { Code = "FF-" + code, Type = DocumentType.PurchaseInvoice, Date = DateTime.Today };
             var purchaseLine = new PurchaseDocumentLineXpo(uow) { Document = invoice, Item = item, VatRate = 20, SellPriceTTC = 6000 };
             new PurchaseDocumentTrackingLineDispatchXpo(uow) { Line = purchaseLine, TrackingNumber = serial ?? "" };
             if (invoicePdf) new PurchaseDocumentBlob(uow) { PurchaseDocument = invoice, Type = EBlobType.Pdf, TechnicalName = "Invoice", Content = Pdf() };

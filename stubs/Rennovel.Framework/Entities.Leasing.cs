@@ -17,15 +17,9 @@ namespace Rennovel.Framework.Interfaces.Enums
     public enum EContractState { [Description("Brouillon")] Draft = 0, [Description("Complet")] Complete = 1, [Description("Approuvé")] Approved = 2, [Description("Clôturé")] Closed = 3 }
     public enum EItemTrackingType { [Description("Aucun")] None = 0, [Description("Numéro de série")] NumSerie = 1, [Description("Lot")] Lot = 2 }
     /// <summary>The document types by name.</summary>
-    public static class DocumentType { public const EDocumentType PurchaseInvoice = EDocumentType.PurchaseInvoice, SalesInvoice = EDocumentType.SalesInvoice; }
+    public static class DocumentType { public const EDocumentType PurchaseInvoice = EDocumentType.Invoice, SalesInvoice = EDocumentType.Invoice; }
     public enum EInvestmentStatus { [Description("En stock")] Warehouse = 1, [Description("Validé")] Validated = 2 }
-    // Declared identically by the reports area (Entities.Reports.cs).
-    public enum EDocumentType
-    {
-        Invalid = 0, Voucher, DeliverySlip, Invoice, SalesInvoice, CustomerInvoiceAccounting, SupplierCreditAccounting,
-        PURCHASE, PurchaseInvoice
-    }
-
+    // EDocumentType: the pianos area's (Entities.Pianos.cs); the reports area declares other values (lead to reconcile).
     public enum EReportsRepositoryType { Invalid = 0, SalesDocument, Leasing }
 }
 
@@ -130,15 +124,6 @@ namespace Rennovel.Framework.Models.Entities
         [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(x => x.TrackingNumber));
     }
 
-    // Declared identically by the reports area (Entities.Reports.cs), which does not name the interface.
-    public partial class PurchaseDocument
-    {
-        private EDocumentType _type;
-        private DateTime _date;
-        public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
-        public DateTime Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
-    }
-
     public partial class PurchaseDocumentLineXpo
     {
         private Item _item;
@@ -197,22 +182,12 @@ namespace Rennovel.Framework.Models.Entities
         [NonPersistent] public InterfaceList<SalesDocumentLine> LinesPoco => _linesPoco ?? (_linesPoco = new InterfaceList<SalesDocumentLine>());
     }
 
-    // Declared identically by the reports area (Entities.Reports.cs), which adds the contract.
-    public partial class SalesDocument
-    {
-        private EDocumentType _type;
-        private DateTime _date;
-        public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
-        public DateTime Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
-    }
-
     public partial class SalesDocumentLineXpo
     {
         private Item _item;
-        private string _description, _descriptionClear;
+        private string _descriptionClear;
         private decimal _vatRate, _sellPriceTTC, _marginPercent;
         public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
-        [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
         [Size(SizeAttribute.Unlimited)] public string DescriptionClear { get => _descriptionClear; set => SetPropertyValue(nameof(DescriptionClear), ref _descriptionClear, value); }
         public decimal VatRate { get => _vatRate; set => SetPropertyValue(nameof(VatRate), ref _vatRate, value); }
         public decimal SellPriceTTC { get => _sellPriceTTC; set => SetPropertyValue(nameof(SellPriceTTC), ref _sellPriceTTC, value); }

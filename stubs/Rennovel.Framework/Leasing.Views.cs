@@ -49,9 +49,9 @@ namespace Rennovel.Framework.Business.Controllers
 
         protected override bool SaveCore()
         {
-            Entity.Type = EDocumentType.SalesInvoice;
-            if (Entity.Date == default(DateTime)) Entity.Date = DateTime.Today;
-            if (string.IsNullOrEmpty(Entity.Code)) Entity.Code = "FA" + (new DevExpress.Xpo.XPCollection<SalesDocument>(UnitOfWork).Count(d => d.Type == EDocumentType.SalesInvoice && d.Code != null)+ 1).ToString("000000");
+            Entity.Type = DocumentType.SalesInvoice;
+            if (Entity.Date == null) Entity.Date = DateTime.Today;
+            if (string.IsNullOrEmpty(Entity.Code)) Entity.Code = "FA" + (new DevExpress.Xpo.XPCollection<SalesDocument>(UnitOfWork).Count(d => d.Type == DocumentType.SalesInvoice && d.Code != null)+ 1).ToString("000000");
             foreach (SalesDocumentLine poco in Entity.LinesPoco)
                 new SalesDocumentLineXpo(UnitOfWork)
                 {
