@@ -107,8 +107,11 @@ namespace Rennovel.Framework.Business.XPO
         public string GetFullPropertyName(string name) => ExtensionsHelper.GetExtensionPrefix(Assembly.GetCallingAssembly()) + name;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public CriteriaOperator GetBinaryCriteria(string name, object value, BinaryOperatorType type)
+        public CriteriaOperator GetBinaryCriteria(string name, object value, BinaryOperatorType type = BinaryOperatorType.Equal)
             => new BinaryOperator(ExtensionsHelper.GetExtensionPrefix(Assembly.GetCallingAssembly()) + name, value, type);
+
+        /// <summary>The name of an extension's company parameter (a counter) as the ERP stores it.</summary>
+        public string GetFormattedName(string name) => name;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public CriteriaOperator GetNullCriteria(string name)
@@ -154,7 +157,10 @@ namespace Rennovel.Framework.Interfaces.Interfaces.Model
 {
     /// <summary>An entity whose view refreshes from changes saved elsewhere.</summary>
     public interface ISupportSmartRefresh { }
-    public interface IBlobEntity { byte[] Content { get; set; } string Name { get; set; } }
+    public interface IBlobEntity : System.ComponentModel.INotifyPropertyChanged
+    {
+        byte[] Content { get; set; } string Name { get; set; } Rennovel.Framework.Interfaces.Enums.EBlobType BlobType { get; set; } string TechnicalName { get; set; }
+    }
 }
 
 namespace Rennovel.Framework.Commons.Logs
