@@ -61,9 +61,11 @@ namespace Rennovel.Gescom.RenriBex.Tests
             "JVBERi0xLjQKMSAwIG9iajw8L1R5cGUvQ2F0YWxvZy9QYWdlcyAyIDAgUj4+ZW5kb2JqCjIgMCBvYmo8PC9UeXBlL1BhZ2VzL0tpZHNbMyAwIFJdL0NvdW50IDE+PmVuZG9iagozIDAgb2JqPDwvVHlwZS9QYWdlL1BhcmVudCAyIDAgUi9NZWRpYUJveFswIDAgMjAwIDIwMF0+PmVuZG9iagp0cmFpbGVyPDwvUm9vdCAxIDAgUj4+Cg==");
 
         /// <summary>A leasing saved through its screen's view model with these contracts.</summary>
+        private static LeasingViewModel Open() => ViewModelFactory.CreateSingle<LeasingViewModel>(typeof(Leasing), null);
+
         private static LeasingViewModel NewLeasing(params int[] contractOids)
         {
-            var vm = LeasingViewModel.Create(null);
+            var vm = Open();
             for (int i = 0; i < contractOids.Length; i++) vm.Entity.LinesPoco[i].ContractOid = contractOids[i];
             Assert.True(vm.Save());
             return vm;
@@ -75,7 +77,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
         public void NewLeasing_StartsInTheStudyWithTheMainBankTheDefaultReportAndTwentyLines()
         {
             using (var uow = new PUnitOfWork()) MakeContract(uow, "CT1");
-            var vm = LeasingViewModel.Create(null);
+            var vm = Open();
             Assert.Equal(ELeasingStatus.InTheStudy, vm.Entity.Status);
             Assert.Equal("BNP", vm.Entity.Bank.Code);
             Assert.Equal(EReportsRepositoryType.Leasing, vm.Entity.Report.Type);
@@ -87,7 +89,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
         {
             int c1, c2;
             using (var uow = new PUnitOfWork()) { c1 = MakeContract(uow, "CT1"); c2 = MakeContract(uow, "CT2", "SN2"); }
-            var vm = LeasingViewModel.Create(null);
+            var vm = Open();
             vm.Entity.LinesPoco[0].ContractOid = c1;
             vm.ContractBlob.Name = "contrat.pdf"; vm.ContractBlob.Content = Pdf(); vm.ContractBlob.BlobType = EBlobType.Pdf;
             vm.AmortizationBlob.Name = "amortissement.pdf"; vm.AmortizationBlob.Content = Pdf(); vm.AmortizationBlob.BlobType = EBlobType.Pdf;
@@ -100,7 +102,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
             Assert.True(line.Contract.IsInActiveLeasing);
             Assert.Same(line, line.Contract.LeasingLine);
             Assert.Equal(new[] { LeasingViewModel.PDF_AMORTIZATION_NAME, LeasingViewModel.PDF_CONTRACT_NAME }, leasing.Blobs.Select(b => b.TechnicalName).OrderBy(n => n));
-            Assert.Equal(20, vm.Entity.LinesPoco.Count);
+            Assert.Equal(21, vm.Entity.LinesPoco.Count); // the saved line, then twenty empty ones again
         }
 
         [Fact]
@@ -108,7 +110,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
         {
             int c1;
             using (var uow = new PUnitOfWork()) c1 = MakeContract(uow, "CT1");
-            var vm = LeasingViewModel.Create(null);
+            var vm = Open();
             vm.Entity.LinesPoco[0].ContractOid = c1;
             vm.Entity.LinesPoco[1].ContractOid = c1;
             Assert.False(vm.Save());
@@ -253,19 +255,31 @@ namespace Rennovel.Gescom.RenriBex.Tests
         }
 
         [Fact]
-        public void List_ListsEachStatusInItsTab_WithTheTabsActions()
+        public void Menu_TreatmentsLeasings_OpensTheListWithItsStatusTabs()
         {
-            int c1, c2;
-            using (var uow = new PUnitOfWork()) { c1 = MakeContract(uow, "CT1"); c2 = MakeContract(uow, "CT2", "SN2"); }
+            int c1;
+            using (var uow = new PUnitOfWork()) c1 = MakeContract(uow, "CT1");
             NewLeasing(c1);
-            var sent = NewLeasing(c2);
-            LeasingViewModelHelper.SendLeasing(sent, sent.Entity);
-
-            var list = LeasingListReadOnlyViewModel.Create();
-            list.FilterValue = (int)ELeasingStatus.InAnalysis;
-            Assert.Equal(new[] { "LEAS000002" }, list.Entities.Select(l => l.Code));
-            list.FilterValue = (int)ELeasingStatus.InTheStudy;
-            Assert.Equal(new[] { "LEAS000001" }, list.Entities.Select(l => l.Code));
+            _services.Uninstall();
+            using (var main = TestHost.Start(false))
+            {
+                main.Show();
+                main.FindMenu("mnuTreatmentsLeasing").PerformClick();
+                var doc = FrameworkServices.DocumentManagerService.Documents.Last();
+                var view = Assert.IsType<Rennovel.Gescom.RenriBex.Views.List.LeasingListView>(((ViewDocument)doc).View);
+                var list = Assert.IsType<LeasingListReadOnlyViewModel>(doc.Content);
+                Assert.Equal(new[] { "A l'étude", "En cours d'analyse", "Acceptées", "Refusées", "Tous" }, view.TabControl.TabPages.Cast<System.Windows.Forms.TabPage>().Select(t => t.Text));
+                Assert.Equal(new[] { "Lancer la demande" }, view.ActionBarItems.Select(a => a.Action.Text));
+                Assert.Single(list.Entities);
+                view.TabControl.SelectedIndex = 1;
+                Assert.Empty(list.Entities);
+                Assert.Equal(new[] { "Regénérer les documents", "Accepter le leasing", "Refuser le leasing" }, view.ActionBarItems.Select(a => a.Action.Text));
+                view.TabControl.SelectedIndex = 4;
+                Assert.Single(list.Entities);
+                Assert.Equal(4, view.ActionBarItems.Count);
+                foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
+            }
+            _services.Install();
         }
 
         /// <summary>The services the view models reach: answers Yes, keeps the messages and the documents opened.</summary>
@@ -283,7 +297,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
             }
             public void Uninstall() { FrameworkServices.MessageBoxService = _box; FrameworkServices.ValidationService = _validation; FrameworkServices.DocumentManagerService = _documents; }
 
-            public MessageResult ShowMessage(string text, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult) => Answer;
+            public MessageResult ShowMessage(string text, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult) { Messages.Add(text); return Answer; }
             public void ShowAndLog(string message) => Messages.Add(message);
             public IDocument CreateDocument(string documentType, object viewModel, object parameter, object parentViewModel)
             {

@@ -183,7 +183,11 @@ namespace Rennovel.Framework.Interfaces.Enums
 namespace Rennovel.Framework.Commons.Binding
 {
     /// <summary>The list of POCO lines a view edits.</summary>
-    public class InterfaceList<T> : System.ComponentModel.BindingList<T> { }
+    public class InterfaceList<T> : System.ComponentModel.BindingList<T>
+    {
+        public InterfaceList() { }
+        public InterfaceList(IEnumerable<T> items) { foreach (T item in items) Add(item); }
+    }
 }
 
 namespace Rennovel.Framework.Models.Classes

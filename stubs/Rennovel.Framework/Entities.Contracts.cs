@@ -238,7 +238,7 @@ namespace Rennovel.Framework.Models.Entities
         public XPCollection<ContractTrackingLineDispatchXpo> TrackingLines => GetCollection<ContractTrackingLineDispatchXpo>(nameof(TrackingLines));
         /// <summary>The line's serial numbers, joined.</summary>
         [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
-        [NonPersistent] public IEnumerable<ITrackingLineDispatch> TrackingLinesPoco => TrackingLines.Cast<ITrackingLineDispatch>().ToList();
+        [NonPersistent] public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco => LinesPocoHelper.ToList(TrackingLines);
         PXPBaseObject IDocumentLineXpo.Owner { get => Contract; set => Contract = (Contract)value; }
         List<string> IDocumentLineXpo.TrackingNumbers
         {

@@ -36,6 +36,11 @@ namespace Rennovel.Framework.Models.Entities
         [Association("Contract-Blobs"), Aggregated] public XPCollection<ContractBlob> ContractsBlobs => GetCollection<ContractBlob>(nameof(ContractsBlobs));
     }
 
+    public partial class ContractLineXpo
+    {
+        [NonPersistent] public string ItemCode => Item?.Code;
+    }
+
     /// <summary>A file kept with an ERP document (signed contract, invoice, proof of payment), found by its technical name.</summary>
     public abstract class DocumentBlobBase : EntityBase
     {

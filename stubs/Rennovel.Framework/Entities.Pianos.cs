@@ -113,7 +113,7 @@ namespace Rennovel.Framework.Business
     public enum EPermissionDocumentAction { View, Add, Edit, AddOrEdit, Delete }
 
     /// <summary>The ERP's document screens by document type.</summary>
-    public static class DocumentViewModelHelper
+    public static partial class DocumentViewModelHelper
     {
         /// <summary>The edit view of a document type: the ERP's generic edit view serves every document ("&lt;Entity&gt;EditView" is chosen from the entity).</summary>
         public static string GetEditViewName(EDocumentType type) => null;

@@ -33,7 +33,7 @@ namespace Rennovel.Framework.Business.AppGescom
 namespace Rennovel.Framework.Models.Entities
 {
     /// <summary>The running ERP: its version, the loaded extension, its parameters and rights.</summary>
-    public static class AppGescom
+    public static partial class AppGescom
     {
         public static int CoreVersion { get; set; } = 70;
         public static Assembly Extension { get; internal set; }

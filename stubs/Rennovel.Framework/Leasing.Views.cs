@@ -7,9 +7,7 @@ using System.Linq;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
 using DevExpress.XtraEditors.DXErrorProvider;
-#if XTRAREPORTS // the report viewer waits for the reports stand-in (ui branch)
 using DevExpress.XtraReports.UI;
-#endif
 using DevExpress.XtraRichEdit;
 using Rennovel.Framework.Business.Controllers.Helper;
 using Rennovel.Framework.Commons.Validations;
@@ -56,7 +54,7 @@ namespace Rennovel.Framework.Business.Controllers
                 new SalesDocumentLineXpo(UnitOfWork)
                 {
                     Document = Entity, Item = poco.Item, Description = poco.Description, VatRate = poco.VatRate, SellPriceTTC = poco.SellPriceTTC, MarginPercent = poco.MarginPercent,
-                    DescriptionClear = poco.DescriptionClear ?? new RichEditDocumentServer { RtfText = poco.Description }.Text,
+                    DescriptionClear = poco.DescriptionClear ?? new RichEditDocumentServer { RtfText = poco.Description }.Text.TrimEnd('\r', '\n'),
                 };
             Entity.LinesPoco.Clear();
             return base.SaveCore();
@@ -64,7 +62,6 @@ namespace Rennovel.Framework.Business.Controllers
     }
 }
 
-#if XTRAREPORTS
 namespace Rennovel.Framework.View.Reports
 {
     /// <summary>The ERP's report viewer ("ReportViewer"): writes the report's PDF to a file and says where.</summary>
@@ -83,10 +80,9 @@ namespace Rennovel.Framework.View.Reports
             Directory.CreateDirectory(folder);
             FilePath = Path.Combine(folder, $"{Title ?? "Rapport"}-{DateTime.Now:yyyyMMdd-HHmmss-fff}.pdf");
             Report.ExportToPdf(FilePath);
-            FrameworkServices.MessageBoxService?.ShowMessage($"Le rapport a été enregistré dans le fichier {FilePath}", Title?.ToString() ?? "Rapport", MessageButton.OK, MessageIcon.Information);
+            Business.FrameworkServices.MessageBoxService?.ShowMessage($"Le rapport a été enregistré dans le fichier {FilePath}", Title?.ToString() ?? "Rapport", MessageButton.OK, MessageIcon.Information);
         }
         public void Hide() { }
         public void Close(bool force = true) { }
     }
 }
-#endif

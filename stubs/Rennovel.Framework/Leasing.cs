@@ -65,15 +65,61 @@ namespace Rennovel.Framework.Models.Classes.Blobs
     }
 }
 
-namespace Rennovel.Framework.Business.Controllers.Helper.Document
+namespace Rennovel.Framework.Business
 {
-    public static class DocumentViewModelHelper
+    public static partial class DocumentViewModelHelper
     {
         /// <summary>What the ERP does when a document's partner changes: the document takes the partner's defaults (none kept here).</summary>
         public static void OnPartnerChanged(SalesDocument document, object messageBoxService, bool silent) { }
     }
 }
 
+namespace Rennovel.Framework.Business.Controllers
+{
+    public class BankViewModel : EntityViewModel<Bank>
+    {
+        protected BankViewModel(Bank entity) : base(entity) { }
+        public static new BankViewModel Create(Bank entity) => new BankViewModel(entity);
+    }
+
+    public class ContractViewModel : EntityViewModel<Contract>
+    {
+        protected ContractViewModel(Contract entity) : base(entity) { }
+        public static new ContractViewModel Create(Contract entity) => new ContractViewModel(entity);
+    }
+}
+
+namespace Rennovel.Framework.Models.Entities
+{
+    using System.Collections;
+    using System.Collections.Generic;
+    using Rennovel.Framework.Commons.Delegates;
+
+    /// <summary>Member checks added to POCO lines; SingleEntityViewModel.Validate runs them on the lines of its entity (LinesPoco).</summary>
+    public static class PocoValidation
+    {
+        private static readonly ConditionalWeakTable<BasePocoObject, List<ValidationPropertyDelegate>> Checks = new ConditionalWeakTable<BasePocoObject, List<ValidationPropertyDelegate>>();
+        public static void AddValidationPropertyDelegate(this BasePocoObject line, ValidationPropertyDelegate check) => Checks.GetOrCreateValue(line).Add(check);
+
+        public static IEnumerable<string> GetLineErrors(object entity)
+        {
+            if (!(entity.GetType().GetProperty("LinesPoco")?.GetValue(entity) is IEnumerable lines)) yield break;
+            foreach (BasePocoObject line in lines.OfType<BasePocoObject>().ToList())
+            {
+                if (!Checks.TryGetValue(line, out var list)) continue;
+                foreach (var property in line.GetType().GetProperties())
+                    foreach (var check in list)
+                    {
+                        var info = new DevExpress.XtraEditors.DXErrorProvider.ErrorInfo();
+                        check(line, property.Name, info);
+                        if (!string.IsNullOrEmpty(info.ErrorText)) yield return info.ErrorText;
+                    }
+            }
+        }
+    }
+}
+
+namespace Rennovel.Framework.Business.Controllers.Helper.Document { internal static class NamespaceMarker { } }
 // Namespaces that LeasingViewModelHelper imports and of which it uses no type: internal markers only make them exist.
 namespace Rennovel.Framework.API.Services { internal static class NamespaceMarker { } }
 namespace Rennovel.Framework.Business.AppGeneric { internal static class NamespaceMarker { } }

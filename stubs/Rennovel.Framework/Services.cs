@@ -142,7 +142,8 @@ namespace Rennovel.Framework.Business
         public static Type GetErpViewModelType(Type entityType)
             => entityType == typeof(Item) ? typeof(ItemViewModel) : entityType == typeof(Partner) ? typeof(PartnerViewModel)
              : entityType == typeof(Manufacturer) ? typeof(ManufacturerViewModel) : entityType == typeof(ItemFamily) ? typeof(ItemFamilyViewModel)
-             : typeof(EntityViewModel<>).MakeGenericType(entityType);
+             : typeof(EntityViewModel<>).Assembly.GetTypes().FirstOrDefault(t => t.Name == entityType.Name + "ViewModel" && typeof(EntityViewModel<>).MakeGenericType(entityType).IsAssignableFrom(t))
+               ?? typeof(EntityViewModel<>).MakeGenericType(entityType);
 
         /// <summary>The extension's view model of an entity type (its own entities shown by a generic view when their view is not there).</summary>
         public static Type FindExtensionViewModel(Type openBase, Type entityType)

@@ -104,6 +104,12 @@ namespace Rennovel.Framework.Business
         /// <summary>Builds the actions again (a list whose actions depend on a tab).</summary>
         public void ResetContextualActions() => _actions = null;
         public void UpdateActions() { foreach (ActionBase a in ContextualActions.OfType<ActionBase>()) a.Update(); }
+        /// <summary>Asks the actions again (after a change of state); Update: the same after an edit.</summary>
+        public void UpdateAllActions() => UpdateActions();
+        public void Update() => UpdateActions();
+        /// <summary>Set by a view while it loads (list changes then are not edits).</summary>
+        public bool IsViewLoading { get; set; }
+        public virtual IExceptionService ExceptionService => Models.Entities.AppGescom.ExceptionService;
 
         /// <summary>Rows of an entity type for a lookup or a list: Oid and its plain members, filtered by the criteria;
         /// callback gets them (templateOid: the user's column template, unused by the stand-in).</summary>
@@ -132,6 +138,7 @@ namespace Rennovel.Framework.Business
         private readonly Dictionary<string, object> _details = new Dictionary<string, object>();
 
         protected SingleEntityViewModel(TEntity entity) { _entity = entity; }
+        public virtual bool CanPrint() => true;
 
         /// <summary>The entity; the first access runs EntityLoaded (after the derived constructor has run).</summary>
         public TEntity Entity { get { EnsureLoaded(); return _entity; } }
@@ -182,6 +189,7 @@ namespace Rennovel.Framework.Business
                 if ((int)p.GetValue(Entity) <= 0)
                     ValidationErrors.Add(p.GetCustomAttribute<RequiredAttribute>(true).ErrorMessage ?? $"Le champ {p.Name.Substring(0, p.Name.Length - 3)} est obligatoire");
             ValidationErrors.AddRange(EntityValidation.GetErrors(Entity));
+            ValidationErrors.AddRange(PocoValidation.GetLineErrors(Entity));
             return ValidationErrors.Count == 0;
         }
 
@@ -203,6 +211,14 @@ namespace Rennovel.Framework.Business
 
         /// <summary>Validates (errors shown through the validation service), saves, then EntitySaved.</summary>
         public bool Save(bool close) => Save();
+
+        /// <summary>When there is something to save, asks the user (text, caption) and saves; false when refused or not saved.</summary>
+        public bool SaveIfNeeded(string text, string caption)
+        {
+            if (!IsNew() && !NeedSave()) return true;
+            if (MessageBoxService?.ShowMessage(text, caption, MessageButton.YesNo, MessageIcon.Question) != MessageResult.Yes) return false;
+            return Save();
+        }
 
         public virtual bool Save()
         {

@@ -73,6 +73,17 @@ namespace Rennovel.Framework.View
     }
 
     /// <summary>A contextual action shown as a bar button.</summary>
+    /// <summary>A button of a view's bar; Visibility as the ERP's bar items have it.</summary>
+    public class BarButton : ToolStripButton
+    {
+        public BarButton(string caption) : base(caption) { }
+        public DevExpress.XtraBars.BarItemVisibility Visibility
+        {
+            get => Available ? DevExpress.XtraBars.BarItemVisibility.Always : DevExpress.XtraBars.BarItemVisibility.Never;
+            set => Available = value != DevExpress.XtraBars.BarItemVisibility.Never;
+        }
+    }
+
     public class ActionBarItem
     {
         public ActionBarItem(ActionBase action, ToolStripItem barItem) { Action = action; BarItem = barItem; }
@@ -94,9 +105,9 @@ namespace Rennovel.Framework.View
         public ToolStrip MainBar { get; }
         public List<ActionBarItem> ActionBarItems { get; } = new List<ActionBarItem>();
 
-        protected ToolStripButton AddButton(string caption, Action click)
+        protected BarButton AddButton(string caption, Action click)
         {
-            var item = new ToolStripButton(caption);
+            var item = new BarButton(caption);
             item.Click += (s, e) => click();
             MainBar.Items.Add(item);
             return item;
@@ -195,19 +206,36 @@ namespace Rennovel.Framework.View
         }
         public BaseReadOnlyGridView(AppPerfPreLoad appPerfPreLoad) : this() { }
 
-        public ToolStripButton BtnNew { get; }
-        public ToolStripButton BtnEdit { get; }
-        public ToolStripButton BtnDelete { get; }
-        public ToolStripButton BtnRefresh { get; }
-        public ToolStripButton BtnDuplicate { get; }
+        public BarButton BtnNew { get; }
+        public BarButton BtnEdit { get; }
+        public BarButton BtnDelete { get; }
+        public BarButton BtnRefresh { get; }
+        public BarButton BtnDuplicate { get; }
         public DataGridView Grid { get; }
         public TabControl TabControl { get; }
         public ListReadOnlyViewModel<TEntity> ListViewModel => ViewModel as ListReadOnlyViewModel<TEntity>;
 
         /// <summary>Adds the tabs of the list (a derived list adds its own, then calls the base, which adds "Tous").</summary>
-        protected virtual void InitTabs() => AddPage(new TabPage("Tous") { Name = "ListAll" });
+        protected virtual void InitTabs() => AddPage(new DevExpress.XtraTab.XtraTabPage { Text = "Tous", Name = "ListAll" });
         protected void AddPage(TabPage page) => TabControl.TabPages.Add(page);
-        protected virtual void OnSelectedTabChanged() { }
+        protected virtual void OnSelectedTabChanged()
+        {
+            if (IsHandleCreated && TabControl.SelectedTab is DevExpress.XtraTab.XtraTabPage page) TabControl_SelectedPageChanged(TabControl, new DevExpress.XtraTab.TabPageChangedEventArgs(null, page));
+        }
+
+        /// <summary>A tab was chosen: the "all" tab (ListAll) lists every entity; the actions are built again for the tab, the list refreshed.</summary>
+        protected virtual void TabControl_SelectedPageChanged(object sender, DevExpress.XtraTab.TabPageChangedEventArgs e)
+        {
+            if (e.Page?.Name == "ListAll" && ListViewModel != null) ListViewModel.FilterValue = null;
+            if (ViewModel is BaseViewModel vm)
+            {
+                foreach (var a in ActionBarItems) MainBar.Items.Remove(a.BarItem);
+                ActionBarItems.Clear();
+                vm.ResetContextualActions();
+                CreateActionButtons();
+            }
+            RefreshGrid();
+        }
 
         protected override void OnLoad(EventArgs e)
         {
@@ -218,6 +246,7 @@ namespace Rennovel.Framework.View
             BtnDuplicate.Enabled = ListViewModel?.CanDuplicate() ?? false;
             PopulateColumns();
             RefreshGrid();
+            if (TabControl.TabPages.Count > 1) OnSelectedTabChanged();
         }
 
         /// <summary>The entity's members that have a ColumnVisible attribute (else its plain members), in their order, with their display names.</summary>

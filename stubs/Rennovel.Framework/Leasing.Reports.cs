@@ -1,0 +1,72 @@
+// Stand-in for the ERP (Rennovel.Framework): what the leasing report reaches of the ERP's reports: the documents a report
+// prints (ReportXPCollection, as in the reports area), the data of a sales document report, the ERP's parameters and its
+// exception service (AppGescom.Parameters / ExceptionService).
+using System;
+using DevExpress.Data.Filtering;
+using DevExpress.Xpo;
+using Rennovel.Framework.Business.AppGescom;
+using Rennovel.Framework.Commons.XPO;
+using Rennovel.Framework.Interfaces.Enums;
+using Rennovel.Framework.Models.Entities;
+
+namespace Rennovel.Framework.Business.AppGescom
+{
+    /// <summary>The documents a report prints: a query over one class.</summary>
+    public class ReportXPCollection : XPCollection
+    {
+        public ReportXPCollection(Session session, Type objType) : base(session, objType) { }
+        public ReportXPCollection(Session session, Type objType, CriteriaOperator criteria) : base(session, objType, criteria) { }
+    }
+}
+
+namespace Rennovel.Framework.Business.Parameters
+{
+    /// <summary>The ERP's parameters as the running program sees them.</summary>
+    public class GescomParameters
+    {
+        /// <summary>The company parameters, read from the store.</summary>
+        public CompanyParameter CompanyParameters => new PUnitOfWork().FindObject<CompanyParameter>(null);
+        /// <summary>The company's files (logos…) for the reports: none kept here.</summary>
+        public object BlobsParameters => null;
+    }
+}
+
+namespace Rennovel.Framework.Business
+{
+    /// <summary>Shows an error to the user and logs it.</summary>
+    public interface IExceptionService { void ShowAndLog(string message, Exception exception); }
+
+    public class ExceptionService : IExceptionService
+    {
+        public void ShowAndLog(string message, Exception exception) => FrameworkServices.ValidationService?.ShowAndLog(message);
+    }
+}
+
+namespace Rennovel.Framework.Models.Entities
+{
+    public static partial class AppGescom
+    {
+        /// <summary>The ERP's parameters (company parameters…).</summary>
+        public static Business.Parameters.GescomParameters Parameters { get; } = new Business.Parameters.GescomParameters();
+        public static Business.IExceptionService ExceptionService { get; set; } = new Business.ExceptionService();
+    }
+}
+
+namespace Rennovel.Framework.Models.Classes.Report
+{
+    /// <summary>What a sales document report is bound to: the company, the documents, the files.</summary>
+    public class ReportDataSalesDocument
+    {
+        public ReportDataSalesDocument(CompanyParameter companyParameter, EReportsRepositoryType type, ReportXPCollection docs, object blobs)
+        {
+            CompanyParameter = companyParameter;
+            Type = type;
+            Documents = docs;
+            Blobs = blobs;
+        }
+        public CompanyParameter CompanyParameter { get; }
+        public EReportsRepositoryType Type { get; }
+        public ReportXPCollection Documents { get; }
+        public object Blobs { get; }
+    }
+}
