@@ -277,6 +277,12 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 view.TabControl.SelectedIndex = 4;
                 Assert.Single(list.Entities);
                 Assert.Equal(4, view.ActionBarItems.Count);
+
+                view.BtnNew.PerformClick();
+                var edit = Assert.IsType<Rennovel.Gescom.RenriBex.Views.Edit.LeasingEditView>(((ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last()).View);
+                var screen = Assert.IsType<LeasingViewModel>(FrameworkServices.DocumentManagerService.Documents.Last().Content);
+                Assert.Equal(ELeasingStatus.InTheStudy, screen.Entity.Status);
+                Assert.Equal(20, edit.Controls.Find("leasingGrid", true).OfType<Rennovel.Gescom.RenriBex.Controls.LeasingGrid>().Single().View.RowCount);
                 foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
             }
             _services.Install();

@@ -145,6 +145,8 @@ namespace Rennovel.Framework.View
         {
             BtnSave = AddButton("Enregistrer", () => Save());
             BtnSaveAndClose = AddButton("Enregistrer et fermer", () => { if (Save()) Close(); });
+            BtnPrint = AddButton("Imprimer", () => { });
+            BtnPrint.Available = false; // the ERP prints its documents from their own screens; no edit view of the stand-in prints
             CreateActionButtons();
             Width = 1000; Height = 650;
         }
@@ -152,6 +154,19 @@ namespace Rennovel.Framework.View
 
         public ToolStripButton BtnSave { get; }
         public ToolStripButton BtnSaveAndClose { get; }
+        public BarButton BtnPrint { get; }
+
+        /// <summary>The entity can no longer be edited: its editors and the save buttons are disabled (the actions stay).</summary>
+        protected void RefreshReadOnlyViewState()
+        {
+            BtnSave.Enabled = BtnSaveAndClose.Enabled = false;
+            foreach (Control c in Controls.OfType<Control>().Where(c => c != MainBar).ToList()) DisableEditors(c);
+        }
+        private static void DisableEditors(Control c)
+        {
+            if (c is TextBoxBase || c is ComboBox || c is DateTimePicker || c is NumericUpDown || c is CheckBox || c is DataGridView || c is Button) { c.Enabled = false; return; }
+            foreach (Control child in c.Controls) DisableEditors(child);
+        }
         public SingleEntityViewModel<TEntity> EntityViewModel => ViewModel as SingleEntityViewModel<TEntity>;
 
         protected override object CreateViewModel() => ViewModelFactory.CreateSingle(typeof(TViewModel), typeof(TEntity), null, null, null);
