@@ -57,8 +57,12 @@ namespace Rennovel.Gescom.RenriBex.Tests
             return contract.Oid;
         }
 
-        private static byte[] Pdf() => Convert.FromBase64String(
-            "JVBERi0xLjQKMSAwIG9iajw8L1R5cGUvQ2F0YWxvZy9QYWdlcyAyIDAgUj4+ZW5kb2JqCjIgMCBvYmo8PC9UeXBlL1BhZ2VzL0tpZHNbMyAwIFJdL0NvdW50IDE+PmVuZG9iagozIDAgb2JqPDwvVHlwZS9QYWdlL1BhcmVudCAyIDAgUi9NZWRpYUJveFswIDAgMjAwIDIwMF0+PmVuZG9iagp0cmFpbGVyPDwvUm9vdCAxIDAgUj4+Cg==");
+        private static byte[] Pdf()
+        {
+            var m = new System.IO.MemoryStream();
+            new XtraReport().ExportToPdf(m);
+            return m.ToArray();
+        }
 
         /// <summary>A leasing saved through its screen's view model with these contracts.</summary>
         private static LeasingViewModel Open() => ViewModelFactory.CreateSingle<LeasingViewModel>(typeof(Leasing), null);
@@ -170,6 +174,12 @@ namespace Rennovel.Gescom.RenriBex.Tests
             var (type, report) = _services.Opened.Single();
             Assert.Equal("ReportViewer", type);
             Assert.Equal(3, ((XtraReport)report).Bands.OfType<DetailReportBand>().Count());
+
+            // "Regénérer les documents" through the ERP's report viewer: the joined PDF in a file, and where it is.
+            FrameworkServices.DocumentManagerService = new DocumentManagerService { CreateViews = false };
+            LeasingViewModelHelper.ShowGeneratedDocuments(vm, leasing);
+            string file = _services.Messages.Last().Split(new[] { "fichier " }, StringSplitOptions.None)[1];
+            Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(file), 0, 4));
         }
 
         [Theory]

@@ -154,7 +154,8 @@ namespace Rennovel.Framework.Business
             => Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Control).IsAssignableFrom(t));
 
         public IDocument CreateDocument(string documentType, object viewModel, object parameter, object parentViewModel)
-            => CreateEntityDocument(documentType, null, null, viewModel, parameter, parentViewModel);
+            => documentType == "ReportViewer" && parameter is DevExpress.XtraReports.UI.XtraReport report ? new View.Reports.ReportViewerDocument(report)
+             : CreateEntityDocument(documentType, null, null, viewModel, parameter, parentViewModel);
 
         /// <summary>Opens documentType; for an edit view, the entity of that key (null: a new one). entityType: when the view does not say.</summary>
         public IDocument CreateEntityDocument(string documentType, Type entityType, int? key, object viewModel, object parameter, object parentViewModel)
