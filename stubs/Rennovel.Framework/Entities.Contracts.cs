@@ -22,11 +22,10 @@ using Rennovel.Framework.Models.Classes.Documents.Interface;
 namespace Rennovel.Framework.Interfaces.Enums
 {
     // Declared identically by the reports and leasing areas (Entities.Reports.cs, Entities.Leasing.cs).
-    public enum EDocumentCategoryType { S, P, K }
     public enum EDocumentType
     {
         Invalid = 0, SalesInvoice = 1, Invoice = 2, Voucher = 3, DeliverySlip = 4, CustomerInvoiceAccounting = 5, SupplierCreditAccounting = 6,
-        PURCHASE = 10, PurchaseInvoice = 11
+        PURCHASE = 10, PurchaseInvoice = 11, PURCHASE_RECEIPT = 12, PURCHASE_CREDIT = 13
     }
     /// <summary>How an item's units are followed (as in Entities.Leasing.cs), plus Pump (weighted average cost, no number) and
     /// Individual, the contract hooks' name for one serial number per unit.</summary>
@@ -36,7 +35,6 @@ namespace Rennovel.Framework.Interfaces.Enums
 
 namespace Rennovel.Framework.Interfaces
 {
-    /// <summary>A sales (S), purchase (P) or stock (K) document as the ERP shows it in histories.</summary>
     public interface IDocumentBase
     {
         int Oid { get; }
@@ -59,6 +57,7 @@ namespace Rennovel.Framework.Interfaces.Interfaces.Operation
 
 namespace Rennovel.Framework.Interfaces.Interfaces.Model
 {
+    /// <summary>A document line (POCO or XPO), as the hooks and the histories see it.</summary>
     public interface ILineBase
     {
         int Oid { get; }
@@ -93,10 +92,6 @@ namespace Rennovel.Framework.Models.Classes
     /// <summary>A document line as the ERP's screens edit it; the run-time members are properties of a subclass made at run time.</summary>
     public abstract class DocumentLinePoco : BasePocoObject, ILineBase
     {
-        public string Description { get; set; }
-        public decimal Quantity { get; set; }
-        public decimal? TotalTTCNetDiscount { get; set; }
-        IDocumentBase ILineBase.Document => Owner as IDocumentBase;
         private Item _item;
         public int Oid { get; set; } = -1;
         /// <summary>The document (an XPO entity) the line belongs to.</summary>
@@ -106,6 +101,11 @@ namespace Rennovel.Framework.Models.Classes
         public Item Item { get => _item; set => _item = value; }
         public int ItemOid { get => Item?.Oid ?? -1; set => Item = value > 0 ? Owner.Session.GetObjectByKey<Item>(value) : null; }
         public string DescriptionClear { get; set; }
+        /// <summary>RTF text.</summary>
+        public string Description { get; set; }
+        public decimal Quantity { get; set; }
+        public decimal? TotalTTCNetDiscount { get; set; }
+        IDocumentBase ILineBase.Document => Owner as IDocumentBase;
         public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco { get; } = new InterfaceList<ITrackingLineDispatch>();
         public string TrackingNumber => string.Join(", ", TrackingLinesPoco.Select(t => t.TrackingNumber));
     }
@@ -224,12 +224,13 @@ namespace Rennovel.Framework.Models.Entities
 
     public partial class ContractLineXpo : IDocumentLineXpo, ILineBase
     {
-        private string _descriptionClear;
+        private string _descriptionClear, _description;
+        private decimal _quantity;
+        [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
+        public decimal Quantity { get => _quantity; set => SetPropertyValue(nameof(Quantity), ref _quantity, value); }
+        IDocumentBase ILineBase.Document => null;
         /// <summary>The contract of the line (the ERP's name for a line's owner).</summary>
         [NonPersistent] public Contract Document { get => Contract; set => Contract = value; }
-        string ILineBase.Description => DescriptionClear;
-        decimal ILineBase.Quantity => 1;
-        IDocumentBase ILineBase.Document => null;
         [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
         [Size(SizeAttribute.Unlimited)] public string DescriptionClear { get => _descriptionClear; set => SetPropertyValue(nameof(DescriptionClear), ref _descriptionClear, value); }
         // Declared identically in Entities.Leasing.cs.
@@ -237,7 +238,7 @@ namespace Rennovel.Framework.Models.Entities
         public XPCollection<ContractTrackingLineDispatchXpo> TrackingLines => GetCollection<ContractTrackingLineDispatchXpo>(nameof(TrackingLines));
         /// <summary>The line's serial numbers, joined.</summary>
         [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
-        [NonPersistent] public List<ITrackingLineDispatch> TrackingLinesPoco => TrackingLines.Cast<ITrackingLineDispatch>().ToList();
+        [NonPersistent] public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco => LinesPocoHelper.ToList(TrackingLines);
         PXPBaseObject IDocumentLineXpo.Owner { get => Contract; set => Contract = (Contract)value; }
         List<string> IDocumentLineXpo.TrackingNumbers
         {
@@ -315,9 +316,35 @@ namespace Rennovel.Framework.Models.Entities
         [Size(50)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
     }
 
+    // The XPO lines seen as ILine (histories, tracking lines' Line).
+    public partial class SalesDocumentLineXpo
+    {
+        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
+        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
+        [NonPersistent] public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco => LinesPocoHelper.ToList(TrackingLines);
+    }
+    public partial class PurchaseDocumentLineXpo
+    {
+        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
+        [NonPersistent] public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco => LinesPocoHelper.ToList(TrackingLines);
+    }
+    public partial class StockDocumentLineXpo
+    {
+        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
+        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
+        [NonPersistent] public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco => LinesPocoHelper.ToList(TrackingLines);
+    }
+
     /// <summary>Copies the lines of a document between its XPO lines and the POCO lines its screen edits.</summary>
     public static class LinesPocoHelper
     {
+        public static InterfaceList<ITrackingLineDispatch> ToList(IEnumerable<ITrackingLineDispatch> lines)
+        {
+            var list = new InterfaceList<ITrackingLineDispatch>();
+            foreach (var t in lines) list.Add(t);
+            return list;
+        }
+
         public static InterfaceList<TLine> Load<TLine, TXpo>(PXPBaseObject owner, XPCollection<TXpo> lines) where TXpo : PXPBaseObject, IDocumentLineXpo
         {
             var list = new InterfaceList<TLine>();

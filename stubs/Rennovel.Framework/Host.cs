@@ -33,7 +33,7 @@ namespace Rennovel.Framework.Business.AppGescom
 namespace Rennovel.Framework.Models.Entities
 {
     /// <summary>The running ERP: its version, the loaded extension, its parameters and rights.</summary>
-    public static class AppGescom
+    public static partial class AppGescom
     {
         public static int CoreVersion { get; set; } = 70;
         public static Assembly Extension { get; internal set; }
@@ -127,6 +127,7 @@ namespace Rennovel.Framework.Getway
             EntityExtensions.Clear();
             AppGescom.Features.Clear();
             AppGescom.FeatureData.Clear();
+            Business.Reports.ReportsHelper.CreateDefaultReports();
             if (extension != null && CanLoad(extension)) Load(extension);
             return CreateMainView();
         }

@@ -142,7 +142,8 @@ namespace Rennovel.Framework.Business
         public static Type GetErpViewModelType(Type entityType)
             => entityType == typeof(Item) ? typeof(ItemViewModel) : entityType == typeof(Partner) ? typeof(PartnerViewModel)
              : entityType == typeof(Manufacturer) ? typeof(ManufacturerViewModel) : entityType == typeof(ItemFamily) ? typeof(ItemFamilyViewModel)
-             : typeof(EntityViewModel<>).MakeGenericType(entityType);
+             : typeof(EntityViewModel<>).Assembly.GetTypes().FirstOrDefault(t => t.Name == entityType.Name + "ViewModel" && typeof(EntityViewModel<>).MakeGenericType(entityType).IsAssignableFrom(t))
+               ?? typeof(EntityViewModel<>).MakeGenericType(entityType);
 
         /// <summary>The extension's view model of an entity type (its own entities shown by a generic view when their view is not there).</summary>
         public static Type FindExtensionViewModel(Type openBase, Type entityType)
@@ -153,7 +154,8 @@ namespace Rennovel.Framework.Business
             => Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Control).IsAssignableFrom(t));
 
         public IDocument CreateDocument(string documentType, object viewModel, object parameter, object parentViewModel)
-            => CreateEntityDocument(documentType, null, null, viewModel, parameter, parentViewModel);
+            => documentType == "ReportViewer" && parameter is DevExpress.XtraReports.UI.XtraReport report ? new View.Reports.ReportViewerDocument(report)
+             : CreateEntityDocument(documentType, null, null, viewModel, parameter, parentViewModel);
 
         /// <summary>Opens documentType; for an edit view, the entity of that key (null: a new one). entityType: when the view does not say.</summary>
         public IDocument CreateEntityDocument(string documentType, Type entityType, int? key, object viewModel, object parameter, object parentViewModel)
