@@ -1264,7 +1264,9 @@ namespace DevExpress.XtraTab
             if (page.PageVisible && !shown)
             {
                 int at = all.TakeWhile(p => p != page).Count(p => basePages.Contains(p));
+                var selected = owner.SelectedTab;   // a page shown again does not take the selection
                 basePages.Insert(at, page);
+                if (selected != null && owner.SelectedTab != selected) owner.SelectedTab = selected;
             }
             else if (!page.PageVisible && shown) basePages.Remove(page);
             owner.CheckSelection();
@@ -1305,6 +1307,9 @@ namespace DevExpress.XtraTab
             var now = SelectedTabPage;
             if (now == current) return;
             var prev = current; current = now;
+            // The shown page is the visible one (VisibleChanged, as the controls on it see it).
+            if (prev != null && prev.Visible) prev.Visible = false;
+            if (now != null && !now.Visible) now.Visible = true;
             SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(prev, now));
         }
         public void BeginInit() { }

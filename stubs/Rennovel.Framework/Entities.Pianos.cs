@@ -9,7 +9,7 @@ using Rennovel.Framework.Interfaces.Interfaces.Model;
 namespace Rennovel.Framework.Interfaces.Enums
 {
     public enum EDocumentCategoryType { S, P, K }
-    public enum EPartnerType { Client, SUP, ClientFournisseur, Customer = Client }
+    public enum EPartnerType { Client, SUP, ClientFournisseur, Customer = Client, Supplier = SUP, Bank }
 }
 
 namespace Rennovel.Framework.Interfaces.Interfaces.Model

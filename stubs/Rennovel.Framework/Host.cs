@@ -10,6 +10,7 @@ using DevExpress.Xpo;
 using Rennovel.Framework.API.Entities;
 using Rennovel.Framework.API.Extensions.Interfaces;
 using Rennovel.Framework.API.Extensions.Interfaces.Parameters;
+using Rennovel.Framework.API.Extensions.ViewModels.Interfaces;
 using Rennovel.Framework.API.Extensions.Menus.Interfaces;
 using Rennovel.Framework.Business.Menu;
 using Rennovel.Framework.Business.Menu.MenuItems;
@@ -70,9 +71,11 @@ namespace Rennovel.Framework.Business.Parameters
         }
 
         /// <summary>Writes the company parameters of the extension to the store.</summary>
-        public static void Save(IParameterExtension parameters, Session session)
+        public static void Save(IParameterExtension parameters, Session session) => Save(parameters?.CompanyParameterExtension, session);
+
+        /// <summary>Writes a company parameter object of the extension to the store.</summary>
+        public static void Save(object source, Session session)
         {
-            object source = parameters?.CompanyParameterExtension;
             if (source == null) return;
             CompanyParameter company = session.FindObject<CompanyParameter>(null) ?? new CompanyParameter(session);
             company.ExtensionValues = string.Join("\n", source.GetType().GetProperties()
@@ -153,6 +156,7 @@ namespace Rennovel.Framework.Getway
             // Entity extensions and the extension's own entities add their run-time members before any data is used.
             foreach (Type type in Find<IEntityExtension>())
             {
+                if (API.Extensions.ViewModels.ViewExtensionHost.IsScreenExtension(type)) continue;
                 foreach (var pair in ExtensionInterfaces.Where(p => p.Key.IsAssignableFrom(type)))
                 {
                     if (!EntityExtensions.TryGetValue(pair.Value, out var list)) EntityExtensions[pair.Value] = list = new List<Type>();
@@ -169,8 +173,11 @@ namespace Rennovel.Framework.Getway
                 CompanyParameter company = uow.FindObject<CompanyParameter>(null);
                 if (company == null)
                 {
+                    // A new company profile: the extension's Setup runs inside its transaction.
+                    TransactionHandler.BeginTransaction(uow);
                     company = new CompanyParameter(uow);
-                    uow.CommitChanges();
+                    foreach (IApiCreateProfileViewModel profile in Create<IApiCreateProfileViewModel>()) profile.Setup(uow, null);
+                    TransactionHandler.EndTransaction(uow, true);
                 }
             }
 
@@ -211,6 +218,7 @@ namespace Rennovel.Framework.Getway
                 (erp, "mnuErpItemFamilies", "Familles d'articles", "ItemFamilyListView"), (erp, "mnuErpManufacturers", "Fabricants", "ManufacturerListView"),
                 (erp, "mnuErpBanks", "Banques", "BankListView"), (erp, "mnuErpSales", "Documents de vente", "SalesDocumentListView"),
                 (erp, "mnuErpPurchases", "Documents d'achat", "PurchaseDocumentListView"), (erp, "mnuErpStocks", "Documents de stock", "StockDocumentListView"),
+                (erp, "mnuErpParameters", "Paramètres société", "CompanyParameterView"),
                 (treatments, "mnuTreatmentContracts", "Contrats", "ContractListView"),
             };
             int id = 10;

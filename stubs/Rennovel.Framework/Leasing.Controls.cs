@@ -19,16 +19,6 @@ using Rennovel.Framework.Interfaces.Interfaces.Model;
 
 namespace Rennovel.Framework.Controls
 {
-    /// <summary>A tab page that an extension adds to an ERP edit view, placed before the page named BeforeTabName.</summary>
-    public class PXtraTabPage : XtraTabPage
-    {
-        public PXtraTabPage() { }
-        public PXtraTabPage(string name, string text) { Name = name; Text = text; }
-        public string BeforeTabName { get; set; }
-    }
-    public class PLabelControl : LabelControl { }
-    public class PTextEdit : TextEdit { }
-    public class PImageComboBoxEdit : ImageComboBoxEdit { }
     public class PPanelControl : PanelControl { }
     public class PDateEdit : DateEdit { }
     public class PXtraTabControl : XtraTabControl

@@ -19,18 +19,6 @@ namespace Rennovel.Framework.Business.AppGescom
     }
 }
 
-namespace Rennovel.Framework.Business.Parameters
-{
-    /// <summary>The ERP's parameters as the running program sees them.</summary>
-    public class GescomParameters
-    {
-        /// <summary>The company parameters, read from the store.</summary>
-        public CompanyParameter CompanyParameters => new PUnitOfWork().FindObject<CompanyParameter>(null);
-        /// <summary>The company's files (logos…) for the reports: none kept here.</summary>
-        public object BlobsParameters => null;
-    }
-}
-
 namespace Rennovel.Framework.Business
 {
     /// <summary>Shows an error to the user and logs it.</summary>
@@ -46,8 +34,6 @@ namespace Rennovel.Framework.Models.Entities
 {
     public static partial class AppGescom
     {
-        /// <summary>The ERP's parameters (company parameters…).</summary>
-        public static Business.Parameters.GescomParameters Parameters { get; } = new Business.Parameters.GescomParameters();
         public static Business.IExceptionService ExceptionService { get; set; } = new Business.ExceptionService();
     }
 }
