@@ -1,5 +1,5 @@
 // Stand-in for the ERP (Rennovel.Framework): its controls (the P… controls over the DevExpress stand-in's controls, the
-// grid with its bar, LookUpField, NotesControl) and the binding helper, written from the extension's tabs (RopeTab, PianoTab),
+// grid with its bar, NotesControl) and the binding helper, written from the extension's tabs (RopeTab, PianoTab),
 // view extensions and screens (tuners, tunes, piano locations); and the background XPView loader of lookups.
 using System;
 using System.Linq.Expressions;
@@ -173,110 +173,16 @@ namespace Rennovel.Framework.Controls.UserControls.Grid
 
 namespace Rennovel.Framework.API.DevX.Extensions { internal static class NamespaceMarker { } }
 
-namespace Rennovel.Framework.Controls.Grid
-{
-    using System.Collections.Generic;
-    using System.Linq;
-    using DevExpress.XtraGrid.Views.Grid;
-
-    public static class GridHelper
-    {
-        /// <summary>The selected rows of the view as T.</summary>
-        public static List<T> GetSelectedEntities<T>(this GridView view) where T : class
-            => view.GetSelectedRows().Select(view.GetRow).OfType<T>().ToList();
-    }
-}
-
 namespace Rennovel.Framework.Controls
 {
-    using System.ComponentModel;
-    using DevExpress.Data.Filtering;
-    using DevExpress.XtraEditors.Repository;
-
     public class PCheckEdit : CheckEdit { }
-    public class PDateEdit : DateEdit { }
     public class PGroupControl : GroupControl { }
-    public class PPanelControl : PanelControl { }
     public class PSvgImageCollection : DevExpress.Utils.SvgImageCollection { }
 
     public class PSimpleButton : SimpleButton
     {
         /// <summary>The bar manager whose shortcuts the button shares (none in the stand-in).</summary>
         public object Manager { get; set; }
-    }
-
-    public class PXtraTabControl : DevExpress.XtraTab.XtraTabControl
-    {
-        public PXtraTabControl(IContainer container) { }
-    }
-
-    /// <summary>The lookup's settings: its rows (an XPView of DataSourceType), the method that reloads them, the add/edit buttons.</summary>
-    public class RepositoryItemLookUpField : RepositoryItemLookUpEdit
-    {
-        public Type DataSourceType { get; set; }
-        public bool AllowAddValue { get; set; }
-        public string ControlKey { get; set; }
-        public CriteriaOperator CritOperator { get; set; }
-        public bool ForceDisableEditButton { get; set; }
-        public object ViewModel { get; set; }
-        /// <summary>Loads the rows: (criteria of the lookup, column template) → the view model raises its XPView event.</summary>
-        public Action<CriteriaOperator, int?> MethodReloadXPView { get; set; }
-        /// <summary>The button that edits the chosen row (shown beside the field).</summary>
-        public SimpleButton EditButton { get; } = new SimpleButton { Text = "…", Width = 24 };
-
-        public void SetMethodReloadXPViewAndLoadData(Action<CriteriaOperator, int?> method)
-        {
-            MethodReloadXPView = method;
-            method?.Invoke(CritOperator, null);
-        }
-    }
-
-    /// <summary>A lookup of the ERP: a LookUpEdit with an add, an edit and an open button beside it; OnFirstPopup is raised once,
-    /// when the list or one of the buttons is first used (the ERP binds the buttons then).</summary>
-    public class LookUpField : LookUpEdit
-    {
-        private bool _popped;
-        public LookUpField()
-        {
-            SetStyle(ControlStyles.SupportsTransparentBackColor, true); // a locked field shows the form's background
-            foreach (var b in new[] { BtnAdd, BtnEdit, Properties.EditButton }) b.MouseDown += (s, e) => RaiseFirstPopup();
-        }
-        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemLookUpField();
-        public new RepositoryItemLookUpField Properties => (RepositoryItemLookUpField)GetProperties();
-        public SimpleButton BtnAdd { get; } = new SimpleButton { Text = "+", Width = 24 };
-        public SimpleButton BtnEdit { get; } = new SimpleButton { Text = "✎", Width = 24 };
-        public bool IsInCustomizationMode { get; set; }
-        public event EventHandler OnFirstPopup;
-
-        public void RaiseFirstPopup()
-        {
-            if (_popped) return;
-            _popped = true;
-            OnFirstPopup?.Invoke(this, EventArgs.Empty);
-        }
-
-        protected override void OnDropDown(EventArgs e)
-        {
-            RaiseFirstPopup();
-            Properties.RaisePopup(this);
-            base.OnDropDown(e);
-        }
-
-        protected override void OnParentChanged(EventArgs e)
-        {
-            base.OnParentChanged(e);
-            int x = Right + 2;
-            foreach (var b in new[] { BtnAdd, BtnEdit, Properties.EditButton })
-            {
-                b.Parent = Parent; b.Top = Top; b.Height = Height; b.Left = x; x += b.Width + 2;
-            }
-        }
-
-        protected override void OnEnabledChanged(EventArgs e)
-        {
-            base.OnEnabledChanged(e);
-            BtnAdd.Enabled = Enabled && Properties.AllowAddValue;
-        }
     }
 }
 

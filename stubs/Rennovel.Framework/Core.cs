@@ -157,7 +157,10 @@ namespace Rennovel.Framework.Interfaces.Interfaces.Model
 {
     /// <summary>An entity whose view refreshes from changes saved elsewhere.</summary>
     public interface ISupportSmartRefresh { }
-    public interface IBlobEntity { byte[] Content { get; set; } string Name { get; set; } }
+    public interface IBlobEntity : System.ComponentModel.INotifyPropertyChanged
+    {
+        byte[] Content { get; set; } string Name { get; set; } Rennovel.Framework.Interfaces.Enums.EBlobType BlobType { get; set; } string TechnicalName { get; set; }
+    }
 }
 
 namespace Rennovel.Framework.Commons.Logs
@@ -180,7 +183,11 @@ namespace Rennovel.Framework.Interfaces.Enums
 namespace Rennovel.Framework.Commons.Binding
 {
     /// <summary>The list of POCO lines a view edits.</summary>
-    public class InterfaceList<T> : System.ComponentModel.BindingList<T> { }
+    public class InterfaceList<T> : System.ComponentModel.BindingList<T>
+    {
+        public InterfaceList() { }
+        public InterfaceList(IEnumerable<T> items) { foreach (T item in items) Add(item); }
+    }
 }
 
 namespace Rennovel.Framework.Models.Classes

@@ -61,6 +61,8 @@ namespace Rennovel.Framework.Business.Parameters
     {
         /// <summary>The company parameters, read from the store.</summary>
         public CompanyParameter CompanyParameters => new PUnitOfWork().FindObject<CompanyParameter>(null);
+        /// <summary>The company's files (logos…) for the reports: none kept here.</summary>
+        public object BlobsParameters => null;
     }
 }
 

@@ -2,35 +2,19 @@
 // ILineBase/ILine (history of a piano), the export/import contract of edit view models, XPView events, rights, enums.
 using System;
 using DevExpress.Xpo;
+using Rennovel.Framework.Interfaces;
 using Rennovel.Framework.Interfaces.Enums;
 using Rennovel.Framework.Interfaces.Interfaces.Model;
 
 namespace Rennovel.Framework.Interfaces.Enums
 {
     public enum EDocumentCategoryType { S, P, K }
-    public enum EDocumentType { Quote, Order, Delivery, Invoice, CreditNote, StockEntry, StockExit }
     public enum EPartnerType { Client, SUP, ClientFournisseur, Customer = Client, Supplier = SUP, Bank, Partnercustomer = ClientFournisseur }
 }
 
 namespace Rennovel.Framework.Interfaces.Interfaces.Model
 {
-    public interface IDocumentBase
-    {
-        int Oid { get; }
-        string Code { get; }
-        DateTime? Date { get; }
-        EDocumentCategoryType CategType { get; }
-        EDocumentType Type { get; }
-    }
-    /// <summary>A document line as the ERP shows it in histories.</summary>
-    public interface ILineBase
-    {
-        int Oid { get; }
-        string Description { get; }
-        decimal Quantity { get; }
-        IDocumentBase Document { get; }
-    }
-    public interface ILine : ILineBase { decimal? TotalTTCNetDiscount { get; } }
+    // IDocumentBase, ILineBase and ILine: one declaration each, in Entities.Contracts.cs.
 }
 
 namespace Rennovel.Framework.Models.Entities
@@ -38,9 +22,7 @@ namespace Rennovel.Framework.Models.Entities
     public partial class SalesDocument : IDocumentBase
     {
         private DateTime? _date;
-        private EDocumentType _type;
         public DateTime? Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
-        public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
         public EDocumentCategoryType CategType => EDocumentCategoryType.S;
     }
     public partial class SalesDocumentLineXpo : ILine
@@ -74,9 +56,7 @@ namespace Rennovel.Framework.Models.Entities
     public partial class StockDocument : IDocumentBase
     {
         private DateTime? _date;
-        private EDocumentType _type;
         public DateTime? Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
-        public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
         public EDocumentCategoryType CategType => EDocumentCategoryType.K;
     }
     public partial class StockDocumentLineXpo : ILine
@@ -133,7 +113,7 @@ namespace Rennovel.Framework.Business
     public enum EPermissionDocumentAction { View, Add, Edit, AddOrEdit, Delete }
 
     /// <summary>The ERP's document screens by document type.</summary>
-    public static class DocumentViewModelHelper
+    public static partial class DocumentViewModelHelper
     {
         /// <summary>The edit view of a document type: the ERP's generic edit view serves every document ("&lt;Entity&gt;EditView" is chosen from the entity).</summary>
         public static string GetEditViewName(EDocumentType type) => null;

@@ -130,6 +130,7 @@ namespace Rennovel.Framework.Getway
             EntityExtensions.Clear();
             AppGescom.Features.Clear();
             AppGescom.FeatureData.Clear();
+            Business.Reports.ReportsHelper.CreateDefaultReports();
             if (extension != null && CanLoad(extension)) Load(extension);
             return CreateMainView();
         }
@@ -227,7 +228,7 @@ namespace Rennovel.Framework.Getway
             foreach (IMenuExtension menu in Create<IMenuExtension>()) menu.Populate();
             var view = new MainView();
             FrameworkServices.MessageBoxService = new MessageBoxService();
-            FrameworkServices.ValidationService = new ValidationService();
+            FrameworkServices.ValidationService = new MessageBoxValidationService();
             FrameworkServices.OpenFileDialogService = new OpenFileDialogService();
             FrameworkServices.DocumentManagerService = new DocumentManagerService { MainView = view };
             FrameworkServices.ModalDocumentManagerService = new DocumentManagerService(true) { MainView = view };

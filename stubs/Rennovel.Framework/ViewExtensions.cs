@@ -10,18 +10,6 @@ using Rennovel.Framework.Business.Parameters;
 using Rennovel.Framework.Commons.XPO;
 using Rennovel.Framework.Models.Entities;
 
-namespace Rennovel.Framework.Commons.XPO
-{
-    // Declared identically by the leasing area (Leasing.cs).
-    /// <summary>The ERP's transactions over a unit of work: its changes reach the store at the end, or are dropped.</summary>
-    public static class TransactionHandler
-    {
-        public static void BeginTransaction(Session uow) { }
-        public static void EndTransaction(UnitOfWork uow, bool commit) { if (commit) uow.CommitChanges(); else uow.RollbackTransaction(); }
-        public static void RollbackTransaction(Session uow) => uow.RollbackTransaction();
-    }
-}
-
 namespace Rennovel.Framework.API.Extensions.ViewModels.Interfaces
 {
     /// <summary>What the ERP tells an extension about the company profile it is creating.</summary>
