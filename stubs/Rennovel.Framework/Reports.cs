@@ -9,6 +9,7 @@ using System.Runtime.InteropServices;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo;
 using Rennovel.Framework.API.Extensions.Reports;
+using Rennovel.Framework.Business;
 using Rennovel.Framework.Business.AppGescom;
 using Rennovel.Framework.Business.Reports.ReportArchitecture;
 using Rennovel.Framework.Commons.XPO;
@@ -132,5 +133,69 @@ namespace Rennovel.Framework.Business.Reports.ReportArchitecture
         private static IEnumerable<ReportNode> Descendants(ReportNode node) => new[] { node }.Concat(node.Children.SelectMany(Descendants));
 
         public ReportNode Find(string identifier) => All().FirstOrDefault(n => n.Identifier == identifier);
+    }
+}
+
+namespace Rennovel.Framework.API.Extensions.ViewModels
+{
+    using Rennovel.Framework.Business.Controllers.Special.Reports;
+
+    /// <summary>An extension of the report list: the nodes it adds to the ERP's tree.</summary>
+    public abstract class ReportListViewModelExtension
+    {
+        /// <summary>The report list's view model, set by the ERP.</summary>
+        public object ViewModel { get; set; }
+        public virtual List<object> GenerateNodes() => new List<object>();
+    }
+}
+
+namespace Rennovel.Framework.Business.Controllers.Special.Reports
+{
+    using Rennovel.Framework.API.Extensions.ViewModels;
+    using Rennovel.Framework.Getway;
+
+    /// <summary>The report list: the ERP's tree with the extensions' nodes, the accounting report types, and the data of an extension's report.</summary>
+    public class ReportListViewModel : BaseViewModel
+    {
+        public ReportListViewModel()
+        {
+            var sales = new ReportNode("txoVENTES0", "Ventes", string.Empty, null);
+            ReportsTree.Add(sales);
+            ReportsTree.Add(new ReportNode("txoHVdI0JC", "Ventes par famille", string.Empty, sales));
+            ReportsTree.Add(new ReportNode("txoACHATS0", "Achats", string.Empty, null));
+
+            string guid = AppGescom.AppGescom.Extension?.GetCustomAttribute<GuidAttribute>()?.Value;
+            var parameters = new GescomParameters { CompanyParameters = new PUnitOfWork().FindObject<CompanyParameter>(null) };
+            Generators = ExtensionHost.Create<ReportDataSourceGeneratorBase>().ToList();
+            foreach (ReportDataSourceGeneratorBase generator in Generators)
+            {
+                generator.ExtensionGuid = guid;
+                generator.Parameters = parameters;
+            }
+            Extensions = ExtensionHost.Create<ReportListViewModelExtension>().ToList();
+            foreach (ReportListViewModelExtension extension in Extensions)
+            {
+                extension.ViewModel = this;
+                foreach (ReportNode node in extension.GenerateNodes().OfType<ReportNode>()) ReportsTree.Add(node);
+            }
+        }
+
+        public ReportTree ReportsTree { get; } = new ReportTree();
+        public List<ReportListViewModelExtension> Extensions { get; }
+        public List<ReportDataSourceGeneratorBase> Generators { get; }
+
+        /// <summary>The accounting report types that the extensions offer.</summary>
+        public List<AccountingTypeData> AccountingTypes => Generators.SelectMany(g => g.GenerateAccountingTypeData()).OfType<AccountingTypeData>().ToList();
+
+        public int SelectedYear { get; set; } = DateTime.Today.Year;
+
+        private ReportDataSourceGeneratorBase GetGenerator(string extensionGuid) => Generators.FirstOrDefault(g => extensionGuid != null && g.ExtensionGuid == extensionGuid);
+
+        /// <summary>The data of an extension's report for a year (to the end of its last month), or null for an ERP report.</summary>
+        public object GenerateDataSource(ReportNode node, int year) => GetGenerator(node?.Version)?.GenerateAccountingDataSource(node.Type, year, new DateTime(year, 12, 31));
+        public object GenerateDataSource(AccountingTypeData type, int year) => GetGenerator(type.ExtensionGuid)?.GenerateAccountingDataSource(type.Type, year, new DateTime(year, 12, 31));
+
+        /// <summary>The data the report designer binds an extension's report to.</summary>
+        public object GenerateEmptyDataSource(ReportNode node) => GetGenerator(node?.Version)?.GenerateEmptyDataSource(node.Type);
     }
 }
