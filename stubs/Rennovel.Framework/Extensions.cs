@@ -46,7 +46,8 @@ namespace Rennovel.Framework.API.Extensions.Interfaces
     public interface IPurchaseDocumentLineExtension : IEntityExtension { }
     public interface IStockDocumentExtension : IEntityExtension { }
     public interface IStockDocumentLineExtension : IEntityExtension { }
-    public interface IReportRepositoryExtension : IEntityExtension { }
+    /// <summary>Marks the extension's parts of the report repository: its entity extension, the report list's view-model and view extensions.</summary>
+    public interface IReportRepositoryExtension { }
 
     /// <summary>The extension's application entry: parameters, data initialisation, start and stop.</summary>
     public interface IApiAppExtension

@@ -203,6 +203,7 @@ namespace Rennovel.Framework.Getway
                 (erp, "mnuErpItemFamilies", "Familles d'articles", "ItemFamilyListView"), (erp, "mnuErpManufacturers", "Fabricants", "ManufacturerListView"),
                 (erp, "mnuErpBanks", "Banques", "BankListView"), (erp, "mnuErpSales", "Documents de vente", "SalesDocumentListView"),
                 (erp, "mnuErpPurchases", "Documents d'achat", "PurchaseDocumentListView"), (erp, "mnuErpStocks", "Documents de stock", "StockDocumentListView"),
+                (erp, "mnuErpReports", "Liste des rapports", "ReportListView"),
                 (treatments, "mnuTreatmentContracts", "Contrats", "ContractListView"),
             };
             int id = 10;

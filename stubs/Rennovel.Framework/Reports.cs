@@ -136,12 +136,18 @@ namespace Rennovel.Framework.Business.Reports.ReportArchitecture
     }
 }
 
+namespace Rennovel.Framework.API.Extensions.ViewModels.Interfaces
+{
+    /// <summary>An extension of an ERP view model, given the view model it extends.</summary>
+    public interface IBaseViewModelExtension { object ViewModel { get; set; } }
+}
+
 namespace Rennovel.Framework.API.Extensions.ViewModels
 {
-    using Rennovel.Framework.Business.Controllers.Special.Reports;
+    using Rennovel.Framework.API.Extensions.ViewModels.Interfaces;
 
     /// <summary>An extension of the report list: the nodes it adds to the ERP's tree.</summary>
-    public abstract class ReportListViewModelExtension
+    public abstract class ReportListViewModelExtension : IBaseViewModelExtension
     {
         /// <summary>The report list's view model, set by the ERP.</summary>
         public object ViewModel { get; set; }
@@ -188,6 +194,12 @@ namespace Rennovel.Framework.Business.Controllers.Special.Reports
         public List<AccountingTypeData> AccountingTypes => Generators.SelectMany(g => g.GenerateAccountingTypeData()).OfType<AccountingTypeData>().ToList();
 
         public int SelectedYear { get; set; } = DateTime.Today.Year;
+        public ReportNode SelectedNode { get; set; }
+
+        /// <summary>Shows the selected report of an extension with its data of the selected year.</summary>
+        public void Preview()
+        {
+        }
 
         private ReportDataSourceGeneratorBase GetGenerator(string extensionGuid) => Generators.FirstOrDefault(g => extensionGuid != null && g.ExtensionGuid == extensionGuid);
 

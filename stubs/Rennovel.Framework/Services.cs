@@ -144,8 +144,12 @@ namespace Rennovel.Framework.Business
              : entityType == typeof(Manufacturer) ? typeof(ManufacturerViewModel) : entityType == typeof(ItemFamily) ? typeof(ItemFamilyViewModel)
              : typeof(EntityViewModel<>).MakeGenericType(entityType);
 
+        /// <summary>The ERP's other screens by name (report list, report viewer).</summary>
+        public static Dictionary<string, Type> ErpViews { get; } = new Dictionary<string, Type> { { "ReportListView", typeof(View.ReportListView) } };
+
         public static Type FindExtensionView(string name)
-            => AppGescom.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Control).IsAssignableFrom(t));
+            => AppGescom.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Control).IsAssignableFrom(t))
+               ?? (ErpViews.TryGetValue(name, out Type erpView) ? erpView : null);
 
         public IDocument CreateDocument(string documentType, object viewModel, object parameter, object parentViewModel)
             => CreateEntityDocument(documentType, null, null, viewModel, parameter, parentViewModel);
