@@ -57,7 +57,7 @@ namespace Rennovel.Framework.View
             Tree.AfterSelect += (s, e) => ViewModel.SelectedNode = e.Node?.Tag as ReportNode;
             Year.Value = ViewModel.SelectedYear;
             Year.ValueChanged += (s, e) => ViewModel.SelectedYear = (int)Year.Value;
-            BtnPreview.Click += (s, e) => ViewModel.Preview();
+            //PENDING BtnPreview.Click += (s, e) => ViewModel.Preview();
 
             // The extensions' view extensions: a ReportListViewExtension<> class whose constructor takes one of the view-model extensions.
             var types = AppGescom.Extension?.GetTypes().Where(t => !t.IsAbstract && IsReportListViewExtension(t)) ?? Enumerable.Empty<Type>();
@@ -82,6 +82,61 @@ namespace Rennovel.Framework.View
             var treeNode = new TreeNode(node.Name) { Name = node.Identifier, Tag = node };
             foreach (ReportNode child in node.Children) treeNode.Nodes.Add(Build(child));
             return treeNode;
+        }
+    }
+}
+
+namespace Rennovel.Framework.View
+{
+    using System.Collections;
+    using System.Text;
+    using DevExpress.Xpo;
+    using DevExpress.Xpo.Metadata;
+
+    /// <summary>What the report viewer writes in place of a drawn layout: the report's title, then its data: each member of the
+    /// data object, and each document of its collections with its stored and run-time members (a document it refers to by its code).</summary>
+    public static class ReportWriter
+    {
+        public static string Write(string title, object data)
+        {
+            var text = new StringBuilder(title).AppendLine();
+            if (data is BindingSource binding) data = binding.DataSource;
+            if (data == null) return text.ToString();
+            foreach (var property in data.GetType().GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0))
+            {
+                object value = property.GetValue(data);
+                if (value is IEnumerable items && !(value is string))
+                {
+                    text.AppendLine(property.Name + " :");
+                    foreach (object item in items) text.AppendLine("  " + Describe(item, 1));
+                }
+                else if (value != null) text.AppendLine(property.Name + " : " + Format(value, 0));
+            }
+            return text.ToString();
+        }
+
+        private static string Describe(object item, int depth)
+        {
+            if (!(item is PersistentBase entity)) return item?.ToString();
+            XPClassInfo info = entity.ClassInfo;
+            var parts = info.Members.Where(m => !m.IsCollection && !m.IsKey && (m.IsPersistent || m is XPCustomMemberInfo))
+                .Select(m => (m.Name, Value: Format(m.GetValue(entity), depth)))
+                .Where(p => !string.IsNullOrEmpty(p.Value));
+            return string.Join(" ; ", parts.Select(p => p.Name + " = " + p.Value));
+        }
+
+        private static string Format(object value, int depth)
+        {
+            switch (value)
+            {
+                case null: return null;
+                case bool b: return b ? "oui" : null;
+                case DateTime d: return d.ToShortDateString();
+                case PersistentBase entity:
+                    string code = entity.GetType().GetProperty("Code")?.GetValue(entity) as string;
+                    return !string.IsNullOrEmpty(code) ? code : depth > 0 ? "[" + Describe(entity, depth - 1) + "]" : null;
+                default: return value.ToString();
+            }
         }
     }
 }

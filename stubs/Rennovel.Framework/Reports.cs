@@ -161,7 +161,7 @@ namespace Rennovel.Framework.Business.Controllers.Special.Reports
     using Rennovel.Framework.Getway;
 
     /// <summary>The report list: the ERP's tree with the extensions' nodes, the accounting report types, and the data of an extension's report.</summary>
-    public class ReportListViewModel : BaseViewModel
+    public partial class ReportListViewModel : BaseViewModel
     {
         public ReportListViewModel()
         {
@@ -195,11 +195,6 @@ namespace Rennovel.Framework.Business.Controllers.Special.Reports
 
         public int SelectedYear { get; set; } = DateTime.Today.Year;
         public ReportNode SelectedNode { get; set; }
-
-        /// <summary>Shows the selected report of an extension with its data of the selected year.</summary>
-        public void Preview()
-        {
-        }
 
         private ReportDataSourceGeneratorBase GetGenerator(string extensionGuid) => Generators.FirstOrDefault(g => extensionGuid != null && g.ExtensionGuid == extensionGuid);
 
