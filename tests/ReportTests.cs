@@ -69,7 +69,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
             TestHost.Start().Dispose();
             using (var uow = new UnitOfWork())
             {
-                var order = new PurchaseDocument(uow) { Code = "CF1", Type = EDocumentType.PURCHASE };
+                var order = new PurchaseDocument(uow) { Code = "CF1", Type = EDocumentType.Order };
                 new PurchaseDocumentTrackingLineDispatchXpo(uow) { TrackingNumber = "SN1", Line = new PurchaseDocumentLineXpo(uow) { Document = order, Item = new Item(uow) { Code = "PIANO" } } };
                 Contract contract = NewContract(uow, "CT1", ELeasingStatus.Accepted, "SN1");
                 contract.LastInvoice = Invoice(uow, contract, 2024);
@@ -95,7 +95,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 lastOtherYear.LastInvoice = Invoice(uow, lastOtherYear, 2023);
                 XpoTool.Instance.SetMemberValue(NewContract(uow, "B_NEXT_INVOICE"), "NextOccasionInvoice", new SalesDocument(uow));
                 Invoice(uow, NewContract(uow, "C_ONE_INVOICE"), 2020);
-                Invoice(uow, NewContract(uow, "X_ONE_VOUCHER"), 2024, EDocumentType.Voucher);
+                Invoice(uow, NewContract(uow, "X_ONE_ORDER"), 2024, EDocumentType.Order);
                 NewContract(uow, "X_NOTHING");
                 Contract notAccepted = NewContract(uow, "X_IN_ANALYSIS", ELeasingStatus.InAnalysis);
                 notAccepted.LastInvoice = Invoice(uow, notAccepted, 2024);

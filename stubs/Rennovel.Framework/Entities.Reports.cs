@@ -1,7 +1,6 @@
 // Stand-in for the ERP (Rennovel.Framework): the entity members the extension's accounting report reads (issue 9):
-// document types and dates, a contract's invoices, tracking (serial number) lines, the report repository's layout.
+// a contract's invoices, tracking (serial number) lines, the report repository's layout.
 // Members that the leasing stand-in (Entities.Leasing.cs) declares too are declared identically.
-using System;
 using System.Linq;
 using DevExpress.Xpo;
 using Rennovel.Framework.Interfaces;
@@ -10,12 +9,6 @@ using Rennovel.Framework.Models.Classes.Documents.Interface;
 
 namespace Rennovel.Framework.Interfaces.Enums
 {
-    /// <summary>The type of a sales or purchase document.</summary>
-    public enum EDocumentType
-    {
-        Invalid = 0, SalesInvoice = 1, Invoice = 2, Voucher = 3, DeliverySlip = 4, CustomerInvoiceAccounting = 5, SupplierCreditAccounting = 6,
-        PURCHASE = 10, PurchaseInvoice = 11
-    }
     public enum EReportsRepositoryType { Invalid = 0, SalesDocument = 1, Leasing = 20 }
 }
 
@@ -58,21 +51,9 @@ namespace Rennovel.Framework.Models.Entities
 
     public partial class SalesDocument
     {
-        private DateTime _date = DateTime.Today;
-        private EDocumentType _type;
         private Contract _contract;
-        public DateTime Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
-        public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
         /// <summary>The contract the document was made from.</summary>
         [Association("Contract-Documents")] public Contract Contract { get => _contract; set => SetPropertyValue(nameof(Contract), ref _contract, value); }
-    }
-
-    public partial class PurchaseDocument
-    {
-        private DateTime _date = DateTime.Today;
-        private EDocumentType _type;
-        public DateTime Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
-        public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
     }
 
     public partial class PurchaseDocumentLineXpo : ILineBase

@@ -27,7 +27,6 @@ namespace Rennovel.Framework.API.Extensions.Views
 namespace Rennovel.Framework.View
 {
     using Rennovel.Framework.API.Extensions.Views;
-    using Rennovel.Framework.Business.AppGescom;
 
     /// <summary>The report list: the report tree, the year of the data, "Aperçu".</summary>
     public class ReportListView : BaseView<ReportListViewModel>
@@ -60,7 +59,7 @@ namespace Rennovel.Framework.View
             //PENDING BtnPreview.Click += (s, e) => ViewModel.Preview();
 
             // The extensions' view extensions: a ReportListViewExtension<> class whose constructor takes one of the view-model extensions.
-            var types = AppGescom.Extension?.GetTypes().Where(t => !t.IsAbstract && IsReportListViewExtension(t)) ?? Enumerable.Empty<Type>();
+            var types = Models.Entities.AppGescom.Extension?.GetTypes().Where(t => !t.IsAbstract && IsReportListViewExtension(t)) ?? Enumerable.Empty<Type>();
             foreach (Type type in types)
                 foreach (object vmExtension in ViewModel.Extensions)
                 {

@@ -170,7 +170,7 @@ namespace Rennovel.Framework.Business.Controllers.Special.Reports
             ReportsTree.Add(new ReportNode("txoHVdI0JC", "Ventes par famille", string.Empty, sales));
             ReportsTree.Add(new ReportNode("txoACHATS0", "Achats", string.Empty, null));
 
-            string guid = AppGescom.AppGescom.Extension?.GetCustomAttribute<GuidAttribute>()?.Value;
+            string guid = Models.Entities.AppGescom.Extension?.GetCustomAttribute<GuidAttribute>()?.Value;
             var parameters = new GescomParameters { CompanyParameters = new PUnitOfWork().FindObject<CompanyParameter>(null) };
             Generators = ExtensionHost.Create<ReportDataSourceGeneratorBase>().ToList();
             foreach (ReportDataSourceGeneratorBase generator in Generators)
