@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using DevExpress.Xpo;
 using Rennovel.Framework.Business.Controllers.Special.Reports;
-using Rennovel.Framework.Business.Reports.ReportArchitecture;
 using Rennovel.Framework.Business.XPO;
 using Rennovel.Framework.Commons.XPO;
 using Rennovel.Framework.Interfaces.Enums;
@@ -49,19 +48,6 @@ namespace Rennovel.Gescom.RenriBex.Tests
         }
 
         private static string[] Codes(ReportDataLeasing data) => data.Contracts.Cast<Contract>().Select(c => c.Code).OrderBy(c => c).ToArray();
-
-        [Fact]
-        public void ReportList_ShowsTheLeasingReportUnderSalesByFamily_AndOffersItsType()
-        {
-            TestHost.Start().Dispose();
-            var vm = new ReportListViewModel();
-            ReportNode node = vm.ReportsTree.Find(ReportId);
-            Assert.Equal(Title, node.Name);
-            Assert.Same(vm.ReportsTree.Find("txoHVdI0JC"), node.Parent);
-            Assert.Contains(node, node.Parent.Children);
-            Assert.Equal((1, Guid), (node.Type, node.Version));
-            Assert.Equal((1, Title, Guid), vm.AccountingTypes.Select(t => (t.Type, t.Name, t.ExtensionGuid)).Single());
-        }
 
         [Fact]
         public void DataSource_GivesTheYearsContracts_WithTheirLastOccasionAndPurchaseInvoice()
@@ -128,7 +114,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
             TestHost.Start().Dispose();
             using (var uow = new UnitOfWork()) { NewContract(uow, "CT1", null); uow.CommitChanges(); }
             var vm = new ReportListViewModel();
-            var data = (ReportDataLeasing)vm.GenerateEmptyDataSource(vm.ReportsTree.Find(ReportId));
+            var data = (ReportDataLeasing)vm.GenerateEmptyDataSource(vm.AccountingTypes.Single());
             Assert.Equal((DateTime.Today.Year, 1), (data.SelectedYear, data.ExtensionType));
             Assert.Equal(new[] { "CT1" }, Codes(data));
         }

@@ -204,5 +204,6 @@ namespace Rennovel.Framework.Business.Controllers.Special.Reports
 
         /// <summary>The data the report designer binds an extension's report to.</summary>
         public object GenerateEmptyDataSource(ReportNode node) => GetGenerator(node?.Version)?.GenerateEmptyDataSource(node.Type);
+        public object GenerateEmptyDataSource(AccountingTypeData type) => GetGenerator(type.ExtensionGuid)?.GenerateEmptyDataSource(type.Type);
     }
 }
