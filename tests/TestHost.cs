@@ -1,5 +1,8 @@
 using System.Reflection;
+using System.Collections.Generic;
+using DevExpress.Mvvm;
 using DevExpress.Xpo;
+using Rennovel.Framework.Business;
 using DevExpress.Xpo.DB;
 using Rennovel.Framework.Getway;
 using Rennovel.Framework.View;
@@ -19,5 +22,25 @@ namespace Rennovel.Gescom.RenriBex.Tests
             if (freshStore) XpoDefault.DataLayer = new SimpleDataLayer(new InMemoryDataStore());
             return ExtensionHost.Start(Extension);
         }
+
+        /// <summary>Starts on a fresh store with the messages recorded (questions get <paramref name="answer"/>) and no windows.</summary>
+        public static Messages StartWithMessages(MessageResult answer)
+        {
+            Start().Dispose();
+            var messages = new Messages { Answer = answer };
+            FrameworkServices.MessageBoxService = messages;
+            FrameworkServices.ValidationService = messages;
+            FrameworkServices.DocumentManagerService = new DocumentManagerService { CreateViews = false };
+            return messages;
+        }
+    }
+
+    /// <summary>Messages shown, and the answer to questions.</summary>
+    internal class Messages : IMessageBoxService, IValidationService
+    {
+        public readonly List<string> Shown = new List<string>();
+        public MessageResult Answer;
+        public MessageResult ShowMessage(string text, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult) { Shown.Add(text); return Answer; }
+        public void ShowAndLog(string message) => Shown.Add(message);
     }
 }

@@ -64,12 +64,14 @@ namespace Rennovel.Framework.Business.Controllers
 
 namespace Rennovel.Framework.View.Reports
 {
-    /// <summary>The ERP's report viewer ("ReportViewer"): writes the report's PDF to a file and says where.</summary>
+    /// <summary>The ERP's report viewer ("ReportViewer"): writes the report's PDF to a file, and its data as text beside it, and says where.</summary>
     public class ReportViewerDocument : IDocument
     {
         public ReportViewerDocument(XtraReport report) { Report = report; }
         public XtraReport Report { get; }
         public string FilePath { get; private set; }
+        /// <summary>The report's data as text (title, then its members), when it has data.</summary>
+        public string Text { get; private set; }
         public object Id { get; set; }
         public object Title { get; set; }
         public object Content => Report;
@@ -78,9 +80,17 @@ namespace Rennovel.Framework.View.Reports
         {
             string folder = Path.Combine(Path.GetTempPath(), "Gescom", "Rapports");
             Directory.CreateDirectory(folder);
-            FilePath = Path.Combine(folder, $"{Title ?? "Rapport"}-{DateTime.Now:yyyyMMdd-HHmmss-fff}.pdf");
+            string name = string.Join("-", (Title?.ToString() ?? "Rapport").Split(Path.GetInvalidFileNameChars().Concat(new[] { '/', '\\' }).ToArray()));
+            FilePath = Path.Combine(folder, $"{name}-{DateTime.Now:yyyyMMdd-HHmmss-fff}.pdf");
             Report.ExportToPdf(FilePath);
-            Business.FrameworkServices.MessageBoxService?.ShowMessage($"Le rapport a été enregistré dans le fichier {FilePath}", Title?.ToString() ?? "Rapport", MessageButton.OK, MessageIcon.Information);
+            string written = FilePath;
+            if (Report.DataSource != null)
+            {
+                Text = ReportWriter.Write(Title?.ToString() ?? Report.Name, Report.DataSource);
+                File.WriteAllText(Path.ChangeExtension(FilePath, ".txt"), Text);
+                written += " et " + Path.ChangeExtension(FilePath, ".txt");
+            }
+            Business.FrameworkServices.MessageBoxService?.ShowMessage($"Le rapport a été enregistré dans le fichier {written}", Title?.ToString() ?? "Rapport", MessageButton.OK, MessageIcon.Information);
         }
         public void Hide() { }
         public void Close(bool force = true) { }

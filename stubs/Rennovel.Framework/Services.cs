@@ -150,12 +150,16 @@ namespace Rennovel.Framework.Business
             => Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType
                    && t.BaseType.GetGenericTypeDefinition() == openBase && t.BaseType.GetGenericArguments()[0] == entityType);
 
+        /// <summary>The ERP's other screens by name (report list, report viewer).</summary>
+        public static Dictionary<string, Type> ErpViews { get; } = new Dictionary<string, Type> { { "ReportListView", typeof(View.ReportListView) } };
+
         public static Type FindExtensionView(string name)
             => Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Control).IsAssignableFrom(t))
-            ?? typeof(DocumentManagerService).Assembly.GetType("Rennovel.Framework.View." + name);  // the ERP's own named screens
+            ?? typeof(DocumentManagerService).Assembly.GetType("Rennovel.Framework.View." + name)
+            ?? (ErpViews.TryGetValue(name, out Type erpView) ? erpView : null);
 
         public IDocument CreateDocument(string documentType, object viewModel, object parameter, object parentViewModel)
-            => documentType == "ReportViewer" && parameter is DevExpress.XtraReports.UI.XtraReport report ? new View.Reports.ReportViewerDocument(report)
+            => documentType == "ReportViewer" && parameter is DevExpress.XtraReports.UI.XtraReport report ? ActiveDocument = new View.Reports.ReportViewerDocument(report)
              : CreateEntityDocument(documentType, null, null, viewModel, parameter, parentViewModel);
 
         /// <summary>Opens documentType; for an edit view, the entity of that key (null: a new one). entityType: when the view does not say.</summary>

@@ -225,7 +225,7 @@ namespace Rennovel.Framework.API.Views
                 view.Activated += (s, e) => ext.Activated();
                 view.Shown += (s, e) => ext.OnShown();
                 if (ext is Extensions.Views.IPartnerEditViewExtension partnerView && entity is Partner partner)
-                    partner.Changed += (s, e) => { if (e.PropertyName == nameof(Partner.Type)) partnerView.OnPartnerTypeChanged(partner.Type != Interfaces.Enums.EPartnerType.Supplier); };
+                    partner.Changed += (s, e) => { if (e.PropertyName == nameof(Partner.Type)) partnerView.OnPartnerTypeChanged(partner.Type != Rennovel.Framework.Interfaces.Enums.EPartnerType.Supplier); };
                 result.Add(ext);
             }
             // The view opens on the ERP's own first page, the extension's pages before it.
