@@ -19,23 +19,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
     /// <summary>Issue 3: the pianos list and the piano screen, driven through their view models as the ERP's document manager makes them.</summary>
     public class PianoTests
     {
-        private class Messages : IMessageBoxService, IValidationService
-        {
-            public readonly List<string> Shown = new List<string>();
-            public MessageResult Answer = MessageResult.Yes;
-            public MessageResult ShowMessage(string text, string caption, MessageButton button, MessageIcon icon, MessageResult def) { Shown.Add(text); return Answer; }
-            public void ShowAndLog(string message) => Shown.Add(message);
-        }
-
-        private static Messages Start()
-        {
-            TestHost.Start().Dispose();
-            var messages = new Messages();
-            FrameworkServices.MessageBoxService = messages;
-            FrameworkServices.ValidationService = messages;
-            FrameworkServices.DocumentManagerService = new DocumentManagerService { CreateViews = false };
-            return messages;
-        }
+        private static Messages Start() => TestHost.StartWithMessages(MessageResult.Yes);
 
         private static (int partner, int item, int manufacturer) Data()
         {

@@ -9,15 +9,6 @@ using Rennovel.Framework.Commons.XPO;
 using Rennovel.Framework.Interfaces.Enums;
 using Rennovel.Framework.Models.Entities;
 
-namespace Rennovel.Framework.Business.AppGescom
-{
-    /// <summary>The documents a report prints: a query over one class.</summary>
-    public class ReportXPCollection : XPCollection
-    {
-        public ReportXPCollection(Session session, Type objType) : base(session, objType) { }
-        public ReportXPCollection(Session session, Type objType, CriteriaOperator criteria) : base(session, objType, criteria) { }
-    }
-}
 
 namespace Rennovel.Framework.Business
 {
