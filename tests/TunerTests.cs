@@ -205,7 +205,8 @@ namespace Rennovel.Gescom.RenriBex.Tests
         {
             Start();
             var d = Data();
-            var doc = FrameworkServices.ModalDocumentManagerService.CreateDocument("CustomerPickerPiano", Single<Piano>(d.piano), null);
+            var doc = new DocumentManagerService().CreateDocument("CustomerPickerPiano", Single<Piano>(d.piano), null);
+            Assert.IsType<Rennovel.Gescom.RenriBex.Views.CustomerPickerPiano>(((ViewDocument)doc).View);
             var picker = (CustomerPickerPianoViewModel)doc.Content;
             picker.CustomerOid = d.supplier;
             picker.Close();
