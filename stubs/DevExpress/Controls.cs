@@ -635,6 +635,9 @@ namespace DevExpress.XtraEditors
             finally { filling = false; }
             SelectValue();
         }
+        // The rows are read from the data source when shown: a key not yet listed (a row just saved) or a drop-down reads them again.
+        public override object EditValue { get => base.EditValue; set { if (value != null && !(value is DBNull) && !Items.Cast<object>().Any(i => Equals(ValueOf(i), value))) Properties.ForceRefresh(); base.EditValue = value; } }
+        protected override void OnDropDown(EventArgs e) { Properties.ForceRefresh(); base.OnDropDown(e); }
         public object GetSelectedDataRow() => (SelectedItem as Entry)?.Row;
         public int ItemIndex { get => SelectedIndex; set { if (value >= 0 && value < Items.Count) EditValue = ValueOf(Items[value]); else EditValue = null; } }
     }

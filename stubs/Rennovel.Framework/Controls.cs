@@ -81,6 +81,8 @@ namespace Rennovel.Framework.Controls
         /// <summary>Several rows may be selected.</summary>
         public bool ForceMultiSelect { get => ((DevExpress.XtraGrid.Views.Grid.GridView)MainView).OptionsSelection.MultiSelect; set => ((DevExpress.XtraGrid.Views.Grid.GridView)MainView).OptionsSelection.MultiSelect = value; }
         public XPClassInfo TemplateClassInfo { get; set; }
+        /// <summary>Rows are view records (a list view model's grid) rather than the entities bound (a detail collection).</summary>
+        public bool ShowsRecords { get; set; }
 
         public new object DataSource
         {
@@ -88,7 +90,9 @@ namespace Rennovel.Framework.Controls
             set
             {
                 var entities = (value as IEnumerable)?.OfType<PXPBaseObject>().ToList();
-                if (TemplateClassInfo == null || entities == null || entities.Count == 0 && !(value is IList)) { base.DataSource = value; return; }
+                if (!ShowsRecords && TemplateClassInfo != null && MainView is DevExpress.XtraGrid.Views.Grid.GridView gv && gv.Columns.Count == 0) // the template's columns
+                    gv.PopulateColumns(Business.Controllers.Helper.GeneralViewModelHelper.CreateXPView(new PUnitOfWork(), TemplateClassInfo.ClassType, null));
+                if (!ShowsRecords || TemplateClassInfo == null || entities == null || entities.Count == 0 && !(value is IList)) { base.DataSource = value; return; }
                 Session session = entities.FirstOrDefault()?.Session ?? new PUnitOfWork();
                 var view = Business.Controllers.Helper.GeneralViewModelHelper.CreateXPView(session, TemplateClassInfo.ClassType,
                     new InOperator("Oid", entities.Select(e => (object)e.Oid).ToArray()));
@@ -160,7 +164,13 @@ namespace Rennovel.Framework.Controls.UserControls.Grid
         public object TemplateViewModel { get; private set; }
 
         public void SetTemplateInfos(XPClassInfo classInfo, int userOid, int groupOid, bool isLookup) => Grid.TemplateClassInfo = classInfo;
-        public void SetTemplateViewModel(object listViewModel) => TemplateViewModel = listViewModel;
+        public void SetTemplateViewModel(object listViewModel)
+        {
+            TemplateViewModel = listViewModel;
+            for (Type t = listViewModel?.GetType(); t != null; t = t.BaseType)
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Business.CollectionViewModel<>)) return;
+            Grid.ShowsRecords = listViewModel != null;
+        }
 
         /// <summary>When the grid is first shown, its list view model reads its entities (EntitiesLoaded).</summary>
         protected override void OnLoad(EventArgs e)

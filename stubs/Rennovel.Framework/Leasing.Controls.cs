@@ -63,8 +63,10 @@ namespace Rennovel.Framework.Controls
         public LookUpField()
         {
             SetStyle(ControlStyles.SupportsTransparentBackColor, true); // a locked field shows the form's background
-            BtnEdit = Properties.EditButton;
+            BtnEdit = new SimpleButton { Text = "…", Width = 24 }; // the popup's edit button (the stand-in has no popup: Properties.EditButton shows)
             BtnAdd = new SimpleButton { Text = "+", Width = 24 };
+            BtnAdd.MouseDown += (s, e) => FirstPopup(); // the popup's buttons are bound on the first popup
+            BtnAdd.Enter += (s, e) => FirstPopup();
         }
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemLookUpField();
         public new RepositoryItemLookUpField Properties => (RepositoryItemLookUpField)GetProperties();
@@ -75,15 +77,17 @@ namespace Rennovel.Framework.Controls
 
         protected override void OnDropDown(EventArgs e)
         {
-            if (!_popped) { _popped = true; OnFirstPopup?.Invoke(this, EventArgs.Empty); }
+            FirstPopup();
             base.OnDropDown(e);
         }
+
+        private void FirstPopup() { if (!_popped) { _popped = true; OnFirstPopup?.Invoke(this, EventArgs.Empty); } }
 
         protected override void OnParentChanged(EventArgs e)
         {
             base.OnParentChanged(e);
             if (Parent == null) return;
-            foreach (var b in new[] { BtnAdd, BtnEdit })
+            foreach (var b in new[] { BtnAdd, Properties.EditButton })
             {
                 b.Height = Height;
                 Parent.Controls.Add(b);
@@ -92,10 +96,10 @@ namespace Rennovel.Framework.Controls
         }
         protected override void OnLocationChanged(EventArgs e) { base.OnLocationChanged(e); PlaceButtons(); }
         protected override void OnSizeChanged(EventArgs e) { base.OnSizeChanged(e); PlaceButtons(); }
-        protected override void OnEnabledChanged(EventArgs e) { base.OnEnabledChanged(e); BtnAdd.Visible = BtnEdit.Visible = Enabled; }
+        protected override void OnEnabledChanged(EventArgs e) { base.OnEnabledChanged(e); BtnAdd.Visible = Properties.EditButton.Visible = Enabled; }
         private void PlaceButtons()
         {
-            BtnEdit.Location = new System.Drawing.Point(Right + 2, Top);
+            Properties.EditButton.Location = new System.Drawing.Point(Right + 2, Top);
             BtnAdd.Location = new System.Drawing.Point(Right + 28, Top);
         }
     }
