@@ -183,6 +183,13 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 ((Partner)newView.Entity).Code = "CLI9";
                 Assert.True(newView.Save());
                 Assert.True(add.Enabled);
+                // Its first piano, shown by "Actualiser" and focused, enables "Ajouter un accord".
+                using (var uow = new PUnitOfWork()) { new Models.Piano(uow) { Code = "PIA9", Partner = uow.GetObjectByKey<Partner>(newView.Entity.Oid), Model = "B" }; uow.CommitChanges(); }
+                var grid = (Rennovel.Framework.Controls.UserControls.Grid.GridWithBar)newView.Controls.Find("gridWithBarPiano", true).Single();
+                grid.ToolBar.BtnRefresh.PerformClick();
+                grid.View.FocusedRowHandle = 0;
+                grid.View.SelectRow(0);
+                Assert.True(newView.ActionBarItems.Single(a => a.Action.Text == "Ajouter un accord").BarItem.Enabled);
             }
             finally { newView.Close(); }
         }

@@ -251,6 +251,41 @@ namespace Rennovel.Gescom.RenriBex.Tests
         }
 
         [Fact]
+        public void Screens_TuneLookupShowsATunerSavedFromItsAddButton_TunerTabEditsTheFocusedTune()
+        {
+            Start();
+            var d = Data();
+            var service = new DocumentManagerService();
+            FrameworkServices.DocumentManagerService = service;
+            var tuner = (TunerViewModel)service.ShowNewEntityDocument<Tuner>(null).Content;
+            tuner.Entity.LastName = "Dupont";
+            Assert.True(tuner.Save());
+            tuner.AddTune();
+            var tuneView = (Rennovel.Gescom.RenriBex.Views.Edit.TuneEditView)((ViewDocument)LastDocument()).View;
+            var lookup = (Rennovel.Framework.Controls.LookUpField)tuneView.Controls.Find("lookUpFieldTuner", true).Single();
+            // "+" before any drop-down: pressing it binds the popup's buttons, the click opens a new tuner.
+            typeof(System.Windows.Forms.Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(lookup.BtnAdd, new object[] { new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, 0, 0, 0) });
+            lookup.BtnAdd.PerformClick();
+            var newTunerView = (Rennovel.Gescom.RenriBex.Views.Edit.TunerEditView)((ViewDocument)LastDocument()).View;
+            ((TunerViewModel)LastDocument().Content).Entity.LastName = "Martin";
+            Assert.True(newTunerView.Save());
+            Assert.Equal("Martin", lookup.Text);
+            var tune = (TuneViewModel)((ViewDocument)service.Documents.First(x => x.Content is TuneViewModel)).Content;
+            tune.Entity.PianoOid = d.piano;
+            Assert.True(tuneView.Save());
+
+            var martinView = (Rennovel.Gescom.RenriBex.Views.Edit.TunerEditView)((ViewDocument)service.ShowExistingEntityDocument<Tuner, int>(null, tune.Entity.TunerOid)).View;
+            var grid = (Rennovel.Framework.Controls.UserControls.Grid.GridWithBar)martinView.Controls.Find("gridWithBar", true).Single();
+            grid.View.FocusedRowHandle = -1;
+            grid.View.FocusedRowHandle = 0;
+            Assert.True(grid.ToolBar.BtnEdit.Enabled);
+            grid.ToolBar.BtnEdit.PerformClick();
+            Assert.Equal(tune.PrimaryKey, ((TuneViewModel)LastDocument().Content).PrimaryKey);
+            foreach (var doc in service.Documents.ToList()) doc.Close();
+        }
+
+        [Fact]
         public void Menu_DataTunersTunesLocations_OpenTheirListWindows()
         {
             using (var main = TestHost.Start())

@@ -369,14 +369,22 @@ namespace Rennovel.Framework.Business
         public TEntity FocusedEntity
         {
             get => _focused;
-            set { _focused = value; RaisePropertyChanged(nameof(FocusedEntity)); UpdateActions(); }
+            set { _focused = value; RaisePropertyChanged(nameof(FocusedEntity)); UpdateOwnerActions(); }
         }
         /// <summary>Same as FocusedEntity (the collection views name it so).</summary>
         public TEntity SelectedEntity { get => FocusedEntity; set => FocusedEntity = value; }
         public IEnumerable<TEntity> Selection
         {
             get => _selection;
-            set { _selection = value ?? Enumerable.Empty<TEntity>(); RaisePropertyChanged(nameof(Selection)); UpdateActions(); }
+            set { _selection = value ?? Enumerable.Empty<TEntity>(); RaisePropertyChanged(nameof(Selection)); UpdateOwnerActions(); }
+        }
+        /// <summary>The focus and selection enable the Edit/Delete buttons, and a detail list's owner's actions (a partner's "Ajouter un accord").</summary>
+        private void UpdateOwnerActions()
+        {
+            UpdateActions();
+            this.RaiseCanExecuteChanged(x => x.Edit());
+            this.RaiseCanExecuteChanged(x => x.Delete());
+            (ParentViewModel as BaseViewModel)?.UpdateActions();
         }
 
         /// <summary>Reads the entities again (changes saved by other views become visible).</summary>
