@@ -77,6 +77,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
 
                 var rope = (ItemExtension)((ViewModels.Extensions.ItemViewModelExtension)((ItemViewModel)view.ViewModel).Extensions.Single()).EntityExtension;
                 Assert.Equal((0.6m, 30, 470, 500, 0.5m), (rope.CopperDiameter, rope.CopperEyelet, rope.CopperLength, rope.TotalLength, rope.Core));
+                Assert.Equal(470m, Find<Rennovel.Framework.Controls.PSpinEdit>(tab, "spinCopperLength").EditValue); // shown too
                 var eyelet = Find<Rennovel.Framework.Controls.PLookUpEdit>(tab, "lookUpEyeletType");
                 var dimension = Find<Rennovel.Framework.Controls.PSpinEdit>(tab, "spinDimension");
                 Enter(eyelet, "Allemand");

@@ -42,9 +42,9 @@ namespace Rennovel.Framework.Controls.Tools
             Binding old = control.DataBindings[property];
             if (old != null) control.DataBindings.Remove(old);
             Binding binding = control.DataBindings.Add(property, source, member, formattingEnabled, updateMode);
-            // The control follows the member when the object says it changed.
+            // As with a binding source: any change the object reports refreshes all its bindings (a member set without its own notice too).
             if (source.Current is System.ComponentModel.INotifyPropertyChanged notifier)
-                notifier.PropertyChanged += (s, e) => { if (e.PropertyName == member && binding.Control != null) binding.ReadValue(); };
+                notifier.PropertyChanged += (s, e) => { if (binding.Control != null) binding.ReadValue(); };
             return binding;
         }
 
