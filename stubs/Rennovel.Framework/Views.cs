@@ -413,7 +413,7 @@ namespace Rennovel.Framework.View
             else if (t == typeof(DateTime)) c = new DateTimePicker();
             else if (t == typeof(int) || t == typeof(decimal) || t == typeof(double) || t == typeof(long))
                 c = new NumericUpDown { Minimum = -1000000000, Maximum = 1000000000, DecimalPlaces = t == typeof(int) || t == typeof(long) ? 0 : 2 };
-            else if (t.IsEnum) { var cb = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList }; cb.Items.AddRange(Enum.GetValues(t).Cast<object>().ToArray()); c = cb; }
+            else if (t.IsEnum) { var cb = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList }; cb.Items.AddRange(Enum.GetValues(t).Cast<object>().Distinct().ToArray()); c = cb; }
             else if (typeof(PXPBaseObject).IsAssignableFrom(t))
             {
                 var cb = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
@@ -455,7 +455,9 @@ namespace Rennovel.Framework.View
                     switch (pair.Value)
                     {
                         case CheckBox chk: chk.Checked = v is bool b && b; break;
-                        case ComboBox combo: combo.SelectedItem = v ?? (object)string.Empty; break;
+                        case ComboBox combo:
+                            if (v is PXPBaseObject && !combo.Items.Contains(v)) combo.Items.Add(v); // an object made since the view opened (a bank's new leasing partner)
+                            combo.SelectedItem = v ?? (object)string.Empty; break;
                         case NumericUpDown num: num.Value = v == null ? 0 : Convert.ToDecimal(v); break;
                         case DateTimePicker dtp: if (v is DateTime d && d >= dtp.MinDate) dtp.Value = d; break;
                         case DataGridView _: break;
