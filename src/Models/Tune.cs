@@ -98,6 +98,10 @@ namespace Rennovel.Gescom.RenriBex.Models
             set => Tuner = Session.GetObjectByKey<Tuner>(value);
         }
 
+        [NonPersistent]
+        [DisplayName("Accordeur et date")]
+        public string TunerNameAndDateVisit => $"{Tuner?.FirstName} {Tuner?.LastName} le {DateVisit?.Day}/{DateVisit?.Month}/{DateVisit?.Year} à {DateVisit?.Hour}:{DateVisit?.Minute}";
+
         public override void AfterConstruction()
         {
             base.AfterConstruction();

@@ -1,0 +1,242 @@
+// Stand-in for the ERP (Rennovel.Framework): document lines as the screens edit them (POCO lines), with the
+// extensions' run-time members as real CLR properties of a subclass made with System.Reflection.Emit, and their copy
+// to and from the XPO lines on load and save. Written from the document view-model extensions (issue 7).
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using DevExpress.Xpo;
+using DevExpress.Xpo.Metadata;
+using Rennovel.Framework.Commons.ReflectionHelper;
+using Rennovel.Framework.Models.Classes;
+using Rennovel.Framework.Models.Classes.Documents;
+using Rennovel.Framework.Models.Entities;
+using Rennovel.Framework.API.Extensions.Interfaces;
+
+namespace Rennovel.Framework.Commons.ReflectionHelper
+{
+    /// <summary>A run-time member as a property of a POCO line: PropertyName with the extension prefix, PropertyExtensionName without.</summary>
+    public class DynamicProperty
+    {
+        public DynamicProperty(string propertyName, string propertyExtensionName, Type propertyType)
+        { PropertyName = propertyName; PropertyExtensionName = propertyExtensionName; PropertyType = propertyType; }
+        public string PropertyName { get; }
+        public string PropertyExtensionName { get; }
+        public Type PropertyType { get; }
+    }
+
+    /// <summary>The run-time members of each POCO line type, and the subclass (made with Emit) that has them as properties.</summary>
+    public static class DynamicPropertyHelper
+    {
+        private static readonly Dictionary<Type, Type> RuntimeTypes = new Dictionary<Type, Type>();
+        private static ModuleBuilder _module;
+
+        /// <summary>POCO line type → its run-time members.</summary>
+        public static Dictionary<Type, List<DynamicProperty>> DynamicProperties { get; } = new Dictionary<Type, List<DynamicProperty>>();
+
+        /// <summary>The subclass of pocoType with one property per run-time member of xpoType (built again when members were added).</summary>
+        public static Type GetRuntimeType(Type pocoType, Type xpoType)
+        {
+            XPClassInfo info = XpoDefault.Dictionary.GetClassInfo(xpoType);
+            var properties = info.Members.OfType<XPCustomMemberInfo>().Where(m => !m.IsCollection)
+                .Select(m => new DynamicProperty(m.Name, m.Name.Substring(m.Name.IndexOf('_') + 1), m.MemberType)).ToList();
+            lock (RuntimeTypes)
+            {
+                if (RuntimeTypes.TryGetValue(pocoType, out Type built) && DynamicProperties[pocoType].Select(p => p.PropertyName).SequenceEqual(properties.Select(p => p.PropertyName)))
+                    return built;
+                DynamicProperties[pocoType] = properties;
+                return RuntimeTypes[pocoType] = Build(pocoType, properties);
+            }
+        }
+
+        private static Type Build(Type pocoType, List<DynamicProperty> properties)
+        {
+            _module = _module ?? AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("RuntimeLines"), AssemblyBuilderAccess.Run).DefineDynamicModule("RuntimeLines");
+            TypeBuilder type = _module.DefineType(pocoType.Name + "Runtime" + Guid.NewGuid().ToString("N"), TypeAttributes.Public | TypeAttributes.Class, pocoType);
+            MethodInfo raise = typeof(DocumentLinePoco).GetMethod("RaisePropertyChanged", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (DynamicProperty p in properties)
+            {
+                FieldBuilder field = type.DefineField("_" + p.PropertyName, p.PropertyType, FieldAttributes.Private);
+                PropertyBuilder property = type.DefineProperty(p.PropertyName, PropertyAttributes.None, p.PropertyType, null);
+                const MethodAttributes attributes = MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig;
+                MethodBuilder get = type.DefineMethod("get_" + p.PropertyName, attributes, p.PropertyType, Type.EmptyTypes);
+                ILGenerator il = get.GetILGenerator();
+                il.Emit(OpCodes.Ldarg_0); il.Emit(OpCodes.Ldfld, field); il.Emit(OpCodes.Ret);
+                MethodBuilder set = type.DefineMethod("set_" + p.PropertyName, attributes, null, new[] { p.PropertyType });
+                il = set.GetILGenerator();
+                il.Emit(OpCodes.Ldarg_0); il.Emit(OpCodes.Ldarg_1); il.Emit(OpCodes.Stfld, field);
+                il.Emit(OpCodes.Ldarg_0); il.Emit(OpCodes.Ldstr, p.PropertyName); il.Emit(OpCodes.Call, raise); il.Emit(OpCodes.Ret);
+                property.SetGetMethod(get);
+                property.SetSetMethod(set);
+            }
+            type.DefineDefaultConstructor(MethodAttributes.Public);
+            return type.CreateType();
+        }
+    }
+}
+
+namespace Rennovel.Framework.Business.XPO
+{
+    /// <summary>Makes POCO lines (of the run-time subclass) and copies them to and from their XPO lines.</summary>
+    public static class DynamicPropertyModelHelper
+    {
+        private static readonly Dictionary<Type, Type> PocoOfXpo = new Dictionary<Type, Type>
+        {
+            { typeof(SalesDocumentLineXpo), typeof(SalesDocumentLine) },
+            { typeof(PurchaseDocumentLineXpo), typeof(PurchaseDocumentLine) },
+            { typeof(StockDocumentLineXpo), typeof(StockDocumentLine) },
+        };
+
+        /// <summary>A new POCO line of the document for the XPO line type TXpo, filled from source (an XPO line) when given.</summary>
+        public static BasePocoObject CreationRuntimeProperty<TXpo>(object document, object source = null) => Create(typeof(TXpo), document, source);
+
+        public static DocumentLinePoco Create(Type xpoType, object document, object source)
+        {
+            var line = (DocumentLinePoco)Activator.CreateInstance(DynamicPropertyHelper.GetRuntimeType(PocoOfXpo[xpoType], xpoType));
+            line.GetType().GetProperty("Document").SetValue(line, document);
+            if (source is PersistentBase xpo) ToPoco(xpo, line);
+            return line;
+        }
+
+        /// <summary>Load: the XPO line's declared members of the same name, tracking lines and run-time members go to the POCO line.</summary>
+        public static void ToPoco(PersistentBase xpo, DocumentLinePoco line)
+        {
+            line.XpoLine = xpo;
+            foreach (PropertyInfo p in Copied(line.GetType(), xpo.GetType())) p.SetValue(line, xpo.GetType().GetProperty(p.Name).GetValue(xpo));
+            foreach (DynamicProperty d in DynamicPropertyHelper.DynamicProperties[line.PocoType])
+                line.GetType().GetProperty(d.PropertyName).SetValue(line, xpo.GetMemberValue(d.PropertyName) ?? Default(d.PropertyType));
+            if (xpo is IXpoTrackedLine tracked)
+                line.TrackingLinesPoco.AddRange(tracked.TrackingNumbers.Select(n => new TrackingLineDispatch(line, n)));
+        }
+
+        /// <summary>Save: the POCO line's values go to its XPO line (made for the document when new).</summary>
+        public static PersistentBase ToXpo(DocumentLinePoco line, Session session, Type xpoType)
+        {
+            PersistentBase xpo = line.XpoLine ?? (PersistentBase)Activator.CreateInstance(xpoType, session);
+            foreach (PropertyInfo p in Copied(line.GetType(), xpoType)) xpoType.GetProperty(p.Name).SetValue(xpo, p.GetValue(line));
+            foreach (DynamicProperty d in DynamicPropertyHelper.DynamicProperties[line.PocoType])
+                xpo.SetMemberValue(d.PropertyName, line.GetType().GetProperty(d.PropertyName).GetValue(line));
+            if (xpo is IXpoTrackedLine tracked) tracked.TrackingNumbers = line.TrackingLinesPoco.Select(t => t.TrackingNumber).ToList();
+            line.XpoLine = xpo;
+            return xpo;
+        }
+
+        private static object Default(Type type) => type.IsValueType ? Activator.CreateInstance(type) : null;
+
+        private static IEnumerable<PropertyInfo> Copied(Type pocoType, Type xpoType)
+            => pocoType.GetProperties().Where(p => p.CanWrite && p.DeclaringType.Assembly == typeof(DocumentLinePoco).Assembly && p.Name != "Document"
+                && !p.Name.EndsWith("Oid") && xpoType.GetProperty(p.Name) is PropertyInfo x && x.CanWrite && x.PropertyType == p.PropertyType);
+    }
+}
+
+namespace Rennovel.Framework.Models.Classes
+{
+    using Rennovel.Framework.Interfaces.Interfaces.Model;
+    using Rennovel.Framework.Models.Classes.Documents.Interface;
+
+    /// <summary>An XPO line with serial numbers (its tracking lines).</summary>
+    public interface IXpoTrackedLine { List<string> TrackingNumbers { get; set; } }
+
+    /// <summary>Base of the ERP's POCO document lines: change notification, the item, the serial numbers, the XPO line it came from.</summary>
+    public abstract partial class DocumentLinePoco : BasePocoObject, ILine, INotifyPropertyChanged
+    {
+        private Item _item;
+        public event PropertyChangedEventHandler PropertyChanged;
+        protected void RaisePropertyChanged(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+
+        /// <summary>The ERP line type (SalesDocumentLine…) that this run-time subclass extends.</summary>
+        public Type PocoType { get { Type t = GetType(); while (t.BaseType != typeof(DocumentLinePoco)) t = t.BaseType; return t; } }
+        public PersistentBase XpoLine { get; set; }
+        public Item Item { get => _item; set { _item = value; RaisePropertyChanged(nameof(Item)); } }
+        public int ItemOid => Item?.Oid ?? -1;
+        public List<ITrackingLineDispatch> TrackingLinesPoco { get; } = new List<ITrackingLineDispatch>();
+        public string TrackingNumber => string.Join(", ", TrackingLinesPoco.Select(t => t.TrackingNumber));
+
+        /// <summary>The value of the run-time member of that extension name (the piano members the extension names with nameof).</summary>
+        protected object GetRuntime(string extensionName)
+            => GetType().GetProperty(DynamicPropertyHelper.DynamicProperties[PocoType].First(p => p.PropertyExtensionName == extensionName).PropertyName).GetValue(this);
+    }
+
+    /// <summary>A serial number of a POCO line.</summary>
+    public class TrackingLineDispatch : ITrackingLineDispatch
+    {
+        public TrackingLineDispatch(ILineBase line, string trackingNumber) { Line = line; TrackingNumber = trackingNumber; }
+        public string TrackingNumber { get; set; }
+        public ILineBase Line { get; }
+    }
+
+    /// <summary>A sales line as the screens edit it (POCO); the ERP copies it to a SalesDocumentLineXpo on save.</summary>
+    public class SalesDocumentLine : DocumentLinePoco
+    {
+        public SalesDocument Document { get; set; }
+        /// <summary>RTF text.</summary>
+        public string Description { get; set; }
+        public string DescriptionClear { get; set; }
+        public decimal VatRate { get; set; }
+        public decimal SellPriceTTC { get; set; }
+        public decimal MarginPercent { get; set; }
+        /// <summary>The transfers (origin line → this line) that made the line.</summary>
+        public List<DocumentLineAssociation> TransferredLineAssociations { get; } = new List<DocumentLineAssociation>();
+    }
+}
+
+namespace Rennovel.Framework.Models.Classes.Documents
+{
+    public class PurchaseDocumentLine : DocumentLinePoco
+    {
+        public PurchaseDocument Document { get; set; }
+        public List<DocumentLineAssociation> TransferredLineAssociations { get; } = new List<DocumentLineAssociation>();
+        /// <summary>The extension's piano members (run-time), by their extension names.</summary>
+        public object Piano => GetRuntime(nameof(Piano));
+        public int PianoOid => (int)GetRuntime(nameof(PianoOid));
+    }
+}
+
+namespace Rennovel.Framework.API.Extensions.Interfaces
+{
+    /// <summary>A stock line as the screens edit it (POCO).</summary>
+    public class StockDocumentLine : DocumentLinePoco
+    {
+        public StockDocument Document { get; set; }
+        /// <summary>The extension's piano member (run-time), by its extension name.</summary>
+        public int PianoOid => (int)GetRuntime(nameof(PianoOid));
+    }
+}
+
+namespace Rennovel.Framework.Interfaces.Interfaces.Model
+{
+    /// <summary>A POCO document line.</summary>
+    public interface ILine { Item Item { get; } }
+}
+
+namespace Rennovel.Framework.Models.Entities
+{
+    using Rennovel.Framework.Interfaces.Enums;
+
+    /// <summary>A transfer of a line from an origin document to a transferred one (delivery → invoice …).</summary>
+    public class DocumentLineAssociation
+    {
+        public int TransferredDocumentOid { get; set; }
+        public object TransferredLine { get; set; }
+        public EDocumentType OriginDocumentType { get; set; }
+    }
+
+    /// <summary>The POCO lines of a document, loaded from its XPO lines and written back on save.</summary>
+    public static class DocumentLines
+    {
+        public static void Load<TXpo>(IList<TXpo> xpoLines, System.Collections.IList pocoLines, object document) where TXpo : PersistentBase
+        {
+            pocoLines.Clear();
+            foreach (TXpo xpo in xpoLines) pocoLines.Add(Business.XPO.DynamicPropertyModelHelper.Create(typeof(TXpo), document, xpo));
+        }
+
+        public static void Save<TXpo>(XPCollection<TXpo> xpoLines, System.Collections.IList pocoLines, Session session) where TXpo : PersistentBase
+        {
+            var kept = pocoLines.Cast<DocumentLinePoco>().Select(l => (TXpo)Business.XPO.DynamicPropertyModelHelper.ToXpo(l, session, typeof(TXpo))).ToList();
+            foreach (TXpo gone in xpoLines.Except(kept).ToList()) gone.Delete();
+            foreach (TXpo xpo in kept.Where(x => !xpoLines.Contains(x))) xpoLines.Add(xpo);
+        }
+    }
+}
