@@ -9,7 +9,7 @@ using Rennovel.Framework.Commons.XPO;
 using Rennovel.Framework.Interfaces.Enums;
 using Rennovel.Framework.Interfaces.Interfaces.Model;
 using Rennovel.Framework.Models.Classes;
-using Rennovel.Framework.Models.Classes.Documents;
+using Rennovel.Framework.API.Extensions.Interfaces;
 using Rennovel.Framework.Models.Entities;
 using Xunit;
 

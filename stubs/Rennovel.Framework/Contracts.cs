@@ -1,11 +1,10 @@
 // Stand-in for the ERP (Rennovel.Framework): the contract invoicing, document transfer and voucher hooks and the ERP
-// operations that call them (invoice a contract, transfer a delivery slip into an invoice, save a voucher); the run-time
-// members of POCO lines (DynamicPropertyHelper), transactions, the validation message, item and investment view models.
+// operations that call them (invoice a contract, transfer a delivery slip into an invoice, save a voucher); transactions,
+// the validation message, item and investment view models (POCO lines and their run-time members: Documents.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Reflection.Emit;
 using System.Windows.Forms;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
@@ -40,108 +39,6 @@ namespace Rennovel.Framework.API.Extensions.Interfaces
     public interface IApiLegacyContract
     {
         void BeforeSavingVoucher(object destinationObject);
-    }
-}
-
-namespace Rennovel.Framework.Business.Controllers.Helper
-{
-    /// <summary>A run-time member as a property of a POCO line: PropertyName with the extension's prefix, PropertyExtensionName without.</summary>
-    public class DynamicProperty
-    {
-        public DynamicProperty(string propertyName, string propertyExtensionName, Type propertyType)
-        {
-            PropertyName = propertyName; PropertyExtensionName = propertyExtensionName; PropertyType = propertyType;
-        }
-        public string PropertyName { get; }
-        public string PropertyExtensionName { get; }
-        public Type PropertyType { get; }
-    }
-
-    /// <summary>POCO line type → the run-time members of its XPO line, which a subclass made at run time declares as properties.</summary>
-    public static class DynamicPropertyHelper
-    {
-        public static readonly Dictionary<Type, Type> PocoTypes = new Dictionary<Type, Type>
-        {
-            { typeof(ContractLineXpo), typeof(ContractLine) }, { typeof(SalesDocumentLineXpo), typeof(SalesDocumentLine) },
-            { typeof(StockDocumentLineXpo), typeof(StockDocumentLine) },
-        };
-        private static readonly Dictionary<string, Type> RuntimeTypes = new Dictionary<string, Type>();
-
-        public static Dictionary<Type, List<DynamicProperty>> DynamicProperties
-            => PocoTypes.ToDictionary(p => p.Value, p => Members(p.Key).Select(m => new DynamicProperty(m.Name, Unprefixed(m.Name), m.MemberType)).ToList());
-
-        internal static IEnumerable<XPMemberInfo> Members(Type xpoType)
-            => XpoDefault.Dictionary.GetClassInfo(xpoType).Members.OfType<XPCustomMemberInfo>().Where(m => !m.IsCollection);
-
-        private static string Unprefixed(string name) => name.Contains("_") ? name.Substring(name.IndexOf('_') + 1) : name;
-
-        /// <summary>The subclass of the POCO type with one property per run-time member of the XPO type.</summary>
-        public static Type GetRuntimeType(Type xpoType)
-        {
-            Type pocoType = PocoTypes[xpoType];
-            List<DynamicProperty> properties = DynamicProperties[pocoType];
-            string key = pocoType.FullName + ":" + string.Join(",", properties.Select(p => p.PropertyName + " " + p.PropertyType.FullName));
-            lock (RuntimeTypes)
-            {
-                if (RuntimeTypes.TryGetValue(key, out Type type)) return type;
-                var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("RuntimeLines" + RuntimeTypes.Count), AssemblyBuilderAccess.Run);
-                TypeBuilder builder = assembly.DefineDynamicModule("Lines").DefineType(pocoType.Name + "Runtime" + RuntimeTypes.Count, TypeAttributes.Public | TypeAttributes.Class, pocoType);
-                builder.DefineDefaultConstructor(MethodAttributes.Public);
-                foreach (DynamicProperty p in properties)
-                {
-                    FieldBuilder field = builder.DefineField("_" + p.PropertyName, p.PropertyType, FieldAttributes.Private);
-                    PropertyBuilder property = builder.DefineProperty(p.PropertyName, PropertyAttributes.None, p.PropertyType, null);
-                    const MethodAttributes attributes = MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig;
-                    MethodBuilder get = builder.DefineMethod("get_" + p.PropertyName, attributes, p.PropertyType, Type.EmptyTypes);
-                    ILGenerator il = get.GetILGenerator();
-                    il.Emit(OpCodes.Ldarg_0); il.Emit(OpCodes.Ldfld, field); il.Emit(OpCodes.Ret);
-                    MethodBuilder set = builder.DefineMethod("set_" + p.PropertyName, attributes, null, new[] { p.PropertyType });
-                    il = set.GetILGenerator();
-                    il.Emit(OpCodes.Ldarg_0); il.Emit(OpCodes.Ldarg_1); il.Emit(OpCodes.Stfld, field); il.Emit(OpCodes.Ret);
-                    property.SetGetMethod(get); property.SetSetMethod(set);
-                }
-                return RuntimeTypes[key] = builder.CreateType();
-            }
-        }
-    }
-}
-
-namespace Rennovel.Framework.Business.XPO
-{
-    using Rennovel.Framework.Business.Controllers.Helper;
-
-    public static class DynamicPropertyModelHelper
-    {
-        /// <summary>A new POCO line (of the run-time subclass) of the document; read from the XPO line when one is given.</summary>
-        public static BasePocoObject CreationRuntimeProperty<TXpo>(object document, object sourceLine = null)
-        {
-            var line = (DocumentLinePoco)Activator.CreateInstance(DynamicPropertyHelper.GetRuntimeType(typeof(TXpo)));
-            line.Owner = (PXPBaseObject)document;
-            if (sourceLine is IDocumentLineXpo xpo)
-            {
-                line.Xpo = xpo;
-                line.Oid = xpo.Oid;
-                line.Item = xpo.Item;
-                line.DescriptionClear = xpo.DescriptionClear;
-                foreach (string number in xpo.TrackingNumbers) line.TrackingLinesPoco.Add(new TrackingLineDispatch { TrackingNumber = number, Line = (ILineBase)line });
-                foreach (XPMemberInfo m in DynamicPropertyHelper.Members(typeof(TXpo)))
-                {
-                    object value = m.GetValue(xpo);
-                    if (value != null || !m.MemberType.IsValueType) line.GetType().GetProperty(m.Name).SetValue(line, value);
-                }
-            }
-            return line;
-        }
-
-        /// <summary>Writes the run-time members of a POCO line to its XPO line.</summary>
-        public static void CopyToXpo(DocumentLinePoco line, PXPBaseObject xpo)
-        {
-            foreach (XPMemberInfo m in DynamicPropertyHelper.Members(xpo.GetType()))
-            {
-                PropertyInfo property = line.GetType().GetProperty(m.Name);
-                if (property != null) m.SetValue(xpo, property.GetValue(line));
-            }
-        }
     }
 }
 
@@ -238,7 +135,7 @@ namespace Rennovel.Framework.Business.Documents
             var line = (DocumentLinePoco)Business.XPO.DynamicPropertyModelHelper.CreationRuntimeProperty<TXpo>(document);
             line.Item = from.Item;
             line.DescriptionClear = from.DescriptionClear;
-            foreach (ITrackingLineDispatch t in from.TrackingLinesPoco) line.TrackingLinesPoco.Add(new TrackingLineDispatch { TrackingNumber = t.TrackingNumber, Line = (ILineBase)line });
+            foreach (ITrackingLineDispatch t in from.TrackingLinesPoco) line.TrackingLinesPoco.Add(new TrackingLineDispatch(line, t.TrackingNumber));
             foreach (PropertyInfo property in line.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
                 if (from.GetType().GetProperty(property.Name) is PropertyInfo fromProperty && fromProperty.PropertyType == property.PropertyType)
                     property.SetValue(line, fromProperty.GetValue(from));

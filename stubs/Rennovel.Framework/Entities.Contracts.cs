@@ -18,6 +18,7 @@ using Rennovel.Framework.Interfaces.Application;
 using Rennovel.Framework.Models.Classes;
 using Rennovel.Framework.Models.Classes.Documents;
 using Rennovel.Framework.Models.Classes.Documents.Interface;
+using Rennovel.Framework.API.Extensions.Interfaces;
 
 namespace Rennovel.Framework.Interfaces.Enums
 {
@@ -25,11 +26,11 @@ namespace Rennovel.Framework.Interfaces.Enums
     public enum EDocumentType
     {
         Invalid = 0, SalesInvoice = 1, Invoice = 2, Voucher = 3, DeliverySlip = 4, CustomerInvoiceAccounting = 5, SupplierCreditAccounting = 6,
-        PURCHASE = 10, PurchaseInvoice = 11
+        PURCHASE = 10, PurchaseInvoice = 11, PURCHASE_RECEIPT = 12, PURCHASE_CREDIT = 13
     }
-    /// <summary>How an item's units are followed (as in Entities.Leasing.cs), plus Pump (weighted average cost, no number) and
-    /// Individual, the contract hooks' name for one serial number per unit.</summary>
-    public enum EItemTrackingType { [Description("Aucun")] None = 0, [Description("Numéro de série")] NumSerie = 1, [Description("Lot")] Lot = 2, [Description("PUMP")] Pump = 3, Individual = NumSerie }
+    /// <summary>How an item's units are followed (as in Entities.Leasing.cs), plus Pump (weighted average cost, no number);
+    /// Individual, Tracking and TRACKED are the callers' names of the serial-number tracking.</summary>
+    public enum EItemTrackingType { [Description("Aucun")] None = 0, [Description("Numéro de série")] NumSerie = 1, [Description("Lot")] Lot = 2, [Description("PUMP")] Pump = 3, Individual = NumSerie, Tracking = NumSerie, TRACKED = NumSerie }
     public enum EInvestmentStatus { [Description("En stock")] Warehouse = 1, [Description("Validé")] Validated = 2 }
 }
 
@@ -67,53 +68,6 @@ namespace Rennovel.Framework.Models.Classes.Documents.Interface
     public interface IContractLine : ILine { int Oid { get; } }
 }
 
-namespace Rennovel.Framework.Models.Classes
-{
-    using Rennovel.Framework.Models.Entities;
-
-    public class TrackingLineDispatch : ITrackingLineDispatch
-    {
-        public string TrackingNumber { get; set; }
-        public ILineBase Line { get; set; }
-    }
-
-    /// <summary>A document line as the ERP's screens edit it; the run-time members are properties of a subclass made at run time.</summary>
-    public abstract class DocumentLinePoco : BasePocoObject
-    {
-        private Item _item;
-        public int Oid { get; set; } = -1;
-        /// <summary>The document (an XPO entity) the line belongs to.</summary>
-        public PXPBaseObject Owner { get; set; }
-        /// <summary>The XPO line this line was read from or written to.</summary>
-        public object Xpo { get; set; }
-        public Item Item { get => _item; set => _item = value; }
-        public int ItemOid { get => Item?.Oid ?? -1; set => Item = value > 0 ? Owner.Session.GetObjectByKey<Item>(value) : null; }
-        public string DescriptionClear { get; set; }
-        public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco { get; } = new InterfaceList<ITrackingLineDispatch>();
-        public string TrackingNumber => string.Join(", ", TrackingLinesPoco.Select(t => t.TrackingNumber));
-    }
-
-    public partial class SalesDocumentLine : DocumentLinePoco, ILine
-    {
-        public SalesDocument Document { get => (SalesDocument)Owner; set => Owner = value; }
-    }
-
-    public partial class ContractLine : DocumentLinePoco, IContractLine
-    {
-        public Contract Document { get => (Contract)Owner; set => Owner = value; }
-    }
-}
-
-namespace Rennovel.Framework.Models.Classes.Documents
-{
-    using Rennovel.Framework.Models.Entities;
-
-    public partial class StockDocumentLine : DocumentLinePoco, ILineStock
-    {
-        public StockDocument Document { get => (StockDocument)Owner; set => Owner = value; }
-    }
-}
-
 namespace Rennovel.Framework.Models.Entities.Concretes
 {
     using Rennovel.Framework.Models.Entities;
@@ -134,16 +88,6 @@ namespace Rennovel.Framework.Models.Entities.Concretes
 
 namespace Rennovel.Framework.Models.Entities
 {
-    /// <summary>An XPO document line: what the ERP copies to and from its POCO line.</summary>
-    public interface IDocumentLineXpo
-    {
-        int Oid { get; }
-        Item Item { get; set; }
-        string DescriptionClear { get; set; }
-        List<string> TrackingNumbers { get; set; }
-        PXPBaseObject Owner { get; set; }
-    }
-
     public partial class Item
     {
         private EItemTrackingType _trackingType;
@@ -201,11 +145,11 @@ namespace Rennovel.Framework.Models.Entities
         /// <summary>The lines as the contract screen edits them.</summary>
         /// <summary>The sales documents made from the contract (as in Entities.Reports.cs).</summary>
         [Association("Contract-Documents")] public XPCollection<SalesDocument> Documents => GetCollection<SalesDocument>(nameof(Documents));
-        [NonPersistent] public InterfaceList<IContractLine> LinesPoco => _linesPoco ?? (_linesPoco = LinesPocoHelper.Load<IContractLine, ContractLineXpo>(this, Lines));
-        public void SaveLinesPoco() { if (_linesPoco != null) LinesPocoHelper.Save(this, _linesPoco, Lines, () => new ContractLineXpo(Session)); }
+        [NonPersistent] public InterfaceList<IContractLine> LinesPoco => _linesPoco ?? (_linesPoco = DocumentLines.Loaded<IContractLine>(Lines, this));
+        public void SaveLinesPoco() { if (_linesPoco != null) DocumentLines.Save(Lines, _linesPoco, Session); }
     }
 
-    public partial class ContractLineXpo : IDocumentLineXpo, ILineBase
+    public partial class ContractLineXpo : IXpoTrackedLine, ILineBase
     {
         private string _descriptionClear;
         /// <summary>The contract of the line (the ERP's name for a line's owner).</summary>
@@ -218,8 +162,7 @@ namespace Rennovel.Framework.Models.Entities
         /// <summary>The line's serial numbers, joined.</summary>
         [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
         [NonPersistent] public List<ITrackingLineDispatch> TrackingLinesPoco => TrackingLines.Cast<ITrackingLineDispatch>().ToList();
-        PXPBaseObject IDocumentLineXpo.Owner { get => Contract; set => Contract = (Contract)value; }
-        List<string> IDocumentLineXpo.TrackingNumbers
+        List<string> IXpoTrackedLine.TrackingNumbers
         {
             get => TrackingLines.Select(t => t.TrackingNumber).ToList();
             set { foreach (var t in TrackingLines.ToList()) t.Delete(); foreach (string n in value) TrackingLines.Add(new ContractTrackingLineDispatchXpo(Session) { TrackingNumber = n }); }
@@ -236,19 +179,18 @@ namespace Rennovel.Framework.Models.Entities
         /// <summary>The contract the document was made from.</summary>
         [Association("Contract-Documents")] public Contract Contract { get => _contract; set => SetPropertyValue(nameof(Contract), ref _contract, value); }
         /// <summary>The lines as the screens edit them, read from Lines; SaveLinesPoco writes them back.</summary>
-        [NonPersistent] public InterfaceList<SalesDocumentLine> LinesPoco => _linesPoco ?? (_linesPoco = LinesPocoHelper.Load<SalesDocumentLine, SalesDocumentLineXpo>(this, Lines));
-        public void SaveLinesPoco() { if (_linesPoco != null) LinesPocoHelper.Save(this, _linesPoco, Lines, () => new SalesDocumentLineXpo(Session)); }
+        [NonPersistent] public InterfaceList<SalesDocumentLine> LinesPoco => _linesPoco ?? (_linesPoco = DocumentLines.Loaded<SalesDocumentLine>(Lines, this));
+        public void SaveLinesPoco() { if (_linesPoco != null) DocumentLines.Save(Lines, _linesPoco, Session); }
     }
 
-    public partial class SalesDocumentLineXpo : IDocumentLineXpo
+    public partial class SalesDocumentLineXpo : IXpoTrackedLine
     {
         private Item _item;
         private string _descriptionClear;
         public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
         [Size(SizeAttribute.Unlimited)] public string DescriptionClear { get => _descriptionClear; set => SetPropertyValue(nameof(DescriptionClear), ref _descriptionClear, value); }
         [Association("SalesDocumentLine-TrackingLines"), Aggregated] public XPCollection<SalesDocumentTrackingLineDispatchXpo> TrackingLines => GetCollection<SalesDocumentTrackingLineDispatchXpo>(nameof(TrackingLines));
-        PXPBaseObject IDocumentLineXpo.Owner { get => Document; set => Document = (SalesDocument)value; }
-        List<string> IDocumentLineXpo.TrackingNumbers
+        List<string> IXpoTrackedLine.TrackingNumbers
         {
             get => TrackingLines.Select(t => t.TrackingNumber).ToList();
             set { foreach (var t in TrackingLines.ToList()) t.Delete(); foreach (string n in value) TrackingLines.Add(new SalesDocumentTrackingLineDispatchXpo(Session) { TrackingNumber = n }); }
@@ -259,22 +201,21 @@ namespace Rennovel.Framework.Models.Entities
     {
         private EDocumentType _type;
         private Contract _contract;
-        private InterfaceList<ILineStock> _linesPoco;
+        private InterfaceList<StockDocumentLine> _linesPoco;
         public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
         public Contract Contract { get => _contract; set => SetPropertyValue(nameof(Contract), ref _contract, value); }
-        [NonPersistent] public InterfaceList<ILineStock> LinesPoco => _linesPoco ?? (_linesPoco = LinesPocoHelper.Load<ILineStock, StockDocumentLineXpo>(this, Lines));
-        public void SaveLinesPoco() { if (_linesPoco != null) LinesPocoHelper.Save(this, _linesPoco, Lines, () => new StockDocumentLineXpo(Session)); }
+        [NonPersistent] public InterfaceList<StockDocumentLine> LinesPoco => _linesPoco ?? (_linesPoco = DocumentLines.Loaded<StockDocumentLine>(Lines, this));
+        public void SaveLinesPoco() { if (_linesPoco != null) DocumentLines.Save(Lines, _linesPoco, Session); }
     }
 
-    public partial class StockDocumentLineXpo : IDocumentLineXpo
+    public partial class StockDocumentLineXpo : IXpoTrackedLine
     {
         private Item _item;
         private string _descriptionClear;
         public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
         [Size(SizeAttribute.Unlimited)] public string DescriptionClear { get => _descriptionClear; set => SetPropertyValue(nameof(DescriptionClear), ref _descriptionClear, value); }
         [Association("StockDocumentLine-TrackingLines"), Aggregated] public XPCollection<StockDocumentTrackingLineDispatchXpo> TrackingLines => GetCollection<StockDocumentTrackingLineDispatchXpo>(nameof(TrackingLines));
-        PXPBaseObject IDocumentLineXpo.Owner { get => Document; set => Document = (StockDocument)value; }
-        List<string> IDocumentLineXpo.TrackingNumbers
+        List<string> IXpoTrackedLine.TrackingNumbers
         {
             get => TrackingLines.Select(t => t.TrackingNumber).ToList();
             set { foreach (var t in TrackingLines.ToList()) t.Delete(); foreach (string n in value) TrackingLines.Add(new StockDocumentTrackingLineDispatchXpo(Session) { TrackingNumber = n }); }
@@ -295,33 +236,5 @@ namespace Rennovel.Framework.Models.Entities
         [Size(50)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
     }
 
-    /// <summary>Copies the lines of a document between its XPO lines and the POCO lines its screen edits.</summary>
-    public static class LinesPocoHelper
-    {
-        public static InterfaceList<TLine> Load<TLine, TXpo>(PXPBaseObject owner, XPCollection<TXpo> lines) where TXpo : PXPBaseObject, IDocumentLineXpo
-        {
-            var list = new InterfaceList<TLine>();
-            foreach (TXpo line in lines.OrderBy(l => l.Oid)) list.Add((TLine)(object)DynamicPropertyModelHelper.CreationRuntimeProperty<TXpo>(owner, line));
-            return list;
-        }
 
-        /// <summary>Writes each POCO line to its XPO line (a new one for a new line); XPO lines without a POCO line are deleted.</summary>
-        public static void Save<TLine, TXpo>(PXPBaseObject owner, IEnumerable<TLine> pocos, XPCollection<TXpo> lines, Func<TXpo> create) where TXpo : PXPBaseObject, IDocumentLineXpo
-        {
-            var kept = new List<TXpo>();
-            foreach (DocumentLinePoco poco in pocos.Cast<DocumentLinePoco>())
-            {
-                TXpo xpo = poco.Xpo as TXpo ?? create();
-                poco.Xpo = xpo;
-                xpo.Owner = owner;
-                xpo.Item = poco.Item == null ? null : owner.Session.GetObjectByKey<Item>(poco.Item.Oid);
-                xpo.DescriptionClear = poco.DescriptionClear;
-                var numbers = poco.TrackingLinesPoco.Select(t => t.TrackingNumber).ToList();
-                if (!xpo.TrackingNumbers.SequenceEqual(numbers)) xpo.TrackingNumbers = numbers;
-                DynamicPropertyModelHelper.CopyToXpo(poco, xpo);
-                kept.Add(xpo);
-            }
-            foreach (TXpo old in lines.Where(l => !kept.Contains(l)).ToList()) old.Delete();
-        }
-    }
 }
