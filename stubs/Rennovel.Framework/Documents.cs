@@ -163,7 +163,12 @@ namespace Rennovel.Framework.Models.Classes
         public PersistentBase XpoLine { get; set; }
         public Item Item { get => _item; set { _item = value; RaisePropertyChanged(nameof(Item)); } }
         public int ItemOid { get => Item?.Oid ?? -1; set => Item = value > 0 ? Owner.Session.GetObjectByKey<Item>(value) : null; }
+        /// <summary>RTF text.</summary>
+        public string Description { get; set; }
         public string DescriptionClear { get; set; }
+        public decimal Quantity { get; set; }
+        public decimal? TotalTTCNetDiscount { get; set; }
+        Interfaces.IDocumentBase ILineBase.Document => Owner as Interfaces.IDocumentBase;
         public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco { get; } = new InterfaceList<ITrackingLineDispatch>();
         public string TrackingNumber => string.Join(", ", TrackingLinesPoco.Select(t => t.TrackingNumber));
 
@@ -191,8 +196,6 @@ namespace Rennovel.Framework.Models.Classes
     public class SalesDocumentLine : DocumentLinePoco
     {
         public SalesDocument Document { get => (SalesDocument)Owner; set => Owner = value; }
-        /// <summary>RTF text.</summary>
-        public string Description { get; set; }
         public decimal VatRate { get; set; }
         public decimal SellPriceTTC { get; set; }
         public decimal MarginPercent { get; set; }

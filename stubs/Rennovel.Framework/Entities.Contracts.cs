@@ -22,21 +22,10 @@ using Rennovel.Framework.API.Extensions.Interfaces;
 
 namespace Rennovel.Framework.Interfaces.Enums
 {
-    // Declared identically by the reports and leasing areas (Entities.Reports.cs, Entities.Leasing.cs).
-    public enum EDocumentType
-    {
-        Invalid = 0, SalesInvoice = 1, Invoice = 2, Voucher = 3, DeliverySlip = 4, CustomerInvoiceAccounting = 5, SupplierCreditAccounting = 6,
-        PURCHASE = 10, PurchaseInvoice = 11, PURCHASE_RECEIPT = 12, PURCHASE_CREDIT = 13
-    }
     /// <summary>How an item's units are followed (as in Entities.Leasing.cs), plus Pump (weighted average cost, no number);
     /// Individual, Tracking and TRACKED are the callers' names of the serial-number tracking.</summary>
     public enum EItemTrackingType { [Description("Aucun")] None = 0, [Description("Numéro de série")] NumSerie = 1, [Description("Lot")] Lot = 2, [Description("PUMP")] Pump = 3, Individual = NumSerie, Tracking = NumSerie, TRACKED = NumSerie }
     public enum EInvestmentStatus { [Description("En stock")] Warehouse = 1, [Description("Validé")] Validated = 2 }
-}
-
-namespace Rennovel.Framework.Interfaces
-{
-    public interface IDocumentBase { EDocumentType Type { get; } }
 }
 
 namespace Rennovel.Framework.Interfaces.Application
@@ -49,23 +38,11 @@ namespace Rennovel.Framework.Interfaces.Interfaces.Operation
     public interface ILineStock : Model.ILineBase { Commons.Binding.InterfaceList<Models.Classes.Documents.Interface.ITrackingLineDispatch> TrackingLinesPoco { get; } }
 }
 
-namespace Rennovel.Framework.Interfaces.Interfaces.Model
-{
-    public interface ILineBase
-    {
-        Models.Entities.Item Item { get; }
-        int ItemOid { get; set; }
-        /// <summary>The serial numbers of the line, joined.</summary>
-        string TrackingNumber { get; }
-    }
-    public interface ILine : ILineBase { InterfaceList<ITrackingLineDispatch> TrackingLinesPoco { get; } }
-}
-
 namespace Rennovel.Framework.Models.Classes.Documents.Interface
 {
     /// <summary>One serial number of a line (as in Entities.Leasing.cs / Entities.Reports.cs).</summary>
     public interface ITrackingLineDispatch { string TrackingNumber { get; } ILineBase Line { get; } }
-    public interface IContractLine : ILine { int Oid { get; } }
+    public interface IContractLine : ILine { }
 }
 
 namespace Rennovel.Framework.Models.Entities.Concretes
@@ -114,7 +91,7 @@ namespace Rennovel.Framework.Models.Entities
         public ContractTrackingLineDispatchXpo(Session session) : base(session) { }
         [Association("ContractLine-TrackingLines")] public ContractLineXpo Line { get => _line; set => SetPropertyValue(nameof(Line), ref _line, value); }
         [Size(100)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
-        ILineBase ITrackingLineDispatch.Line => Line;
+        ILineBase ITrackingLineDispatch.Line => null;
     }
 
     [Persistent("SalesDocumentTrackingLines")]
@@ -149,7 +126,7 @@ namespace Rennovel.Framework.Models.Entities
         public void SaveLinesPoco() { if (_linesPoco != null) DocumentLines.Save(Lines, _linesPoco, Session); }
     }
 
-    public partial class ContractLineXpo : IXpoTrackedLine, ILineBase
+    public partial class ContractLineXpo : IXpoTrackedLine
     {
         private string _descriptionClear;
         /// <summary>The contract of the line (the ERP's name for a line's owner).</summary>
@@ -171,11 +148,9 @@ namespace Rennovel.Framework.Models.Entities
 
     public partial class SalesDocument : IDocument
     {
-        private EDocumentType _type;
         private Contract _contract;
         private InterfaceList<SalesDocumentLine> _linesPoco;
-        // Type and Contract declared identically in Entities.Reports.cs.
-        public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
+        // Contract declared identically in Entities.Reports.cs (Type: Entities.Pianos.cs).
         /// <summary>The contract the document was made from.</summary>
         [Association("Contract-Documents")] public Contract Contract { get => _contract; set => SetPropertyValue(nameof(Contract), ref _contract, value); }
         /// <summary>The lines as the screens edit them, read from Lines; SaveLinesPoco writes them back.</summary>
@@ -197,12 +172,10 @@ namespace Rennovel.Framework.Models.Entities
         }
     }
 
-    public partial class StockDocument : IDocumentBase
+    public partial class StockDocument
     {
-        private EDocumentType _type;
         private Contract _contract;
         private InterfaceList<StockDocumentLine> _linesPoco;
-        public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
         public Contract Contract { get => _contract; set => SetPropertyValue(nameof(Contract), ref _contract, value); }
         [NonPersistent] public InterfaceList<StockDocumentLine> LinesPoco => _linesPoco ?? (_linesPoco = DocumentLines.Loaded<StockDocumentLine>(Lines, this));
         public void SaveLinesPoco() { if (_linesPoco != null) DocumentLines.Save(Lines, _linesPoco, Session); }

@@ -10,6 +10,8 @@ using Rennovel.Framework.Commons.Binding;
 using Rennovel.Framework.Interfaces.Enums;
 using Rennovel.Framework.Models.Classes;
 using Rennovel.Framework.Models.Classes.Documents;
+using Rennovel.Framework.Models.Classes.Documents.Interface;
+using Rennovel.Framework.Interfaces.Interfaces.Model;
 
 namespace Rennovel.Framework.Models.Entities
 {
@@ -22,9 +24,7 @@ namespace Rennovel.Framework.Models.Entities
 
     public partial class SalesDocumentLineXpo
     {
-        private string _description;
         private decimal _vatRate, _sellPriceTTC, _marginPercent;
-        [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
         public decimal VatRate { get => _vatRate; set => SetPropertyValue(nameof(VatRate), ref _vatRate, value); }
         public decimal SellPriceTTC { get => _sellPriceTTC; set => SetPropertyValue(nameof(SellPriceTTC), ref _sellPriceTTC, value); }
         public decimal MarginPercent { get => _marginPercent; set => SetPropertyValue(nameof(MarginPercent), ref _marginPercent, value); }
@@ -33,10 +33,8 @@ namespace Rennovel.Framework.Models.Entities
     public partial class PurchaseDocument
     {
         private Partner _partner;
-        private EDocumentType _type;
         private InterfaceList<PurchaseDocumentLine> _linesPoco;
         public Partner Partner { get => _partner; set => SetPropertyValue(nameof(Partner), ref _partner, value); }
-        public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
         [NonPersistent] public InterfaceList<PurchaseDocumentLine> LinesPoco => _linesPoco ?? (_linesPoco = DocumentLines.Loaded<PurchaseDocumentLine>(Lines, this));
         public void SaveLinesPoco() { if (_linesPoco != null) DocumentLines.Save(Lines, _linesPoco, Session); }
     }
@@ -45,5 +43,37 @@ namespace Rennovel.Framework.Models.Entities
     {
         private Item _item;
         public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
+    }
+
+    // The XPO lines as ILine (Entities.Pianos.cs): item by key and serial numbers.
+    public partial class SalesDocumentLineXpo
+    {
+        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
+        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
+        InterfaceList<ITrackingLineDispatch> ILine.TrackingLinesPoco => TrackingLinesList.Of(TrackingLines);
+    }
+
+    public partial class PurchaseDocumentLineXpo
+    {
+        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
+        [NonPersistent] public string TrackingNumber => "";
+        InterfaceList<ITrackingLineDispatch> ILine.TrackingLinesPoco => new InterfaceList<ITrackingLineDispatch>();
+    }
+
+    public partial class StockDocumentLineXpo
+    {
+        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
+        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
+        InterfaceList<ITrackingLineDispatch> ILine.TrackingLinesPoco => TrackingLinesList.Of(TrackingLines);
+    }
+
+    internal static class TrackingLinesList
+    {
+        public static InterfaceList<ITrackingLineDispatch> Of(IEnumerable<ITrackingLineDispatch> lines)
+        {
+            var list = new InterfaceList<ITrackingLineDispatch>();
+            foreach (var t in lines) list.Add(t);
+            return list;
+        }
     }
 }
