@@ -118,6 +118,9 @@ namespace Rennovel.Framework.Models.Entities
 
     public partial class Contract
     {
+        private Partner _partner;
+        public Partner Partner { get => _partner; set => SetPropertyValue(nameof(Partner), ref _partner, value); }
+        [NonPersistent] public int PartnerOid { get => Partner?.Oid ?? -1; set => Partner = Session.GetObjectByKey<Partner>(value); }
         private InterfaceList<IContractLine> _linesPoco;
         /// <summary>The lines as the contract screen edits them.</summary>
         /// <summary>The sales documents made from the contract (as in Entities.Reports.cs).</summary>

@@ -33,8 +33,10 @@ namespace Rennovel.Framework.Business.AppGescom
 namespace Rennovel.Framework.Models.Entities
 {
     /// <summary>The running ERP: its version, the loaded extension, its parameters and rights.</summary>
-    public static class AppGescom
+    public static partial class AppGescom
     {
+        /// <summary>The ERP's validation messages (shown and logged), as in Entities.Extensions.cs.</summary>
+        public static IValidationService ValidationService => FrameworkServices.ValidationService;
         public static int CoreVersion { get; set; } = 70;
         public static Assembly Extension { get; internal set; }
         public static IParameterExtension ExtensionParameters { get; internal set; }

@@ -138,10 +138,20 @@ namespace Rennovel.Framework.Business
             typeof(SalesDocument), typeof(PurchaseDocument), typeof(StockDocument),
         };
 
+        /// <summary>The view models of the ERP's document and contract screens (Documents.ViewModels.cs).</summary>
+        public static Dictionary<Type, Type> DocumentViewModels { get; } = new Dictionary<Type, Type>
+        {
+            { typeof(SalesDocument), typeof(Controllers.Singles.BaseViewModels.BaseSalesDocumentViewModel) },
+            { typeof(PurchaseDocument), typeof(Controllers.Singles.BaseViewModels.BasePurchaseDocumentViewModel) },
+            { typeof(StockDocument), typeof(Controllers.Singles.BaseViewModels.BaseStockDocumentViewModel) },
+            { typeof(Contract), typeof(Controllers.ContractViewModel) },
+        };
+
         /// <summary>The ERP's own view-model class for an entity type.</summary>
         public static Type GetErpViewModelType(Type entityType)
             => entityType == typeof(Item) ? typeof(ItemViewModel) : entityType == typeof(Partner) ? typeof(PartnerViewModel)
              : entityType == typeof(Manufacturer) ? typeof(ManufacturerViewModel) : entityType == typeof(ItemFamily) ? typeof(ItemFamilyViewModel)
+             : DocumentViewModels.TryGetValue(entityType, out Type documentViewModel) ? documentViewModel
              : typeof(EntityViewModel<>).MakeGenericType(entityType);
 
         /// <summary>The extension's view model of an entity type (its own entities shown by a generic view when their view is not there).</summary>

@@ -108,7 +108,13 @@ namespace Rennovel.Framework.Business
         /// <summary>Rows of an entity type for a lookup or a list: Oid and its plain members, filtered by the criteria;
         /// callback gets them (templateOid: the user's column template, unused by the stand-in).</summary>
         public void GetXPView(Type type, CriteriaOperator criteria, int? templateOid, Action<XPView> callback)
-            => callback?.Invoke(GeneralViewModelHelper.CreateXPView(GetSession(), type, criteria));
+        {
+            XPView view = GeneralViewModelHelper.CreateXPView(GetSession(), type, criteria);
+            view.Properties.AddRange(AddedViewProperties(view));
+            callback?.Invoke(view);
+        }
+        /// <summary>Computed properties added to the rows of a lookup (a single view model asks XPViewAddProperties).</summary>
+        protected virtual IEnumerable<ViewProperty> AddedViewProperties(XPView view) => Enumerable.Empty<ViewProperty>();
 
         protected virtual Session GetSession() => new PUnitOfWork();
     }
@@ -140,6 +146,8 @@ namespace Rennovel.Framework.Business
         public int PrimaryKey => _entity.Oid;
         public bool IsNew() => _entity.Oid <= 0;
         public bool ShouldSave { get; set; } = true;
+        /// <summary>The screen is read-only (a document locked by the ERP or an extension).</summary>
+        public bool IsSystem { get; set; }
         /// <summary>Opened from a parent view model whose entity is not saved yet.</summary>
         public bool IsNestedObjectOfNewlyCreatedParent => ParentViewModel is ISingleEntityViewModel p && p.EntityObject != null && p.EntityObject.Oid <= 0;
         public event EventHandler EntitySaved;
@@ -280,12 +288,21 @@ namespace Rennovel.Framework.Business
             foreach (var e in Extensions) e.OnParameterChanged(parameter);
         }
         internal void RaiseXPViewAddProperties(XPView view) => XPViewAddProperties?.Invoke(this, new XPViewAddPropertiesEventArgs(view));
+        protected override IEnumerable<ViewProperty> AddedViewProperties(XPView view)
+        {
+            var args = new XPViewAddPropertiesEventArgs(view);
+            XPViewAddProperties?.Invoke(this, args);
+            return args.Properties;
+        }
+        /// <summary>Validates the entity; true when it has errors (logged).</summary>
+        public bool ValidateEntity() { EnsureLoaded(); return !Validate(); }
     }
 
     public class XPViewAddPropertiesEventArgs : EventArgs
     {
         public XPViewAddPropertiesEventArgs(XPView view) { View = view; }
         public XPView View { get; }
+        public List<ViewProperty> Properties { get; } = new List<ViewProperty>();
     }
 
     /// <summary>A read-only list of entities: entities (filtered by ForeignKeyExpression == FilterValue when set), the focused one,
@@ -610,12 +627,18 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
         public virtual void OnEntitySaved() { }
         public virtual bool DeleteCore() => true;
         public virtual void CreateContextualActions(List<object> actions) { }
+        /// <summary>Computed properties (criteria) that the ERP adds to the rows of the screen's lookups.</summary>
+        public List<ViewProperty> ViewProperties { get; } = new List<ViewProperty>();
+        public virtual void PopulateAdditionalProperties() { }
     }
 
     /// <summary>Base of the extension's additions to an ERP list view model.</summary>
     public abstract class ListReadOnlyViewModelExtension<TEntity> : IListReadOnlyViewModelExtension where TEntity : PXPBaseObject
     {
         public ListReadOnlyViewModel<TEntity> ViewModel { get; internal set; }
+        public PXPBaseObject Entity { get; set; }
+        public virtual void Clone(in PXPBaseObject instanceSource, PXPBaseObject instanceTarget) { }
+        public virtual void SetupNewProperties() { }
         bool IListReadOnlyViewModelExtension.DeleteCore(object entity) => DeleteCore((TEntity)entity);
         public virtual bool DeleteCore(TEntity focusedEntity) => true;
         public virtual void CreateContextualActions(List<object> actions) { }

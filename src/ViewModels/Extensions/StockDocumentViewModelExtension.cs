@@ -99,7 +99,7 @@ public class StockDocumentViewModelExtension : SingleViewModelExtension<StockDoc
 
     public override void OnAfterEntityLoaded()
     {
-        foreach (ILineBase line in EntityExtension.Entity.LinesPoco)
+        foreach (ILineBase line in ((StockDocument)EntityExtension.Entity).LinesPoco)
         foreach (var prop in DynamicPropertyHelper.DynamicProperties.Where(x =>
                      x.Key == typeof(StockDocumentLine)))
             if (line.GetType().IsSubclassOf(typeof(StockDocumentLine)))
@@ -130,7 +130,7 @@ public class StockDocumentViewModelExtension : SingleViewModelExtension<StockDoc
     {
         try
         {
-            foreach (ILineBase line in EntityExtension.Entity.LinesPoco)
+            foreach (ILineBase line in ((StockDocument)EntityExtension.Entity).LinesPoco)
             {
                 var stockDocLine = (StockDocumentLine)line;
                 foreach (var prop in DynamicPropertyHelper.DynamicProperties.Where(x =>

@@ -29,7 +29,7 @@ using IDocument = DevExpress.Mvvm.IDocument;
 
 namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
 {
-    public class PurchaseDocumentViewModelExtension : SingleViewModelExtension<SalesDocument>, IPurchaseDocumentExtension
+    public class PurchaseDocumentViewModelExtension : SingleViewModelExtension<PurchaseDocument>, IPurchaseDocumentExtension
     {
         public event XPViewGenerated PianosGenerated;
 
