@@ -1,12 +1,19 @@
 using System;
 using System.Linq;
 using DevExpress.Xpo;
+using DevExpress.Data.Filtering;
+using Rennovel.Framework.Business;
+using Rennovel.Framework.Business.Controllers.Singles.BaseViewModels;
 using Rennovel.Framework.Business.XPO;
+using Rennovel.Framework.Interfaces.Enums;
+using Rennovel.Framework.Models.Classes.Documents;
+using Rennovel.Framework.API.Extensions.Interfaces;
 using Rennovel.Framework.Commons.ReflectionHelper;
 using Rennovel.Framework.Commons.XPO;
 using Rennovel.Framework.Models.Classes;
 using Rennovel.Framework.Models.Entities;
 using Rennovel.Gescom.RenriBex.Models;
+using Rennovel.Gescom.RenriBex.Models.NewEntities;
 using Xunit;
 
 namespace Rennovel.Gescom.RenriBex.Tests
@@ -58,6 +65,117 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var tune = new Tune(uow) { Tuner = new Tuner(uow) { FirstName = "Jean", LastName = "Dupont" }, DateVisit = new DateTime(2024, 3, 5, 14, 7, 0) };
                 Assert.Equal("Jean Dupont le 5/3/2024 à 14:7", tune.TunerNameAndDateVisit);
             }
+        }
+
+        /// <summary>A partner and a serial-tracked item of that family (manufacturer M1); their keys.</summary>
+        private static (int partner, int item) NewPartnerAndItem(string family = "PiaAcou")
+        {
+            using (var uow = new UnitOfWork())
+            {
+                var partner = new Partner(uow) { Name = "Client" };
+                var item = new Item(uow) { Code = "U1", Description = "Piano droit", TrackingType = EItemTrackingType.NumSerie, Manufacturer = new Manufacturer(uow) { Name = "M1" },
+                    Family = uow.FindObject<ItemFamily>(new BinaryOperator("Code", family)) };
+                uow.CommitChanges();
+                return (partner.Oid, item.Oid);
+            }
+        }
+
+        /// <summary>A document of that type saved through the ERP's sales screen, one line of the item with serial S1.</summary>
+        private static (BaseSalesDocumentViewModel vm, SalesDocumentLine line) SaveSalesDocument(EDocumentType type, string family = "PiaAcou")
+        {
+            var (partner, item) = NewPartnerAndItem(family);
+            var vm = ViewModelFactory.CreateSingle<BaseSalesDocumentViewModel>(typeof(SalesDocument), null);
+            vm.Entity.Type = type;
+            vm.Entity.PartnerOid = partner;
+            SalesDocumentLine line = vm.AddLine(vm.UnitOfWork.GetObjectByKey<Item>(item));
+            line.TrackingLinesPoco.Add(new TrackingLineDispatch(line, "S1"));
+            Assert.True(vm.Save());
+            return (vm, line);
+        }
+
+        [Fact]
+        public void SavingACustomerInvoice_MakesThePianoOfTheSerial_NamedOnTheLine()
+        {
+            TestHost.Start().Dispose();
+            var (vm, line) = SaveSalesDocument(EDocumentType.CustomerInvoiceAccounting);
+            var piano = new UnitOfWork().FindObject<Piano>(new BinaryOperator(nameof(Piano.TrackingNumber), "S1"));
+            Assert.True(piano.CreatedAutomatically);
+            Assert.Equal(vm.Entity.PartnerOid, piano.PartnerOid);
+            Assert.Equal("U1", piano.Item.Code);
+            Assert.StartsWith("PIA", piano.Code);
+            Assert.Equal(piano.Oid, ((Piano)Get(line, nameof(IXpoLine.Piano))).Oid);
+        }
+
+        [Theory]
+        [InlineData(EDocumentType.CustomerInvoiceAccounting, "PiaAcou", 1)]
+        [InlineData(EDocumentType.SupplierCreditAccounting, "PiaNum", 1)]
+        [InlineData(EDocumentType.DeliverySlip, "PiaAcou", 0)]          // not an invoice
+        [InlineData(EDocumentType.CustomerInvoiceAccounting, "Acces", 0)] // not a piano family
+        public void OnlyInvoicesAndCreditsOfPianoFamilies_MakePianos(EDocumentType type, string family, int pianos)
+        {
+            TestHost.Start().Dispose();
+            SaveSalesDocument(type, family);
+            Assert.Equal(pianos, new XPCollection<Piano>(new UnitOfWork()).Count);
+        }
+
+        [Fact]
+        public void ASecondInvoiceOfTheSameSerial_UpdatesThePianoThatMatches()
+        {
+            TestHost.Start().Dispose();
+            var (first, _) = SaveSalesDocument(EDocumentType.CustomerInvoiceAccounting);
+            var vm = ViewModelFactory.CreateSingle<BaseSalesDocumentViewModel>(typeof(SalesDocument), null);
+            vm.Entity.Type = EDocumentType.CustomerInvoiceAccounting;
+            vm.Entity.PartnerOid = first.Entity.PartnerOid;
+            var line = vm.AddLine(vm.UnitOfWork.GetObjectByKey<Item>(first.Entity.Lines[0].Item.Oid));
+            line.TrackingLinesPoco.Add(new TrackingLineDispatch(line, "S1"));
+            Assert.True(vm.Save());
+            Assert.Single(new XPCollection<Piano>(new UnitOfWork()));
+        }
+
+        [Fact]
+        public void DeletingAnInvoiceLinkedToALeasing_IsRefused()
+        {
+            TestHost.Start().Dispose();
+            var messages = new System.Collections.Generic.List<string>();
+            FrameworkServices.ValidationService = new MessageLog(messages);
+            int oid;
+            using (var uow = new UnitOfWork())
+            {
+                var leasingLine = new LeasingLineXpo(uow) { Leasing = new Leasing(uow) { Code = "L1" } };
+                var invoice = new SalesDocument(uow) { Code = "FA1", Type = EDocumentType.SalesInvoice };
+                XpoTool.Instance.SetMemberValue(invoice, "LeasingLine", leasingLine);
+                uow.CommitChanges();
+                oid = invoice.Oid;
+            }
+            var list = ViewModelFactory.CreateInstance<Rennovel.Framework.Business.Controllers.EntityListViewModel<SalesDocument>>();
+            list.FocusedEntity = list.Entities.Single(d => d.Oid == oid);
+            list.Delete();
+            Assert.Equal(new[] { "Impossible de supprimer la facture FA1 car il est lié à la demande de leasing L1 !" }, messages);
+            Assert.NotNull(new UnitOfWork().GetObjectByKey<SalesDocument>(oid));
+        }
+
+        [Fact]
+        public void PurchaseAndStockLines_PianoSavedWithTheDocument()
+        {
+            TestHost.Start().Dispose();
+            var (_, item) = NewPartnerAndItem();
+            int pianoOid;
+            using (var uow = new UnitOfWork()) { var p = new Piano(uow) { TrackingNumber = "S1" }; uow.CommitChanges(); pianoOid = p.Oid; }
+            var purchase = ViewModelFactory.CreateSingle<BasePurchaseDocumentViewModel>(typeof(PurchaseDocument), null);
+            Set(purchase.AddLine(purchase.UnitOfWork.GetObjectByKey<Item>(item)), nameof(IXpoLine.PianoOid), pianoOid);
+            var stock = ViewModelFactory.CreateSingle<BaseStockDocumentViewModel>(typeof(StockDocument), null);
+            Set(stock.AddLine(stock.UnitOfWork.GetObjectByKey<Item>(item)), nameof(IXpoLine.PianoOid), pianoOid);
+            Assert.True(purchase.Save() && stock.Save());
+            var uow2 = new UnitOfWork();
+            Assert.Equal(pianoOid, ((Piano)uow2.GetObjectByKey<PurchaseDocument>(purchase.PrimaryKey).Lines.Single().GetMemberValue(Prefix + nameof(IXpoLine.Piano))).Oid);
+            Assert.Equal(pianoOid, ((Piano)uow2.GetObjectByKey<StockDocument>(stock.PrimaryKey).Lines.Single().GetMemberValue(Prefix + nameof(IXpoLine.Piano))).Oid);
+        }
+
+        private class MessageLog : IValidationService
+        {
+            private readonly System.Collections.Generic.List<string> _messages;
+            public MessageLog(System.Collections.Generic.List<string> messages) { _messages = messages; }
+            public void ShowAndLog(string message) => _messages.Add(message);
         }
     }
 }
