@@ -3,6 +3,9 @@ using System.Linq;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpo;
 using Rennovel.Framework.Business;
+using Rennovel.Framework.Business.Controllers;
+using Rennovel.Framework.Business.Controllers.Singles.BaseViewModels;
+using Rennovel.Framework.Models.Classes.Documents.Interface;
 using Rennovel.Framework.Business.Documents;
 using Rennovel.Framework.Business.XPO;
 using Rennovel.Framework.Commons.XPO;
@@ -61,17 +64,46 @@ namespace Rennovel.Gescom.RenriBex.Tests
             return slip;
         }
 
+        /// <summary>Clicks the screen's action of that text.</summary>
+        private static void Run(BaseViewModel vm, string text) => vm.ContextualActions.OfType<Rennovel.Framework.Business.Command.ActionBase>().Single(a => a.Text == text).Execute();
+
         private static Item FindItem(string code) => new UnitOfWork().FindObject<Item>(new BinaryOperator("Code", code));
 
         [Fact]
-        public void InvoicingAContract_MakesOneLineFromTheMainLine()
+        public void InvoicingAContract_FromItsScreen_MakesOneLineFromTheMainLine()
         {
-            using (var uow = new UnitOfWork())
-            {
-                SalesDocument invoice = DocumentOperations.InvoiceContract(uow.GetObjectByKey<Contract>(NewContract(uow)));
-                var line = Assert.Single(new UnitOfWork().GetObjectByKey<SalesDocument>(invoice.Oid).Lines);
-                Assert.Equal("Piano droit U1" + System.Environment.NewLine + "    Numéro(s) de série : S1", line.DescriptionClear);
-            }
+            int oid;
+            using (var uow = new UnitOfWork()) oid = NewContract(uow);
+            var vm = ViewModelFactory.CreateSingle<ContractViewModel>(typeof(Contract), oid);
+            Run(vm, "Facturer le contrat");
+            SalesDocument invoice = new UnitOfWork().GetObjectByKey<Contract>(oid).Documents.Single();
+            var line = Assert.Single(invoice.Lines);
+            Assert.Equal("Piano droit U1" + System.Environment.NewLine + "    Numéro(s) de série : S1", line.DescriptionClear);
+        }
+
+        [Fact]
+        public void ContractScreen_MarksTheMainLine_SavesIt_AndWritesTheLastInvoiceText()
+        {
+            int oid;
+            using (var uow = new UnitOfWork()) oid = NewContract(uow);
+            var vm = ViewModelFactory.CreateSingle<ContractViewModel>(typeof(Contract), oid);
+            IContractLine second = vm.AddLine(vm.Entity.Lines[0].Item);
+            second.TrackingLinesPoco.Add(new TrackingLineDispatch(second, "S9"));
+            vm.Extensions.OfType<Rennovel.Gescom.RenriBex.ViewModels.Extensions.ContractViewModelExtension>().Single().SetMainLine();
+            Assert.True(vm.Save());
+            Assert.Equal(vm.Entity.Lines.Last().Oid, new UnitOfWork().GetObjectByKey<Contract>(oid).MainLine.Oid);
+            Assert.Equal("Pour le contrat CT1, l'article P1 N° de série(s)/lot(s) : S9.", vm.LastInvoiceText);
+        }
+
+        [Fact]
+        public void SavingAContract_WithoutAMarkedLine_TakesTheFirstLineWithAnItem()
+        {
+            int oid;
+            using (var uow = new UnitOfWork()) oid = NewContract(uow);
+            var vm = ViewModelFactory.CreateSingle<ContractViewModel>(typeof(Contract), oid);
+            vm.Lines.Insert(0, (IContractLine)DynamicPropertyModelHelper.CreationRuntimeProperty<ContractLineXpo>(vm.Entity));
+            Assert.True(vm.Save());
+            Assert.Equal(vm.Entity.Lines.Single(l => l.Item != null).Oid, new UnitOfWork().GetObjectByKey<Contract>(oid).MainLine.Oid);
         }
 
         [Fact]
@@ -80,7 +112,10 @@ namespace Rennovel.Gescom.RenriBex.Tests
             using (var uow = new UnitOfWork())
             {
                 Contract contract = uow.GetObjectByKey<Contract>(NewContract(uow));
-                SalesDocument invoice = DocumentOperations.Transfer(NewDeliverySlip(uow, contract, "S1"), EDocumentType.Invoice);
+                SalesDocument slip = NewDeliverySlip(uow, contract, "S1");
+                var slipScreen = ViewModelFactory.CreateSingle<BaseSalesDocumentViewModel>(typeof(SalesDocument), slip.Oid);
+                Run(slipScreen, "Transférer en facture");
+                SalesDocument invoice = new UnitOfWork().GetObjectByKey<Contract>(contract.Oid).Documents.Single(d => d.Type == EDocumentType.Invoice);
 
                 Item occasion = FindItem("OCP1001");
                 Assert.NotNull(occasion);
@@ -96,17 +131,15 @@ namespace Rennovel.Gescom.RenriBex.Tests
         [Fact]
         public void SavingAContractVoucher_MakesTheSecondHandItem()
         {
-            using (var uow = new UnitOfWork())
-            {
-                Contract contract = uow.GetObjectByKey<Contract>(NewContract(uow));
-                var voucher = new StockDocument(uow) { Type = EDocumentType.Voucher, Contract = contract };
-                var line = (StockDocumentLine)DynamicPropertyModelHelper.CreationRuntimeProperty<StockDocumentLineXpo>(voucher);
-                line.Item = contract.Lines[0].Item;
-                line.TrackingLinesPoco.Add(new TrackingLineDispatch { TrackingNumber = "S1" });
-                voucher.LinesPoco.Add(line);
-                DocumentOperations.SaveStockDocument(voucher);
-                Assert.Equal("OCP1001", new UnitOfWork().GetObjectByKey<StockDocument>(voucher.Oid).Lines.Single().Item.Code);
-            }
+            int oid;
+            using (var uow = new UnitOfWork()) oid = NewContract(uow);
+            var vm = ViewModelFactory.CreateSingle<BaseStockDocumentViewModel>(typeof(StockDocument), null);
+            vm.Entity.Type = EDocumentType.Voucher;
+            vm.Entity.Contract = vm.UnitOfWork.GetObjectByKey<Contract>(oid);
+            StockDocumentLine line = vm.AddLine(vm.Entity.Contract.Lines[0].Item);
+            line.TrackingLinesPoco.Add(new TrackingLineDispatch(line, "S1"));
+            Assert.True(vm.Save());
+            Assert.Equal("OCP1001", new UnitOfWork().GetObjectByKey<StockDocument>(vm.PrimaryKey).Lines.Single().Item.Code);
         }
 
         [Theory]
