@@ -10,8 +10,6 @@ using Rennovel.Framework.Commons.Binding;
 using Rennovel.Framework.Interfaces.Enums;
 using Rennovel.Framework.Models.Classes;
 using Rennovel.Framework.Models.Classes.Documents;
-using Rennovel.Framework.Models.Classes.Documents.Interface;
-using Rennovel.Framework.Interfaces.Interfaces.Model;
 
 namespace Rennovel.Framework.Models.Entities
 {
@@ -37,43 +35,5 @@ namespace Rennovel.Framework.Models.Entities
         public Partner Partner { get => _partner; set => SetPropertyValue(nameof(Partner), ref _partner, value); }
         [NonPersistent] public InterfaceList<PurchaseDocumentLine> LinesPoco => _linesPoco ?? (_linesPoco = DocumentLines.Loaded<PurchaseDocumentLine>(Lines, this));
         public void SaveLinesPoco() { if (_linesPoco != null) DocumentLines.Save(Lines, _linesPoco, Session); }
-    }
-
-    public partial class PurchaseDocumentLineXpo
-    {
-        private Item _item;
-        public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
-    }
-
-    // The XPO lines as ILine (Entities.Pianos.cs): item by key and serial numbers.
-    public partial class SalesDocumentLineXpo
-    {
-        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
-        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
-        InterfaceList<ITrackingLineDispatch> ILine.TrackingLinesPoco => TrackingLinesList.Of(TrackingLines);
-    }
-
-    public partial class PurchaseDocumentLineXpo
-    {
-        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
-        [NonPersistent] public string TrackingNumber => "";
-        InterfaceList<ITrackingLineDispatch> ILine.TrackingLinesPoco => new InterfaceList<ITrackingLineDispatch>();
-    }
-
-    public partial class StockDocumentLineXpo
-    {
-        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
-        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
-        InterfaceList<ITrackingLineDispatch> ILine.TrackingLinesPoco => TrackingLinesList.Of(TrackingLines);
-    }
-
-    internal static class TrackingLinesList
-    {
-        public static InterfaceList<ITrackingLineDispatch> Of(IEnumerable<ITrackingLineDispatch> lines)
-        {
-            var list = new InterfaceList<ITrackingLineDispatch>();
-            foreach (var t in lines) list.Add(t);
-            return list;
-        }
     }
 }

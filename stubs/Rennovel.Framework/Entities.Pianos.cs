@@ -1,68 +1,38 @@
 // Stand-in for the ERP (Rennovel.Framework): what the piano screen and list need of the ERP: document lines seen as
 // ILineBase/ILine (history of a piano), the export/import contract of edit view models, XPView events, rights, enums.
 using System;
+using System.Linq;
+using Rennovel.Framework.Commons.Binding;
+using Rennovel.Framework.Models.Classes.Documents.Interface;
 using DevExpress.Xpo;
-using Rennovel.Framework.Interfaces;
 using Rennovel.Framework.Interfaces.Enums;
+using Rennovel.Framework.Interfaces;
 using Rennovel.Framework.Interfaces.Interfaces.Model;
 
 namespace Rennovel.Framework.Interfaces.Enums
 {
-    public enum EDocumentCategoryType { S, P, K }
-    // One declaration for the pianos, documents, contracts, reports and leasing areas.
-    public enum EDocumentType
-    {
-        Invalid = 0, SalesInvoice = 1, Invoice = 2, Voucher = 3, DeliverySlip = 4, CustomerInvoiceAccounting = 5, SupplierCreditAccounting = 6,
-        PURCHASE = 10, PurchaseInvoice = 11, PURCHASE_RECEIPT = 12, PURCHASE_CREDIT = 13,
-        Quote = 20, Order = 21, Delivery = 22, CreditNote = 23, StockEntry = 24, StockExit = 25
-    }
     public enum EPartnerType { Client, SUP, ClientFournisseur, Customer = Client }
-}
-
-namespace Rennovel.Framework.Interfaces
-{
-    /// <summary>A document (sales, purchase, stock).</summary>
-    public interface IDocumentBase
-    {
-        int Oid { get; }
-        string Code { get; }
-        DateTime? Date { get; }
-        EDocumentCategoryType CategType { get; }
-        EDocumentType Type { get; }
-    }
-}
-
-namespace Rennovel.Framework.Interfaces.Interfaces.Model
-{
-    /// <summary>A document line as the ERP shows it in histories and as the hooks change it (XPO and POCO lines).</summary>
-    public interface ILineBase
-    {
-        int Oid { get; }
-        string Description { get; }
-        decimal Quantity { get; }
-        IDocumentBase Document { get; }
-        Models.Entities.Item Item { get; }
-        int ItemOid { get; set; }
-        /// <summary>The serial numbers of the line, joined.</summary>
-        string TrackingNumber { get; }
-    }
-    public interface ILine : ILineBase
-    {
-        decimal? TotalTTCNetDiscount { get; }
-        Commons.Binding.InterfaceList<Models.Classes.Documents.Interface.ITrackingLineDispatch> TrackingLinesPoco { get; }
-    }
 }
 
 namespace Rennovel.Framework.Models.Entities
 {
-    public partial class SalesDocument : IDocumentBase
+    public partial class SalesDocument
     {
         private DateTime? _date;
-        private EDocumentType _type;
         public DateTime? Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
-        public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
         public EDocumentCategoryType CategType => EDocumentCategoryType.S;
     }
+    public static class LineTracking
+    {
+        /// <summary>The serial numbers of an XPO line as the screens' list.</summary>
+        public static InterfaceList<ITrackingLineDispatch> TrackingList(System.Collections.IEnumerable lines)
+        {
+            var list = new InterfaceList<ITrackingLineDispatch>();
+            foreach (ITrackingLineDispatch line in lines) list.Add(line);
+            return list;
+        }
+    }
+
     public partial class SalesDocumentLineXpo : ILine
     {
         private string _description;
@@ -71,6 +41,9 @@ namespace Rennovel.Framework.Models.Entities
         [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
         public decimal Quantity { get => _quantity; set => SetPropertyValue(nameof(Quantity), ref _quantity, value); }
         public decimal? TotalTTCNetDiscount { get => _total; set => SetPropertyValue(nameof(TotalTTCNetDiscount), ref _total, value); }
+        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
+        InterfaceList<ITrackingLineDispatch> ILine.TrackingLinesPoco => LineTracking.TrackingList(TrackingLines);
+        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
         IDocumentBase ILineBase.Document => Document;
     }
     public partial class PurchaseDocument : IDocumentBase
@@ -89,14 +62,17 @@ namespace Rennovel.Framework.Models.Entities
         [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
         public decimal Quantity { get => _quantity; set => SetPropertyValue(nameof(Quantity), ref _quantity, value); }
         public decimal? TotalTTCNetDiscount { get => _total; set => SetPropertyValue(nameof(TotalTTCNetDiscount), ref _total, value); }
+        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
+        InterfaceList<ITrackingLineDispatch> ILine.TrackingLinesPoco => LineTracking.TrackingList(new ITrackingLineDispatch[0]);
+        private Item _item;
+        public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
+        [NonPersistent] public string TrackingNumber => string.Empty;
         IDocumentBase ILineBase.Document => Document;
     }
-    public partial class StockDocument : IDocumentBase
+    public partial class StockDocument
     {
         private DateTime? _date;
-        private EDocumentType _type;
         public DateTime? Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
-        public EDocumentType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
         public EDocumentCategoryType CategType => EDocumentCategoryType.K;
     }
     public partial class StockDocumentLineXpo : ILine
@@ -107,6 +83,9 @@ namespace Rennovel.Framework.Models.Entities
         [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
         public decimal Quantity { get => _quantity; set => SetPropertyValue(nameof(Quantity), ref _quantity, value); }
         public decimal? TotalTTCNetDiscount { get => _total; set => SetPropertyValue(nameof(TotalTTCNetDiscount), ref _total, value); }
+        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
+        InterfaceList<ITrackingLineDispatch> ILine.TrackingLinesPoco => LineTracking.TrackingList(TrackingLines);
+        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
         IDocumentBase ILineBase.Document => Document;
     }
 }
