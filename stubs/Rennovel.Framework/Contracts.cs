@@ -45,7 +45,7 @@ namespace Rennovel.Framework.API.Extensions.Interfaces
 namespace Rennovel.Framework.Commons.XPO
 {
     /// <summary>The ERP's transactions over a unit of work: its changes reach the store at the end, or are dropped.
-    /// Declared as in the leasing area (Leasing.cs), with commit by default.</summary>
+    /// Declared as in the leasing and extensions areas (Leasing.cs, ViewExtensions.cs), with commit by default.</summary>
     public static class TransactionHandler
     {
         public static void BeginTransaction(Session uow) { }

@@ -11,7 +11,7 @@ using Rennovel.Framework.Interfaces.Interfaces.Model;
 
 namespace Rennovel.Framework.Interfaces.Enums
 {
-    public enum EPartnerType { Client, SUP, ClientFournisseur, Customer = Client }
+    public enum EPartnerType { Client, SUP, ClientFournisseur, Customer = Client, Supplier = SUP, Bank }
 }
 
 namespace Rennovel.Framework.Models.Entities

@@ -10,6 +10,7 @@ using DevExpress.Xpo;
 using Rennovel.Framework.API.Entities;
 using Rennovel.Framework.API.Extensions.Interfaces;
 using Rennovel.Framework.API.Extensions.Interfaces.Parameters;
+using Rennovel.Framework.API.Extensions.ViewModels.Interfaces;
 using Rennovel.Framework.API.Extensions.Menus.Interfaces;
 using Rennovel.Framework.Business.Menu;
 using Rennovel.Framework.Business.Menu.MenuItems;
@@ -35,8 +36,6 @@ namespace Rennovel.Framework.Models.Entities
     /// <summary>The running ERP: its version, the loaded extension, its parameters and rights.</summary>
     public static partial class AppGescom
     {
-        /// <summary>The ERP's validation messages (shown and logged), as in Entities.Extensions.cs.</summary>
-        public static IValidationService ValidationService => FrameworkServices.ValidationService;
         public static int CoreVersion { get; set; } = 70;
         public static Assembly Extension { get; internal set; }
         public static IParameterExtension ExtensionParameters { get; internal set; }
@@ -72,9 +71,11 @@ namespace Rennovel.Framework.Business.Parameters
         }
 
         /// <summary>Writes the company parameters of the extension to the store.</summary>
-        public static void Save(IParameterExtension parameters, Session session)
+        public static void Save(IParameterExtension parameters, Session session) => Save(parameters?.CompanyParameterExtension, session);
+
+        /// <summary>Writes a company parameter object of the extension to the store.</summary>
+        public static void Save(object source, Session session)
         {
-            object source = parameters?.CompanyParameterExtension;
             if (source == null) return;
             CompanyParameter company = session.FindObject<CompanyParameter>(null) ?? new CompanyParameter(session);
             company.ExtensionValues = string.Join("\n", source.GetType().GetProperties()
@@ -154,6 +155,7 @@ namespace Rennovel.Framework.Getway
             // Entity extensions and the extension's own entities add their run-time members before any data is used.
             foreach (Type type in Find<IEntityExtension>())
             {
+                if (API.Extensions.ViewModels.ViewExtensionHost.IsScreenExtension(type)) continue;
                 foreach (var pair in ExtensionInterfaces.Where(p => p.Key.IsAssignableFrom(type)))
                 {
                     if (!EntityExtensions.TryGetValue(pair.Value, out var list)) EntityExtensions[pair.Value] = list = new List<Type>();
@@ -170,8 +172,11 @@ namespace Rennovel.Framework.Getway
                 CompanyParameter company = uow.FindObject<CompanyParameter>(null);
                 if (company == null)
                 {
+                    // A new company profile: the extension's Setup runs inside its transaction.
+                    TransactionHandler.BeginTransaction(uow);
                     company = new CompanyParameter(uow);
-                    uow.CommitChanges();
+                    foreach (IApiCreateProfileViewModel profile in Create<IApiCreateProfileViewModel>()) profile.Setup(uow, null);
+                    TransactionHandler.EndTransaction(uow, true);
                 }
             }
 

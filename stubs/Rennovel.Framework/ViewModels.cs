@@ -307,7 +307,7 @@ namespace Rennovel.Framework.Business
 
     /// <summary>A read-only list of entities: entities (filtered by ForeignKeyExpression == FilterValue when set), the focused one,
     /// the selection, New/Edit/Delete/Refresh through the document manager, contextual actions, list extensions.</summary>
-    public abstract class ListReadOnlyViewModel<TEntity> : BaseViewModel, IApiListReadOnlyViewModel<TEntity> where TEntity : PXPBaseObject
+    public abstract partial class ListReadOnlyViewModel<TEntity> : BaseViewModel, IApiListReadOnlyViewModel<TEntity> where TEntity : PXPBaseObject
     {
         private readonly Action<TEntity> _newEntityInitializer;
         private readonly Func<bool> _canCreateNewEntity;
@@ -580,6 +580,13 @@ namespace Rennovel.Framework.API.Extensions.ViewModels.Interfaces
         IList<TEntity> Entities { get; }
         object FilterValue { get; set; }
         void RefreshData();
+        // The list as a grid with a bar shows it (ViewExtensions.cs).
+        int SelectedTemplateOid { get; set; }
+        DevExpress.Xpo.ViewRecord FocusedRecord { get; set; }
+        IEnumerable<DevExpress.Xpo.ViewRecord> SelectedRecords { get; set; }
+        event EventHandler EntitiesLoaded;
+        void Edit();
+        void Delete();
     }
 }
 
@@ -610,7 +617,7 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
 
     /// <summary>Base of the extension's additions to an ERP edit view model (one per view model, made by the ERP):
     /// ViewModel is the edit view model, EntityExtension the entity's extension object (its Entity is the edited entity).</summary>
-    public abstract class SingleViewModelExtension<TEntity> : ISingleViewModelExtension where TEntity : PXPBaseObject
+    public abstract partial class SingleViewModelExtension<TEntity> : ISingleViewModelExtension where TEntity : PXPBaseObject
     {
         public SingleEntityViewModel<TEntity> ViewModel { get; internal set; }
         public IEntityExtension EntityExtension { get; internal set; }
@@ -633,12 +640,9 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
     }
 
     /// <summary>Base of the extension's additions to an ERP list view model.</summary>
-    public abstract class ListReadOnlyViewModelExtension<TEntity> : IListReadOnlyViewModelExtension where TEntity : PXPBaseObject
+    public abstract partial class ListReadOnlyViewModelExtension<TEntity> : IListReadOnlyViewModelExtension where TEntity : PXPBaseObject
     {
         public ListReadOnlyViewModel<TEntity> ViewModel { get; internal set; }
-        public PXPBaseObject Entity { get; set; }
-        public virtual void Clone(in PXPBaseObject instanceSource, PXPBaseObject instanceTarget) { }
-        public virtual void SetupNewProperties() { }
         bool IListReadOnlyViewModelExtension.DeleteCore(object entity) => DeleteCore((TEntity)entity);
         public virtual bool DeleteCore(TEntity focusedEntity) => true;
         public virtual void CreateContextualActions(List<object> actions) { }
@@ -670,8 +674,8 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
             {
                 object ext = Make(t);
                 t.GetProperty("ViewModel").SetValue(ext, viewModel);
-                // The entity's extension object: the extension class itself when it is one (IPartnerExtension…), else a holder.
-                IEntityExtension holder = ext as IEntityExtension ?? new EntityHolder();
+                // The entity's extension object (ItemExtension…: its Entity is the edited entity), else a holder.
+                IEntityExtension holder = Getway.ExtensionHost.CreateExtensions(vm.EntityObject).FirstOrDefault() ?? (IEntityExtension)new EntityHolder();
                 holder.Entity = vm.EntityObject;
                 t.GetProperty("EntityExtension").SetValue(ext, holder);
                 yield return (ISingleViewModelExtension)ext;
