@@ -171,6 +171,26 @@ namespace Rennovel.Gescom.RenriBex.Tests
             Assert.Equal(pianoOid, ((Piano)uow2.GetObjectByKey<StockDocument>(stock.PrimaryKey).Lines.Single().GetMemberValue(Prefix + nameof(IXpoLine.Piano))).Oid);
         }
 
+        [Fact]
+        public void Menu_SalesDocuments_OpensTheDocumentScreen_WithItsLinesAndTransferAction()
+        {
+            using (var main = TestHost.Start())
+            {
+                main.FindMenu("mnuErpSales").PerformClick();
+                ((ListReadOnlyViewModel<SalesDocument>)FrameworkServices.DocumentManagerService.Documents.Last().Content).New();
+                var doc = (ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last();
+                var vm = Assert.IsType<BaseSalesDocumentViewModel>(doc.Content);
+                var grid = (System.Windows.Forms.DataGridView)((Rennovel.Framework.View.GenericEditView)doc.View).GetEditor("Lines");
+                main.Show(); doc.Show();
+                ((Rennovel.Framework.View.GenericEditView)doc.View).Tabs.SelectedTabPage = (DevExpress.XtraTab.XtraTabPage)grid.Parent; // the "Lignes" tab
+                vm.AddLine(null);
+                grid.CurrentCell = grid.Rows[0].Cells[0];
+                Assert.Same(vm.Lines[0], vm.SelectedLine);
+                Assert.Contains(vm.ContextualActions.OfType<Rennovel.Framework.Business.Command.ActionBase>(), a => a.Text == "Transférer en facture");
+                foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
+            }
+        }
+
         private class MessageLog : IValidationService
         {
             private readonly System.Collections.Generic.List<string> _messages;

@@ -342,8 +342,11 @@ namespace Rennovel.Framework.View
             }
             foreach (XPMemberInfo m in Entity.ClassInfo.Members.Where(m => m.IsCollection && m.IsAggregated))
             {
-                var grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, ReadOnly = true, Name = m.Name };
-                grid.DataSource = m.GetValue(Entity);
+                // A document screen edits its POCO lines (the view model's Lines) and tells the view model the selected line.
+                object pocoLines = m.Name == "Lines" ? ViewModel.GetType().GetProperty("Lines")?.GetValue(ViewModel) : null;
+                var grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, ReadOnly = pocoLines == null, Name = m.Name };
+                grid.DataSource = pocoLines ?? m.GetValue(Entity);
+                if (pocoLines != null) grid.CurrentCellChanged += (s, e) => ViewModel.GetType().GetProperty("SelectedLine").SetValue(ViewModel, grid.CurrentRow?.DataBoundItem);
                 var lines = new DevExpress.XtraTab.XtraTabPage { Text = m.Name == "Lines" ? "Lignes" : m.Name };
                 lines.Controls.Add(grid);
                 Tabs.TabPages.Add(lines);
