@@ -191,6 +191,23 @@ namespace Rennovel.Gescom.RenriBex.Tests
             }
         }
 
+        [Fact]
+        public void DetailLineScreen_ListsTheDocumentPartnersPianosAndTheTuners()
+        {
+            TestHost.Start().Dispose();
+            var (vm, line) = SaveSalesDocument(EDocumentType.CustomerInvoiceAccounting);
+            using (var uow = new UnitOfWork()) { new Tuner(uow) { FirstName = "Jean", LastName = "Dupont" }; uow.CommitChanges(); }
+            vm.SelectedLine = line;
+            var ext = vm.ShowLineDetail().Extensions.OfType<Rennovel.Gescom.RenriBex.ViewModels.Extensions.DetailLineViewModelExtension>().Single();
+            int pianos = -1, tuners = -1;
+            ext.PianosGenerated += (s, e) => pianos = e.XpView.Count;
+            ext.TunersGenerated += (s, e) => tuners = e.XpView.Count;
+            ext.GeneratePianos(new BinaryOperator("Partner", vm.Entity.PartnerOid), null);
+            ext.GenerateTunes(null, null);
+            Assert.Equal((1, 1), (pianos, tuners));
+            Assert.Equal("PianoOid", ext.GetPianoOidExtensionName());
+        }
+
         private class MessageLog : IValidationService
         {
             private readonly System.Collections.Generic.List<string> _messages;

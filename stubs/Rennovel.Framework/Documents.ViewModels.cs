@@ -68,11 +68,18 @@ namespace Rennovel.Framework.Business.Controllers.Singles.BaseViewModels
         /// <summary>"Transférer en facture": the document (a delivery slip) transferred into an invoice of the same contract.</summary>
         public SalesDocument TransferToInvoice() => Save() ? DocumentOperations.Transfer(Entity, EDocumentType.Invoice) : null;
 
+        /// <summary>"Détail de la ligne": the detail screen's view model of the selected line (the stand-in has no window for it).</summary>
+        public DetailLineViewModel ShowLineDetail()
+            => SelectedLine == null ? null : new DetailLineViewModel(SelectedLine, DetailLineViewModel.CategoryOf(Entity.Type)) { ParentViewModel = this };
+
         protected override void CreateContextualActions()
         {
             var transfer = new ActionBase("Transférer en facture", "transfer");
             transfer.ActionExecute += (s, e) => TransferToInvoice();
             ContextualActions.Add(transfer);
+            var detail = new ActionBase("Détail de la ligne", "detail");
+            detail.ActionExecute += (s, e) => ShowLineDetail();
+            ContextualActions.Add(detail);
             base.CreateContextualActions();
         }
     }
@@ -130,8 +137,46 @@ namespace Rennovel.Framework.Business.Controllers
     }
 }
 
+namespace Rennovel.Framework.Business.Controllers
+{
+    using Rennovel.Framework.API.Extensions.ViewModels;
+
+    /// <summary>The ERP's detail screen of a document line (the lines tree's "Détail de la ligne"): the line's members, lookups
+    /// filled by the extension's detail-line view-model extensions.</summary>
+    public class DetailLineViewModel : BaseViewModel
+    {
+        public DetailLineViewModel(DocumentLinePoco line, EDocumentCategoryType documentType)
+        {
+            Line = line; DocumentType = documentType;
+            foreach (Type t in Models.Entities.AppGescom.Extension?.GetTypes().Where(t => !t.IsAbstract && typeof(DetailLineViewModelExtension).IsAssignableFrom(t)) ?? Enumerable.Empty<Type>())
+            {
+                var ext = (DetailLineViewModelExtension)Activator.CreateInstance(t);
+                ext.ViewModel = this;
+                Extensions.Add(ext);
+            }
+        }
+        public DocumentLinePoco Line { get; }
+        public EDocumentCategoryType DocumentType { get; }
+        public List<DetailLineViewModelExtension> Extensions { get; } = new List<DetailLineViewModelExtension>();
+        protected override Session GetSession() => Line.Owner.Session;
+
+        /// <summary>The detail screen's kind of a document: quotation, delivery, invoice.</summary>
+        public static EDocumentCategoryType CategoryOf(EDocumentType type)
+            => type == EDocumentType.DeliverySlip ? EDocumentCategoryType.SaleDelivery
+             : type == EDocumentType.Invoice || type == EDocumentType.SalesInvoice || type == EDocumentType.CustomerInvoiceAccounting ? EDocumentCategoryType.Invoice
+             : EDocumentCategoryType.Quotation;
+    }
+}
+
 namespace Rennovel.Framework.API.Extensions.ViewModels
 {
+    /// <summary>Base of the extension's additions to the detail line screen.</summary>
+    public abstract class DetailLineViewModelExtension
+    {
+        public Business.Controllers.DetailLineViewModel ViewModel { get; internal set; }
+        public EDocumentCategoryType DocumentType => ViewModel.DocumentType;
+    }
+
     public interface IContractViewModelExtension { string GenerateLastInvoiceText(); }
 
     /// <summary>Base of the extension's contract view-model extension: the ERP asks it for the last invoice text.</summary>
@@ -139,6 +184,12 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
     {
         public virtual string GenerateLastInvoiceText() => string.Empty;
     }
+}
+
+namespace Rennovel.Framework.API.Extensions.Interfaces
+{
+    /// <summary>Marks the extension's additions to the detail line screen.</summary>
+    public interface IDetailLineExtension { }
 }
 
 // Namespaces that the extension's document view-model extensions import, with no type of them used there.
@@ -162,3 +213,4 @@ namespace Rennovel.Framework.Business
         public static void ShowAndLog(this IValidationService service, string message, object details) => service.ShowAndLog(message);
     }
 }
+namespace Rennovel.Framework.Models.Interfaces { internal static class NamespaceMarker { } }

@@ -168,7 +168,7 @@ namespace Rennovel.Framework.Models.Classes
         public string DescriptionClear { get; set; }
         public decimal Quantity { get; set; }
         public decimal? TotalTTCNetDiscount { get; set; }
-        Interfaces.IDocumentBase ILineBase.Document => Owner as Interfaces.IDocumentBase;
+        global::Rennovel.Framework.Interfaces.IDocumentBase ILineBase.Document => Owner as global::Rennovel.Framework.Interfaces.IDocumentBase;
         public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco { get; } = new InterfaceList<ITrackingLineDispatch>();
         public string TrackingNumber => string.Join(", ", TrackingLinesPoco.Select(t => t.TrackingNumber));
 

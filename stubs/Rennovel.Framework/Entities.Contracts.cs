@@ -23,7 +23,8 @@ using Rennovel.Framework.API.Extensions.Interfaces;
 namespace Rennovel.Framework.Interfaces.Enums
 {
     // Declared identically by the reports and leasing areas (Entities.Reports.cs, Entities.Leasing.cs).
-    public enum EDocumentCategoryType { S, P, K }
+    /// <summary>Sales (S), purchase (P), stock (K); the detail line screen's document kinds after them.</summary>
+    public enum EDocumentCategoryType { S, P, K, Quotation, SaleDelivery, Invoice, AssetsDelivery, INTERVENTION }
     public enum EDocumentType
     {
         Invalid = 0, SalesInvoice = 1, Invoice = 2, Voucher = 3, DeliverySlip = 4, CustomerInvoiceAccounting = 5, SupplierCreditAccounting = 6,
