@@ -133,6 +133,33 @@ namespace Rennovel.Gescom.RenriBex.Tests
         }
 
         [Fact]
+        public void LineRules_AnotherItemOrPartnerClearsThePiano_ALeasingLocksTheDocument()
+        {
+            TestHost.Start().Dispose();
+            var (saved, _) = SaveSalesDocument(EDocumentType.CustomerInvoiceAccounting);
+            var vm = ViewModelFactory.CreateSingle<BaseSalesDocumentViewModel>(typeof(SalesDocument), saved.PrimaryKey);
+            SalesDocumentLine line = vm.Lines.Single();
+            vm.SelectedLine = line;
+            int piano = (int)Get(line, nameof(IXpoLine.PianoOid));
+            Assert.True(piano > 0);
+            line.Item = new Item(vm.UnitOfWork) { Code = "U2" };
+            Assert.Equal(-1, Get(line, nameof(IXpoLine.PianoOid)));
+            Set(line, nameof(IXpoLine.PianoOid), piano);
+            vm.Entity.Partner = new Partner(vm.UnitOfWork) { Name = "Autre" };
+            Assert.Equal(-1, Get(line, nameof(IXpoLine.PianoOid)));
+            Assert.False(vm.IsSystem);
+
+            using (var uow = new UnitOfWork())
+            {
+                XpoTool.Instance.SetMemberValue(uow.GetObjectByKey<SalesDocument>(saved.PrimaryKey), "LeasingLine", new LeasingLineXpo(uow) { Leasing = new Leasing(uow) { Code = "L1" } });
+                uow.CommitChanges();
+            }
+            var locked = ViewModelFactory.CreateSingle<BaseSalesDocumentViewModel>(typeof(SalesDocument), saved.PrimaryKey);
+            locked.EnsureLoaded();
+            Assert.True(locked.IsSystem);
+        }
+
+        [Fact]
         public void DeletingAnInvoiceLinkedToALeasing_IsRefused()
         {
             TestHost.Start().Dispose();

@@ -354,6 +354,8 @@ namespace Rennovel.Framework.View
             }
             Entity.PropertyChanged += (s, e) => PushValues();
             PushValues();
+            // A screen locked by the ERP or an extension (IsSystem: a document linked to a leasing) opens read-only.
+            if (ViewModel.GetType().GetProperty("IsSystem")?.GetValue(ViewModel) is true) foreach (Control c in _editors.Values) c.Enabled = false;
         }
 
         private static string MemberCaption(XPMemberInfo m)
