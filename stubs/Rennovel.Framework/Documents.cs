@@ -193,12 +193,10 @@ namespace Rennovel.Framework.Models.Classes
     }
 
     /// <summary>A sales line as the screens edit it (POCO); the ERP copies it to a SalesDocumentLineXpo on save.</summary>
-    public class SalesDocumentLine : DocumentLinePoco
+    public partial class SalesDocumentLine : DocumentLinePoco
     {
         public SalesDocument Document { get => (SalesDocument)Owner; set => Owner = value; }
-        public decimal VatRate { get; set; }
-        public decimal SellPriceTTC { get; set; }
-        public decimal MarginPercent { get; set; }
+        // VatRate, SellPriceTTC, MarginPercent: Entities.Leasing.cs.
         /// <summary>The transfers (origin line → this line) that made the line.</summary>
         public List<DocumentLineAssociation> TransferredLineAssociations { get; } = new List<DocumentLineAssociation>();
     }

@@ -23,8 +23,6 @@ using Rennovel.Framework.API.Extensions.Interfaces;
 namespace Rennovel.Framework.Interfaces.Enums
 {
     // Declared identically by the reports and leasing areas (Entities.Reports.cs, Entities.Leasing.cs).
-    /// <summary>Sales (S), purchase (P), stock (K); the detail line screen's document kinds after them.</summary>
-    public enum EDocumentCategoryType { S, P, K, Quotation, SaleDelivery, Invoice, AssetsDelivery, INTERVENTION }
     public enum EDocumentType
     {
         Invalid = 0, SalesInvoice = 1, Invoice = 2, Voucher = 3, DeliverySlip = 4, CustomerInvoiceAccounting = 5, SupplierCreditAccounting = 6,
@@ -38,7 +36,6 @@ namespace Rennovel.Framework.Interfaces.Enums
 
 namespace Rennovel.Framework.Interfaces
 {
-    /// <summary>A sales (S), purchase (P) or stock (K) document as the ERP shows it in histories.</summary>
     public interface IDocumentBase
     {
         int Oid { get; }
@@ -61,6 +58,7 @@ namespace Rennovel.Framework.Interfaces.Interfaces.Operation
 
 namespace Rennovel.Framework.Interfaces.Interfaces.Model
 {
+    /// <summary>A document line (POCO or XPO), as the hooks and the histories see it.</summary>
     public interface ILineBase
     {
         int Oid { get; }
@@ -168,12 +166,13 @@ namespace Rennovel.Framework.Models.Entities
 
     public partial class ContractLineXpo : IXpoTrackedLine, ILineBase
     {
-        private string _descriptionClear;
+        private string _descriptionClear, _description;
+        private decimal _quantity;
+        [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
+        public decimal Quantity { get => _quantity; set => SetPropertyValue(nameof(Quantity), ref _quantity, value); }
+        IDocumentBase ILineBase.Document => null;
         /// <summary>The contract of the line (the ERP's name for a line's owner).</summary>
         [NonPersistent] public Contract Document { get => Contract; set => Contract = value; }
-        string ILineBase.Description => DescriptionClear;
-        decimal ILineBase.Quantity => 1;
-        IDocumentBase ILineBase.Document => null;
         [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
         [Size(SizeAttribute.Unlimited)] public string DescriptionClear { get => _descriptionClear; set => SetPropertyValue(nameof(DescriptionClear), ref _descriptionClear, value); }
         // Declared identically in Entities.Leasing.cs.
@@ -181,7 +180,7 @@ namespace Rennovel.Framework.Models.Entities
         public XPCollection<ContractTrackingLineDispatchXpo> TrackingLines => GetCollection<ContractTrackingLineDispatchXpo>(nameof(TrackingLines));
         /// <summary>The line's serial numbers, joined.</summary>
         [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
-        [NonPersistent] public List<ITrackingLineDispatch> TrackingLinesPoco => TrackingLines.Cast<ITrackingLineDispatch>().ToList();
+        [NonPersistent] public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco => LinesPocoHelper.ToList(TrackingLines);
         List<string> IXpoTrackedLine.TrackingNumbers
         {
             get => TrackingLines.Select(t => t.TrackingNumber).ToList();
@@ -256,5 +255,33 @@ namespace Rennovel.Framework.Models.Entities
         [Size(50)] public string TrackingNumber { get => _trackingNumber; set => SetPropertyValue(nameof(TrackingNumber), ref _trackingNumber, value); }
     }
 
+    // The XPO lines seen as ILine (histories, tracking lines' Line).
+    public partial class SalesDocumentLineXpo
+    {
+        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
+        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
+        [NonPersistent] public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco => LinesPocoHelper.ToList(TrackingLines);
+    }
+    public partial class PurchaseDocumentLineXpo
+    {
+        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
+        [NonPersistent] public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco => LinesPocoHelper.ToList(TrackingLines);
+    }
+    public partial class StockDocumentLineXpo
+    {
+        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
+        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
+        [NonPersistent] public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco => LinesPocoHelper.ToList(TrackingLines);
+    }
 
+    /// <summary>The serial numbers of an XPO line as the screens' list (POCO lines: Documents.cs).</summary>
+    public static class LinesPocoHelper
+    {
+        public static InterfaceList<ITrackingLineDispatch> ToList(IEnumerable<ITrackingLineDispatch> lines)
+        {
+            var list = new InterfaceList<ITrackingLineDispatch>();
+            foreach (var t in lines) list.Add(t);
+            return list;
+        }
+    }
 }

@@ -1,38 +1,31 @@
 // Stand-in for the ERP (Rennovel.Framework): what the piano screen and list need of the ERP: document lines seen as
 // ILineBase/ILine (history of a piano), the export/import contract of edit view models, XPView events, rights, enums.
 using System;
-using System.Linq;
-using Rennovel.Framework.Commons.Binding;
-using Rennovel.Framework.Models.Classes.Documents.Interface;
 using DevExpress.Xpo;
-using Rennovel.Framework.Interfaces.Enums;
 using Rennovel.Framework.Interfaces;
+using Rennovel.Framework.Interfaces.Enums;
 using Rennovel.Framework.Interfaces.Interfaces.Model;
 
 namespace Rennovel.Framework.Interfaces.Enums
 {
+    /// <summary>Sales (S), purchase (P), stock (K); the detail line screen's document kinds after them.</summary>
+    public enum EDocumentCategoryType { S, P, K, Quotation, SaleDelivery, Invoice, AssetsDelivery, INTERVENTION }
     public enum EPartnerType { Client, SUP, ClientFournisseur, Customer = Client, Supplier = SUP, Bank }
+}
+
+namespace Rennovel.Framework.Interfaces.Interfaces.Model
+{
+    // IDocumentBase, ILineBase and ILine: one declaration each, in Entities.Contracts.cs.
 }
 
 namespace Rennovel.Framework.Models.Entities
 {
-    public partial class SalesDocument
+    public partial class SalesDocument : IDocumentBase
     {
         private DateTime? _date;
         public DateTime? Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
         public EDocumentCategoryType CategType => EDocumentCategoryType.S;
     }
-    public static class LineTracking
-    {
-        /// <summary>The serial numbers of an XPO line as the screens' list.</summary>
-        public static InterfaceList<ITrackingLineDispatch> TrackingList(System.Collections.IEnumerable lines)
-        {
-            var list = new InterfaceList<ITrackingLineDispatch>();
-            foreach (ITrackingLineDispatch line in lines) list.Add(line);
-            return list;
-        }
-    }
-
     public partial class SalesDocumentLineXpo : ILine
     {
         private string _description;
@@ -41,9 +34,6 @@ namespace Rennovel.Framework.Models.Entities
         [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
         public decimal Quantity { get => _quantity; set => SetPropertyValue(nameof(Quantity), ref _quantity, value); }
         public decimal? TotalTTCNetDiscount { get => _total; set => SetPropertyValue(nameof(TotalTTCNetDiscount), ref _total, value); }
-        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
-        InterfaceList<ITrackingLineDispatch> ILine.TrackingLinesPoco => LineTracking.TrackingList(TrackingLines);
-        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
         IDocumentBase ILineBase.Document => Document;
     }
     public partial class PurchaseDocument : IDocumentBase
@@ -62,14 +52,9 @@ namespace Rennovel.Framework.Models.Entities
         [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
         public decimal Quantity { get => _quantity; set => SetPropertyValue(nameof(Quantity), ref _quantity, value); }
         public decimal? TotalTTCNetDiscount { get => _total; set => SetPropertyValue(nameof(TotalTTCNetDiscount), ref _total, value); }
-        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
-        InterfaceList<ITrackingLineDispatch> ILine.TrackingLinesPoco => LineTracking.TrackingList(new ITrackingLineDispatch[0]);
-        private Item _item;
-        public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
-        [NonPersistent] public string TrackingNumber => string.Empty;
         IDocumentBase ILineBase.Document => Document;
     }
-    public partial class StockDocument
+    public partial class StockDocument : IDocumentBase
     {
         private DateTime? _date;
         public DateTime? Date { get => _date; set => SetPropertyValue(nameof(Date), ref _date, value); }
@@ -83,9 +68,6 @@ namespace Rennovel.Framework.Models.Entities
         [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
         public decimal Quantity { get => _quantity; set => SetPropertyValue(nameof(Quantity), ref _quantity, value); }
         public decimal? TotalTTCNetDiscount { get => _total; set => SetPropertyValue(nameof(TotalTTCNetDiscount), ref _total, value); }
-        [NonPersistent] public int ItemOid { get => Item?.Oid ?? -1; set => Item = Session.GetObjectByKey<Item>(value); }
-        InterfaceList<ITrackingLineDispatch> ILine.TrackingLinesPoco => LineTracking.TrackingList(TrackingLines);
-        [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(t => t.TrackingNumber));
         IDocumentBase ILineBase.Document => Document;
     }
 }
@@ -132,7 +114,7 @@ namespace Rennovel.Framework.Business
     public enum EPermissionDocumentAction { View, Add, Edit, AddOrEdit, Delete }
 
     /// <summary>The ERP's document screens by document type.</summary>
-    public static class DocumentViewModelHelper
+    public static partial class DocumentViewModelHelper
     {
         /// <summary>The edit view of a document type: the ERP's generic edit view serves every document ("&lt;Entity&gt;EditView" is chosen from the entity).</summary>
         public static string GetEditViewName(EDocumentType type) => null;

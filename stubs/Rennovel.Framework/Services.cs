@@ -152,7 +152,8 @@ namespace Rennovel.Framework.Business
             => entityType == typeof(Item) ? typeof(ItemViewModel) : entityType == typeof(Partner) ? typeof(PartnerViewModel)
              : entityType == typeof(Manufacturer) ? typeof(ManufacturerViewModel) : entityType == typeof(ItemFamily) ? typeof(ItemFamilyViewModel)
              : DocumentViewModels.TryGetValue(entityType, out Type documentViewModel) ? documentViewModel
-             : typeof(EntityViewModel<>).MakeGenericType(entityType);
+             : typeof(EntityViewModel<>).Assembly.GetTypes().FirstOrDefault(t => t.Name == entityType.Name + "ViewModel" && typeof(EntityViewModel<>).MakeGenericType(entityType).IsAssignableFrom(t))
+               ?? typeof(EntityViewModel<>).MakeGenericType(entityType);
 
         /// <summary>The extension's view model of an entity type (its own entities shown by a generic view when their view is not there).</summary>
         public static Type FindExtensionViewModel(Type openBase, Type entityType)
@@ -160,10 +161,12 @@ namespace Rennovel.Framework.Business
                    && t.BaseType.GetGenericTypeDefinition() == openBase && t.BaseType.GetGenericArguments()[0] == entityType);
 
         public static Type FindExtensionView(string name)
-            => Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Control).IsAssignableFrom(t));
+            => Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Control).IsAssignableFrom(t))
+            ?? typeof(DocumentManagerService).Assembly.GetType("Rennovel.Framework.View." + name);  // the ERP's own named screens
 
         public IDocument CreateDocument(string documentType, object viewModel, object parameter, object parentViewModel)
-            => CreateEntityDocument(documentType, null, null, viewModel, parameter, parentViewModel);
+            => documentType == "ReportViewer" && parameter is DevExpress.XtraReports.UI.XtraReport report ? new View.Reports.ReportViewerDocument(report)
+             : CreateEntityDocument(documentType, null, null, viewModel, parameter, parentViewModel);
 
         /// <summary>Opens documentType; for an edit view, the entity of that key (null: a new one). entityType: when the view does not say.</summary>
         public IDocument CreateEntityDocument(string documentType, Type entityType, int? key, object viewModel, object parameter, object parentViewModel)

@@ -228,7 +228,8 @@ namespace Rennovel.Framework.API.Views
                     partner.Changed += (s, e) => { if (e.PropertyName == nameof(Partner.Type)) partnerView.OnPartnerTypeChanged(partner.Type != Interfaces.Enums.EPartnerType.Supplier); };
                 result.Add(ext);
             }
-            if (view.Tabs.TabPages.Count > 0) view.Tabs.SelectedTabPage = view.Tabs.TabPages.FirstOrDefault(p => p.PageVisible);
+            // The view opens on the ERP's own first page, the extension's pages before it.
+            if (view.Tabs.TabPages.Count > 0) view.Tabs.SelectedTabPage = view.Tabs.TabPages[first.Name] ?? view.Tabs.TabPages.FirstOrDefault(p => p.PageVisible);
             view.ViewExtensions.AddRange(result);
             return result;
         }
@@ -276,5 +277,29 @@ namespace Rennovel.Framework.Business
     {
         /// <summary>Reads the list again for the selected column template: the stand-in keeps no templates, its lists are current.</summary>
         public static void Reload<T>(this IList<T> entities) { }
+    }
+}
+
+namespace Rennovel.Framework.View
+{
+    using System.Windows.Forms;
+    using Rennovel.Framework.Business.Controllers;
+
+    /// <summary>The ERP's company parameter screen (menu Gestion › Paramètres société): the extension's company
+    /// parameters in a property grid, saved with "Enregistrer".</summary>
+    public class CompanyParameterView : BaseBarView<CompanyParameterViewModel>
+    {
+        public CompanyParameterView()
+        {
+            Text = "Paramètres société";
+            AddButton("Enregistrer", () => Save());
+            Grid = new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = ViewModel?.ExtensionParameters, ToolbarVisible = false };
+            Controls.Add(Grid);
+            Grid.BringToFront();
+            Width = 500; Height = 300;
+        }
+
+        public PropertyGrid Grid { get; }
+        public bool Save() { ValidateChildren(); return ViewModel.Save(); }
     }
 }
