@@ -19,24 +19,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
     /// <summary>Issue 6: the extension's additions to the ERP's item, partner, bank and parameter screens.</summary>
     public class ExtensionTests
     {
-        /// <summary>Messages shown, and the answer to questions.</summary>
-        private class Messages : IMessageBoxService, IValidationService
-        {
-            public readonly List<string> Shown = new List<string>();
-            public MessageResult Answer = MessageResult.No;
-            public MessageResult ShowMessage(string text, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult) { Shown.Add(text); return Answer; }
-            public void ShowAndLog(string message) => Shown.Add(message);
-        }
-
-        private static Messages Start()
-        {
-            TestHost.Start().Dispose();
-            var messages = new Messages();
-            FrameworkServices.MessageBoxService = messages;
-            FrameworkServices.ValidationService = messages;
-            FrameworkServices.DocumentManagerService = new DocumentManagerService { CreateViews = false };
-            return messages;
-        }
+        private static Messages Start() => TestHost.StartWithMessages(MessageResult.No);
 
         private static ItemViewModel NewString(out ItemExtension rope, string family = "Cordes")
         {

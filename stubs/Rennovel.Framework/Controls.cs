@@ -1,5 +1,6 @@
 // Stand-in for the ERP (Rennovel.Framework): its controls (the P… controls over the DevExpress stand-in's controls, the
-// grid with its bar) and the binding helper, written from the extension's tabs (RopeTab, PianoTab) and view extensions.
+// grid with its bar, NotesControl) and the binding helper, written from the extension's tabs (RopeTab, PianoTab),
+// view extensions and screens (tuners, tunes, piano locations); and the background XPView loader of lookups.
 using System;
 using System.Linq.Expressions;
 using System.Windows.Forms;
@@ -153,6 +154,9 @@ namespace Rennovel.Framework.Controls.UserControls.Grid
         public GridToolBar ToolBar { get; } = new GridToolBar();
         /// <summary>Title of the grid's exports.</summary>
         public string ExportText { get; set; }
+        public bool CanDisplayInfoBar { get; set; }
+        public int SelectedTemplateOid { get; set; }
+        public bool ShouldSetControlKeyManually { get; set; }
         public object TemplateViewModel { get; private set; }
 
         public void SetTemplateInfos(XPClassInfo classInfo, int userOid, int groupOid, bool isLookup) => Grid.TemplateClassInfo = classInfo;
@@ -167,16 +171,77 @@ namespace Rennovel.Framework.Controls.UserControls.Grid
     }
 }
 
-namespace Rennovel.Framework.API.DevX.Extensions
-{
-    using System.Collections.Generic;
-    using System.Linq;
-    using DevExpress.XtraGrid.Views.Grid;
+namespace Rennovel.Framework.API.DevX.Extensions { internal static class NamespaceMarker { } }
 
-    public static class GridViewExtensions
+namespace Rennovel.Framework.Controls
+{
+    public class PCheckEdit : CheckEdit { }
+    public class PGroupControl : GroupControl { }
+    public class PSvgImageCollection : DevExpress.Utils.SvgImageCollection { }
+
+    public class PSimpleButton : SimpleButton
     {
-        /// <summary>The selected rows of the view as T.</summary>
-        public static List<T> GetSelectedEntities<T>(this GridView view) where T : class
-            => view.GetSelectedRows().Select(view.GetRow).OfType<T>().ToList();
+        /// <summary>The bar manager whose shortcuts the button shares (none in the stand-in).</summary>
+        public object Manager { get; set; }
     }
 }
+
+namespace Rennovel.Framework.Controls.Controls.Graphical
+{
+    /// <summary>An e-mail address editor (its button writes to the address).</summary>
+    public class PButtonEditMail : ButtonEdit
+    {
+        public PButtonEditMail()
+        {
+            ButtonClick += (s, e) => { if (!string.IsNullOrWhiteSpace(Text)) try { System.Diagnostics.Process.Start("mailto:" + Text); } catch (Exception) { } };
+        }
+    }
+}
+
+namespace Rennovel.Framework.Controls.UserControls
+{
+    /// <summary>Notes in rich text.</summary>
+    public class NotesControl : XtraUserControl
+    {
+        public NotesControl() { Controls.Add(RichControl); }
+        public DevExpress.XtraRichEdit.RichEditControl RichControl { get; } = new DevExpress.XtraRichEdit.RichEditControl { Dock = DockStyle.Fill, Name = "RichControl" };
+    }
+}
+
+
+namespace Rennovel.Framework.Business.XPO
+{
+    using DevExpress.Data.Filtering;
+    using DevExpress.Xpo;
+    using Rennovel.Framework.Commons.CustomEventArgs;
+    using Rennovel.Framework.Commons.Delegates;
+
+    /// <summary>Loads the rows of a lookup (an XPView of a type) "in the background": a handler added after the load gets them at once.</summary>
+    public class XpoViewTool
+    {
+        private XPView _view;
+        private XPViewGenerated _loaded;
+
+        public event XPViewGenerated XpViewLoaded
+        {
+            add { _loaded += value; if (_view != null) value(this, new XPViewGeneratedEventArgs(_view)); }
+            remove { _loaded -= value; }
+        }
+
+        public void GenerateXPView(Type type, CriteriaOperator criteria = null)
+        {
+            _view = Controllers.Helper.GeneralViewModelHelper.CreateXPView(new Rennovel.Framework.Commons.XPO.PUnitOfWork(), type, criteria);
+            _loaded?.Invoke(this, new XPViewGeneratedEventArgs(_view));
+        }
+    }
+}
+
+// Namespaces that the screens import and whose types the ERP's other controls would hold.
+namespace Rennovel.Framework.Controls.Mvvm { internal static class ControlsNamespaceMarker { } }
+namespace Rennovel.Framework.Controls.Enums { internal static class ControlsNamespaceMarker { } }
+namespace Rennovel.Framework.Commons.Helpers.Common { internal static class ControlsNamespaceMarker { } }
+namespace Rennovel.Framework.Commons.Helpers.XtraGrid { internal static class ControlsNamespaceMarker { } }
+namespace Rennovel.Framework.Commons.Interfaces { internal static class ControlsNamespaceMarker { } }
+namespace Rennovel.Framework.Commons.Resources { internal static class ControlsNamespaceMarker { } }
+namespace Rennovel.Framework.Models.Common { internal static class ControlsNamespaceMarker { } }
+namespace Rennovel.Framework.Business.ViewModels.DataEntities { internal static class ControlsNamespaceMarker { } }

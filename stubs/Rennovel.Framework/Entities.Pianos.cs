@@ -10,7 +10,7 @@ namespace Rennovel.Framework.Interfaces.Enums
 {
     /// <summary>Sales (S), purchase (P), stock (K); the detail line screen's document kinds after them.</summary>
     public enum EDocumentCategoryType { S, P, K, Quotation, SaleDelivery, Invoice, AssetsDelivery, INTERVENTION }
-    public enum EPartnerType { Client, SUP, ClientFournisseur, Customer = Client, Supplier = SUP, Bank }
+    public enum EPartnerType { Client, SUP, ClientFournisseur, Customer = Client, Supplier = SUP, Bank, Partnercustomer = ClientFournisseur }
 }
 
 namespace Rennovel.Framework.Interfaces.Interfaces.Model

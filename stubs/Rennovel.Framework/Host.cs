@@ -219,6 +219,7 @@ namespace Rennovel.Framework.Getway
                 (erp, "mnuErpBanks", "Banques", "BankListView"), (erp, "mnuErpSales", "Documents de vente", "SalesDocumentListView"),
                 (erp, "mnuErpPurchases", "Documents d'achat", "PurchaseDocumentListView"), (erp, "mnuErpStocks", "Documents de stock", "StockDocumentListView"),
                 (erp, "mnuErpParameters", "Paramètres société", "CompanyParameterView"),
+                (erp, "mnuErpReports", "Liste des rapports", "ReportListView"),
                 (treatments, "mnuTreatmentContracts", "Contrats", "ContractListView"),
             };
             int id = 10;

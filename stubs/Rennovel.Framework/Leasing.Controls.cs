@@ -62,6 +62,7 @@ namespace Rennovel.Framework.Controls
         private bool _popped;
         public LookUpField()
         {
+            SetStyle(ControlStyles.SupportsTransparentBackColor, true); // a locked field shows the form's background
             BtnEdit = Properties.EditButton;
             BtnAdd = new SimpleButton { Text = "+", Width = 24 };
         }

@@ -160,12 +160,16 @@ namespace Rennovel.Framework.Business
             => Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType
                    && t.BaseType.GetGenericTypeDefinition() == openBase && t.BaseType.GetGenericArguments()[0] == entityType);
 
+        /// <summary>The ERP's other screens by name (report list, report viewer).</summary>
+        public static Dictionary<string, Type> ErpViews { get; } = new Dictionary<string, Type> { { "ReportListView", typeof(View.ReportListView) } };
+
         public static Type FindExtensionView(string name)
             => Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Control).IsAssignableFrom(t))
-            ?? typeof(DocumentManagerService).Assembly.GetType("Rennovel.Framework.View." + name);  // the ERP's own named screens
+            ?? typeof(DocumentManagerService).Assembly.GetType("Rennovel.Framework.View." + name)
+            ?? (ErpViews.TryGetValue(name, out Type erpView) ? erpView : null);
 
         public IDocument CreateDocument(string documentType, object viewModel, object parameter, object parentViewModel)
-            => documentType == "ReportViewer" && parameter is DevExpress.XtraReports.UI.XtraReport report ? new View.Reports.ReportViewerDocument(report)
+            => documentType == "ReportViewer" && parameter is DevExpress.XtraReports.UI.XtraReport report ? ActiveDocument = new View.Reports.ReportViewerDocument(report)
              : CreateEntityDocument(documentType, null, null, viewModel, parameter, parentViewModel);
 
         /// <summary>Opens documentType; for an edit view, the entity of that key (null: a new one). entityType: when the view does not say.</summary>
@@ -173,6 +177,7 @@ namespace Rennovel.Framework.Business
         {
             Type viewType = documentType == null ? null : FindExtensionView(documentType);
             bool isList = false;
+            Type namedViewModel = null;
             if (viewType == null)
             {
                 string entityName = documentType == null ? null
@@ -181,13 +186,15 @@ namespace Rennovel.Framework.Business
                 isList = documentType != null && documentType.EndsWith("ListView");
                 entityType = entityType ?? ErpEntityTypes.FirstOrDefault(t => t.Name == entityName)
                     ?? Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == entityName && typeof(PXPBaseObject).IsAssignableFrom(t));
-                if (entityType == null) throw new ArgumentException("Vue inconnue : " + documentType);
+                // A dialog of the extension whose view is not in the build yet: its view model "<documentType>ViewModel", in a generic view.
+                namedViewModel = entityType != null || documentType == null ? null : Models.Entities.AppGescom.Extension?.GetTypes().FirstOrDefault(t => t.Name == documentType + "ViewModel" && typeof(BaseViewModel).IsAssignableFrom(t));
+                if (entityType == null && namedViewModel == null) throw new ArgumentException("Vue inconnue : " + documentType);
             }
 
-            Type viewModelType = viewType == null
+            Type viewModelType = namedViewModel ?? (viewType == null
                 ? (isList ? FindExtensionViewModel(typeof(ListReadOnlyViewModel<>), entityType) ?? typeof(EntityListViewModel<>).MakeGenericType(entityType)
                           : FindExtensionViewModel(typeof(SingleEntityViewModel<>), entityType) ?? GetErpViewModelType(entityType))
-                : ViewTypes.GetViewModelType(viewType);
+                : ViewTypes.GetViewModelType(viewType));
             Type viewEntityType = viewType == null ? entityType : ViewTypes.GetEntityType(viewType) ?? entityType;
 
             // An edit view opened with a saved entity as its parameter opens that entity.

@@ -121,6 +121,8 @@ namespace Rennovel.Framework.Business
         }
         /// <summary>Computed properties added to the rows of a lookup (a single view model asks XPViewAddProperties).</summary>
         protected virtual IEnumerable<ViewProperty> AddedViewProperties(XPView view) => Enumerable.Empty<ViewProperty>();
+        /// <summary>The list's own criteria joined to the criteria the lookup adds (either may be null).</summary>
+        protected CriteriaOperator ManageXpViewCriteria(CriteriaOperator criteria, CriteriaOperator lookupCriteria) => CriteriaOperator.And(criteria, lookupCriteria);
 
         protected virtual Session GetSession() => new PUnitOfWork();
     }
