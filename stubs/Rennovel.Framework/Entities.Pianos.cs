@@ -8,7 +8,8 @@ using Rennovel.Framework.Interfaces.Interfaces.Model;
 
 namespace Rennovel.Framework.Interfaces.Enums
 {
-    public enum EDocumentCategoryType { S, P, K }
+    /// <summary>Sales (S), purchase (P), stock (K); the detail line screen's document kinds after them.</summary>
+    public enum EDocumentCategoryType { S, P, K, Quotation, SaleDelivery, Invoice, AssetsDelivery, INTERVENTION }
     public enum EPartnerType { Client, SUP, ClientFournisseur, Customer = Client, Supplier = SUP, Bank, Partnercustomer = ClientFournisseur }
 }
 

@@ -39,8 +39,8 @@ namespace Rennovel.Framework.Business
 
 namespace Rennovel.Framework.Business.Controllers
 {
-    /// <summary>The ERP's sales invoice screen: on save the invoice gets its type, date, code and its lines from LinesPoco.</summary>
-    public class SalesInvoiceViewModel : SingleEntityViewModel<SalesDocument>
+    /// <summary>The ERP's sales invoice screen (a sales document screen): on save the invoice gets its type, date, code, then its lines from LinesPoco.</summary>
+    public class SalesInvoiceViewModel : Singles.BaseViewModels.BaseSalesDocumentViewModel
     {
         protected SalesInvoiceViewModel(SalesDocument entity) : base(entity) { }
         public static SalesInvoiceViewModel Create(SalesDocument entity) => ViewModelSource.Create(() => new SalesInvoiceViewModel(entity));
@@ -50,13 +50,9 @@ namespace Rennovel.Framework.Business.Controllers
             Entity.Type = DocumentType.SalesInvoice;
             if (Entity.Date == null) Entity.Date = DateTime.Today;
             if (string.IsNullOrEmpty(Entity.Code)) Entity.Code = "FA" + (new DevExpress.Xpo.XPCollection<SalesDocument>(UnitOfWork).Count(d => d.Type == DocumentType.SalesInvoice && d.Code != null)+ 1).ToString("000000");
+            // The lines go to their XPO lines with the document (BaseDocumentViewModel.SaveCore).
             foreach (SalesDocumentLine poco in Entity.LinesPoco)
-                new SalesDocumentLineXpo(UnitOfWork)
-                {
-                    Document = Entity, Item = poco.Item, Description = poco.Description, VatRate = poco.VatRate, SellPriceTTC = poco.SellPriceTTC, MarginPercent = poco.MarginPercent,
-                    DescriptionClear = poco.DescriptionClear ?? new RichEditDocumentServer { RtfText = poco.Description }.Text.TrimEnd('\r', '\n'),
-                };
-            Entity.LinesPoco.Clear();
+                poco.DescriptionClear = poco.DescriptionClear ?? new RichEditDocumentServer { RtfText = poco.Description }.Text.TrimEnd('\r', '\n');
             return base.SaveCore();
         }
     }

@@ -82,11 +82,7 @@ namespace Rennovel.Framework.Business.Controllers
         public static new BankViewModel Create(Bank entity) => new BankViewModel(entity);
     }
 
-    public class ContractViewModel : EntityViewModel<Contract>
-    {
-        protected ContractViewModel(Contract entity) : base(entity) { }
-        public static new ContractViewModel Create(Contract entity) => new ContractViewModel(entity);
-    }
+    // ContractViewModel: the contract screen's view model, Documents.ViewModels.cs.
 }
 
 namespace Rennovel.Framework.Models.Entities

@@ -386,8 +386,11 @@ namespace Rennovel.Framework.View
             }
             foreach (XPMemberInfo m in Entity.ClassInfo.Members.Where(m => m.IsCollection && m.IsAggregated))
             {
-                var grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, ReadOnly = true, Name = m.Name };
-                grid.DataSource = m.GetValue(Entity);
+                // A document screen edits its POCO lines (the view model's Lines) and tells the view model the selected line.
+                object pocoLines = m.Name == "Lines" ? ViewModel.GetType().GetProperty("Lines")?.GetValue(ViewModel) : null;
+                var grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, ReadOnly = pocoLines == null, Name = m.Name };
+                grid.DataSource = pocoLines ?? m.GetValue(Entity);
+                if (pocoLines != null) grid.CurrentCellChanged += (s, e) => ViewModel.GetType().GetProperty("SelectedLine").SetValue(ViewModel, grid.CurrentRow?.DataBoundItem);
                 var lines = new DevExpress.XtraTab.XtraTabPage { Text = m.Name == "Lines" ? "Lignes" : m.Name };
                 lines.Controls.Add(grid);
                 Tabs.TabPages.Add(lines);
@@ -395,6 +398,8 @@ namespace Rennovel.Framework.View
             }
             Entity.PropertyChanged += (s, e) => PushValues();
             PushValues();
+            // A screen locked by the ERP or an extension (IsSystem: a document linked to a leasing) opens read-only.
+            if (ViewModel.GetType().GetProperty("IsSystem")?.GetValue(ViewModel) is true) foreach (Control c in _editors.Values) c.Enabled = false;
         }
 
         private static string MemberCaption(XPMemberInfo m)

@@ -1,0 +1,245 @@
+using System;
+using System.Linq;
+using DevExpress.Xpo;
+using DevExpress.Data.Filtering;
+using Rennovel.Framework.Business;
+using Rennovel.Framework.Business.Controllers.Singles.BaseViewModels;
+using Rennovel.Framework.Business.XPO;
+using Rennovel.Framework.Interfaces.Enums;
+using Rennovel.Framework.Models.Classes.Documents;
+using Rennovel.Framework.API.Extensions.Interfaces;
+using Rennovel.Framework.Commons.ReflectionHelper;
+using Rennovel.Framework.Commons.XPO;
+using Rennovel.Framework.Models.Classes;
+using Rennovel.Framework.Models.Entities;
+using Rennovel.Gescom.RenriBex.Models;
+using Rennovel.Gescom.RenriBex.Models.NewEntities;
+using Xunit;
+
+namespace Rennovel.Gescom.RenriBex.Tests
+{
+    /// <summary>Issue 7: sales, purchase and stock documents: piano and tune on the lines, pianos made from invoices.</summary>
+    public class DocumentTests
+    {
+        private static string Prefix => Rennovel.Framework.Business.Extensions.ExtensionsHelper.GetExtensionPrefix(TestHost.Extension);
+        private static object Get(object line, string name) => line.GetType().GetProperty(Prefix + name).GetValue(line);
+        private static void Set(object line, string name, object value) => line.GetType().GetProperty(Prefix + name).SetValue(line, value);
+
+        [Fact]
+        public void SalesLine_PianoAndTune_AreLineProperties_SavedWithTheDocument_AndInThePianoHistory()
+        {
+            TestHost.Start().Dispose();
+            int docOid, pianoOid, tuneOid;
+            using (var uow = new PUnitOfWork())
+            {
+                var piano = new Piano(uow) { TrackingNumber = "S1" };
+                var tune = new Tune(uow) { Piano = piano, DateVisit = new DateTime(2024, 3, 5, 9, 7, 0) };
+                var doc = new SalesDocument(uow) { Code = "FA1" };
+                var line = (SalesDocumentLine)DynamicPropertyModelHelper.CreationRuntimeProperty<SalesDocumentLineXpo>(doc);
+                Assert.Contains(DynamicPropertyHelper.DynamicProperties[typeof(SalesDocumentLine)], p => p.PropertyExtensionName == nameof(IXpoLine.PianoOid));
+                Set(line, nameof(IXpoLine.Piano), piano);
+                Set(line, nameof(IXpoLine.Tune), tune);
+                doc.LinesPoco.Add(line);
+                DocumentLines.Save(doc.Lines, doc.LinesPoco, uow);
+                uow.CommitChanges();
+                docOid = doc.Oid; pianoOid = piano.Oid; tuneOid = tune.Oid;
+            }
+            using (var uow = new PUnitOfWork())
+            {
+                var doc = uow.GetObjectByKey<SalesDocument>(docOid);
+                DocumentLines.Load(doc.Lines, doc.LinesPoco, doc);
+                var line = doc.LinesPoco.Single();
+                Assert.Equal(pianoOid, ((Piano)Get(line, nameof(IXpoLine.Piano))).Oid);
+                Assert.Equal(tuneOid, ((Tune)Get(line, nameof(IXpoLine.Tune))).Oid);
+                var history = (XPCollection<SalesDocumentLineXpo>)XpoTool.Instance.GetMemberValue(uow.GetObjectByKey<Piano>(pianoOid), "SalesLines");
+                Assert.Equal(docOid, history.Single().Document.Oid);
+            }
+        }
+
+        [Fact]
+        public void Tune_TunerNameAndDateVisit_NamesTheTunerAndTheVisit()
+        {
+            TestHost.Start().Dispose();
+            using (var uow = new PUnitOfWork())
+            {
+                var tune = new Tune(uow) { Tuner = new Tuner(uow) { FirstName = "Jean", LastName = "Dupont" }, DateVisit = new DateTime(2024, 3, 5, 14, 7, 0) };
+                Assert.Equal("Jean Dupont le 5/3/2024 à 14:7", tune.TunerNameAndDateVisit);
+            }
+        }
+
+        /// <summary>A partner and a serial-tracked item of that family (manufacturer M1); their keys.</summary>
+        private static (int partner, int item) NewPartnerAndItem(string family = "PiaAcou")
+        {
+            using (var uow = new UnitOfWork())
+            {
+                var partner = new Partner(uow) { Name = "Client" };
+                var item = new Item(uow) { Code = "U1", Description = "Piano droit", TrackingType = EItemTrackingType.NumSerie, Manufacturer = new Manufacturer(uow) { Name = "M1" },
+                    Family = uow.FindObject<ItemFamily>(new BinaryOperator("Code", family)) };
+                uow.CommitChanges();
+                return (partner.Oid, item.Oid);
+            }
+        }
+
+        /// <summary>A document of that type saved through the ERP's sales screen, one line of the item with serial S1.</summary>
+        private static (BaseSalesDocumentViewModel vm, SalesDocumentLine line) SaveSalesDocument(EDocumentType type, string family = "PiaAcou")
+        {
+            var (partner, item) = NewPartnerAndItem(family);
+            var vm = ViewModelFactory.CreateSingle<BaseSalesDocumentViewModel>(typeof(SalesDocument), null);
+            vm.Entity.Type = type;
+            vm.Entity.PartnerOid = partner;
+            SalesDocumentLine line = vm.AddLine(vm.UnitOfWork.GetObjectByKey<Item>(item));
+            line.TrackingLinesPoco.Add(new TrackingLineDispatch(line, "S1"));
+            Assert.True(vm.Save());
+            return (vm, line);
+        }
+
+        [Fact]
+        public void SavingACustomerInvoice_MakesThePianoOfTheSerial_NamedOnTheLine()
+        {
+            TestHost.Start().Dispose();
+            var (vm, line) = SaveSalesDocument(EDocumentType.CustomerInvoiceAccounting);
+            var piano = new UnitOfWork().FindObject<Piano>(new BinaryOperator(nameof(Piano.TrackingNumber), "S1"));
+            Assert.True(piano.CreatedAutomatically);
+            Assert.Equal(vm.Entity.PartnerOid, piano.PartnerOid);
+            Assert.Equal("U1", piano.Item.Code);
+            Assert.StartsWith("PIA", piano.Code);
+            Assert.Equal(piano.Oid, ((Piano)Get(line, nameof(IXpoLine.Piano))).Oid);
+        }
+
+        [Theory]
+        [InlineData(EDocumentType.CustomerInvoiceAccounting, "PiaAcou", 1)]
+        [InlineData(EDocumentType.SupplierCreditAccounting, "PiaNum", 1)]
+        [InlineData(EDocumentType.DeliverySlip, "PiaAcou", 0)]          // not an invoice
+        [InlineData(EDocumentType.CustomerInvoiceAccounting, "Acces", 0)] // not a piano family
+        public void OnlyInvoicesAndCreditsOfPianoFamilies_MakePianos(EDocumentType type, string family, int pianos)
+        {
+            TestHost.Start().Dispose();
+            SaveSalesDocument(type, family);
+            Assert.Equal(pianos, new XPCollection<Piano>(new UnitOfWork()).Count);
+        }
+
+        [Fact]
+        public void ASecondInvoiceOfTheSameSerial_UpdatesThePianoThatMatches()
+        {
+            TestHost.Start().Dispose();
+            var (first, _) = SaveSalesDocument(EDocumentType.CustomerInvoiceAccounting);
+            var vm = ViewModelFactory.CreateSingle<BaseSalesDocumentViewModel>(typeof(SalesDocument), null);
+            vm.Entity.Type = EDocumentType.CustomerInvoiceAccounting;
+            vm.Entity.PartnerOid = first.Entity.PartnerOid;
+            var line = vm.AddLine(vm.UnitOfWork.GetObjectByKey<Item>(first.Entity.Lines[0].Item.Oid));
+            line.TrackingLinesPoco.Add(new TrackingLineDispatch(line, "S1"));
+            Assert.True(vm.Save());
+            Assert.Single(new XPCollection<Piano>(new UnitOfWork()));
+        }
+
+        [Fact]
+        public void LineRules_AnotherItemOrPartnerClearsThePiano_ALeasingLocksTheDocument()
+        {
+            TestHost.Start().Dispose();
+            var (saved, _) = SaveSalesDocument(EDocumentType.CustomerInvoiceAccounting);
+            var vm = ViewModelFactory.CreateSingle<BaseSalesDocumentViewModel>(typeof(SalesDocument), saved.PrimaryKey);
+            SalesDocumentLine line = vm.Lines.Single();
+            vm.SelectedLine = line;
+            int piano = (int)Get(line, nameof(IXpoLine.PianoOid));
+            Assert.True(piano > 0);
+            line.Item = new Item(vm.UnitOfWork) { Code = "U2" };
+            Assert.Equal(-1, Get(line, nameof(IXpoLine.PianoOid)));
+            Set(line, nameof(IXpoLine.PianoOid), piano);
+            vm.Entity.Partner = new Partner(vm.UnitOfWork) { Name = "Autre" };
+            Assert.Equal(-1, Get(line, nameof(IXpoLine.PianoOid)));
+            Assert.False(vm.IsSystem);
+
+            using (var uow = new UnitOfWork())
+            {
+                XpoTool.Instance.SetMemberValue(uow.GetObjectByKey<SalesDocument>(saved.PrimaryKey), "LeasingLine", new LeasingLineXpo(uow) { Leasing = new Leasing(uow) { Code = "L1" } });
+                uow.CommitChanges();
+            }
+            var locked = ViewModelFactory.CreateSingle<BaseSalesDocumentViewModel>(typeof(SalesDocument), saved.PrimaryKey);
+            locked.EnsureLoaded();
+            Assert.True(locked.IsSystem);
+        }
+
+        [Fact]
+        public void DeletingAnInvoiceLinkedToALeasing_IsRefused()
+        {
+            TestHost.Start().Dispose();
+            var messages = new System.Collections.Generic.List<string>();
+            FrameworkServices.ValidationService = new MessageLog(messages);
+            int oid;
+            using (var uow = new UnitOfWork())
+            {
+                var leasingLine = new LeasingLineXpo(uow) { Leasing = new Leasing(uow) { Code = "L1" } };
+                var invoice = new SalesDocument(uow) { Code = "FA1", Type = EDocumentType.SalesInvoice };
+                XpoTool.Instance.SetMemberValue(invoice, "LeasingLine", leasingLine);
+                uow.CommitChanges();
+                oid = invoice.Oid;
+            }
+            var list = ViewModelFactory.CreateInstance<Rennovel.Framework.Business.Controllers.EntityListViewModel<SalesDocument>>();
+            list.FocusedEntity = list.Entities.Single(d => d.Oid == oid);
+            list.Delete();
+            Assert.Equal(new[] { "Impossible de supprimer la facture FA1 car il est lié à la demande de leasing L1 !" }, messages);
+            Assert.NotNull(new UnitOfWork().GetObjectByKey<SalesDocument>(oid));
+        }
+
+        [Fact]
+        public void PurchaseAndStockLines_PianoSavedWithTheDocument()
+        {
+            TestHost.Start().Dispose();
+            var (_, item) = NewPartnerAndItem();
+            int pianoOid;
+            using (var uow = new UnitOfWork()) { var p = new Piano(uow) { TrackingNumber = "S1" }; uow.CommitChanges(); pianoOid = p.Oid; }
+            var purchase = ViewModelFactory.CreateSingle<BasePurchaseDocumentViewModel>(typeof(PurchaseDocument), null);
+            Set(purchase.AddLine(purchase.UnitOfWork.GetObjectByKey<Item>(item)), nameof(IXpoLine.PianoOid), pianoOid);
+            var stock = ViewModelFactory.CreateSingle<BaseStockDocumentViewModel>(typeof(StockDocument), null);
+            Set(stock.AddLine(stock.UnitOfWork.GetObjectByKey<Item>(item)), nameof(IXpoLine.PianoOid), pianoOid);
+            Assert.True(purchase.Save() && stock.Save());
+            var uow2 = new UnitOfWork();
+            Assert.Equal(pianoOid, ((Piano)uow2.GetObjectByKey<PurchaseDocument>(purchase.PrimaryKey).Lines.Single().GetMemberValue(Prefix + nameof(IXpoLine.Piano))).Oid);
+            Assert.Equal(pianoOid, ((Piano)uow2.GetObjectByKey<StockDocument>(stock.PrimaryKey).Lines.Single().GetMemberValue(Prefix + nameof(IXpoLine.Piano))).Oid);
+        }
+
+        [Fact]
+        public void Menu_SalesDocuments_OpensTheDocumentScreen_WithItsLinesAndTransferAction()
+        {
+            using (var main = TestHost.Start())
+            {
+                main.FindMenu("mnuErpSales").PerformClick();
+                ((ListReadOnlyViewModel<SalesDocument>)FrameworkServices.DocumentManagerService.Documents.Last().Content).New();
+                var doc = (ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last();
+                var vm = Assert.IsType<BaseSalesDocumentViewModel>(doc.Content);
+                var grid = (System.Windows.Forms.DataGridView)((Rennovel.Framework.View.GenericEditView)doc.View).GetEditor("Lines");
+                main.Show(); doc.Show();
+                ((Rennovel.Framework.View.GenericEditView)doc.View).Tabs.SelectedTabPage = (DevExpress.XtraTab.XtraTabPage)grid.Parent; // the "Lignes" tab
+                vm.AddLine(null);
+                grid.CurrentCell = grid.Rows[0].Cells[0];
+                Assert.Same(vm.Lines[0], vm.SelectedLine);
+                Assert.Contains(vm.ContextualActions.OfType<Rennovel.Framework.Business.Command.ActionBase>(), a => a.Text == "Transférer en facture");
+                foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
+            }
+        }
+
+        [Fact]
+        public void DetailLineScreen_ListsTheDocumentPartnersPianosAndTheTuners()
+        {
+            TestHost.Start().Dispose();
+            var (vm, line) = SaveSalesDocument(EDocumentType.CustomerInvoiceAccounting);
+            using (var uow = new UnitOfWork()) { new Tuner(uow) { FirstName = "Jean", LastName = "Dupont" }; uow.CommitChanges(); }
+            vm.SelectedLine = line;
+            var ext = vm.ShowLineDetail().Extensions.OfType<Rennovel.Gescom.RenriBex.ViewModels.Extensions.DetailLineViewModelExtension>().Single();
+            int pianos = -1, tuners = -1;
+            ext.PianosGenerated += (s, e) => pianos = e.XpView.Count;
+            ext.TunersGenerated += (s, e) => tuners = e.XpView.Count;
+            ext.GeneratePianos(new BinaryOperator("Partner", vm.Entity.PartnerOid), null);
+            ext.GenerateTunes(null, null);
+            Assert.Equal((1, 1), (pianos, tuners));
+            Assert.Equal("PianoOid", ext.GetPianoOidExtensionName());
+        }
+
+        private class MessageLog : IValidationService
+        {
+            private readonly System.Collections.Generic.List<string> _messages;
+            public MessageLog(System.Collections.Generic.List<string> messages) { _messages = messages; }
+            public void ShowAndLog(string message) => _messages.Add(message);
+        }
+    }
+}
