@@ -593,7 +593,7 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
 
     /// <summary>Base of the extension's additions to an ERP edit view model (one per view model, made by the ERP):
     /// ViewModel is the edit view model, EntityExtension the entity's extension object (its Entity is the edited entity).</summary>
-    public abstract class SingleViewModelExtension<TEntity> : ISingleViewModelExtension where TEntity : PXPBaseObject
+    public abstract partial class SingleViewModelExtension<TEntity> : ISingleViewModelExtension where TEntity : PXPBaseObject
     {
         public SingleEntityViewModel<TEntity> ViewModel { get; internal set; }
         public IEntityExtension EntityExtension { get; internal set; }
@@ -613,7 +613,7 @@ namespace Rennovel.Framework.API.Extensions.ViewModels
     }
 
     /// <summary>Base of the extension's additions to an ERP list view model.</summary>
-    public abstract class ListReadOnlyViewModelExtension<TEntity> : IListReadOnlyViewModelExtension where TEntity : PXPBaseObject
+    public abstract partial class ListReadOnlyViewModelExtension<TEntity> : IListReadOnlyViewModelExtension where TEntity : PXPBaseObject
     {
         public ListReadOnlyViewModel<TEntity> ViewModel { get; internal set; }
         bool IListReadOnlyViewModelExtension.DeleteCore(object entity) => DeleteCore((TEntity)entity);

@@ -13,6 +13,8 @@ using DevExpress.Mvvm;
 using DevExpress.Utils.MVVM;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
+using DevExpress.XtraBars;
+using DevExpress.XtraTab;
 using Rennovel.Framework.Business;
 using Rennovel.Framework.Business.Command;
 using Rennovel.Framework.Commons.XPO;
@@ -75,30 +77,31 @@ namespace Rennovel.Framework.View
     /// <summary>A contextual action shown as a bar button.</summary>
     public class ActionBarItem
     {
-        public ActionBarItem(ActionBase action, ToolStripItem barItem) { Action = action; BarItem = barItem; }
+        public ActionBarItem(ActionBase action, BarItem barItem) { Action = action; BarItem = barItem; }
         public ActionBase Action { get; }
-        public ToolStripItem BarItem { get; }
+        public BarItem BarItem { get; }
     }
 
-    /// <summary>Common part of the edit and list windows: a tool bar (ToolStrip until the DevExpress bars stand-in is back) with the window's buttons, then the
+    /// <summary>Common part of the edit and list windows: a bar (BarManager/Bar of the DevExpress stand-in) with the window's buttons, then the
     /// contextual actions of the view model, updated from their ActionUpdate.</summary>
     public class BaseBarView<TViewModel> : BaseView<TViewModel> where TViewModel : class
     {
         public BaseBarView()
         {
-            MainBar = new ToolStrip { Dock = DockStyle.Top };
-            Controls.Add(MainBar);
+            BarManager = new BarManager { Form = this };
+            MainBar = new Bar(BarManager, "MainBar");
         }
         public BaseBarView(AppPerfPreLoad appPerfPreLoad) : this() { }
 
-        public ToolStrip MainBar { get; }
+        public BarManager BarManager { get; }
+        public Bar MainBar { get; }
         public List<ActionBarItem> ActionBarItems { get; } = new List<ActionBarItem>();
 
-        protected ToolStripButton AddButton(string caption, Action click)
+        protected BarButtonItem AddButton(string caption, Action click)
         {
-            var item = new ToolStripButton(caption);
-            item.Click += (s, e) => click();
-            MainBar.Items.Add(item);
+            var item = new BarButtonItem(BarManager, caption);
+            item.ItemClick += (s, e) => click();
+            MainBar.AddItem(item);
             return item;
         }
 
@@ -109,11 +112,10 @@ namespace Rennovel.Framework.View
             bool first = true;
             foreach (ActionBase action in vm.ContextualActions.OfType<ActionBase>())
             {
-                var item = new ToolStripButton(action.Text);
-                item.Click += (s, e) => { action.Execute(); UpdateAllActions(); };
-                action.Updated += (s, e) => { item.Enabled = action.Enabled; item.Visible = action.Visible; };
-                if (first) MainBar.Items.Add(new ToolStripSeparator());
-                MainBar.Items.Add(item);
+                var item = new BarButtonItem(BarManager, action.Text);
+                item.ItemClick += (s, e) => { action.Execute(); UpdateAllActions(); };
+                action.Updated += (s, e) => { item.Enabled = action.Enabled; item.Visibility = action.Visible ? BarItemVisibility.Always : BarItemVisibility.Never; };
+                MainBar.AddItem(item).BeginGroup = first;
                 first = false;
                 ActionBarItems.Add(new ActionBarItem(action, item));
             }
@@ -139,8 +141,8 @@ namespace Rennovel.Framework.View
         }
         public BaseEditView(AppPerfPreLoad appPerfPreLoad) : this() { }
 
-        public ToolStripButton BtnSave { get; }
-        public ToolStripButton BtnSaveAndClose { get; }
+        public BarButtonItem BtnSave { get; }
+        public BarButtonItem BtnSaveAndClose { get; }
         public SingleEntityViewModel<TEntity> EntityViewModel => ViewModel as SingleEntityViewModel<TEntity>;
 
         protected override object CreateViewModel() => ViewModelFactory.CreateSingle(typeof(TViewModel), typeof(TEntity), null, null, null);
@@ -184,30 +186,31 @@ namespace Rennovel.Framework.View
                 SelectionMode = DataGridViewSelectionMode.FullRowSelect, MultiSelect = true, AutoGenerateColumns = false,
                 AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill,
             };
-            TabControl = new TabControl { Dock = DockStyle.Top, Height = 24 };
+            TabControl = new XtraTabControl { Dock = DockStyle.Top, Height = 24 };
             Controls.Add(Grid);
             Controls.Add(TabControl);
             Grid.BringToFront();
             Grid.SelectionChanged += (s, e) => SyncSelection();
             Grid.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) ListViewModel?.Edit(); };
-            TabControl.SelectedIndexChanged += (s, e) => OnSelectedTabChanged();
+            TabControl.SelectedPageChanged += (s, e) => TabControl_SelectedPageChanged(s, e);
             Width = 1000; Height = 600;
         }
         public BaseReadOnlyGridView(AppPerfPreLoad appPerfPreLoad) : this() { }
 
-        public ToolStripButton BtnNew { get; }
-        public ToolStripButton BtnEdit { get; }
-        public ToolStripButton BtnDelete { get; }
-        public ToolStripButton BtnRefresh { get; }
-        public ToolStripButton BtnDuplicate { get; }
+        public BarButtonItem BtnNew { get; }
+        public BarButtonItem BtnEdit { get; }
+        public BarButtonItem BtnDelete { get; }
+        public BarButtonItem BtnRefresh { get; }
+        public BarButtonItem BtnDuplicate { get; }
         public DataGridView Grid { get; }
-        public TabControl TabControl { get; }
+        public XtraTabControl TabControl { get; }
         public ListReadOnlyViewModel<TEntity> ListViewModel => ViewModel as ListReadOnlyViewModel<TEntity>;
 
         /// <summary>Adds the tabs of the list (a derived list adds its own, then calls the base, which adds "Tous").</summary>
-        protected virtual void InitTabs() => AddPage(new TabPage("Tous") { Name = "ListAll" });
-        protected void AddPage(TabPage page) => TabControl.TabPages.Add(page);
-        protected virtual void OnSelectedTabChanged() { }
+        protected virtual void InitTabs() => AddPage(new XtraTabPage { Name = "ListAll", Text = "Tous" });
+        protected void AddPage(XtraTabPage page) => TabControl.TabPages.Add(page);
+        /// <summary>A tab was chosen: the list shows the entities of that tab (the view model's FilterValue), refreshed.</summary>
+        protected virtual void TabControl_SelectedPageChanged(object sender, TabPageChangedEventArgs e) { ListViewModel?.RefreshData(); RefreshGrid(); }
 
         protected override void OnLoad(EventArgs e)
         {
@@ -215,7 +218,7 @@ namespace Rennovel.Framework.View
             InitTabs();
             TabControl.Visible = TabControl.TabPages.Count > 1;
             CreateActionButtons();
-            BtnDuplicate.Enabled = ListViewModel?.CanDuplicate() ?? false;
+            if (BtnDuplicate.Visibility != BarItemVisibility.Never) BtnDuplicate.Enabled = ListViewModel?.CanDuplicate() ?? false;
             PopulateColumns();
             RefreshGrid();
         }
@@ -292,14 +295,17 @@ namespace Rennovel.Framework.View
             AddButton("Enregistrer", () => Save());
             AddButton("Enregistrer et fermer", () => { if (Save()) Close(); });
             CreateActionButtons();
-            Tabs = new TabControl { Dock = DockStyle.Fill };
+            Tabs = new DevExpress.XtraTab.XtraTabControl { Dock = DockStyle.Fill };
             Controls.Add(Tabs);
             Tabs.BringToFront();
             Width = 900; Height = 600;
             BuildEditors();
+            API.Views.EditViewExtensions.Attach(this);
         }
 
-        public TabControl Tabs { get; }
+        public DevExpress.XtraTab.XtraTabControl Tabs { get; }
+        /// <summary>The extension's view extensions of this view.</summary>
+        public List<API.Views.IEditViewExtension> ViewExtensions { get; } = new List<API.Views.IEditViewExtension>();
         public ISingleEntityViewModel EntityViewModel => ViewModel as ISingleEntityViewModel;
         public PXPBaseObject Entity => EntityViewModel?.EntityObject;
         /// <summary>The editor of a member by name (tests and view extensions find them so).</summary>
@@ -323,7 +329,7 @@ namespace Rennovel.Framework.View
         private void BuildEditors()
         {
             if (Entity == null) return;
-            var page = new TabPage("Général") { AutoScroll = true };
+            var page = new DevExpress.XtraTab.XtraTabPage { Text = "Général", AutoScroll = true };
             Tabs.TabPages.Add(page);
             int y = 10;
             foreach (XPMemberInfo m in Entity.ClassInfo.Members.Where(m => m.IsPersistent || m.MemberType.IsValueType && !m.IsCollection))
@@ -341,7 +347,7 @@ namespace Rennovel.Framework.View
             {
                 var grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, ReadOnly = true, Name = m.Name };
                 grid.DataSource = m.GetValue(Entity);
-                var lines = new TabPage(m.Name == "Lines" ? "Lignes" : m.Name);
+                var lines = new DevExpress.XtraTab.XtraTabPage { Text = m.Name == "Lines" ? "Lignes" : m.Name };
                 lines.Controls.Add(grid);
                 Tabs.TabPages.Add(lines);
                 _editors[m.Name] = grid;

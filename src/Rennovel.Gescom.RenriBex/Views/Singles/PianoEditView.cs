@@ -51,7 +51,7 @@ namespace Rennovel.Gescom.RenriBex
             this.SetTabEnabled();
             this.ViewModel.EntitySaved += this.ViewModel_EntitySaved;
             this.gridWithBar.SetTemplateInfos(
-                XPO.XpoTool.Instance.Dictionary.GetClassInfo(typeof(Tune)),
+                XpoTool.Instance.Dictionary.GetClassInfo(typeof(Tune)),
                 this.CurrentUserOid,
                 this.CurrentUserGroupOid, false);
             this.lookupFieldManufacturer.Properties.DataSourceType = typeof(Manufacturer);

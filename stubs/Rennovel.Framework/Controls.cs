@@ -1,0 +1,351 @@
+// Stand-in for the ERP (Rennovel.Framework): its controls (the P… controls over the DevExpress stand-in's controls, the
+// lookup field with its add/edit buttons, the grid with its bar, the notes control, the document-line tree) and the
+// binding helper, written from the extension's views, tabs (RopeTab, PianoTab) and view extensions.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Windows.Forms;
+using DevExpress.Data.Filtering;
+using DevExpress.Xpo;
+using DevExpress.Xpo.Metadata;
+using DevExpress.XtraBars;
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Views.Base;
+using DevExpress.XtraGrid.Views.Grid;
+using DevExpress.XtraTab;
+using Rennovel.Framework.Business;
+using Rennovel.Framework.Commons.CustomEventArgs;
+
+namespace Rennovel.Framework.Controls
+{
+    public class PXtraUserControl : XtraUserControl { }
+    public class PXtraScrollableControl : XtraScrollableControl
+    {
+        public PXtraScrollableControl() { AutoScroll = true; }
+        public PXtraScrollableControl(IContainer container) : this() { container?.Add(this); }
+    }
+    public class PLabelControl : LabelControl { }
+    public class PTextEdit : TextEdit { }
+    public class PSpinEdit : SpinEdit { }
+    public class PDateEdit : DateEdit { }
+    public class PCheckEdit : CheckEdit { }
+    public class PLookUpEdit : LookUpEdit { }
+    public class PImageComboBoxEdit : ImageComboBoxEdit { }
+    public class PPanelControl : PanelControl { }
+    public class PGroupControl : GroupControl { }
+    public class PSimpleButton : SimpleButton { }
+    public class PBarManager : BarManager
+    {
+        public PBarManager() { }
+        public PBarManager(IContainer container) : base(container) { }
+    }
+    public class PXtraTabControl : XtraTabControl
+    {
+        public PXtraTabControl() { }
+        public PXtraTabControl(IContainer container) { container?.Add(this); }
+    }
+    public class PRepositoryItemRichTextEdit : DevExpress.XtraRichEdit.Repository.RepositoryItemRichTextEdit { }
+
+    /// <summary>A tab page that an extension adds to an ERP view, placed before the page named BeforeTabName.</summary>
+    public class PXtraTabPage : XtraTabPage
+    {
+        public PXtraTabPage() { }
+        public PXtraTabPage(string name, string text) { Name = name; Text = text; }
+        public string BeforeTabName { get; set; }
+    }
+
+    /// <summary>The ERP's tree of document lines (the generic edit view shows a document's lines in it).</summary>
+    public class PTreeList : DevExpress.XtraTreeList.TreeList
+    {
+        /// <summary>The tree is read-only for the user (a document that can no longer change).</summary>
+        public bool IsMarkedAsDisabled { get; set; }
+    }
+
+    /// <summary>A button of a lookup field (add, edit): Click runs what is bound to it.</summary>
+    public class LookUpFieldButton : SimpleButton
+    {
+        internal Action BeforeClick;
+        public LookUpFieldButton(string text) { Text = text; Width = 24; TabStop = false; }
+        protected override void OnClick(EventArgs e) { BeforeClick?.Invoke(); base.OnClick(e); }
+    }
+
+    /// <summary>The lookup's edit button: Click runs what is bound to it (the ERP opens the selected entity).</summary>
+    public class LookUpEditButton : DevExpress.XtraEditors.Controls.EditorButton
+    {
+        public LookUpEditButton() : base(DevExpress.XtraEditors.Controls.ButtonPredefines.Glyph, "Modifier") { }
+        public event EventHandler Click;
+        public void PerformClick() { if (Enabled) Click?.Invoke(this, EventArgs.Empty); }
+    }
+
+    public class EditPressedEventArgs : EventArgs { public EditPressedEventArgs(object value) { Value = value; } public object Value { get; } }
+    public class SelectPressedEventArgs : EventArgs { public SelectPressedEventArgs(object value) { Value = value; } public object Value { get; } }
+
+    /// <summary>Settings of a lookup field: the rows (an XPView of DataSourceType) come from MethodReloadXPView(CritOperator,
+    /// SelectedTemplateOid), the view model's Generate… method, which answers through an event that sets DataSource.</summary>
+    public class RepositoryItemLookUpField : RepositoryItemLookUpEdit
+    {
+        public Type DataSourceType { get; set; }
+        public bool AllowAddValue { get; set; } = true;
+        public bool ForceDisableEditButton { get; set; }
+        public string ControlKey { get; set; }
+        public CriteriaOperator CritOperator { get; set; }
+        public int? SelectedTemplateOid { get; set; }
+        public BaseViewModel ViewModel { get; set; }
+        public Action<CriteriaOperator, int?> MethodReloadXPView { get; set; }
+        public LookUpEditButton EditButton { get; } = new LookUpEditButton();
+        public event EventHandler AddPressed;
+        public event EventHandler<EditPressedEventArgs> EditPressed;
+        public event EventHandler<SelectPressedEventArgs> SelectPressed;
+
+        /// <summary>Keeps the method and loads the rows now.</summary>
+        public void SetMethodReloadXPViewAndLoadData(Action<CriteriaOperator, int?> method)
+        {
+            MethodReloadXPView = method;
+            method?.Invoke(CritOperator, SelectedTemplateOid);
+        }
+
+        /// <summary>The field may be emptied.</summary>
+        public void AllowNull() => AllowNullInput = DevExpress.Utils.DefaultBoolean.True;
+
+        /// <summary>Loads the rows again (the list changed: an entry was added).</summary>
+        public void ReloadData()
+        {
+            if (MethodReloadXPView != null) MethodReloadXPView(CritOperator, SelectedTemplateOid);
+            else if (DataSource is XPView view) { view.Reload(); ForceRefresh(); }
+        }
+
+        public void RaiseAddPressed(object sender) => AddPressed?.Invoke(sender, EventArgs.Empty);
+        public void RaiseEditPressed(object sender, object value) => EditPressed?.Invoke(sender, new EditPressedEventArgs(value));
+        public void RaiseSelectPressed(object sender, object value) => SelectPressed?.Invoke(sender, new SelectPressedEventArgs(value));
+    }
+
+    /// <summary>The ERP's lookup: a list of rows with, at its right, an add button ("+") and an edit button ("…") that the
+    /// view binds on OnFirstPopup (raised the first time the list opens or a button is used). A value that is not among
+    /// the rows (an entry just created) loads the rows again.</summary>
+    public class LookUpField : LookUpEdit
+    {
+        private bool _popped;
+
+        public LookUpField()
+        {
+            BtnAdd = new LookUpFieldButton("+") { Name = "BtnAdd", BeforeClick = EnsureFirstPopup };
+            BtnEdit = new LookUpFieldButton("…") { Name = "BtnEdit", BeforeClick = EnsureFirstPopup };
+            BtnAdd.Click += (s, e) => Properties.RaiseAddPressed(this);
+            BtnEdit.Click += (s, e) => Properties.RaiseEditPressed(this, EditValue);
+            Properties.EditButton.Click += (s, e) => Properties.RaiseEditPressed(this, EditValue);
+        }
+
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemLookUpField();
+        public new RepositoryItemLookUpField Properties => (RepositoryItemLookUpField)GetProperties();
+        public LookUpFieldButton BtnAdd { get; }
+        public LookUpFieldButton BtnEdit { get; }
+        public bool IsInCustomizationMode { get; set; }
+        public event EventHandler OnFirstPopup;
+
+        private void EnsureFirstPopup()
+        {
+            if (_popped) return;
+            _popped = true;
+            OnFirstPopup?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected override void OnDropDown(EventArgs e) { EnsureFirstPopup(); base.OnDropDown(e); }
+
+        public override object EditValue
+        {
+            get => base.EditValue;
+            set
+            {
+                if (value != null && !(value is int i && i <= 0) && Properties.DataSource != null && Properties.GetDataSourceRowByKeyValue(value) == null)
+                    Properties.ReloadData();
+                base.EditValue = value is int n && n <= 0 ? null : value;
+            }
+        }
+
+        protected override void OnSelectedIndexChanged(EventArgs e)
+        {
+            base.OnSelectedIndexChanged(e);
+            if (!filling && SelectedIndex >= 0) Properties.RaiseSelectPressed(this, EditValue);
+        }
+
+        protected override void OnParentChanged(EventArgs e)
+        {
+            base.OnParentChanged(e);
+            foreach (var b in new[] { BtnAdd, BtnEdit })
+            {
+                b.Parent?.Controls.Remove(b);
+                if (Parent != null) Parent.Controls.Add(b);
+            }
+            PlaceButtons();
+        }
+        protected override void OnLocationChanged(EventArgs e) { base.OnLocationChanged(e); PlaceButtons(); }
+        protected override void OnSizeChanged(EventArgs e) { base.OnSizeChanged(e); PlaceButtons(); }
+        protected override void OnVisibleChanged(EventArgs e) { base.OnVisibleChanged(e); BtnAdd.Visible = BtnEdit.Visible = Visible; }
+        protected override void OnEnabledChanged(EventArgs e) { base.OnEnabledChanged(e); BtnAdd.Visible = Enabled && Properties.AllowAddValue; }
+
+        private void PlaceButtons()
+        {
+            BtnAdd.SetBounds(Right + 2, Top, 24, Height);
+            BtnEdit.SetBounds(Right + 28, Top, 24, Height);
+        }
+    }
+}
+
+namespace Rennovel.Framework.Controls.UserControls
+{
+    using DevExpress.XtraRichEdit;
+
+    /// <summary>The ERP's notes box: a rich text editor (RichControl.RtfText holds the notes).</summary>
+    public class NotesControl : XtraUserControl
+    {
+        public NotesControl() { RichControl = new RichEditControl { Dock = DockStyle.Fill, Name = "RichControl" }; Controls.Add(RichControl); }
+        public RichEditControl RichControl { get; }
+    }
+}
+
+namespace Rennovel.Framework.Controls.Grid
+{
+    /// <summary>The user's column templates of a grid (one template in the stand-in): SelectedTemplateChanged gives its Oid.</summary>
+    public class TemplateBarManager
+    {
+        public int? SelectedTemplateOid { get; private set; }
+        public event EventHandler<TemplateBarManagerEventArgs> SelectedTemplateChanged;
+        public void SelectTemplate(int? oid) { SelectedTemplateOid = oid; SelectedTemplateChanged?.Invoke(this, new TemplateBarManagerEventArgs(oid)); }
+    }
+    public class TemplateBarManagerEventArgs : EventArgs { public TemplateBarManagerEventArgs(int? oid) { TemplateOid = oid; } public int? TemplateOid { get; } }
+
+    public static class GridHelper
+    {
+        /// <summary>The rows of the view's selection that are T (else the focused row).</summary>
+        public static List<T> GetSelectedEntities<T>(ColumnView view) where T : class
+        {
+            var rows = view.GetSelectedRows().Select(view.GetRow).OfType<T>().ToList();
+            if (rows.Count == 0 && view.GetFocusedRow() is T focused) rows.Add(focused);
+            return rows;
+        }
+    }
+}
+
+namespace Rennovel.Framework.Controls.UserControls.Grid
+{
+    using Rennovel.Framework.Controls.Grid;
+
+    /// <summary>The ERP's grid: PopulateColumns(type) shows the type's ColumnVisible members with their display names.</summary>
+    public class PGridControl : GridControl
+    {
+        public PGridControl() { MainView = new PGridView(); }
+        public bool ForceMultiSelect { get => MultiSelect; set => MultiSelect = value; }
+
+        public void PopulateColumns(Type type)
+        {
+            var view = (ColumnView)MainView;
+            view.PopulateColumns(type);
+            var shown = Rennovel.Framework.View.ListColumns.Of(type);
+            foreach (var c in view.Columns)
+            {
+                int at = shown.FindIndex(s => s.Name == c.FieldName);
+                c.Visible = at >= 0;
+                if (at >= 0) { c.VisibleIndex = at; c.Caption = shown[at].Caption; }
+            }
+        }
+    }
+
+    public class PGridView : GridView
+    {
+        public List<T> GetSelectedEntities<T>() where T : class => GridHelper.GetSelectedEntities<T>(this);
+    }
+
+    /// <summary>The grid's bar: Nouveau, Modifier, Supprimer, Actualiser, Fermer, and the column templates.</summary>
+    public class GridToolBar
+    {
+        public GridToolBar(Control host)
+        {
+            Manager = new BarManager { Form = host };
+            Bar = new Bar(Manager, "GridBar");
+            BtnAdd = Add("Nouveau"); BtnEdit = Add("Modifier"); BtnDelete = Add("Supprimer"); BtnRefresh = Add("Actualiser"); BtnClose = Add("Fermer");
+            BtnClose.Visibility = BarItemVisibility.Never;
+        }
+        private BarButtonItem Add(string caption) { var b = new BarButtonItem(Manager, caption); Bar.AddItem(b); return b; }
+        public BarManager Manager { get; }
+        public Bar Bar { get; }
+        public BarButtonItem BtnAdd { get; }
+        public BarButtonItem BtnEdit { get; }
+        public BarButtonItem BtnDelete { get; }
+        public BarButtonItem BtnRefresh { get; }
+        public BarButtonItem BtnClose { get; }
+        public TemplateBarManager TemplateBarManager { get; } = new TemplateBarManager();
+        /// <summary>Hides the column-template buttons (the stand-in shows none).</summary>
+        public void HideOnlyTemplateButtons() { }
+    }
+
+    /// <summary>A grid (Grid, its View) under a bar (ToolBar) of add/edit/delete/refresh buttons.</summary>
+    public class GridWithBar : XtraUserControl
+    {
+        public GridWithBar()
+        {
+            Grid = new PGridControl { Dock = DockStyle.Fill, Name = "Grid" };
+            Controls.Add(Grid);
+            ToolBar = new GridToolBar(this);
+        }
+        public PGridControl Grid { get; }
+        public PGridView View => (PGridView)Grid.MainView;
+        public GridToolBar ToolBar { get; }
+        public bool CanDisplayInfoBar { get; set; }
+        /// <summary>Title of the grid's exports.</summary>
+        public string ExportText { get; set; }
+        public int SelectedTemplateOid { get; set; }
+        public bool ShouldSetControlKeyManually { get; set; }
+        public XPClassInfo TemplateClassInfo { get; private set; }
+        public object TemplateViewModel { get; private set; }
+        /// <summary>The class whose columns the user's templates describe, and the user.</summary>
+        public void SetTemplateInfos(XPClassInfo classInfo, int userOid, int userGroupOid, bool isReadOnly) => TemplateClassInfo = classInfo;
+        public void SetTemplateViewModel(object viewModel) => TemplateViewModel = viewModel;
+    }
+}
+
+namespace Rennovel.Framework.Controls.UserControls.Listings { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Commons.Helpers { internal static class NamespaceMarker { } }
+
+namespace Rennovel.Framework.Controls.Tools
+{
+    public static class BindingTools
+    {
+        /// <summary>Binds a property of the control to a member of the binding source's object.</summary>
+        public static Binding SetBinding<TControl, TValue, TSource>(this Control owner, TControl control, Expression<Func<TControl, TValue>> controlProperty,
+            Expression<Func<TSource, TValue>> sourceMember, BindingSource source, bool formattingEnabled, DataSourceUpdateMode updateMode) where TControl : Control
+        {
+            string property = MemberName(controlProperty.Body), member = MemberName(sourceMember.Body);
+            Binding old = control.DataBindings[property];
+            if (old != null) control.DataBindings.Remove(old);
+            return control.DataBindings.Add(property, source, member, formattingEnabled, updateMode);
+        }
+
+        private static string MemberName(Expression e)
+            => e is UnaryExpression u ? MemberName(u.Operand) : e is MemberExpression m ? m.Member.Name : throw new ArgumentException(e.ToString());
+    }
+}
+
+namespace Rennovel.Framework.Business.XPO
+{
+    /// <summary>Builds the rows of an entity type for a lookup; XpViewLoaded gives them (a handler added later gets them at once).</summary>
+    public class XpoViewTool
+    {
+        private XPView _view;
+        private EventHandler<XPViewGeneratedEventArgs> _loaded;
+        public event EventHandler<XPViewGeneratedEventArgs> XpViewLoaded
+        {
+            add { _loaded += value; if (_view != null) value(this, new XPViewGeneratedEventArgs(_view)); }
+            remove { _loaded -= value; }
+        }
+        public void GenerateXPView(Type type, CriteriaOperator criteria, int? templateOid, object parameter)
+        {
+            _view = Rennovel.Framework.Business.Controllers.Helper.GeneralViewModelHelper.CreateXPView(new Commons.XPO.PUnitOfWork(), type, criteria);
+            _loaded?.Invoke(this, new XPViewGeneratedEventArgs(_view));
+        }
+    }
+}
