@@ -12,6 +12,11 @@ using Rennovel.Gescom.RenriBex.Models;
 using Rennovel.Gescom.RenriBex.Models.NewEntities;
 using Rennovel.Gescom.RenriBex.ViewModels.Collections;
 using Rennovel.Gescom.RenriBex.ViewModels.Singles;
+using System.Windows.Forms;
+using Rennovel.Framework.Controls;
+using Rennovel.Framework.Controls.UserControls.Grid;
+using Rennovel.Framework.View;
+using Rennovel.Gescom.RenriBex.Views.List;
 using Xunit;
 
 namespace Rennovel.Gescom.RenriBex.Tests
@@ -235,6 +240,69 @@ namespace Rennovel.Gescom.RenriBex.Tests
             using (var uow = new PUnitOfWork()) Assert.Empty(new XPCollection<Tune>(uow));
         }
     
+        private static T Find<T>(Control root, string name) where T : Control => (T)root.Controls.Find(name, true).Single();
+        private static Form LastWindow() => ((ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last()).View;
+
+        [Fact]
+        public void PianoScreen_Window_FromThePianosList_LookupsButtonsTabsAndHistory()
+        {
+            using (var main = TestHost.Start())
+            {
+                var messages = new Messages();
+                FrameworkServices.MessageBoxService = messages; FrameworkServices.ValidationService = messages;
+                var d = Data();
+                main.Show();
+                main.FindMenu("mnuDataPianos").PerformClick();
+                ((PianoListView)LastWindow()).BtnNew.PerformClick();
+                var view = Assert.IsType<PianoEditView>(LastWindow());
+                Application.DoEvents();
+                Assert.Equal("Nouveau Piano", view.Text);
+                var tabs = Find<PXtraTabControl>(view, "tabControl");
+                Assert.Equal(new[] { "Détails", "Notes" }, tabs.TabPages.Where(p => p.PageVisible).Select(p => p.Text));
+
+                Find<LookUpField>(view, "lookUpFieldPartner").EditValue = d.partner;
+                var item = Find<LookUpField>(view, "lookupFieldItem");
+                Assert.Equal(new object[] { "U3" }, ((XPView)item.Properties.DataSource).Cast<ViewRecord>().Select(r => r["Code"]));
+                item.EditValue = d.item;
+                Assert.Equal("Yamaha U3", Find<PTextEdit>(view, "txtModel").Text);
+                var manufacturer = Find<LookUpField>(view, "lookupFieldManufacturer");
+                Assert.Equal("Yamaha", manufacturer.Text);
+
+                manufacturer.BtnAdd.PerformClick();
+                var erp = Assert.IsType<GenericEditView>(LastWindow());
+                erp.GetEditor("Code").Text = "STE"; erp.GetEditor("Name").Text = "Steinway";
+                Assert.True(erp.Save());
+                Assert.Equal("Steinway", manufacturer.Text);
+                Assert.Equal(((Manufacturer)erp.Entity).Oid, view.ViewModel.Entity.ManufacturerOid);
+                erp.Close();
+
+                view.BtnSave.PerformClick();
+                Assert.Equal("Piano - PIA000001", view.Text);
+                Assert.Equal(new[] { "Détails", "Accords", "Historique", "Notes" }, tabs.TabPages.Where(p => p.PageVisible).Select(p => p.Text));
+
+                using (var uow = new PUnitOfWork())
+                {
+                    var piano = uow.GetObjectByKey<Piano>(view.ViewModel.Entity.Oid);
+                    new Tune(uow) { Piano = piano, DateVisit = new System.DateTime(2024, 5, 2) };
+                    var sale = new SalesDocumentLineXpo(uow) { Document = new SalesDocument(uow) { Code = "FA1" }, Description = "Accord" };
+                    XpoTool.Instance.SetMemberValue(sale, "Piano", piano);
+                    uow.CommitChanges();
+                }
+                view.Close();
+                var list = (PianoListView)LastWindow();
+                list.BtnRefresh.PerformClick();
+                list.BtnEdit.PerformClick();
+                view = Assert.IsType<PianoEditView>(LastWindow());
+                Application.DoEvents();
+                Assert.Equal(1, Find<GridWithBar>(view, "gridWithBar").View.RowCount);
+                var history = Find<GridWithBar>(view, "documentsGrid").View;
+                Assert.Equal("FA1", history.GetRowCellDisplayText(0, "DocumentCode"));
+                history.FocusedRowHandle = 0;
+                view.ExecuteAction("Ouvrir le document");
+                Assert.Equal("FA1", ((SalesDocument)Assert.IsType<GenericEditView>(LastWindow()).Entity).Code);
+            }
+        }
+
         [Fact]
         public void Menu_DataPianos_OpensThePianosListWindow()
         {

@@ -465,6 +465,7 @@ namespace DevExpress.Utils.MVVM
             Rehook();
         }
 
+        internal object Value => SourceValue();
         object SourceValue()
         {
             object root = getRoot();
@@ -770,6 +771,7 @@ namespace DevExpress.Utils.MVVM
                 try { b.SetSource(eventArgsConverter(e)); }
                 finally { fromEvent = false; }
             });
+            if (updateSourceAction != null) updateSourceAction(source, b.Value is TValue now ? now : default);
         }
     }
 }

@@ -116,7 +116,7 @@ namespace Rennovel.Framework.Controls
         public void ReloadData()
         {
             if (MethodReloadXPView != null) MethodReloadXPView(CritOperator, SelectedTemplateOid);
-            else if (DataSource is XPView view) { view.Reload(); ForceRefresh(); }
+            else { (DataSource as XPView)?.Reload(); ForceRefresh(); }
         }
 
         public void RaiseAddPressed(object sender) => AddPressed?.Invoke(sender, EventArgs.Empty);
@@ -156,12 +156,19 @@ namespace Rennovel.Framework.Controls
 
         protected override void OnDropDown(EventArgs e) { EnsureFirstPopup(); base.OnDropDown(e); }
 
+        /// <summary>A transparent colour (a locked field) shows the parent's colour (the list box has no transparency).</summary>
+        public override Color BackColor
+        {
+            get => base.BackColor;
+            set => base.BackColor = value.A < 255 ? Parent?.BackColor ?? SystemColors.Control : value;
+        }
+
         public override object EditValue
         {
             get => base.EditValue;
             set
             {
-                if (value != null && !(value is int i && i <= 0) && Properties.DataSource != null && Properties.GetDataSourceRowByKeyValue(value) == null)
+                if (value != null && !(value is int i && i <= 0) && Properties.DataSource != null && !Items.Cast<object>().Any(o => Equals(ValueOf(o), value)))
                     Properties.ReloadData();
                 base.EditValue = value is int n && n <= 0 ? null : value;
             }
