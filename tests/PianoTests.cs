@@ -294,7 +294,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 list.BtnEdit.PerformClick();
                 view = Assert.IsType<PianoEditView>(LastWindow());
                 Application.DoEvents();
-                Assert.Equal(1, Find<GridWithBar>(view, "gridWithBar").View.RowCount);
+                Assert.IsType<Tune>(Find<GridWithBar>(view, "gridWithBar").View.GetRow(0));
                 var history = Find<GridWithBar>(view, "documentsGrid").View;
                 Assert.Equal("FA1", history.GetRowCellDisplayText(0, "DocumentCode"));
                 history.FocusedRowHandle = 0;

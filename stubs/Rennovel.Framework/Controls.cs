@@ -215,16 +215,80 @@ namespace Rennovel.Framework.Controls.UserControls
     }
 }
 
+namespace Rennovel.Framework.Controls
+{
+    using System.Collections;
+    using DevExpress.Xpo;
+    using DevExpress.Xpo.Metadata;
+    using Rennovel.Framework.Commons.XPO;
+
+    /// <summary>The ERP's grid: given entities of its template's class, it shows them as rows of an XPView (ViewRecord),
+    /// except for a collection view model's entities (its rows stay the entities); PopulateColumns(type) shows the type's
+    /// ColumnVisible members with their display names.</summary>
+    public class PGridControl : DevExpress.XtraGrid.GridControl
+    {
+        private object _raw;
+        private object _templateViewModel;
+        public PGridControl() { MainView = new DevExpress.XtraGrid.Views.Grid.GridView(); }
+        /// <summary>Several rows may be selected.</summary>
+        public bool ForceMultiSelect { get => ((DevExpress.XtraGrid.Views.Grid.GridView)MainView).OptionsSelection.MultiSelect; set => ((DevExpress.XtraGrid.Views.Grid.GridView)MainView).OptionsSelection.MultiSelect = value; }
+        public XPClassInfo TemplateClassInfo { get; set; }
+        /// <summary>The list view model whose entities the grid shows.</summary>
+        public object TemplateViewModel { get => _templateViewModel; set { _templateViewModel = value; if (_raw != null) DataSource = _raw; } }
+
+        private bool ShowsEntities()
+        {
+            for (Type t = TemplateViewModel?.GetType(); t != null; t = t.BaseType)
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Business.CollectionViewModel<>)) return true;
+            return false;
+        }
+
+        public new object DataSource
+        {
+            get => base.DataSource;
+            set
+            {
+                _raw = value;
+                var entities = (value as IEnumerable)?.OfType<PXPBaseObject>().ToList();
+                if (TemplateClassInfo == null || ShowsEntities() || entities == null || entities.Count == 0 && !(value is IList)) { base.DataSource = value; return; }
+                Session session = entities.FirstOrDefault()?.Session ?? new PUnitOfWork();
+                var view = Business.Controllers.Helper.GeneralViewModelHelper.CreateXPView(session, TemplateClassInfo.ClassType,
+                    new InOperator("Oid", entities.Select(e => (object)e.Oid).ToArray()));
+                base.DataSource = view;
+            }
+        }
+
+        public void PopulateColumns(Type type)
+        {
+            var view = (DevExpress.XtraGrid.Views.Base.ColumnView)MainView;
+            view.PopulateColumns(type);
+            var shown = Rennovel.Framework.View.ListColumns.Of(type);
+            foreach (var c in view.Columns)
+            {
+                int at = shown.FindIndex(x => x.Name == c.FieldName);
+                c.Visible = at >= 0;
+                if (at >= 0) { c.VisibleIndex = at; c.Caption = shown[at].Caption; }
+            }
+        }
+    }
+}
+
 namespace Rennovel.Framework.Controls.Grid
 {
-    /// <summary>The user's column templates of a grid (one template in the stand-in): SelectedTemplateChanged gives its Oid.</summary>
+    using DevExpress.XtraGrid.Views.Base;
+
+    public class TemplateBarManagerEventArgs : EventArgs
+    {
+        public TemplateBarManagerEventArgs(int templateOid) { TemplateOid = templateOid; }
+        public int TemplateOid { get; }
+    }
+
+    /// <summary>The column templates of a grid (the stand-in keeps none: the class's plain members are its columns).</summary>
     public class TemplateBarManager
     {
-        public int? SelectedTemplateOid { get; private set; }
         public event EventHandler<TemplateBarManagerEventArgs> SelectedTemplateChanged;
-        public void SelectTemplate(int? oid) { SelectedTemplateOid = oid; SelectedTemplateChanged?.Invoke(this, new TemplateBarManagerEventArgs(oid)); }
+        public void SelectTemplate(int oid) => SelectedTemplateChanged?.Invoke(this, new TemplateBarManagerEventArgs(oid));
     }
-    public class TemplateBarManagerEventArgs : EventArgs { public TemplateBarManagerEventArgs(int? oid) { TemplateOid = oid; } public int? TemplateOid { get; } }
 
     public static class GridHelper
     {
@@ -240,78 +304,69 @@ namespace Rennovel.Framework.Controls.Grid
 
 namespace Rennovel.Framework.Controls.UserControls.Grid
 {
+    using DevExpress.XtraGrid.Views.Grid;
     using Rennovel.Framework.Controls.Grid;
 
-    /// <summary>The ERP's grid: PopulateColumns(type) shows the type's ColumnVisible members with their display names.</summary>
-    public class PGridControl : GridControl
-    {
-        public PGridControl() { MainView = new PGridView(); }
-        public bool ForceMultiSelect { get => MultiSelect; set => MultiSelect = value; }
-
-        public void PopulateColumns(Type type)
-        {
-            var view = (ColumnView)MainView;
-            view.PopulateColumns(type);
-            var shown = Rennovel.Framework.View.ListColumns.Of(type);
-            foreach (var c in view.Columns)
-            {
-                int at = shown.FindIndex(s => s.Name == c.FieldName);
-                c.Visible = at >= 0;
-                if (at >= 0) { c.VisibleIndex = at; c.Caption = shown[at].Caption; }
-            }
-        }
-    }
-
-    public class PGridView : GridView
-    {
-        public List<T> GetSelectedEntities<T>() where T : class => GridHelper.GetSelectedEntities<T>(this);
-    }
-
-    /// <summary>The grid's bar: Nouveau, Modifier, Supprimer, Actualiser, Fermer, and the column templates.</summary>
+    /// <summary>The bar of a GridWithBar: add, edit, delete, refresh, close, and its templates.</summary>
     public class GridToolBar
     {
-        public GridToolBar(Control host)
+        public GridToolBar()
         {
-            Manager = new BarManager { Form = host };
-            Bar = new Bar(Manager, "GridBar");
-            BtnAdd = Add("Nouveau"); BtnEdit = Add("Modifier"); BtnDelete = Add("Supprimer"); BtnRefresh = Add("Actualiser"); BtnClose = Add("Fermer");
-            BtnClose.Visibility = BarItemVisibility.Never;
+            Bar = new Bar();
+            foreach (var b in new[] { BtnAdd, BtnEdit, BtnDelete, BtnRefresh, BtnClose }) Bar.AddItem(b);
         }
-        private BarButtonItem Add(string caption) { var b = new BarButtonItem(Manager, caption); Bar.AddItem(b); return b; }
-        public BarManager Manager { get; }
         public Bar Bar { get; }
-        public BarButtonItem BtnAdd { get; }
-        public BarButtonItem BtnEdit { get; }
-        public BarButtonItem BtnDelete { get; }
-        public BarButtonItem BtnRefresh { get; }
-        public BarButtonItem BtnClose { get; }
+        public BarButtonItem BtnAdd { get; } = new BarButtonItem { Caption = "Nouveau" };
+        public BarButtonItem BtnEdit { get; } = new BarButtonItem { Caption = "Modifier" };
+        public BarButtonItem BtnDelete { get; } = new BarButtonItem { Caption = "Supprimer" };
+        public BarButtonItem BtnRefresh { get; } = new BarButtonItem { Caption = "Actualiser" };
+        public BarButtonItem BtnClose { get; } = new BarButtonItem { Caption = "Fermer" };
         public TemplateBarManager TemplateBarManager { get; } = new TemplateBarManager();
         /// <summary>Hides the column-template buttons (the stand-in shows none).</summary>
         public void HideOnlyTemplateButtons() { }
     }
 
-    /// <summary>A grid (Grid, its View) under a bar (ToolBar) of add/edit/delete/refresh buttons.</summary>
-    public class GridWithBar : XtraUserControl
+    /// <summary>A grid with its bar, over a list view model of the template's class.</summary>
+    public class GridWithBar : PXtraUserControl
     {
         public GridWithBar()
         {
             Grid = new PGridControl { Dock = DockStyle.Fill, Name = "Grid" };
             Controls.Add(Grid);
-            ToolBar = new GridToolBar(this);
+            ToolBar.Bar.ToolStrip.Dock = DockStyle.Top;
+            Controls.Add(ToolBar.Bar.ToolStrip);
         }
         public PGridControl Grid { get; }
-        public PGridView View => (PGridView)Grid.MainView;
-        public GridToolBar ToolBar { get; }
-        public bool CanDisplayInfoBar { get; set; }
+        public GridView View => (GridView)Grid.MainView;
+        public GridToolBar ToolBar { get; } = new GridToolBar();
         /// <summary>Title of the grid's exports.</summary>
         public string ExportText { get; set; }
+        public object TemplateViewModel { get; private set; }
+        public bool CanDisplayInfoBar { get; set; }
         public int SelectedTemplateOid { get; set; }
         public bool ShouldSetControlKeyManually { get; set; }
-        public XPClassInfo TemplateClassInfo { get; private set; }
-        public object TemplateViewModel { get; private set; }
-        /// <summary>The class whose columns the user's templates describe, and the user.</summary>
-        public void SetTemplateInfos(XPClassInfo classInfo, int userOid, int userGroupOid, bool isReadOnly) => TemplateClassInfo = classInfo;
-        public void SetTemplateViewModel(object viewModel) => TemplateViewModel = viewModel;
+
+        public void SetTemplateInfos(XPClassInfo classInfo, int userOid, int groupOid, bool isLookup) => Grid.TemplateClassInfo = classInfo;
+        public void SetTemplateViewModel(object listViewModel) => TemplateViewModel = Grid.TemplateViewModel = listViewModel;
+
+        /// <summary>When the grid is first shown, its list view model reads its entities (EntitiesLoaded).</summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            TemplateViewModel?.GetType().GetMethod("RefreshData", Type.EmptyTypes)?.Invoke(TemplateViewModel, null);
+        }
+    }
+}
+
+namespace Rennovel.Framework.API.DevX.Extensions
+{
+    using DevExpress.XtraGrid.Views.Grid;
+
+    public static class GridViewExtensions
+    {
+        /// <summary>The selected rows of the view as T.</summary>
+        public static List<T> GetSelectedEntities<T>(this GridView view) where T : class
+            => view.GetSelectedRows().Select(view.GetRow).OfType<T>().ToList();
     }
 }
 
