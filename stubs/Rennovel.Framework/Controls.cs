@@ -63,7 +63,24 @@ namespace Rennovel.Framework.Controls
     public class PTreeList : DevExpress.XtraTreeList.TreeList
     {
         /// <summary>The tree is read-only for the user (a document that can no longer change).</summary>
-        public bool IsMarkedAsDisabled { get; set; }
+        public bool IsMarkedAsDisabled { get; private set; }
+        /// <summary>Raised when the tree's editability changes: handlers list the columns that keep their state.</summary>
+        public event EventHandler<Controls.CustomEventArgs.CustomEditableChangedEventArgs> CustomEditableChanged;
+
+        /// <summary>Makes the columns read-only (or editable again), except those the handlers of CustomEditableChanged keep.</summary>
+        public void MarkAsDisabled(bool disabled)
+        {
+            IsMarkedAsDisabled = disabled;
+            var e = new Controls.CustomEventArgs.CustomEditableChangedEventArgs();
+            CustomEditableChanged?.Invoke(this, e);
+            foreach (var c in Columns.Where(c => !e.TreeColumnsNotToHandle.Contains(c))) c.OptionsColumn.AllowEdit = !disabled;
+        }
+    }
+
+    public static class ControlHelper
+    {
+        /// <summary>The background of a cell or editor that cannot be edited.</summary>
+        public static Color ReadOnlyBackgroundColor => SystemColors.Control;
     }
 
     /// <summary>A button of a lookup field (add, edit): Click runs what is bound to it.</summary>
@@ -367,6 +384,14 @@ namespace Rennovel.Framework.API.DevX.Extensions
         /// <summary>The selected rows of the view as T.</summary>
         public static List<T> GetSelectedEntities<T>(this GridView view) where T : class
             => view.GetSelectedRows().Select(view.GetRow).OfType<T>().ToList();
+    }
+}
+
+namespace Rennovel.Framework.Controls.Controls.CustomEventArgs
+{
+    public class CustomEditableChangedEventArgs : EventArgs
+    {
+        public List<DevExpress.XtraTreeList.Columns.TreeListColumn> TreeColumnsNotToHandle { get; } = new List<DevExpress.XtraTreeList.Columns.TreeListColumn>();
     }
 }
 

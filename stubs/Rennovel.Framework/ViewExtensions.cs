@@ -69,6 +69,16 @@ namespace Rennovel.Framework.API.Views
         void CreateBindings();
         void Activated();
         void OnShown();
+        void OnPopulateColumns(List<TemplateColumnTreeInfo> columns);
+        void HandleTreeEvent(DevExpress.XtraTreeList.TreeList treeList);
+        List<Classes.AddButtonData> ButtonsToAdd { get; }
+    }
+
+    /// <summary>A column of the view's line tree, as the ERP gives it to view extensions (OnPopulateColumns).</summary>
+    public class TemplateColumnTreeInfo
+    {
+        public TemplateColumnTreeInfo(DevExpress.XtraTreeList.Columns.TreeListColumn column) { TreeListColumn = column; }
+        public DevExpress.XtraTreeList.Columns.TreeListColumn TreeListColumn { get; }
     }
 
     /// <summary>Base of the extension's additions to an ERP edit view, over the view-model extension TViewModelExtension
@@ -90,6 +100,12 @@ namespace Rennovel.Framework.API.Views
         public virtual void CreateBindings() { }
         public virtual void Activated() { }
         public virtual void OnShown() { }
+        /// <summary>The columns of the view's line tree are made: the extension may set their editors.</summary>
+        public virtual void OnPopulateColumns(List<TemplateColumnTreeInfo> columns) { }
+        /// <summary>The view's line tree, to subscribe its events.</summary>
+        public virtual void HandleTreeEvent(DevExpress.XtraTreeList.TreeList treeList) { }
+        /// <summary>Buttons that the view adds to its bar (each runs its ActionToExecute).</summary>
+        public List<Classes.AddButtonData> ButtonsToAdd { get; } = new List<Classes.AddButtonData>();
 
         PXPBaseObject IEntityExtension.Entity { get => null; set { } }
         void IEntityExtension.Clone(in PXPBaseObject instanceSource, PXPBaseObject instanceTarget) { }
@@ -133,6 +149,7 @@ namespace Rennovel.Framework.API.Views
                     if (next != null) view.Tabs.TabPages.Insert(view.Tabs.TabPages.IndexOf(next), page); else view.Tabs.TabPages.Add(page);
                 }
                 ext.CreateBindings();
+                AttachLines(view, ext);
                 view.Activated += (s, e) => ext.Activated();
                 view.Shown += (s, e) => ext.OnShown();
                 result.Add(ext);
@@ -140,6 +157,20 @@ namespace Rennovel.Framework.API.Views
             if (view.Tabs.TabPages.Count > 0) view.Tabs.SelectedTabPage = view.Tabs.TabPages.FirstOrDefault(p => p.PageVisible);
             view.ViewExtensions.AddRange(result);
             return result;
+        }
+
+        /// <summary>The line trees (tree events, then columns), the line detail rows and the extension's bar buttons.</summary>
+        private static void AttachLines(GenericEditView view, IEditViewExtension ext)
+        {
+            foreach (PTreeList tree in view.LineTrees)
+            {
+                ext.HandleTreeEvent(tree);
+                ext.OnPopulateColumns(tree.Columns.Select(c => new TemplateColumnTreeInfo(c)).ToList());
+            }
+            if (ext is Extensions.Views.IDetailLineViewExtension detail)
+                foreach (var grid in view.LineDetails)
+                    detail.OnRowsPopulated(grid.Rows.OfType<DevExpress.XtraVerticalGrid.Rows.EditorRow>().ToList());
+            foreach (var data in ext.ButtonsToAdd) view.AddExtensionButton(data.Caption, data.Name, () => data.ActionToExecute?.Invoke());
         }
     }
 }
@@ -161,5 +192,52 @@ namespace Rennovel.Framework.API.Extensions.Views
         public string TabCoordonnesName => TabCoordonnes;
         /// <summary>The partner's type changed (isNotSupplier: it is not a supplier).</summary>
         public virtual void OnPartnerTypeChanged(bool isNotSupplier) { }
+    }
+}
+
+namespace Rennovel.Framework.API.Extensions.Views
+{
+    using DevExpress.Utils.MVVM;
+    using DevExpress.XtraVerticalGrid.Rows;
+    using Rennovel.Framework.API.Views;
+
+    public interface IDetailLineViewExtension { void OnRowsPopulated(List<EditorRow> rows); }
+
+    /// <summary>Base of the extension's additions to the ERP's contract edit view.</summary>
+    public abstract class ContractEditViewExtension<TViewModelExtension> : EditViewExtension<TViewModelExtension> where TViewModelExtension : class
+    {
+        protected ContractEditViewExtension() { }
+        protected ContractEditViewExtension(TViewModelExtension ext, MVVMContext context) : base(ext, context) { }
+    }
+
+    /// <summary>Base of the extension's additions to the ERP's line detail (the rows of the focused document line).</summary>
+    public abstract class DetaiLLineViewExtension<TViewModelExtension> : EditViewExtension<TViewModelExtension>, IDetailLineViewExtension where TViewModelExtension : class
+    {
+        protected DetaiLLineViewExtension() { }
+        protected DetaiLLineViewExtension(TViewModelExtension ext, MVVMContext context) : base(ext, context) { }
+        /// <summary>The detail's rows are made: the extension may set their editors.</summary>
+        public virtual void OnRowsPopulated(List<EditorRow> rows) { }
+    }
+}
+
+namespace Rennovel.Framework.API.Classes
+{
+    /// <summary>A button that a view extension adds to the view's bar.</summary>
+    public class AddButtonData
+    {
+        public AddButtonData(string caption, string name) { Caption = caption; Name = name; }
+        public string Caption { get; }
+        public string Name { get; }
+        public Action ActionToExecute { get; set; }
+    }
+}
+
+namespace Rennovel.Framework.Business.XPO
+{
+    public static class XpoToolEditorRows
+    {
+        /// <summary>The row handle of the member (name with or without the extension prefix) among (row handle, field name), else -1.</summary>
+        public static int GetEditorRow(this XpoTool tool, List<Tuple<int, string>> rows, string name)
+            => rows.FirstOrDefault(r => r.Item2 == name || r.Item2.EndsWith("_" + name))?.Item1 ?? -1;
     }
 }

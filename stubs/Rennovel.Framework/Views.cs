@@ -310,6 +310,17 @@ namespace Rennovel.Framework.View
         public PXPBaseObject Entity => EntityViewModel?.EntityObject;
         /// <summary>The editor of a member by name (tests and view extensions find them so).</summary>
         public Control GetEditor(string member) => _editors.TryGetValue(member, out var c) ? c : null;
+        /// <summary>The trees of the entity's lines and their detail grids (view extensions get them).</summary>
+        public List<Controls.PTreeList> LineTrees { get; } = new List<Controls.PTreeList>();
+        public List<DevExpress.XtraVerticalGrid.VGridControl> LineDetails { get; } = new List<DevExpress.XtraVerticalGrid.VGridControl>();
+
+        /// <summary>A button of a view extension in the bar.</summary>
+        public BarButtonItem AddExtensionButton(string caption, string name, Action click)
+        {
+            var item = AddButton(caption, click);
+            item.Name = name;
+            return item;
+        }
 
         public bool Save()
         {
@@ -345,12 +356,20 @@ namespace Rennovel.Framework.View
             }
             foreach (XPMemberInfo m in Entity.ClassInfo.Members.Where(m => m.IsCollection && m.IsAggregated))
             {
-                var grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, ReadOnly = true, Name = m.Name };
-                grid.DataSource = m.GetValue(Entity);
+                // The lines in a tree (columns: the line's members), the focused line's members in a detail grid under it.
+                var tree = new Controls.PTreeList { Dock = DockStyle.Fill, Name = m.Name };
+                tree.DataSource = m.GetValue(Entity);
+                tree.PopulateColumns();
+                var detail = new DevExpress.XtraVerticalGrid.VGridControl { Dock = DockStyle.Bottom, Height = 150, Name = m.Name + "Detail" };
+                foreach (var c in tree.Columns) detail.Rows.Add(new DevExpress.XtraVerticalGrid.Rows.EditorRow(c.FieldName));
+                tree.FocusedNodeChanged += (s, e) => { detail.DataSource = e.Node == null ? null : new[] { tree.GetDataRecordByNode(e.Node) }; };
                 var lines = new DevExpress.XtraTab.XtraTabPage { Text = m.Name == "Lines" ? "Lignes" : m.Name };
-                lines.Controls.Add(grid);
+                lines.Controls.Add(tree);
+                lines.Controls.Add(detail);
                 Tabs.TabPages.Add(lines);
-                _editors[m.Name] = grid;
+                _editors[m.Name] = tree;
+                LineTrees.Add(tree);
+                LineDetails.Add(detail);
             }
             Entity.PropertyChanged += (s, e) => PushValues();
             PushValues();
