@@ -260,7 +260,9 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var tabs = Find<PXtraTabControl>(view, "tabControl");
                 Assert.Equal(new[] { "Détails", "Notes" }, tabs.TabPages.Where(p => p.PageVisible).Select(p => p.Text));
 
-                Find<LookUpField>(view, "lookUpFieldPartner").EditValue = d.partner;
+                var partner = Find<LookUpField>(view, "lookUpFieldPartner");
+                partner.EditValue = d.partner;
+                Assert.Equal("C1", partner.Text);
                 var item = Find<LookUpField>(view, "lookupFieldItem");
                 Assert.Equal(new object[] { "U3" }, ((XPView)item.Properties.DataSource).Cast<ViewRecord>().Select(r => r["Code"]));
                 item.EditValue = d.item;

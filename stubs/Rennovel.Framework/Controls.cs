@@ -205,17 +205,21 @@ namespace Rennovel.Framework.Controls
                 b.Parent?.Controls.Remove(b);
                 if (Parent != null) Parent.Controls.Add(b);
             }
+            if (Parent != null) Parent.Layout += (s, a) => PlaceButtons();
             PlaceButtons();
         }
         protected override void OnLocationChanged(EventArgs e) { base.OnLocationChanged(e); PlaceButtons(); }
         protected override void OnSizeChanged(EventArgs e) { base.OnSizeChanged(e); PlaceButtons(); }
+        /// <summary>The buttons take the right end of the field's bounds.</summary>
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+            => base.SetBoundsCore(x, y, (specified & BoundsSpecified.Width) != 0 && width > 100 ? width - 50 : width, height, specified);
         protected override void OnVisibleChanged(EventArgs e) { base.OnVisibleChanged(e); BtnAdd.Visible = BtnEdit.Visible = Visible; }
         protected override void OnEnabledChanged(EventArgs e) { base.OnEnabledChanged(e); BtnAdd.Visible = Enabled && Properties.AllowAddValue; }
 
         private void PlaceButtons()
         {
-            BtnAdd.SetBounds(Right + 2, Top, 24, Height);
-            BtnEdit.SetBounds(Right + 28, Top, 24, Height);
+            BtnAdd.SetBounds(Right + 1, Top - 1, 24, Math.Max(Height + 2, 24));
+            BtnEdit.SetBounds(Right + 26, Top - 1, 24, Math.Max(Height + 2, 24));
         }
     }
 }

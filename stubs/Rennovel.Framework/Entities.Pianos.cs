@@ -16,6 +16,13 @@ namespace Rennovel.Framework.Interfaces.Enums
 
 namespace Rennovel.Framework.Models.Entities
 {
+    // Declared identically by the issue-6 area (Entities.Extensions.cs): keep one. The piano screen lists customers by it.
+    public partial class Partner
+    {
+        private EPartnerType _type;
+        public EPartnerType Type { get => _type; set => SetPropertyValue(nameof(Type), ref _type, value); }
+    }
+
     public partial class SalesDocument
     {
         private DateTime? _date;
