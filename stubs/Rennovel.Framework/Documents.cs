@@ -186,12 +186,6 @@ namespace Rennovel.Framework.Models.Classes
         public ILineBase Line { get; set; }
     }
 
-    /// <summary>A contract line as the contract screen edits it (POCO).</summary>
-    public class ContractLine : DocumentLinePoco, IContractLine
-    {
-        public Contract Document { get => (Contract)Owner; set => Owner = value; }
-    }
-
     /// <summary>A sales line as the screens edit it (POCO); the ERP copies it to a SalesDocumentLineXpo on save.</summary>
     public partial class SalesDocumentLine : DocumentLinePoco
     {
@@ -210,6 +204,17 @@ namespace Rennovel.Framework.Models.Classes.Documents
         public List<DocumentLineAssociation> TransferredLineAssociations { get; } = new List<DocumentLineAssociation>();
         /// <summary>The extension's piano members (run-time), by their extension names.</summary>
         public object Piano => GetRuntime(nameof(Piano));
+        public int PianoOid => (int)GetRuntime(nameof(PianoOid));
+    }
+}
+
+namespace Rennovel.Framework.Models.Classes.Documents.Interface
+{
+    /// <summary>A contract line as the contract screen edits it (POCO); declared where both the contract's view-model and view extensions see it.</summary>
+    public class ContractLine : DocumentLinePoco, IContractLine
+    {
+        public Contract Document { get => (Contract)Owner; set => Owner = value; }
+        /// <summary>The extension's piano member (run-time), by its extension name.</summary>
         public int PianoOid => (int)GetRuntime(nameof(PianoOid));
     }
 }
