@@ -235,6 +235,63 @@ namespace Rennovel.Gescom.RenriBex.Tests
             Assert.Equal("PianoOid", ext.GetPianoOidExtensionName());
         }
 
+        /// <summary>A new document from the menu's list, as a user makes it: its view model and the lines tree of its screen (shown).</summary>
+        private static (TVm vm, Rennovel.Framework.Controls.PTreeList tree) NewFromMenu<TVm, T>(Rennovel.Framework.View.MainView main, string menu) where T : Rennovel.Framework.Commons.XPO.PXPBaseObject
+        {
+            main.FindMenu(menu).PerformClick();
+            ((ListReadOnlyViewModel<T>)FrameworkServices.DocumentManagerService.Documents.Last().Content).New();
+            var doc = (ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last();
+            var view = (Rennovel.Framework.View.GenericEditView)doc.View;
+            main.Show(); doc.Show();
+            var tree = (Rennovel.Framework.Controls.PTreeList)view.GetEditor("Lines");
+            view.Tabs.SelectedTabPage = (DevExpress.XtraTab.XtraTabPage)tree.Parent;
+            return ((TVm)doc.Content, tree);
+        }
+
+        private static object[] Rows(object dataSource) => ((XPView)dataSource).Cast<ViewRecord>().Select(r => r["Oid"]).ToArray();
+
+        [Fact]
+        public void SalesScreen_LinesGetPianoAndAccordColumns_PartnersPianos_TuneClosedWithoutPiano()
+        {
+            using (var main = TestHost.Start())
+            {
+                var (partner, item) = NewPartnerAndItem();
+                int pianoOid;
+                using (var uow = new UnitOfWork()) { var p = new Piano(uow) { TrackingNumber = "S1", Partner = uow.GetObjectByKey<Partner>(partner) }; new Piano(uow) { TrackingNumber = "S2" }; uow.CommitChanges(); pianoOid = p.Oid; }
+                var (vm, tree) = NewFromMenu<BaseSalesDocumentViewModel, SalesDocument>(main, "mnuErpSales");
+                var piano = tree.Columns[Prefix + nameof(IXpoLine.PianoOid)];
+                var tune = tree.Columns[Prefix + nameof(IXpoLine.TuneOid)];
+                Assert.Equal(("Piano", "pianoLookup", "Accord", "tuneLookup"), (piano.Caption, piano.ColumnEdit.Name, tune.Caption, tune.ColumnEdit.Name));
+                vm.Entity.PartnerOid = partner;
+                Assert.Equal(new object[] { pianoOid }, Rows(((Rennovel.Framework.Controls.RepositoryItemLookUpField)piano.ColumnEdit).DataSource));
+                var line = vm.AddLine(vm.UnitOfWork.GetObjectByKey<Item>(item));
+                var grid = (System.Windows.Forms.DataGridView)tree;
+                int tuneColumn = grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().Single(c => c.Tag == tune).Index;
+                grid.CurrentCell = grid.Rows[0].Cells[tuneColumn];
+                Assert.False(grid.BeginEdit(true)); // no piano on the line: the tune cell stays closed
+                Set(line, nameof(IXpoLine.PianoOid), pianoOid);
+                Assert.True(grid.BeginEdit(true));
+                grid.CancelEdit();
+                foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
+            }
+        }
+
+        [Theory]
+        [InlineData("mnuErpPurchases")]
+        [InlineData("mnuErpStocks")]
+        public void PurchaseAndStockScreens_LinesGetThePianoColumn(string menu)
+        {
+            using (var main = TestHost.Start())
+            {
+                using (var uow = new UnitOfWork()) { new Piano(uow) { TrackingNumber = "S1" }; uow.CommitChanges(); }
+                var tree = menu == "mnuErpPurchases" ? NewFromMenu<BasePurchaseDocumentViewModel, PurchaseDocument>(main, menu).tree : NewFromMenu<BaseStockDocumentViewModel, StockDocument>(main, menu).tree;
+                var piano = tree.Columns[Prefix + nameof(IXpoLine.PianoOid)];
+                Assert.Equal("pianoLookup", piano.ColumnEdit.Name);
+                Assert.NotNull(((Rennovel.Framework.Controls.RepositoryItemLookUpField)piano.ColumnEdit).DataSource);
+                foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
+            }
+        }
+
         private class MessageLog : IValidationService
         {
             private readonly System.Collections.Generic.List<string> _messages;

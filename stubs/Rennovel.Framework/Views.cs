@@ -394,8 +394,13 @@ namespace Rennovel.Framework.View
                 // A document screen edits its POCO lines (the view model's Lines) and tells the view model the selected line.
                 object pocoLines = m.Name == "Lines" ? ViewModel.GetType().GetProperty("Lines")?.GetValue(ViewModel) : null;
                 var tree = new Controls.PTreeList { Dock = DockStyle.Fill, Name = m.Name, AllowUserToAddRows = false, ReadOnly = pocoLines == null };
-                tree.DataSource = pocoLines ?? m.GetValue(Entity);
+                Type xpoLine = m.CollectionElementType?.ClassType;
+                tree.DataSource = pocoLines != null && xpoLine != null && Commons.ReflectionHelper.DynamicPropertyHelper.PocoTypes.ContainsKey(xpoLine)
+                    ? new RuntimeLines(pocoLines, Commons.ReflectionHelper.DynamicPropertyHelper.GetRuntimeType(xpoLine)) : pocoLines ?? m.GetValue(Entity);
                 tree.PopulateColumns();
+                // Run-time members (the extensions' line members) are captioned by their display names.
+                foreach (var c in tree.Columns)
+                    if (m.CollectionElementType?.FindMember(c.FieldName)?.FindAttributeInfo(typeof(DevExpress.Xpo.DisplayNameAttribute)) is DevExpress.Xpo.DisplayNameAttribute dn) c.Caption = dn.DisplayName;
                 if (pocoLines != null) tree.CurrentCellChanged += (s, e) => ViewModel.GetType().GetProperty("SelectedLine").SetValue(ViewModel, tree.CurrentRow?.DataBoundItem);
                 var detail = new DevExpress.XtraVerticalGrid.VGridControl { Dock = DockStyle.Bottom, Height = 150, Name = m.Name + "Detail" };
                 foreach (var c in tree.Columns) detail.Rows.Add(new DevExpress.XtraVerticalGrid.Rows.EditorRow(c.FieldName));
@@ -482,6 +487,14 @@ namespace Rennovel.Framework.View
             }
             finally { _pushing = false; }
         }
+    }
+
+    /// <summary>A document's POCO lines as its line tree binds them: the run-time line type's properties (the extensions' line members) are its columns.</summary>
+    internal class RuntimeLines : BindingSource
+    {
+        private readonly Type _lineType;
+        public RuntimeLines(object lines, Type lineType) : base(lines, null) { _lineType = lineType; }
+        public override PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors) => TypeDescriptor.GetProperties(_lineType);
     }
 
     /// <summary>The ERP's generic list window of one of its own entity types.</summary>
