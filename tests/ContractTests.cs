@@ -96,6 +96,47 @@ namespace Rennovel.Gescom.RenriBex.Tests
         }
 
         [Fact]
+        public void ContractScreen_LinesGetThePianoColumn_AndTheMainLineButtonMarksTheSelectedLineInBold()
+        {
+            using (var main = TestHost.Start())
+            {
+                int oid, pianoOid;
+                using (var uow = new UnitOfWork())
+                {
+                    oid = NewContract(uow);
+                    var contract = uow.GetObjectByKey<Contract>(oid);
+                    contract.Partner = new Partner(uow) { Name = "Client" };
+                    var piano = new Rennovel.Gescom.RenriBex.Models.Piano(uow) { TrackingNumber = "S1", Partner = contract.Partner };
+                    new Rennovel.Gescom.RenriBex.Models.Piano(uow) { TrackingNumber = "S2" };
+                    uow.CommitChanges();
+                    pianoOid = piano.Oid;
+                }
+                main.FindMenu("mnuTreatmentContracts").PerformClick();
+                var list = (ListReadOnlyViewModel<Contract>)FrameworkServices.DocumentManagerService.Documents.Last().Content;
+                list.FocusedEntity = list.Entities.Single(c => c.Oid == oid);
+                list.Edit();
+                var doc = (ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last();
+                var vm = (ContractViewModel)doc.Content;
+                var view = (Rennovel.Framework.View.GenericEditView)doc.View;
+                doc.Show();
+                var tree = (Rennovel.Framework.Controls.PTreeList)view.GetEditor("Lines");
+                view.Tabs.SelectedTabPage = (DevExpress.XtraTab.XtraTabPage)tree.Parent;
+                var lookup = (Rennovel.Framework.Controls.RepositoryItemLookUpField)tree.Columns.Single(c => c.FieldName.EndsWith("_PianoOid")).ColumnEdit;
+                Assert.Equal(new object[] { pianoOid }, ((XPView)lookup.DataSource).Cast<ViewRecord>().Select(r => r["Oid"]).ToArray());
+                vm.AddLine(vm.Entity.Lines[0].Item);
+                var grid = (System.Windows.Forms.DataGridView)tree;
+                int itemColumn = grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().Single(c => c.Tag == tree.Columns["ItemOid"]).Index;
+                grid.CurrentCell = grid.Rows[1].Cells[itemColumn];
+                view.BarManager.Items.OfType<DevExpress.XtraBars.BarItem>().Single(i => i.Name == "btnMainLine").PerformClick();
+                bool? bold = null;
+                grid.CellFormatting += (s, e) => { if (e.RowIndex == 1 && e.ColumnIndex == itemColumn) bold = e.CellStyle.Font?.Bold; };
+                Assert.NotNull(grid.Rows[1].Cells[itemColumn].FormattedValue);
+                Assert.True(bold);
+                foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
+            }
+        }
+
+        [Fact]
         public void SavingAContract_WithoutAMarkedLine_TakesTheFirstLineWithAnItem()
         {
             int oid;
