@@ -276,6 +276,25 @@ namespace Rennovel.Gescom.RenriBex.Tests
             }
         }
 
+        [Fact]
+        public void SalesScreen_TheFocusedLinesDetail_ShowsThePianoInAReadOnlyPianoLookup()
+        {
+            using (var main = TestHost.Start())
+            {
+                var (_, item) = NewPartnerAndItem();
+                int pianoOid;
+                using (var uow = new UnitOfWork()) { var p = new Piano(uow) { Code = "PIA1", TrackingNumber = "S1" }; uow.CommitChanges(); pianoOid = p.Oid; }
+                var (vm, tree) = NewFromMenu<BaseSalesDocumentViewModel, SalesDocument>(main, "mnuErpSales");
+                Set(vm.AddLine(vm.UnitOfWork.GetObjectByKey<Item>(item)), nameof(IXpoLine.PianoOid), pianoOid);
+                ((System.Windows.Forms.DataGridView)tree).CurrentCell = ((System.Windows.Forms.DataGridView)tree).Rows[0].Cells[0];
+                var detail = (DevExpress.XtraVerticalGrid.VGridControl)tree.Parent.Controls[tree.Name + "Detail"];
+                var row = detail.Rows[Prefix + nameof(IXpoLine.PianoOid)];
+                Assert.Equal(("pianoLookup", true), (row.Properties.RowEdit.Name, row.Properties.ReadOnly));
+                Assert.Equal("PIA1", ((System.Windows.Forms.DataGridView)detail).Rows[row.Properties.RowHandle].Cells[1].Value);
+                foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
+            }
+        }
+
         [Theory]
         [InlineData("mnuErpPurchases")]
         [InlineData("mnuErpStocks")]

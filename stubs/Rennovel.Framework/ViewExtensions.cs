@@ -252,6 +252,25 @@ namespace Rennovel.Framework.API.Views
             return result;
         }
 
+        /// <summary>A document line is focused: the detail screen's view model of that line ("Détail de la ligne") gets the
+        /// extension's line-detail view extensions over the view's detail grid (their OnRowsPopulated sets the rows' editors).</summary>
+        public static List<IEditViewExtension> AttachLineDetail(GenericEditView view, DevExpress.XtraVerticalGrid.VGridControl detail)
+        {
+            var result = new List<IEditViewExtension>();
+            if (!(view.ViewModel?.GetType().GetMethod("ShowLineDetail")?.Invoke(view.ViewModel, null) is Business.Controllers.DetailLineViewModel lineVm)) return result;
+            foreach (Type t in Models.Entities.AppGescom.Extension.GetTypes().Where(t => !t.IsAbstract && typeof(Extensions.Views.IDetailLineViewExtension).IsAssignableFrom(t)))
+            {
+                object vmExt = lineVm.Extensions.FirstOrDefault(e => ViewModelExtensionType(t)?.IsInstanceOfType(e) == true);
+                if (vmExt == null) continue;
+                var context = new MVVMContext { ContainerControl = view };
+                context.SetViewModel(vmExt.GetType(), vmExt);
+                var ext = (IEditViewExtension)Activator.CreateInstance(t, vmExt, context);
+                ((Extensions.Views.IDetailLineViewExtension)ext).OnRowsPopulated(detail.Rows.OfType<DevExpress.XtraVerticalGrid.Rows.EditorRow>().ToList());
+                result.Add(ext);
+            }
+            return result;
+        }
+
         /// <summary>The line trees (tree events, then columns), the line detail rows and the extension's bar buttons.</summary>
         private static void AttachLines(GenericEditView view, IEditViewExtension ext)
         {

@@ -401,8 +401,15 @@ namespace Rennovel.Framework.View
                 // Run-time members (the extensions' line members) are captioned by their display names.
                 foreach (var c in tree.Columns)
                     if (m.CollectionElementType?.FindMember(c.FieldName)?.FindAttributeInfo(typeof(DevExpress.Xpo.DisplayNameAttribute)) is DevExpress.Xpo.DisplayNameAttribute dn) c.Caption = dn.DisplayName;
-                if (pocoLines != null) tree.CurrentCellChanged += (s, e) => ViewModel.GetType().GetProperty("SelectedLine").SetValue(ViewModel, tree.CurrentRow?.DataBoundItem);
                 var detail = new DevExpress.XtraVerticalGrid.VGridControl { Dock = DockStyle.Bottom, Height = 150, Name = m.Name + "Detail" };
+                object focusedLine = null;
+                if (pocoLines != null) tree.CurrentCellChanged += (s, e) =>
+                {
+                    ViewModel.GetType().GetProperty("SelectedLine").SetValue(ViewModel, tree.CurrentRow?.DataBoundItem);
+                    // Another line: the line detail's extensions (piano/tune rows) for it.
+                    if (tree.CurrentRow?.DataBoundItem != null && tree.CurrentRow.DataBoundItem != focusedLine) { API.Views.EditViewExtensions.AttachLineDetail(this, detail); detail.RefreshRows(); }
+                    focusedLine = tree.CurrentRow?.DataBoundItem;
+                };
                 foreach (var c in tree.Columns) detail.Rows.Add(new DevExpress.XtraVerticalGrid.Rows.EditorRow(c.FieldName));
                 tree.FocusedNodeChanged += (s, e) => { detail.DataSource = e.Node == null ? null : new[] { tree.GetDataRecordByNode(e.Node) }; };
                 var lines = new DevExpress.XtraTab.XtraTabPage { Text = m.Name == "Lines" ? "Lignes" : m.Name };
