@@ -1,102 +1,296 @@
 // Stand-in for the ERP (Rennovel.Framework): its controls (the P… controls over the DevExpress stand-in's controls, the
-// grid with its bar, NotesControl) and the binding helper, written from the extension's tabs (RopeTab, PianoTab),
-// view extensions and screens (tuners, tunes, piano locations); and the background XPView loader of lookups.
+// lookup field with its add/edit buttons, the grid with its bar, the notes control, the document-line tree) and the
+// binding helper, written from the extension's views, tabs (RopeTab, PianoTab), view extensions and screens (pianos,
+// tuners, tunes, piano locations, leasing); and the background XPView loader of lookups.
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Forms;
+using DevExpress.Data.Filtering;
+using DevExpress.Xpo;
+using DevExpress.Xpo.Metadata;
+using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Views.Base;
+using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraTab;
+using Rennovel.Framework.Business;
+using Rennovel.Framework.Commons.CustomEventArgs;
 
 namespace Rennovel.Framework.Controls
 {
     public class PXtraUserControl : XtraUserControl { }
     public class PXtraScrollableControl : XtraScrollableControl
     {
-        public PXtraScrollableControl() { }
-        public PXtraScrollableControl(System.ComponentModel.IContainer container) { container?.Add(this); }
+        public PXtraScrollableControl() { AutoScroll = true; }
+        public PXtraScrollableControl(IContainer container) : this() { container?.Add(this); }
     }
     public class PLabelControl : LabelControl { }
     public class PTextEdit : TextEdit { }
     public class PSpinEdit : SpinEdit { }
+    public class PDateEdit : DateEdit { }
+    public class PCheckEdit : CheckEdit { }
     public class PLookUpEdit : LookUpEdit { }
     public class PImageComboBoxEdit : ImageComboBoxEdit { }
+    public class PPanelControl : PanelControl { }
+    public class PGroupControl : GroupControl { }
+    public class PSimpleButton : SimpleButton
+    {
+        /// <summary>The bar manager whose shortcuts the button shares (none in the stand-in).</summary>
+        public object Manager { get; set; }
+    }
+    public class PSvgImageCollection : DevExpress.Utils.SvgImageCollection { }
+    public class PBarManager : BarManager
+    {
+        public PBarManager() { }
+        public PBarManager(IContainer container) : base(container) { }
+    }
+    public class PXtraTabControl : XtraTabControl
+    {
+        public PXtraTabControl() { }
+        public PXtraTabControl(IContainer container) { container?.Add(this); }
+    }
+    public class PRepositoryItemRichTextEdit : DevExpress.XtraRichEdit.Repository.RepositoryItemRichTextEdit { }
 
-    /// <summary>A tab page that an extension adds to an ERP edit view, placed before the page named BeforeTabName.</summary>
+    /// <summary>A tab page that an extension adds to an ERP view, placed before the page named BeforeTabName.</summary>
     public class PXtraTabPage : XtraTabPage
     {
         public PXtraTabPage() { }
         public PXtraTabPage(string name, string text) { Name = name; Text = text; }
         public string BeforeTabName { get; set; }
     }
-}
 
-namespace Rennovel.Framework.Controls.Tools
-{
-    public static class BindingTools
+    /// <summary>The ERP's tree of document lines (the generic edit view shows a document's lines in it).</summary>
+    public class PTreeList : DevExpress.XtraTreeList.TreeList
     {
-        /// <summary>Binds a property of the control to a member of the binding source's object.</summary>
-        public static Binding SetBinding<TControl, TValue, TSource>(this Control owner, TControl control, Expression<Func<TControl, TValue>> controlProperty,
-            Expression<Func<TSource, TValue>> sourceMember, BindingSource source, bool formattingEnabled, DataSourceUpdateMode updateMode) where TControl : Control
+        /// <summary>The tree is read-only for the user (a document that can no longer change).</summary>
+        public bool IsMarkedAsDisabled { get; private set; }
+        /// <summary>Raised when the tree's editability changes: handlers list the columns that keep their state.</summary>
+        public event EventHandler<Controls.CustomEventArgs.CustomEditableChangedEventArgs> CustomEditableChanged;
+
+        /// <summary>Makes the columns read-only (or editable again), except those the handlers of CustomEditableChanged keep.</summary>
+        public void MarkAsDisabled(bool disabled)
         {
-            string property = MemberName(controlProperty.Body), member = MemberName(sourceMember.Body);
-            Binding old = control.DataBindings[property];
-            if (old != null) control.DataBindings.Remove(old);
-            Binding binding = control.DataBindings.Add(property, source, member, formattingEnabled, updateMode);
-            // As with a binding source: any change the object reports refreshes all its bindings (a member set without its own notice too).
-            if (source.Current is System.ComponentModel.INotifyPropertyChanged notifier)
-                notifier.PropertyChanged += (s, e) => { if (binding.Control != null) binding.ReadValue(); };
-            return binding;
+            IsMarkedAsDisabled = disabled;
+            var e = new Controls.CustomEventArgs.CustomEditableChangedEventArgs();
+            CustomEditableChanged?.Invoke(this, e);
+            foreach (var c in Columns.Where(c => !e.TreeColumnsNotToHandle.Contains(c))) c.OptionsColumn.AllowEdit = !disabled;
+        }
+    }
+
+    public static class ControlHelper
+    {
+        /// <summary>The background of a cell or editor that cannot be edited.</summary>
+        public static Color ReadOnlyBackgroundColor => SystemColors.Control;
+    }
+
+    /// <summary>A button of a lookup field (add, edit): Click runs what is bound to it.</summary>
+    public class LookUpFieldButton : SimpleButton
+    {
+        internal Action BeforeClick;
+        public LookUpFieldButton(string text) { Text = text; Width = 24; TabStop = false; }
+        protected override void OnClick(EventArgs e) { BeforeClick?.Invoke(); base.OnClick(e); }
+    }
+
+    /// <summary>The lookup's edit button: Click runs what is bound to it (the ERP opens the selected entity).</summary>
+    public class LookUpEditButton : DevExpress.XtraEditors.Controls.EditorButton
+    {
+        public LookUpEditButton() : base(DevExpress.XtraEditors.Controls.ButtonPredefines.Glyph, "Modifier") { }
+        public event EventHandler Click;
+        public void PerformClick() { if (Enabled) Click?.Invoke(this, EventArgs.Empty); }
+    }
+
+    public class EditPressedEventArgs : EventArgs { public EditPressedEventArgs(object editingValue) { EditingValue = editingValue; } public object EditingValue { get; } }
+
+    /// <summary>Settings of a lookup field: the rows (an XPView of DataSourceType) come from MethodReloadXPView(CritOperator,
+    /// SelectedTemplateOid), the view model's Generate… method, which answers through an event that sets DataSource.</summary>
+    public class RepositoryItemLookUpField : RepositoryItemLookUpEdit
+    {
+        public Type DataSourceType { get; set; }
+        public bool AllowAddValue { get; set; } = true;
+        public bool ForceDisableEditButton { get; set; }
+        public string ControlKey { get; set; }
+        public CriteriaOperator CritOperator { get; set; }
+        public int? SelectedTemplateOid { get; set; }
+        public BaseViewModel ViewModel { get; set; }
+        public Action<CriteriaOperator, int?> MethodReloadXPView { get; set; }
+        public LookUpEditButton EditButton { get; } = new LookUpEditButton();
+        public event EventHandler AddPressed;
+        public event EventHandler<EditPressedEventArgs> EditPressed;
+        /// <summary>The user asks for several rows (the leasing lines' contracts).</summary>
+        public event EventHandler<Grid.SelectPressedEventArgs> SelectPressed;
+
+        /// <summary>Keeps the method and loads the rows now.</summary>
+        public void SetMethodReloadXPViewAndLoadData(Action<CriteriaOperator, int?> method)
+        {
+            MethodReloadXPView = method;
+            method?.Invoke(CritOperator, SelectedTemplateOid);
         }
 
-        private static string MemberName(Expression e)
-            => e is UnaryExpression u ? MemberName(u.Operand) : e is MemberExpression m ? m.Member.Name : throw new ArgumentException(e.ToString());
+        /// <summary>The field may be emptied.</summary>
+        public void AllowNull() => AllowNullInput = DevExpress.Utils.DefaultBoolean.True;
+
+        /// <summary>Loads the rows again (the list changed: an entry was added).</summary>
+        public void ReloadData()
+        {
+            if (MethodReloadXPView != null) MethodReloadXPView(CritOperator, SelectedTemplateOid);
+            else { (DataSource as XPView)?.Reload(); ForceRefresh(); }
+        }
+
+        public void RaiseAddPressed(object sender) => AddPressed?.Invoke(sender, EventArgs.Empty);
+        public void RaiseEditPressed(object sender, object value) => EditPressed?.Invoke(sender, new EditPressedEventArgs(value));
+        public void RaiseSelectPressed(object sender, List<object> keys) => SelectPressed?.Invoke(sender, new Grid.SelectPressedEventArgs(keys));
+    }
+
+    /// <summary>The ERP's lookup: a list of rows with, at its right, an add button ("+") and an edit button ("…") that the
+    /// view binds on OnFirstPopup (raised the first time the list opens or a button is used). A value that is not among
+    /// the rows (an entry just created) loads the rows again.</summary>
+    public class LookUpField : LookUpEdit
+    {
+        private bool _popped;
+
+        public LookUpField()
+        {
+            BtnAdd = new LookUpFieldButton("+") { Name = "BtnAdd", BeforeClick = EnsureFirstPopup };
+            BtnEdit = new LookUpFieldButton("…") { Name = "BtnEdit", BeforeClick = EnsureFirstPopup };
+            BtnAdd.Click += (s, e) => Properties.RaiseAddPressed(this);
+            BtnEdit.Click += (s, e) => Properties.RaiseEditPressed(this, EditValue);
+            Properties.EditButton.Click += (s, e) => Properties.RaiseEditPressed(this, EditValue);
+        }
+
+        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemLookUpField();
+        public new RepositoryItemLookUpField Properties => (RepositoryItemLookUpField)GetProperties();
+        public LookUpFieldButton BtnAdd { get; }
+        public LookUpFieldButton BtnEdit { get; }
+        public bool IsInCustomizationMode { get; set; }
+        public event EventHandler OnFirstPopup;
+
+        private void EnsureFirstPopup()
+        {
+            if (_popped) return;
+            _popped = true;
+            OnFirstPopup?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected override void OnDropDown(EventArgs e) { EnsureFirstPopup(); base.OnDropDown(e); }
+
+        /// <summary>A transparent colour (a locked field) shows the parent's colour (the list box has no transparency).</summary>
+        public override Color BackColor
+        {
+            get => base.BackColor;
+            set => base.BackColor = value.A < 255 ? Parent?.BackColor ?? SystemColors.Control : value;
+        }
+
+        public override object EditValue
+        {
+            get => base.EditValue;
+            set
+            {
+                if (value != null && !(value is int i && i <= 0) && Properties.DataSource != null && !Items.Cast<object>().Any(o => Equals(ValueOf(o), value)))
+                    Properties.ReloadData();
+                base.EditValue = value is int n && n <= 0 ? null : value;
+            }
+        }
+
+        protected override void OnParentChanged(EventArgs e)
+        {
+            base.OnParentChanged(e);
+            foreach (var b in new[] { BtnAdd, BtnEdit })
+            {
+                b.Parent?.Controls.Remove(b);
+                if (Parent != null) Parent.Controls.Add(b);
+            }
+            if (Parent != null) Parent.Layout += (s, a) => PlaceButtons();
+            PlaceButtons();
+        }
+        protected override void OnLocationChanged(EventArgs e) { base.OnLocationChanged(e); PlaceButtons(); }
+        protected override void OnSizeChanged(EventArgs e) { base.OnSizeChanged(e); PlaceButtons(); }
+        /// <summary>The buttons take the right end of the field's bounds.</summary>
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+            => base.SetBoundsCore(x, y, (specified & BoundsSpecified.Width) != 0 && width > 100 ? width - 50 : width, height, specified);
+        protected override void OnVisibleChanged(EventArgs e) { base.OnVisibleChanged(e); BtnAdd.Visible = BtnEdit.Visible = Visible; }
+        protected override void OnEnabledChanged(EventArgs e) { base.OnEnabledChanged(e); BtnAdd.Visible = Enabled && Properties.AllowAddValue; }
+
+        private void PlaceButtons()
+        {
+            BtnAdd.SetBounds(Right + 1, Top - 1, 24, Math.Max(Height + 2, 24));
+            BtnEdit.SetBounds(Right + 26, Top - 1, 24, Math.Max(Height + 2, 24));
+        }
     }
 }
 
-namespace Rennovel.Framework.API.PXAF { internal static class NamespaceMarker { } }
-namespace Rennovel.Framework.Commons.Exceptions { internal static class NamespaceMarker { } }
-
-namespace Rennovel.Framework.API.Entities
+namespace Rennovel.Framework.Controls.UserControls
 {
-    public abstract partial class EntityExtension
+    using DevExpress.XtraRichEdit;
+
+    /// <summary>The ERP's notes box: a rich text editor (RichControl.RtfText holds the notes).</summary>
+    public class NotesControl : XtraUserControl
     {
-        /// <summary>Set by a view once it has given a new entity its default values.</summary>
-        public bool InitializeDefaultValue { get; set; }
+        public NotesControl() { RichControl = new RichEditControl { Dock = DockStyle.Fill, Name = "RichControl" }; Controls.Add(RichControl); }
+        public RichEditControl RichControl { get; }
     }
 }
 
 namespace Rennovel.Framework.Controls
 {
     using System.Collections;
-    using System.Linq;
-    using DevExpress.Data.Filtering;
     using DevExpress.Xpo;
     using DevExpress.Xpo.Metadata;
     using Rennovel.Framework.Commons.XPO;
 
-    /// <summary>The ERP's grid: given entities of its template's class, it shows them as rows of an XPView (ViewRecord).</summary>
+    /// <summary>The ERP's grid: given entities of its template's class, it shows them as rows of an XPView (ViewRecord),
+    /// except for a collection view model's entities (its rows stay the entities); PopulateColumns(type) shows the type's
+    /// ColumnVisible members with their display names.</summary>
     public class PGridControl : DevExpress.XtraGrid.GridControl
     {
+        private object _raw;
+        private object _templateViewModel;
         public PGridControl() { MainView = new DevExpress.XtraGrid.Views.Grid.GridView(); }
         /// <summary>Several rows may be selected.</summary>
         public bool ForceMultiSelect { get => ((DevExpress.XtraGrid.Views.Grid.GridView)MainView).OptionsSelection.MultiSelect; set => ((DevExpress.XtraGrid.Views.Grid.GridView)MainView).OptionsSelection.MultiSelect = value; }
         public XPClassInfo TemplateClassInfo { get; set; }
-        /// <summary>Rows are view records (a list view model's grid) rather than the entities bound (a detail collection).</summary>
-        public bool ShowsRecords { get; set; }
+        /// <summary>The list view model whose entities the grid shows.</summary>
+        public object TemplateViewModel { get => _templateViewModel; set { _templateViewModel = value; if (_raw != null) DataSource = _raw; } }
+
+        /// <summary>Rows stay the entities bound unless the grid serves a list view model (a detail collection's grid keeps entities).</summary>
+        private bool ShowsEntities()
+        {
+            if (TemplateViewModel == null) return true;
+            for (Type t = TemplateViewModel.GetType(); t != null; t = t.BaseType)
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Business.CollectionViewModel<>)) return true;
+            return false;
+        }
 
         public new object DataSource
         {
             get => base.DataSource;
             set
             {
+                _raw = value;
                 var entities = (value as IEnumerable)?.OfType<PXPBaseObject>().ToList();
-                if (!ShowsRecords && TemplateClassInfo != null && MainView is DevExpress.XtraGrid.Views.Grid.GridView gv && gv.Columns.Count == 0) // the template's columns
-                    gv.PopulateColumns(Business.Controllers.Helper.GeneralViewModelHelper.CreateXPView(new PUnitOfWork(), TemplateClassInfo.ClassType, null));
-                if (!ShowsRecords || TemplateClassInfo == null || entities == null || entities.Count == 0 && !(value is IList)) { base.DataSource = value; return; }
+                if (TemplateClassInfo == null || ShowsEntities() || entities == null || entities.Count == 0 && !(value is IList)) { base.DataSource = value; return; }
                 Session session = entities.FirstOrDefault()?.Session ?? new PUnitOfWork();
                 var view = Business.Controllers.Helper.GeneralViewModelHelper.CreateXPView(session, TemplateClassInfo.ClassType,
                     new InOperator("Oid", entities.Select(e => (object)e.Oid).ToArray()));
                 base.DataSource = view;
+            }
+        }
+
+        public void PopulateColumns(Type type)
+        {
+            var view = (DevExpress.XtraGrid.Views.Base.ColumnView)MainView;
+            view.PopulateColumns(type);
+            var shown = Rennovel.Framework.View.ListColumns.Of(type);
+            foreach (var c in view.Columns)
+            {
+                int at = shown.FindIndex(x => x.Name == c.FieldName);
+                c.Visible = at >= 0;
+                if (at >= 0) { c.VisibleIndex = at; c.Caption = shown[at].Caption; }
             }
         }
     }
@@ -104,6 +298,8 @@ namespace Rennovel.Framework.Controls
 
 namespace Rennovel.Framework.Controls.Grid
 {
+    using DevExpress.XtraGrid.Views.Base;
+
     public class TemplateBarManagerEventArgs : EventArgs
     {
         public TemplateBarManagerEventArgs(int templateOid) { TemplateOid = templateOid; }
@@ -116,14 +312,22 @@ namespace Rennovel.Framework.Controls.Grid
         public event EventHandler<TemplateBarManagerEventArgs> SelectedTemplateChanged;
         public void SelectTemplate(int oid) => SelectedTemplateChanged?.Invoke(this, new TemplateBarManagerEventArgs(oid));
     }
+
+    public static class GridHelper
+    {
+        /// <summary>The rows of the view's selection that are T (else the focused row).</summary>
+        public static List<T> GetSelectedEntities<T>(ColumnView view) where T : class
+        {
+            var rows = view.GetSelectedRows().Select(view.GetRow).OfType<T>().ToList();
+            if (rows.Count == 0 && view.GetFocusedRow() is T focused) rows.Add(focused);
+            return rows;
+        }
+    }
 }
 
 namespace Rennovel.Framework.Controls.UserControls.Grid
 {
-    using System.Collections.Generic;
-    using DevExpress.XtraBars;
     using DevExpress.XtraGrid.Views.Grid;
-    using DevExpress.Xpo.Metadata;
     using Rennovel.Framework.Controls.Grid;
 
     /// <summary>The bar of a GridWithBar: add, edit, delete, refresh, close, and its templates.</summary>
@@ -141,6 +345,8 @@ namespace Rennovel.Framework.Controls.UserControls.Grid
         public BarButtonItem BtnRefresh { get; } = new BarButtonItem { Caption = "Actualiser" };
         public BarButtonItem BtnClose { get; } = new BarButtonItem { Caption = "Fermer" };
         public TemplateBarManager TemplateBarManager { get; } = new TemplateBarManager();
+        /// <summary>Hides the column-template buttons (the stand-in shows none).</summary>
+        public void HideOnlyTemplateButtons() { }
     }
 
     /// <summary>A grid with its bar, over a list view model of the template's class.</summary>
@@ -148,7 +354,7 @@ namespace Rennovel.Framework.Controls.UserControls.Grid
     {
         public GridWithBar()
         {
-            Grid = new PGridControl { Dock = DockStyle.Fill };
+            Grid = new PGridControl { Dock = DockStyle.Fill, Name = "Grid" };
             Controls.Add(Grid);
             ToolBar.Bar.ToolStrip.Dock = DockStyle.Top;
             Controls.Add(ToolBar.Bar.ToolStrip);
@@ -158,19 +364,13 @@ namespace Rennovel.Framework.Controls.UserControls.Grid
         public GridToolBar ToolBar { get; } = new GridToolBar();
         /// <summary>Title of the grid's exports.</summary>
         public string ExportText { get; set; }
+        public object TemplateViewModel { get; private set; }
         public bool CanDisplayInfoBar { get; set; }
         public int SelectedTemplateOid { get; set; }
         public bool ShouldSetControlKeyManually { get; set; }
-        public object TemplateViewModel { get; private set; }
 
         public void SetTemplateInfos(XPClassInfo classInfo, int userOid, int groupOid, bool isLookup) => Grid.TemplateClassInfo = classInfo;
-        public void SetTemplateViewModel(object listViewModel)
-        {
-            TemplateViewModel = listViewModel;
-            for (Type t = listViewModel?.GetType(); t != null; t = t.BaseType)
-                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Business.CollectionViewModel<>)) return;
-            Grid.ShowsRecords = listViewModel != null;
-        }
+        public void SetTemplateViewModel(object listViewModel) => TemplateViewModel = Grid.TemplateViewModel = listViewModel;
 
         /// <summary>When the grid is first shown, its list view model reads its entities (EntitiesLoaded).</summary>
         protected override void OnLoad(EventArgs e)
@@ -183,16 +383,57 @@ namespace Rennovel.Framework.Controls.UserControls.Grid
 
 namespace Rennovel.Framework.API.DevX.Extensions { internal static class NamespaceMarker { } }
 
-namespace Rennovel.Framework.Controls
+namespace Rennovel.Framework.Controls.Controls.CustomEventArgs
 {
-    public class PCheckEdit : CheckEdit { }
-    public class PGroupControl : GroupControl { }
-    public class PSvgImageCollection : DevExpress.Utils.SvgImageCollection { }
-
-    public class PSimpleButton : SimpleButton
+    public class CustomEditableChangedEventArgs : EventArgs
     {
-        /// <summary>The bar manager whose shortcuts the button shares (none in the stand-in).</summary>
-        public object Manager { get; set; }
+        public List<DevExpress.XtraTreeList.Columns.TreeListColumn> TreeColumnsNotToHandle { get; } = new List<DevExpress.XtraTreeList.Columns.TreeListColumn>();
+    }
+}
+
+namespace Rennovel.Framework.Controls.UserControls.Listings { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Commons.Helpers { internal static class NamespaceMarker { } }
+
+namespace Rennovel.Framework.Controls.Tools
+{
+    public static class BindingTools
+    {
+        /// <summary>Binds a property of the control to a member of the binding source's object.</summary>
+        public static Binding SetBinding<TControl, TValue, TSource>(this Control owner, TControl control, Expression<Func<TControl, TValue>> controlProperty,
+            Expression<Func<TSource, TValue>> sourceMember, BindingSource source, bool formattingEnabled, DataSourceUpdateMode updateMode) where TControl : Control
+        {
+            string property = MemberName(controlProperty.Body), member = MemberName(sourceMember.Body);
+            Binding old = control.DataBindings[property];
+            if (old != null) control.DataBindings.Remove(old);
+            Binding binding = control.DataBindings.Add(property, source, member, formattingEnabled, updateMode);
+            // As with a binding source: any change the object reports refreshes all its bindings (a member set without its own notice too).
+            if (source.Current is INotifyPropertyChanged notifier)
+                notifier.PropertyChanged += (s, e) => { if (binding.Control != null) binding.ReadValue(); };
+            return binding;
+        }
+
+        private static string MemberName(Expression e)
+            => e is UnaryExpression u ? MemberName(u.Operand) : e is MemberExpression m ? m.Member.Name : throw new ArgumentException(e.ToString());
+    }
+}
+
+namespace Rennovel.Framework.Business.XPO
+{
+    /// <summary>Builds the rows of an entity type for a lookup; XpViewLoaded gives them (a handler added later gets them at once).</summary>
+    public class XpoViewTool
+    {
+        private XPView _view;
+        private Commons.Delegates.XPViewGenerated _loaded;
+        public event Commons.Delegates.XPViewGenerated XpViewLoaded
+        {
+            add { _loaded += value; if (_view != null) value(this, new XPViewGeneratedEventArgs(_view)); }
+            remove { _loaded -= value; }
+        }
+        public void GenerateXPView(Type type, CriteriaOperator criteria = null, int? templateOid = null, object parameter = null)
+        {
+            _view = Rennovel.Framework.Business.Controllers.Helper.GeneralViewModelHelper.CreateXPView(new Commons.XPO.PUnitOfWork(), type, criteria);
+            _loaded?.Invoke(this, new XPViewGeneratedEventArgs(_view));
+        }
     }
 }
 
@@ -208,45 +449,18 @@ namespace Rennovel.Framework.Controls.Controls.Graphical
     }
 }
 
-namespace Rennovel.Framework.Controls.UserControls
+namespace Rennovel.Framework.API.Entities
 {
-    /// <summary>Notes in rich text.</summary>
-    public class NotesControl : XtraUserControl
+    public abstract partial class EntityExtension
     {
-        public NotesControl() { Controls.Add(RichControl); }
-        public DevExpress.XtraRichEdit.RichEditControl RichControl { get; } = new DevExpress.XtraRichEdit.RichEditControl { Dock = DockStyle.Fill, Name = "RichControl" };
-    }
-}
-
-
-namespace Rennovel.Framework.Business.XPO
-{
-    using DevExpress.Data.Filtering;
-    using DevExpress.Xpo;
-    using Rennovel.Framework.Commons.CustomEventArgs;
-    using Rennovel.Framework.Commons.Delegates;
-
-    /// <summary>Loads the rows of a lookup (an XPView of a type) "in the background": a handler added after the load gets them at once.</summary>
-    public class XpoViewTool
-    {
-        private XPView _view;
-        private XPViewGenerated _loaded;
-
-        public event XPViewGenerated XpViewLoaded
-        {
-            add { _loaded += value; if (_view != null) value(this, new XPViewGeneratedEventArgs(_view)); }
-            remove { _loaded -= value; }
-        }
-
-        public void GenerateXPView(Type type, CriteriaOperator criteria = null)
-        {
-            _view = Controllers.Helper.GeneralViewModelHelper.CreateXPView(new Rennovel.Framework.Commons.XPO.PUnitOfWork(), type, criteria);
-            _loaded?.Invoke(this, new XPViewGeneratedEventArgs(_view));
-        }
+        /// <summary>Set by a view once it has given a new entity its default values.</summary>
+        public bool InitializeDefaultValue { get; set; }
     }
 }
 
 // Namespaces that the screens import and whose types the ERP's other controls would hold.
+namespace Rennovel.Framework.API.PXAF { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Commons.Exceptions { internal static class NamespaceMarker { } }
 namespace Rennovel.Framework.Controls.Mvvm { internal static class ControlsNamespaceMarker { } }
 namespace Rennovel.Framework.Controls.Enums { internal static class ControlsNamespaceMarker { } }
 namespace Rennovel.Framework.Commons.Helpers.Common { internal static class ControlsNamespaceMarker { } }

@@ -13,6 +13,8 @@ using DevExpress.Mvvm;
 using DevExpress.Utils.MVVM;
 using DevExpress.Xpo;
 using DevExpress.Xpo.Metadata;
+using DevExpress.XtraBars;
+using DevExpress.XtraTab;
 using Rennovel.Framework.Business;
 using Rennovel.Framework.Business.Command;
 using Rennovel.Framework.Commons.XPO;
@@ -73,43 +75,33 @@ namespace Rennovel.Framework.View
     }
 
     /// <summary>A contextual action shown as a bar button.</summary>
-    /// <summary>A button of a view's bar; Visibility as the ERP's bar items have it.</summary>
-    public class BarButton : ToolStripButton
-    {
-        public BarButton(string caption) : base(caption) { }
-        public DevExpress.XtraBars.BarItemVisibility Visibility
-        {
-            get => Available ? DevExpress.XtraBars.BarItemVisibility.Always : DevExpress.XtraBars.BarItemVisibility.Never;
-            set => Available = value != DevExpress.XtraBars.BarItemVisibility.Never;
-        }
-    }
-
     public class ActionBarItem
     {
-        public ActionBarItem(ActionBase action, ToolStripItem barItem) { Action = action; BarItem = barItem; }
+        public ActionBarItem(ActionBase action, BarItem barItem) { Action = action; BarItem = barItem; }
         public ActionBase Action { get; }
-        public ToolStripItem BarItem { get; }
+        public BarItem BarItem { get; }
     }
 
-    /// <summary>Common part of the edit and list windows: a tool bar (ToolStrip until the DevExpress bars stand-in is back) with the window's buttons, then the
+    /// <summary>Common part of the edit and list windows: a bar (BarManager/Bar of the DevExpress stand-in) with the window's buttons, then the
     /// contextual actions of the view model, updated from their ActionUpdate.</summary>
     public class BaseBarView<TViewModel> : BaseView<TViewModel> where TViewModel : class
     {
         public BaseBarView()
         {
-            MainBar = new ToolStrip { Dock = DockStyle.Top };
-            Controls.Add(MainBar);
+            BarManager = new BarManager { Form = this };
+            MainBar = new Bar(BarManager, "MainBar");
         }
         public BaseBarView(AppPerfPreLoad appPerfPreLoad) : this() { }
 
-        public ToolStrip MainBar { get; }
+        public BarManager BarManager { get; }
+        public Bar MainBar { get; }
         public List<ActionBarItem> ActionBarItems { get; } = new List<ActionBarItem>();
 
-        protected BarButton AddButton(string caption, Action click)
+        protected BarButtonItem AddButton(string caption, Action click)
         {
-            var item = new BarButton(caption);
-            item.Click += (s, e) => click();
-            MainBar.Items.Add(item);
+            var item = new BarButtonItem(BarManager, caption);
+            item.ItemClick += (s, e) => click();
+            MainBar.AddItem(item);
             return item;
         }
 
@@ -120,11 +112,10 @@ namespace Rennovel.Framework.View
             bool first = true;
             foreach (ActionBase action in vm.ContextualActions.OfType<ActionBase>())
             {
-                var item = new ToolStripButton(action.Text);
-                item.Click += (s, e) => { action.Execute(); UpdateAllActions(); };
-                action.Updated += (s, e) => { item.Enabled = action.Enabled; item.Visible = action.Visible; };
-                if (first) MainBar.Items.Add(new ToolStripSeparator());
-                MainBar.Items.Add(item);
+                var item = new BarButtonItem(BarManager, action.Text);
+                item.ItemClick += (s, e) => { action.Execute(); UpdateAllActions(); };
+                action.Updated += (s, e) => { item.Enabled = action.Enabled; item.Visibility = action.Visible ? BarItemVisibility.Always : BarItemVisibility.Never; };
+                MainBar.AddItem(item).BeginGroup = first;
                 first = false;
                 ActionBarItems.Add(new ActionBarItem(action, item));
             }
@@ -145,22 +136,22 @@ namespace Rennovel.Framework.View
         {
             BtnSave = AddButton("Enregistrer", () => Save());
             BtnSaveAndClose = AddButton("Enregistrer et fermer", () => { if (Save()) Close(); });
-            BtnPrint = AddButton("Imprimer", () => { });
-            BtnPrint.Available = false; // the ERP prints its documents from their own screens; no edit view of the stand-in prints
+            BtnPrint = AddButton("Imprimer", () => { }).Links[0]; // the print button's link in the bar (Visible)
+            BtnPrint.Visible = false; // the ERP prints its documents from their own screens; no edit view of the stand-in prints
             CreateActionButtons();
             Width = 1000; Height = 650;
         }
         public BaseEditView(AppPerfPreLoad appPerfPreLoad) : this() { }
 
-        public ToolStripButton BtnSave { get; }
-        public ToolStripButton BtnSaveAndClose { get; }
-        public BarButton BtnPrint { get; }
+        public BarButtonItem BtnSave { get; }
+        public BarButtonItem BtnSaveAndClose { get; }
+        public BarItemLink BtnPrint { get; }
 
         /// <summary>The entity can no longer be edited: its editors and the save buttons are disabled (the actions stay).</summary>
         protected void RefreshReadOnlyViewState()
         {
             BtnSave.Enabled = BtnSaveAndClose.Enabled = false;
-            foreach (Control c in Controls.OfType<Control>().Where(c => c != MainBar).ToList()) DisableEditors(c);
+            foreach (Control c in Controls.OfType<Control>().Where(c => c != MainBar.ToolStrip).ToList()) DisableEditors(c);
         }
         private static void DisableEditors(Control c)
         {
@@ -210,45 +201,47 @@ namespace Rennovel.Framework.View
                 SelectionMode = DataGridViewSelectionMode.FullRowSelect, MultiSelect = true, AutoGenerateColumns = false,
                 AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill,
             };
-            TabControl = new TabControl { Dock = DockStyle.Top, Height = 24 };
+            TabControl = new XtraTabControl { Dock = DockStyle.Top, Height = 24 };
             Controls.Add(Grid);
             Controls.Add(TabControl);
             Grid.BringToFront();
             Grid.SelectionChanged += (s, e) => SyncSelection();
             Grid.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) ListViewModel?.Edit(); };
-            TabControl.SelectedIndexChanged += (s, e) => OnSelectedTabChanged();
+            TabControl.SelectedPageChanged += (s, e) => TabControl_SelectedPageChanged(s, e);
             Width = 1000; Height = 600;
         }
         public BaseReadOnlyGridView(AppPerfPreLoad appPerfPreLoad) : this() { }
 
-        public BarButton BtnNew { get; }
-        public BarButton BtnEdit { get; }
-        public BarButton BtnDelete { get; }
-        public BarButton BtnRefresh { get; }
-        public BarButton BtnDuplicate { get; }
+        public BarButtonItem BtnNew { get; }
+        public BarButtonItem BtnEdit { get; }
+        public BarButtonItem BtnDelete { get; }
+        public BarButtonItem BtnRefresh { get; }
+        public BarButtonItem BtnDuplicate { get; }
         public DataGridView Grid { get; }
-        public TabControl TabControl { get; }
+        public XtraTabControl TabControl { get; }
         public ListReadOnlyViewModel<TEntity> ListViewModel => ViewModel as ListReadOnlyViewModel<TEntity>;
 
         /// <summary>Adds the tabs of the list (a derived list adds its own, then calls the base, which adds "Tous").</summary>
-        protected virtual void InitTabs() => AddPage(new DevExpress.XtraTab.XtraTabPage { Text = "Tous", Name = "ListAll" });
-        protected void AddPage(TabPage page) => TabControl.TabPages.Add(page);
+        protected virtual void InitTabs() => AddPage(new XtraTabPage { Name = "ListAll", Text = "Tous" });
+        protected void AddPage(XtraTabPage page) => TabControl.TabPages.Add(page);
         protected virtual void OnSelectedTabChanged()
         {
-            if (IsHandleCreated && TabControl.SelectedTab is DevExpress.XtraTab.XtraTabPage page) TabControl_SelectedPageChanged(TabControl, new DevExpress.XtraTab.TabPageChangedEventArgs(null, page));
+            if (IsHandleCreated && TabControl.SelectedTabPage is XtraTabPage page) TabControl_SelectedPageChanged(TabControl, new TabPageChangedEventArgs(null, page));
         }
 
-        /// <summary>A tab was chosen: the "all" tab (ListAll) lists every entity; the actions are built again for the tab, the list refreshed.</summary>
-        protected virtual void TabControl_SelectedPageChanged(object sender, DevExpress.XtraTab.TabPageChangedEventArgs e)
+        /// <summary>A tab was chosen: the "all" tab (ListAll) lists every entity, else the entities of that tab (the view model's FilterValue);
+        /// the actions are built again for the tab, the list refreshed.</summary>
+        protected virtual void TabControl_SelectedPageChanged(object sender, TabPageChangedEventArgs e)
         {
             if (e.Page?.Name == "ListAll" && ListViewModel != null) ListViewModel.FilterValue = null;
             if (ViewModel is BaseViewModel vm)
             {
-                foreach (var a in ActionBarItems) MainBar.Items.Remove(a.BarItem);
+                foreach (var a in ActionBarItems) foreach (var link in a.BarItem.Links.ToList()) MainBar.RemoveLink(link);
                 ActionBarItems.Clear();
                 vm.ResetContextualActions();
                 CreateActionButtons();
             }
+            ListViewModel?.RefreshData();
             RefreshGrid();
         }
 
@@ -258,7 +251,7 @@ namespace Rennovel.Framework.View
             InitTabs();
             TabControl.Visible = TabControl.TabPages.Count > 1;
             CreateActionButtons();
-            BtnDuplicate.Enabled = ListViewModel?.CanDuplicate() ?? false;
+            if (BtnDuplicate.Visibility != BarItemVisibility.Never) BtnDuplicate.Enabled = ListViewModel?.CanDuplicate() ?? false;
             PopulateColumns();
             RefreshGrid();
             if (TabControl.TabPages.Count > 1) OnSelectedTabChanged();
@@ -351,6 +344,17 @@ namespace Rennovel.Framework.View
         public PXPBaseObject Entity => EntityViewModel?.EntityObject;
         /// <summary>The editor of a member by name (tests and view extensions find them so).</summary>
         public Control GetEditor(string member) => _editors.TryGetValue(member, out var c) ? c : null;
+        /// <summary>The trees of the entity's lines and their detail grids (view extensions get them).</summary>
+        public List<Controls.PTreeList> LineTrees { get; } = new List<Controls.PTreeList>();
+        public List<DevExpress.XtraVerticalGrid.VGridControl> LineDetails { get; } = new List<DevExpress.XtraVerticalGrid.VGridControl>();
+
+        /// <summary>A button of a view extension in the bar.</summary>
+        public BarButtonItem AddExtensionButton(string caption, string name, Action click)
+        {
+            var item = AddButton(caption, click);
+            item.Name = name;
+            return item;
+        }
 
         public bool Save()
         {
@@ -386,15 +390,35 @@ namespace Rennovel.Framework.View
             }
             foreach (XPMemberInfo m in Entity.ClassInfo.Members.Where(m => m.IsCollection && m.IsAggregated))
             {
+                // The lines in a tree (columns: the line's members), the focused line's members in a detail grid under it.
                 // A document screen edits its POCO lines (the view model's Lines) and tells the view model the selected line.
                 object pocoLines = m.Name == "Lines" ? ViewModel.GetType().GetProperty("Lines")?.GetValue(ViewModel) : null;
-                var grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, ReadOnly = pocoLines == null, Name = m.Name };
-                grid.DataSource = pocoLines ?? m.GetValue(Entity);
-                if (pocoLines != null) grid.CurrentCellChanged += (s, e) => ViewModel.GetType().GetProperty("SelectedLine").SetValue(ViewModel, grid.CurrentRow?.DataBoundItem);
+                var tree = new Controls.PTreeList { Dock = DockStyle.Fill, Name = m.Name, AllowUserToAddRows = false, ReadOnly = pocoLines == null };
+                Type xpoLine = m.CollectionElementType?.ClassType;
+                tree.DataSource = pocoLines != null && xpoLine != null && Commons.ReflectionHelper.DynamicPropertyHelper.PocoTypes.ContainsKey(xpoLine)
+                    ? new RuntimeLines(pocoLines, Commons.ReflectionHelper.DynamicPropertyHelper.GetRuntimeType(xpoLine)) : pocoLines ?? m.GetValue(Entity);
+                tree.PopulateColumns();
+                // Run-time members (the extensions' line members) are captioned by their display names.
+                foreach (var c in tree.Columns)
+                    if (m.CollectionElementType?.FindMember(c.FieldName)?.FindAttributeInfo(typeof(DevExpress.Xpo.DisplayNameAttribute)) is DevExpress.Xpo.DisplayNameAttribute dn) c.Caption = dn.DisplayName;
+                var detail = new DevExpress.XtraVerticalGrid.VGridControl { Dock = DockStyle.Bottom, Height = 150, Name = m.Name + "Detail" };
+                object focusedLine = null;
+                if (pocoLines != null) tree.CurrentCellChanged += (s, e) =>
+                {
+                    ViewModel.GetType().GetProperty("SelectedLine").SetValue(ViewModel, tree.CurrentRow?.DataBoundItem);
+                    // Another line: the line detail's extensions (piano/tune rows) for it.
+                    if (tree.CurrentRow?.DataBoundItem != null && tree.CurrentRow.DataBoundItem != focusedLine) { API.Views.EditViewExtensions.AttachLineDetail(this, detail); detail.RefreshRows(); }
+                    focusedLine = tree.CurrentRow?.DataBoundItem;
+                };
+                foreach (var c in tree.Columns) detail.Rows.Add(new DevExpress.XtraVerticalGrid.Rows.EditorRow(c.FieldName));
+                tree.FocusedNodeChanged += (s, e) => { detail.DataSource = e.Node == null ? null : new[] { tree.GetDataRecordByNode(e.Node) }; };
                 var lines = new DevExpress.XtraTab.XtraTabPage { Text = m.Name == "Lines" ? "Lignes" : m.Name };
-                lines.Controls.Add(grid);
+                lines.Controls.Add(tree);
+                lines.Controls.Add(detail);
                 Tabs.TabPages.Add(lines);
-                _editors[m.Name] = grid;
+                _editors[m.Name] = tree;
+                LineTrees.Add(tree);
+                LineDetails.Add(detail);
             }
             Entity.PropertyChanged += (s, e) => PushValues();
             PushValues();
@@ -472,6 +496,14 @@ namespace Rennovel.Framework.View
             }
             finally { _pushing = false; }
         }
+    }
+
+    /// <summary>A document's POCO lines as its line tree binds them: the run-time line type's properties (the extensions' line members) are its columns.</summary>
+    internal class RuntimeLines : BindingSource
+    {
+        private readonly Type _lineType;
+        public RuntimeLines(object lines, Type lineType) : base(lines, null) { _lineType = lineType; }
+        public override PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors) => TypeDescriptor.GetProperties(_lineType);
     }
 
     /// <summary>The ERP's generic list window of one of its own entity types.</summary>
