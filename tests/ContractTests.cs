@@ -111,6 +111,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                     uow.CommitChanges();
                     pianoOid = piano.Oid;
                 }
+                main.Show();
                 main.FindMenu("mnuTreatmentContracts").PerformClick();
                 var list = (ListReadOnlyViewModel<Contract>)FrameworkServices.DocumentManagerService.Documents.Last().Content;
                 list.FocusedEntity = list.Entities.Single(c => c.Oid == oid);
@@ -118,7 +119,6 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var doc = (ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last();
                 var vm = (ContractViewModel)doc.Content;
                 var view = (Rennovel.Framework.View.GenericEditView)doc.View;
-                doc.Show();
                 var tree = (Rennovel.Framework.Controls.PTreeList)view.GetEditor("Lines");
                 view.Tabs.SelectedTabPage = (DevExpress.XtraTab.XtraTabPage)tree.Parent;
                 var lookup = (Rennovel.Framework.Controls.RepositoryItemLookUpField)tree.Columns.Single(c => c.FieldName.EndsWith("_PianoOid")).ColumnEdit;

@@ -445,7 +445,8 @@ namespace Rennovel.Framework.View
             else if (t.IsEnum) { var cb = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList }; cb.Items.AddRange(Enum.GetValues(t).Cast<object>().ToArray()); c = cb; }
             else if (typeof(PXPBaseObject).IsAssignableFrom(t))
             {
-                var cb = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+                var cb = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, FormattingEnabled = true };
+                cb.Format += (s, e) => e.Value = e.ListItem?.ToString() ?? string.Empty; // an entity without a text (no code yet) shows empty
                 cb.Items.Add(string.Empty);
                 foreach (object o in new XPCollection(Entity.Session, t)) cb.Items.Add(o);
                 c = cb;
