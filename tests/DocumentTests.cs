@@ -295,6 +295,36 @@ namespace Rennovel.Gescom.RenriBex.Tests
             }
         }
 
+        /// <summary>Types a value in a cell of the lines tree as a user does.</summary>
+        private static void Type(System.Windows.Forms.DataGridView grid, int row, string column, string text)
+        {
+            grid.CurrentCell = grid.Rows[row].Cells[grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().Single(c => c.DataPropertyName == column).Index];
+            Assert.True(grid.BeginEdit(true));
+            grid.EditingControl.Text = text;
+            grid.NotifyCurrentCellDirty(true);
+            Assert.True(grid.EndEdit());
+        }
+
+        [Fact]
+        public void SalesScreen_TheUserTypesALineItemAndSerialInTheTree_SavingMakesThePiano()
+        {
+            using (var main = TestHost.Start())
+            {
+                var (partner, _) = NewPartnerAndItem();
+                var (vm, tree) = NewFromMenu<BaseSalesDocumentViewModel, SalesDocument>(main, "mnuErpSales");
+                vm.Entity.Type = EDocumentType.CustomerInvoiceAccounting;
+                vm.Entity.PartnerOid = partner;
+                var grid = (System.Windows.Forms.DataGridView)tree;
+                ((Rennovel.Framework.View.GenericEditView)tree.FindForm()).MainBar.ToolStrip.Items.Cast<System.Windows.Forms.ToolStripItem>().Single(i => i.Text == "Nouvelle ligne").PerformClick();
+                Type(grid, 0, "Item", "U1");
+                Type(grid, 0, "TrackingNumber", "S9");
+                Assert.Equal(("U1", "S9"), (vm.Lines.Single().Item?.Code, vm.Lines.Single().TrackingNumber));
+                Assert.True(vm.Save());
+                Assert.Equal("S9", ((Piano)Get(vm.Lines.Single(), nameof(IXpoLine.Piano)))?.TrackingNumber);
+                foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
+            }
+        }
+
         [Theory]
         [InlineData("mnuErpPurchases")]
         [InlineData("mnuErpStocks")]

@@ -2200,6 +2200,20 @@ namespace DevExpress.XtraTreeList
         public bool ShowCheckBoxes { get; set; }
     }
 
+    /// <summary>A text cell of the tree: in a lookup column the user types the display text of one of its rows (what the user would pick), the cell takes the row's key.</summary>
+    class LookUpTextCell : DataGridViewTextBoxCell
+    {
+        public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, TypeConverter formattedValueTypeConverter, TypeConverter valueTypeConverter)
+        {
+            if (!((OwningColumn?.Tag as TreeListColumn)?.ColumnEdit is RepositoryItemLookUpEditBase lk) || !(formattedValue is string text))
+                return base.ParseFormattedValue(formattedValue, cellStyle, formattedValueTypeConverter, valueTypeConverter);
+            object row = DataHelper.Rows(lk.DataSource).FirstOrDefault(r => string.Equals(Convert.ToString(string.IsNullOrEmpty(lk.DisplayMember) ? r : DataHelper.GetValue(lk.DataSource, r, lk.DisplayMember)), text.Trim(), StringComparison.OrdinalIgnoreCase));
+            if (row == null && text.Trim().Length > 0) throw new FormatException(text);
+            object value = row == null ? null : string.IsNullOrEmpty(lk.ValueMember) ? row : DataHelper.GetValue(lk.DataSource, row, lk.ValueMember);
+            return value == null && ValueType != null && ValueType.IsValueType ? Activator.CreateInstance(ValueType) : value;
+        }
+    }
+
     /// <summary>A DataGridView showing the rows of DataSource flat; nodes are its rows.</summary>
     public class TreeList : DevExpress.XtraEditors.Container.EditorContainer
     {
@@ -2334,7 +2348,7 @@ namespace DevExpress.XtraTreeList
                 base.Columns.Clear();
                 foreach (var c in Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex))
                 {
-                    DataGridViewColumn col = c.ColumnEdit is RepositoryItemCheckEdit ? (DataGridViewColumn)new DataGridViewCheckBoxColumn() : new DataGridViewTextBoxColumn();
+                    DataGridViewColumn col = c.ColumnEdit is RepositoryItemCheckEdit ? (DataGridViewColumn)new DataGridViewCheckBoxColumn() : new DataGridViewTextBoxColumn { CellTemplate = new LookUpTextCell() };
                     col.Name = string.IsNullOrEmpty(c.Name) ? c.FieldName : c.Name; col.HeaderText = c.Caption; col.Width = c.Width; col.Tag = c;
                     col.DataPropertyName = c.FieldName.Contains(".") ? "" : c.FieldName;
                     col.ReadOnly = !c.OptionsColumn.AllowEdit || c.OptionsColumn.ReadOnly;

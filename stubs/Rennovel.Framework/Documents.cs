@@ -170,7 +170,12 @@ namespace Rennovel.Framework.Models.Classes
         public decimal? TotalTTCNetDiscount { get; set; }
         global::Rennovel.Framework.Interfaces.IDocumentBase ILineBase.Document => Owner as global::Rennovel.Framework.Interfaces.IDocumentBase;
         public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco { get; } = new InterfaceList<ITrackingLineDispatch>();
-        public string TrackingNumber => string.Join(", ", TrackingLinesPoco.Select(t => t.TrackingNumber));
+        /// <summary>The serial numbers, joined; the lines tree sets them as the user types them (comma-separated).</summary>
+        public string TrackingNumber
+        {
+            get => string.Join(", ", TrackingLinesPoco.Select(t => t.TrackingNumber));
+            set { TrackingLinesPoco.Clear(); foreach (string n in (value ?? "").Split(',').Select(n => n.Trim()).Where(n => n.Length > 0)) TrackingLinesPoco.Add(new TrackingLineDispatch(this, n)); }
+        }
 
         /// <summary>The value of the run-time member of that extension name (the piano members the extension names with nameof).</summary>
         protected object GetRuntime(string extensionName)

@@ -398,6 +398,13 @@ namespace Rennovel.Framework.View
                 tree.DataSource = pocoLines != null && xpoLine != null && Commons.ReflectionHelper.DynamicPropertyHelper.PocoTypes.ContainsKey(xpoLine)
                     ? new RuntimeLines(pocoLines, Commons.ReflectionHelper.DynamicPropertyHelper.GetRuntimeType(xpoLine)) : pocoLines ?? m.GetValue(Entity);
                 tree.PopulateColumns();
+                // The user adds a line ("Nouvelle ligne": the ERP tree's new row) and types an item's code in its Item cell (the ERP's item picker).
+                if (tree.DataSource is RuntimeLines && ViewModel.GetType().GetProperty("IsSystem")?.GetValue(ViewModel) is false)
+                {
+                    AddButton("Nouvelle ligne", () => ViewModel.GetType().GetMethod("AddLine", new[] { typeof(Models.Entities.Item) }).Invoke(ViewModel, new object[] { null }));
+                    if (tree.Columns.ColumnByFieldName("Item") is DevExpress.XtraTreeList.Columns.TreeListColumn itemColumn)
+                        itemColumn.ColumnEdit = new DevExpress.XtraEditors.Repository.RepositoryItemLookUpEdit { DataSource = new XPCollection<Models.Entities.Item>(Entity.Session), DisplayMember = "Code" };
+                }
                 // Run-time members (the extensions' line members) are captioned by their display names.
                 foreach (var c in tree.Columns)
                     if (m.CollectionElementType?.FindMember(c.FieldName)?.FindAttributeInfo(typeof(DevExpress.Xpo.DisplayNameAttribute)) is DevExpress.Xpo.DisplayNameAttribute dn) c.Caption = dn.DisplayName;
