@@ -137,6 +137,34 @@ namespace Rennovel.Gescom.RenriBex.Tests
         }
 
         [Fact]
+        public void ContractScreen_TheUserTypesAMainLine_InvoicingGivesThePartnerAnInvoiceOfItsDescriptionAndSerial()
+        {
+            using (var main = TestHost.Start())
+            {
+                int partner;
+                using (var uow = new UnitOfWork()) { new Item(uow) { Code = "P1", TrackingType = EItemTrackingType.Individual }; var p = new Partner(uow) { Name = "Client" }; uow.CommitChanges(); partner = p.Oid; }
+                main.Show();
+                main.FindMenu("mnuTreatmentContracts").PerformClick();
+                ((ListReadOnlyViewModel<Contract>)FrameworkServices.DocumentManagerService.Documents.Last().Content).New();
+                var doc = (ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last();
+                var (vm, view) = ((ContractViewModel)doc.Content, (Rennovel.Framework.View.GenericEditView)doc.View);
+                var grid = (System.Windows.Forms.DataGridView)view.GetEditor("Lines");
+                view.Tabs.SelectedTabPage = (DevExpress.XtraTab.XtraTabPage)grid.Parent;
+                vm.Entity.Code = "CT2";
+                vm.Entity.Partner = vm.UnitOfWork.GetObjectByKey<Partner>(partner);
+                view.MainBar.ToolStrip.Items.Cast<System.Windows.Forms.ToolStripItem>().Single(i => i.Text == "Nouvelle ligne").PerformClick();
+                DocumentTests.Type(grid, 0, "Item", "P1");
+                DocumentTests.Type(grid, 0, "TrackingNumber", "S7");
+                DocumentTests.Type(grid, 0, "Description", "Location piano");
+                view.BarManager.Items.OfType<DevExpress.XtraBars.BarItem>().Single(i => i.Name == "btnMainLine").PerformClick();
+                Run(vm, "Facturer le contrat");
+                SalesDocument invoice = new UnitOfWork().GetObjectByKey<Contract>(vm.Entity.Oid).Documents.Single();
+                Assert.Equal((partner, "Location piano" + System.Environment.NewLine + "    Numéro(s) de série : S7"), (invoice.Partner?.Oid ?? 0, invoice.Lines.Single().DescriptionClear));
+                foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
+            }
+        }
+
+        [Fact]
         public void SavingAContract_WithoutAMarkedLine_TakesTheFirstLineWithAnItem()
         {
             int oid;

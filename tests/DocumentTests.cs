@@ -296,7 +296,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
         }
 
         /// <summary>Types a value in a cell of the lines tree as a user does.</summary>
-        private static void Type(System.Windows.Forms.DataGridView grid, int row, string column, string text)
+        internal static void Type(System.Windows.Forms.DataGridView grid, int row, string column, string text)
         {
             grid.CurrentCell = grid.Rows[row].Cells[grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().Single(c => c.DataPropertyName == column).Index];
             Assert.True(grid.BeginEdit(true));

@@ -94,7 +94,7 @@ namespace Rennovel.Framework.Business.Documents
         public static SalesDocument InvoiceContract(Contract contract)
         {
             Session session = contract.Session;
-            var invoice = new SalesDocument(session) { Type = EDocumentType.Invoice, Contract = contract };
+            var invoice = new SalesDocument(session) { Type = EDocumentType.Invoice, Contract = contract, Partner = contract.Partner };
             IContractInvoicesGeneration generation = ExtensionHost.Create<IContractInvoicesGeneration>().FirstOrDefault(g => g.NeedCustomInvoiceLinesGeneration);
             IEnumerable<object> lines = generation != null ? generation.GenerateLines(contract, invoice)
                 : contract.LinesPoco.Select(l => CopyLine<SalesDocumentLineXpo>(l, invoice));
@@ -112,7 +112,7 @@ namespace Rennovel.Framework.Business.Documents
         public static SalesDocument Transfer(SalesDocument source, EDocumentType type)
         {
             Session session = source.Session;
-            var destination = new SalesDocument(session) { Type = type, Contract = source.Contract };
+            var destination = new SalesDocument(session) { Type = type, Contract = source.Contract, Partner = source.Partner };
             foreach (ILine line in source.LinesPoco) destination.LinesPoco.Add((SalesDocumentLine)CopyLine<SalesDocumentLineXpo>(line, destination));
             foreach (IApiDocumentTransfer transfer in ExtensionHost.Create<IApiDocumentTransfer>()) transfer.BeforeSavingTransfer(source, destination);
             destination.SaveLinesPoco();

@@ -402,6 +402,8 @@ namespace Rennovel.Framework.View
                 if (tree.DataSource is RuntimeLines && ViewModel.GetType().GetProperty("IsSystem")?.GetValue(ViewModel) is false)
                 {
                     AddButton("Nouvelle ligne", () => ViewModel.GetType().GetMethod("AddLine", new[] { typeof(Models.Entities.Item) }).Invoke(ViewModel, new object[] { null }));
+                    // The description typed in its cell is also the line's plain text (the ERP's description editor writes both).
+                    tree.CellValueChanged += (s, e) => { if (e.Column?.FieldName == "Description" && tree.GetDataRecordByNode(e.Node) is Models.Classes.DocumentLinePoco l) l.DescriptionClear = l.Description; };
                     if (tree.Columns.ColumnByFieldName("Item") is DevExpress.XtraTreeList.Columns.TreeListColumn itemColumn)
                         itemColumn.ColumnEdit = new DevExpress.XtraEditors.Repository.RepositoryItemLookUpEdit { DataSource = new XPCollection<Models.Entities.Item>(Entity.Session), DisplayMember = "Code" };
                 }
