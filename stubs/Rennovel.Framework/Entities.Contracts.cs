@@ -153,6 +153,8 @@ namespace Rennovel.Framework.Models.Entities
 
     public partial class Contract
     {
+        /// <summary>The code, as the screens' contract pickers (a document's Contract) show it.</summary>
+        public override string ToString() => Code;
         private Partner _partner;
         public Partner Partner { get => _partner; set => SetPropertyValue(nameof(Partner), ref _partner, value); }
         [NonPersistent] public int PartnerOid { get => Partner?.Oid ?? -1; set => Partner = Session.GetObjectByKey<Partner>(value); }
