@@ -151,3 +151,19 @@ namespace Rennovel.Framework.Business.Configuration { internal static class Name
 namespace Rennovel.Framework.Business.Providers { internal static class NamespaceMarker { } }
 namespace Rennovel.Framework.Models.Operations.Sales { internal static class NamespaceMarker { } }
 namespace Rennovel.Framework.Models.Enums { internal static class NamespaceMarker { } }
+// ERP namespaces that the extension's library helper imports without using a type of theirs.
+namespace Rennovel.Framework.Business.AppReport { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Business.DocumentProductionLibrary { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Business.Grouping { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Business.MetaData { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Business.ProductMaintenance { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Business.Project { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Business.Provisioning { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Commons.BuildSQL { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Commons.FastReport { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Commons.FastReport.Grouping { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Commons.Images { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Commons.Path { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Models.Entities.EConfiguration { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Models.Entities.MetaData { internal static class NamespaceMarker { } }
+namespace Rennovel.Framework.Models.Enumerations { internal static class NamespaceMarker { } }

@@ -5,6 +5,7 @@ using Rennovel.Framework.Business.XPO;
 using Rennovel.Framework.IDs;
 using Rennovel.Framework.Models.Entities;
 using Rennovel.Gescom.RenriBex.Models.Extensions;
+using Rennovel.Gescom.RenriBex.ViewModels.Collections;
 using System;
 
 namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions

@@ -4,6 +4,7 @@ using Rennovel.Framework.Commons.Exceptions;
 using Rennovel.Framework.Controls;
 using Rennovel.Framework.Controls.Tools;
 using Rennovel.Gescom.RenriBex.Enums;
+using Rennovel.Gescom.RenriBex.Models;
 using Rennovel.Gescom.RenriBex.Models.Extensions;
 using System;
 using System.Collections.Generic;

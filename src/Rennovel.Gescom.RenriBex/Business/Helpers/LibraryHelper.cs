@@ -1,8 +1,24 @@
 using DevExpress.Xpo;
 using DevExpress.XtraPrinting;
+using Rennovel.Framework.Business.AppReport;
+using Rennovel.Framework.Business.DocumentProductionLibrary;
+using Rennovel.Framework.Business.Grouping;
+using Rennovel.Framework.Business.MetaData;
+using Rennovel.Framework.Business.ProductMaintenance;
+using Rennovel.Framework.Business.Project;
+using Rennovel.Framework.Business.Provisioning;
 using Rennovel.Framework.Business.XPO;
+using Rennovel.Framework.Commons.BuildSQL;
+using Rennovel.Framework.Commons.FastReport;
+using Rennovel.Framework.Commons.FastReport.Grouping;
+using Rennovel.Framework.Commons.Images;
+using Rennovel.Framework.Commons.Path;
 using Rennovel.Framework.Commons.XPO;
 using Rennovel.Framework.Models.Entities;
+using Rennovel.Framework.Models.Entities.EConfiguration;
+using Rennovel.Framework.Models.Entities.MetaData;
+using Rennovel.Framework.Models.Enumerations;
+using Rennovel.Gescom.RenriBex.ViewModels.Extensions;
 
 namespace Rennovel.Gescom.RenriBex.ViewModels.Helpers
 {

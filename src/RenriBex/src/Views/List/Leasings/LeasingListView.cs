@@ -9,6 +9,7 @@ using Rennovel.Framework.Controls;
 using Rennovel.Framework.View;
 using Rennovel.Gescom.RenriBex.Enums;
 using Rennovel.Gescom.RenriBex.Models.NewEntities;
+using Rennovel.Gescom.RenriBex.ViewModels.Actions;
 using Rennovel.Gescom.RenriBex.ViewModels.Collections;
 
 namespace Rennovel.Gescom.RenriBex.Views.List
