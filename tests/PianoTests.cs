@@ -269,6 +269,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 using (var uow = new PUnitOfWork())
                 {
                     var piano = uow.GetObjectByKey<Piano>(view.ViewModel.Entity.Oid);
+                    piano.Comment = @"{\rtf1 Bon etat\par}";
                     new Tune(uow) { Piano = piano, DateVisit = new System.DateTime(2024, 5, 2) };
                     var sale = new SalesDocumentLineXpo(uow) { Document = new SalesDocument(uow) { Code = "FA1" }, Description = "Accord" };
                     XpoTool.Instance.SetMemberValue(sale, "Piano", piano);
@@ -276,11 +277,15 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 }
                 view.Close();
                 var list = (PianoListView)LastWindow();
+                Assert.Equal("PIA000001", list.Grid.Rows[0].Cells["Code"].Value); // the piano saved from the list's New shows without Actualiser
                 list.BtnRefresh.PerformClick();
+                Assert.Equal("Bon etat", list.Grid.Rows[0].Cells["CommentClear"].Value); // the RTF comment's plain text, kept on save
                 list.BtnEdit.PerformClick();
                 view = Assert.IsType<PianoEditView>(LastWindow());
                 Application.DoEvents();
-                Assert.IsType<Tune>(Find<GridWithBar>(view, "gridWithBar").View.GetRow(0));
+                var tunes = Find<GridWithBar>(view, "gridWithBar").View;
+                Assert.IsType<Tune>(tunes.GetRow(0));
+                Assert.Equal(new[] { "Date de la visite", "Commentaire sans RTF" }, tunes.Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex).Select(c => c.Caption));
                 var history = Find<GridWithBar>(view, "documentsGrid").View;
                 Assert.Equal("FA1", history.GetRowCellDisplayText(0, "DocumentCode"));
                 history.FocusedRowHandle = 0;

@@ -272,6 +272,8 @@ namespace Rennovel.Framework.Controls
             set
             {
                 _raw = value;
+                // a template grid's columns are its class's listed columns (display names), not every member of the rows
+                if (TemplateClassInfo != null && value != null && ((DevExpress.XtraGrid.Views.Base.ColumnView)MainView).Columns.Count == 0) PopulateColumns(TemplateClassInfo.ClassType);
                 var entities = (value as IEnumerable)?.OfType<PXPBaseObject>().ToList();
                 if (TemplateClassInfo == null || ShowsEntities() || entities == null || entities.Count == 0 && !(value is IList)) { base.DataSource = value; return; }
                 Session session = entities.FirstOrDefault()?.Session ?? new PUnitOfWork();

@@ -20,6 +20,15 @@ namespace Rennovel.Framework.Commons.XPO
     {
         protected PXPBaseObject() { }
         protected PXPBaseObject(Session session) : base(session) { }
+
+        /// <summary>The ERP keeps a plain-text copy of each RTF member ([RtfField("…Clear")]: a piano's comment in the pianos list).</summary>
+        protected override void OnSaving()
+        {
+            base.OnSaving();
+            foreach (var p in GetType().GetProperties())
+                if (p.GetCustomAttribute<Attributes.RtfFieldAttribute>() is Attributes.RtfFieldAttribute rtf && GetType().GetProperty(rtf.ClearField) is PropertyInfo clear && p.GetValue(this) is string text)
+                    using (var server = new DevExpress.XtraRichEdit.RichEditDocumentServer { RtfText = text }) clear.SetValue(this, server.Text.TrimEnd('\r', '\n'));
+        }
     }
 
     public class PUnitOfWork : UnitOfWork

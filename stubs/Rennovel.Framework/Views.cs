@@ -254,6 +254,8 @@ namespace Rennovel.Framework.View
             if (BtnDuplicate.Visibility != BarItemVisibility.Never) BtnDuplicate.Enabled = ListViewModel?.CanDuplicate() ?? false;
             PopulateColumns();
             RefreshGrid();
+            // the list's data read again (an entity saved in the window its New/Edit opened) shows at once
+            if (ViewModel is INotifyPropertyChanged changes) changes.PropertyChanged += (s, a) => { if (a.PropertyName == "Entities" && !IsDisposed) RefreshGrid(); };
             if (TabControl.TabPages.Count > 1) OnSelectedTabChanged();
         }
 
