@@ -129,7 +129,12 @@ namespace Rennovel.Gescom.RenriBex.Tests
             Assert.Equal(partner.PrimaryKey, vm.Entity.PartnerOid);
 
             vm.EditCustomer();
-            Assert.Equal(partner.PrimaryKey, ((PartnerViewModel)FrameworkServices.DocumentManagerService.Documents.Last().Content).PrimaryKey);
+            var edited = (PartnerViewModel)FrameworkServices.DocumentManagerService.Documents.Last().Content;
+            Assert.Equal(partner.PrimaryKey, edited.PrimaryKey);
+            edited.Entity.Code = "C10";
+            Assert.True(edited.Save());
+            // The piano screen's lists read the edited entry again.
+            Assert.Equal("C10", new XPCollection<Partner>(vm.UnitOfWork).Single(p => p.Oid == partner.PrimaryKey).Code);
         }
 
         [Fact]

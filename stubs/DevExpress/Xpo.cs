@@ -391,24 +391,44 @@ namespace DevExpress.Xpo
         #region loading
         PersistentBase GetLoaded(Type type, int key) => identity.TryGetValue(type, out var m) && m.TryGetValue(key, out var o) ? o : null;
 
+        /// <summary>The store record each loaded object was last filled from (a commit stores a new record).</summary>
+        readonly Dictionary<object, Dictionary<string, object>> loadedFrom = new Dictionary<object, Dictionary<string, object>>(RefComparer.Instance);
+
         PersistentBase GetOrLoad(Type type, int key)
         {
             var o = GetLoaded(type, key);
             if (o != null) return o;
-            Dictionary<string, object> record;
+            Dictionary<string, object> record, stored;
             lock (Store.SyncRoot)
             {
-                if (!Store.Tables.TryGetValue(type, out var table) || !table.TryGetValue(key, out record)) return null;
-                record = new Dictionary<string, object>(record);
+                if (!Store.Tables.TryGetValue(type, out var table) || !table.TryGetValue(key, out stored)) return null;
+                record = new Dictionary<string, object>(stored);
             }
             loadingFlag = true;
             try { o = (PersistentBase)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { this }, null); }
             finally { loadingFlag = false; }
             if (!identity.TryGetValue(type, out var map)) identity[type] = map = new Dictionary<int, PersistentBase>();
             map[key] = o;
+            loadedFrom[o] = stored;
             Fill(o, key, record);
             o.OnLoaded();
             return o;
+        }
+
+        /// <summary>A query reads an unchanged loaded object again when another unit of work has committed it since.</summary>
+        void RefreshIfStale(PersistentBase o, Type type, int key)
+        {
+            if (!(this is UnitOfWork) || changed.Contains(o) || newSet.Contains(o) || o.IsDeleted) return;
+            Dictionary<string, object> record;
+            lock (Store.SyncRoot)
+            {
+                if (!Store.Tables.TryGetValue(type, out var table) || !table.TryGetValue(key, out var stored)) return;
+                if (loadedFrom.TryGetValue(o, out var from) && ReferenceEquals(from, stored)) return;
+                loadedFrom[o] = stored;
+                record = new Dictionary<string, object>(stored);
+            }
+            Fill(o, key, record);
+            Stamp++;
         }
 
         void Fill(PersistentBase o, int key, Dictionary<string, object> record)
@@ -446,7 +466,8 @@ namespace DevExpress.Xpo
             var result = new List<PersistentBase>();
             foreach (var (t, k) in keys)
             {
-                var o = GetOrLoad(t, k);
+                var o = GetLoaded(t, k);
+                if (o != null) RefreshIfStale(o, t, k); else o = GetOrLoad(t, k);
                 if (o != null && !o.IsDeleted) result.Add(o);
             }
             result.AddRange(newObjects.Where(o => type.IsInstanceOfType(o) && !o.IsDeleted));
@@ -593,6 +614,7 @@ namespace DevExpress.Xpo
                         foreach (var m in o.ClassInfo.PersistentProperties)
                             if (!m.IsKey) record[m.Name] = Encode(m.GetValue(o));
                         Store.Table(o.GetType())[KeyOf(o)] = record;
+                        loadedFrom[o] = record;
                     }
                     Store.Version++;
                 }
