@@ -304,9 +304,11 @@ namespace Rennovel.Gescom.RenriBex.Tests
         {
             using (var main = TestHost.Start())
             {
+                main.Show();
                 main.FindMenu("mnuDataPianos").PerformClick();
                 var doc = FrameworkServices.DocumentManagerService.Documents.Last();
                 var view = Assert.IsType<Rennovel.Gescom.RenriBex.Views.List.PianoListView>(((ViewDocument)doc).View);
+                Assert.Equal(new[] { "Ajouter un accord", "Transférer le piano", "Afficher le client" }, view.ActionBarItems.Select(a => a.Action.Text));
                 Assert.IsType<PianoListReadOnlyViewModel>(doc.Content);
                 main.FindMenu("mnuErpPartners").PerformClick();
                 Assert.IsType<Rennovel.Framework.View.GenericListView<Partner>>(((ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last()).View);

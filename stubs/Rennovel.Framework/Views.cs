@@ -250,7 +250,7 @@ namespace Rennovel.Framework.View
             base.OnLoad(e);
             InitTabs();
             TabControl.Visible = TabControl.TabPages.Count > 1;
-            CreateActionButtons();
+            if (ActionBarItems.Count == 0) CreateActionButtons(); // the first tab's selection may have built them already
             if (BtnDuplicate.Visibility != BarItemVisibility.Never) BtnDuplicate.Enabled = ListViewModel?.CanDuplicate() ?? false;
             PopulateColumns();
             RefreshGrid();
