@@ -120,6 +120,8 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var vm = (ContractViewModel)doc.Content;
                 var view = (Rennovel.Framework.View.GenericEditView)doc.View;
                 var tree = (Rennovel.Framework.Controls.PTreeList)view.GetEditor("Lines");
+                Assert.Null(view.GetEditor("IsInActiveLeasing")); // the extension's member, shown once under its own name
+                Assert.NotNull(view.GetEditor("RenriBex_IsInActiveLeasing"));
                 view.Tabs.SelectedTabPage = (DevExpress.XtraTab.XtraTabPage)tree.Parent;
                 var lookup = (Rennovel.Framework.Controls.RepositoryItemLookUpField)tree.Columns.Single(c => c.FieldName.EndsWith("_PianoOid")).ColumnEdit;
                 Assert.Equal(new object[] { pianoOid }, ((XPView)lookup.DataSource).Cast<ViewRecord>().Select(r => r["Oid"]).ToArray());

@@ -382,6 +382,8 @@ namespace Rennovel.Framework.View
             foreach (XPMemberInfo m in Entity.ClassInfo.Members.Where(m => m.IsPersistent || m.MemberType.IsValueType && !m.IsCollection))
             {
                 if (m.Name == "Oid" || m.IsCollection || m.Name == "ExtensionValues") continue;
+                // A declared member that shows an extension's run-time member (Contract.IsInActiveLeasing…) is that member: shown once.
+                if (!(m is XPCustomMemberInfo) && Entity.ClassInfo.Members.Any(r => r is XPCustomMemberInfo && r.Name.EndsWith("_" + m.Name))) continue;
                 Control editor = CreateEditor(m);
                 if (editor == null) continue;
                 page.Controls.Add(new Label { Text = MemberCaption(m), Left = 10, Top = y + 3, Width = 160 });
