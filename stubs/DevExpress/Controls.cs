@@ -1993,6 +1993,13 @@ namespace DevExpress.XtraGrid.Views.Grid
             };
             grid.EditingControlShowing += (s, e) => RaiseShownEditor();
             grid.CellEndEdit += (s, e) => RaiseHiddenEditor();
+            // A lookup cell takes the display text of one of its rows (a contract's code) and stores that row's value.
+            grid.CellParsing += (s, e) =>
+            {
+                if (!(ColumnOf(e.ColumnIndex)?.ColumnEdit is RepositoryItemLookUpEditBase lu) || !(e.Value is string text)) return;
+                var row = DataHelper.Rows(lu.DataSource).FirstOrDefault(r => Convert.ToString(string.IsNullOrEmpty(lu.DisplayMember) ? r : DataHelper.GetValue(lu.DataSource, r, lu.DisplayMember)) == text);
+                if (row != null) { e.Value = string.IsNullOrEmpty(lu.ValueMember) ? row : DataHelper.GetValue(lu.DataSource, row, lu.ValueMember); e.ParsingApplied = true; }
+            };
         }
 
         protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)

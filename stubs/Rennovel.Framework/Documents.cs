@@ -170,7 +170,12 @@ namespace Rennovel.Framework.Models.Classes
         public decimal? TotalTTCNetDiscount { get; set; }
         global::Rennovel.Framework.Interfaces.IDocumentBase ILineBase.Document => Owner as global::Rennovel.Framework.Interfaces.IDocumentBase;
         public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco { get; } = new InterfaceList<ITrackingLineDispatch>();
-        public string TrackingNumber => string.Join(", ", TrackingLinesPoco.Select(t => t.TrackingNumber));
+        /// <summary>The serial numbers, comma separated (a line's cell sets them).</summary>
+        public string TrackingNumber
+        {
+            get => string.Join(", ", TrackingLinesPoco.Select(t => t.TrackingNumber));
+            set { TrackingLinesPoco.Clear(); foreach (string n in (value ?? "").Split(',').Select(x => x.Trim()).Where(x => x.Length > 0)) TrackingLinesPoco.Add(new TrackingLineDispatch(this, n)); }
+        }
 
         /// <summary>The value of the run-time member of that extension name (the piano members the extension names with nameof).</summary>
         protected object GetRuntime(string extensionName)
@@ -198,7 +203,7 @@ namespace Rennovel.Framework.Models.Classes
 
 namespace Rennovel.Framework.Models.Classes.Documents
 {
-    public class PurchaseDocumentLine : DocumentLinePoco
+    public partial class PurchaseDocumentLine : DocumentLinePoco
     {
         public PurchaseDocument Document { get => (PurchaseDocument)Owner; set => Owner = value; }
         public List<DocumentLineAssociation> TransferredLineAssociations { get; } = new List<DocumentLineAssociation>();

@@ -53,6 +53,12 @@ namespace Rennovel.Framework.Models.Entities
         [Size(100)] public string TechnicalName { get => _technicalName; set => SetPropertyValue(nameof(TechnicalName), ref _technicalName, value); }
         public byte[] Content { get => _content; set => SetPropertyValue(nameof(Content), ref _content, value); }
         public override string ToString() => TechnicalName + " " + Name;
+        /// <summary>The files a document keeps, by technical name, with their captions (the generic screen's file buttons).</summary>
+        public static readonly Dictionary<Type, Dictionary<string, string>> Files = new Dictionary<Type, Dictionary<string, string>>
+        {
+            { typeof(ContractBlob), new Dictionary<string, string> { { "SignedContract", "Contrat signé" } } },
+            { typeof(PurchaseDocumentBlob), new Dictionary<string, string> { { "Invoice", "Facture" }, { "ProofOfPayment", "Preuve de paiement" } } },
+        };
     }
 
     [Persistent("ContractBlobs")]
@@ -84,8 +90,13 @@ namespace Rennovel.Framework.Models.Entities
         [NonPersistent] public string TrackingNumber => string.Join(", ", TrackingLines.Select(x => x.TrackingNumber));
     }
 
-    public partial class PurchaseDocumentLineXpo
+    public partial class PurchaseDocumentLineXpo : IXpoTrackedLine
     {
+        List<string> IXpoTrackedLine.TrackingNumbers
+        {
+            get => TrackingLines.Select(t => t.TrackingNumber).ToList();
+            set { foreach (var t in TrackingLines.ToList()) t.Delete(); foreach (string n in value) TrackingLines.Add(new PurchaseDocumentTrackingLineDispatchXpo(Session) { TrackingNumber = n }); }
+        }
         private Item _item;
         public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
         [Association("PurchaseDocumentLine-TrackingLines"), Aggregated]
@@ -146,5 +157,15 @@ namespace Rennovel.Framework.Models.Classes
         public decimal VatRate { get; set; }
         public decimal SellPriceTTC { get; set; }
         public decimal MarginPercent { get; set; }
+    }
+}
+
+namespace Rennovel.Framework.Models.Classes.Documents
+{
+    /// <summary>A purchase line as the screens edit it: its price and VAT (the sales invoice of a leasing takes them).</summary>
+    public partial class PurchaseDocumentLine
+    {
+        public decimal VatRate { get; set; }
+        public decimal SellPriceTTC { get; set; }
     }
 }

@@ -131,9 +131,13 @@ namespace Rennovel.Framework.Getway
             AppGescom.Features.Clear();
             AppGescom.FeatureData.Clear();
             Business.Reports.ReportsHelper.CreateDefaultReports();
+            System.Windows.Forms.Application.ThreadException -= OnUiException; // an action's error is shown, the ERP goes on
+            System.Windows.Forms.Application.ThreadException += OnUiException;
             if (extension != null && CanLoad(extension)) Load(extension);
             return CreateMainView();
         }
+
+        private static void OnUiException(object sender, System.Threading.ThreadExceptionEventArgs e) => AppGescom.ExceptionService.ShowAndLog(e.Exception.Message, e.Exception);
 
         public static bool CanLoad(Assembly extension)
         {

@@ -415,6 +415,21 @@ namespace Rennovel.Framework.View
                 var lines = new DevExpress.XtraTab.XtraTabPage { Text = m.Name == "Lines" ? "Lignes" : m.Name };
                 lines.Controls.Add(tree);
                 lines.Controls.Add(detail);
+                // A new line with the chosen item (the view model's AddLine(Item)).
+                var addLine = pocoLines == null ? null : ViewModel.GetType().GetMethod("AddLine", new[] { typeof(Models.Entities.Item) });
+                if (addLine != null)
+                {
+                    var bar = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30 };
+                    var items = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 250, Name = "NewLineItem" };
+                    Action fill = () => { items.Items.Clear(); items.Items.AddRange(new XPCollection<Models.Entities.Item>(Entity.Session).Cast<object>().ToArray()); };
+                    fill(); items.DropDown += (s, e) => fill();
+                    var add = new Button { Text = "Ajouter une ligne", AutoSize = true, Name = "AddLine" };
+                    add.Click += (s, e) => { addLine.Invoke(ViewModel, new[] { items.SelectedItem }); (tree.DataSource as BindingSource)?.ResetBindings(false); };
+                    bar.Controls.Add(items); bar.Controls.Add(add);
+                    lines.Controls.Add(bar);
+                }
+                if (xpoLine != null && Models.Entities.DocumentBlobBase.Files.TryGetValue(xpoLine, out var files))
+                    foreach (var f in files) { var b = new Button { Text = f.Value + " (PDF)…", Dock = DockStyle.Top, Name = f.Key }; b.Click += (s, e) => AttachFile(m, xpoLine, f.Key, tree); lines.Controls.Add(b); }
                 Tabs.TabPages.Add(lines);
                 _editors[m.Name] = tree;
                 LineTrees.Add(tree);
@@ -424,6 +439,20 @@ namespace Rennovel.Framework.View
             PushValues();
             // A screen locked by the ERP or an extension (IsSystem: a document linked to a leasing) opens read-only.
             if (ViewModel.GetType().GetProperty("IsSystem")?.GetValue(ViewModel) is true) foreach (Control c in _editors.Values) c.Enabled = false;
+        }
+
+        /// <summary>A PDF chosen with a file button becomes (or replaces) the document's file of that technical name.</summary>
+        private void AttachFile(XPMemberInfo m, Type blobType, string technicalName, Controls.PTreeList tree)
+        {
+            var dialog = ViewModel.OpenFileDialogService ?? new OpenFileDialogService();
+            dialog.Filter = "PDF (*.pdf)|*.pdf";
+            if (!dialog.ShowDialog()) return;
+            var files = (IList)m.GetValue(Entity);
+            var blob = files.OfType<Models.Entities.DocumentBlobBase>().FirstOrDefault(x => x.TechnicalName == technicalName);
+            if (blob == null) { blob = (Models.Entities.DocumentBlobBase)Activator.CreateInstance(blobType, Entity.Session); files.Add(blob); }
+            using (var read = dialog.File.OpenRead()) using (var copy = new System.IO.MemoryStream()) { read.CopyTo(copy); blob.Content = copy.ToArray(); }
+            blob.Name = dialog.File.Name; blob.TechnicalName = technicalName; blob.Type = Interfaces.Enums.EBlobType.Pdf;
+            tree.DataSource = null; tree.DataSource = files;
         }
 
         private static string MemberCaption(XPMemberInfo m)
