@@ -270,6 +270,8 @@ namespace Rennovel.Gescom.RenriBex.Tests
             int c1;
             using (var uow = new PUnitOfWork()) c1 = MakeContract(uow, "CT1");
             NewLeasing(c1);
+            int c2;
+            using (var uow = new PUnitOfWork()) c2 = MakeContract(uow, "CT2", "SN2");
             _services.Uninstall();
             using (var main = TestHost.Start(false))
             {
@@ -292,7 +294,13 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var edit = Assert.IsType<Rennovel.Gescom.RenriBex.Views.Edit.LeasingEditView>(((ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last()).View);
                 var screen = Assert.IsType<LeasingViewModel>(FrameworkServices.DocumentManagerService.Documents.Last().Content);
                 Assert.Equal(ELeasingStatus.InTheStudy, screen.Entity.Status);
-                Assert.Equal(20, edit.Controls.Find("leasingGrid", true).OfType<Rennovel.Gescom.RenriBex.Controls.LeasingGrid>().Single().View.RowCount);
+                var grid = edit.Controls.Find("leasingGrid", true).OfType<Rennovel.Gescom.RenriBex.Controls.LeasingGrid>().Single().Grid;
+                Assert.Equal(20, grid.Rows.Count);
+                grid.CurrentCell = grid.Rows[0].Cells[0]; // a user types an offered contract's code in the contract cell
+                grid.BeginEdit(true); grid.EditingControl.Text = "CT2"; grid.EndEdit();
+                Assert.Equal(c2, screen.Entity.LinesPoco[0].ContractOid);
+                Assert.True(screen.Save());
+                Assert.Equal("CT2", Load(screen.Entity.Oid).Lines.Single().Contract.Code);
                 foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
             }
             _services.Install();

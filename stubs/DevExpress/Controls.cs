@@ -1662,7 +1662,8 @@ namespace DevExpress.XtraGrid.Views.Base
                 Grid.Columns.Clear();
                 foreach (var c in Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex))
                 {
-                    DataGridViewColumn col = c.ColumnEdit is DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit ? (DataGridViewColumn)new DataGridViewCheckBoxColumn() : new DataGridViewTextBoxColumn();
+                    DataGridViewColumn col = c.ColumnEdit is DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit ? (DataGridViewColumn)new DataGridViewCheckBoxColumn()
+                        : c.ColumnEdit is RepositoryItemLookUpEditBase ? new DataGridViewTextBoxColumn { CellTemplate = new LookUpCell() } : new DataGridViewTextBoxColumn();
                     col.Name = string.IsNullOrEmpty(c.Name) ? c.FieldName : c.Name;
                     col.HeaderText = c.Caption; col.Width = c.Width; col.Tag = c;
                     col.DataPropertyName = c.FieldName.Contains(".") ? "" : c.FieldName;
@@ -1672,6 +1673,20 @@ namespace DevExpress.XtraGrid.Views.Base
             }
             finally { syncing = false; }
         }
+        /// <summary>A lookup column's cell: the display text of one of its rows (a contract's code) typed in stores that row's value.</summary>
+        class LookUpCell : DataGridViewTextBoxCell
+        {
+            public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, System.ComponentModel.TypeConverter formattedValueTypeConverter, System.ComponentModel.TypeConverter valueTypeConverter)
+            {
+                if ((OwningColumn?.Tag as GridColumn)?.ColumnEdit is RepositoryItemLookUpEditBase lu && formattedValue is string text)
+                {
+                    var row = DataHelper.Rows(lu.DataSource).FirstOrDefault(r => Convert.ToString(string.IsNullOrEmpty(lu.DisplayMember) ? r : DataHelper.GetValue(lu.DataSource, r, lu.DisplayMember)) == text);
+                    if (row != null) return string.IsNullOrEmpty(lu.ValueMember) ? row : DataHelper.GetValue(lu.DataSource, row, lu.ValueMember);
+                }
+                return base.ParseFormattedValue(formattedValue, cellStyle, formattedValueTypeConverter, valueTypeConverter);
+            }
+        }
+
         protected virtual void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
         {
             var c = ColumnOf(e.ColumnIndex);
@@ -1993,13 +2008,6 @@ namespace DevExpress.XtraGrid.Views.Grid
             };
             grid.EditingControlShowing += (s, e) => RaiseShownEditor();
             grid.CellEndEdit += (s, e) => RaiseHiddenEditor();
-            // A lookup cell takes the display text of one of its rows (a contract's code) and stores that row's value.
-            grid.CellParsing += (s, e) =>
-            {
-                if (!(ColumnOf(e.ColumnIndex)?.ColumnEdit is RepositoryItemLookUpEditBase lu) || !(e.Value is string text)) return;
-                var row = DataHelper.Rows(lu.DataSource).FirstOrDefault(r => Convert.ToString(string.IsNullOrEmpty(lu.DisplayMember) ? r : DataHelper.GetValue(lu.DataSource, r, lu.DisplayMember)) == text);
-                if (row != null) { e.Value = string.IsNullOrEmpty(lu.ValueMember) ? row : DataHelper.GetValue(lu.DataSource, row, lu.ValueMember); e.ParsingApplied = true; }
-            };
         }
 
         protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)

@@ -97,6 +97,7 @@ namespace Rennovel.Framework.Business.XPO
 
         public void SetMemberValue(object entity, string name, object value)
         {
+            if (entity == null) return; // as GetMemberValue: no entity (a line without contract yet), nothing to set
             XPMemberInfo member = FindMember(entity, name) ?? throw new ArgumentException($"Membre {name} inconnu sur {entity.GetType().Name}");
             if (entity is XPBaseObject xpo) xpo.SetMemberValue(member.Name, value);
             else member.SetValue(entity, value);
