@@ -203,7 +203,7 @@ namespace Rennovel.Framework.Models.Classes
 
 namespace Rennovel.Framework.Models.Classes.Documents
 {
-    public class PurchaseDocumentLine : DocumentLinePoco
+    public partial class PurchaseDocumentLine : DocumentLinePoco
     {
         public PurchaseDocument Document { get => (PurchaseDocument)Owner; set => Owner = value; }
         public List<DocumentLineAssociation> TransferredLineAssociations { get; } = new List<DocumentLineAssociation>();
