@@ -428,19 +428,6 @@ namespace Rennovel.Framework.View
                 var lines = new DevExpress.XtraTab.XtraTabPage { Text = m.Name == "Lines" ? "Lignes" : m.Name };
                 lines.Controls.Add(tree);
                 lines.Controls.Add(detail);
-                // A new line with the chosen item (the view model's AddLine(Item)).
-                var addLine = pocoLines == null ? null : ViewModel.GetType().GetMethod("AddLine", new[] { typeof(Models.Entities.Item) });
-                if (addLine != null)
-                {
-                    var bar = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30 };
-                    var items = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 250, Name = "NewLineItem" };
-                    Action fill = () => { items.Items.Clear(); items.Items.AddRange(new XPCollection<Models.Entities.Item>(Entity.Session).Cast<object>().ToArray()); };
-                    fill(); items.DropDown += (s, e) => fill();
-                    var add = new Button { Text = "Ajouter une ligne", AutoSize = true, Name = "AddLine" };
-                    add.Click += (s, e) => { addLine.Invoke(ViewModel, new[] { items.SelectedItem }); (tree.DataSource as BindingSource)?.ResetBindings(false); };
-                    bar.Controls.Add(items); bar.Controls.Add(add);
-                    lines.Controls.Add(bar);
-                }
                 if (xpoLine != null && Models.Entities.DocumentBlobBase.Files.TryGetValue(xpoLine, out var files))
                     foreach (var f in files) { var b = new Button { Text = f.Value + " (PDF)…", Dock = DockStyle.Top, Name = f.Key }; b.Click += (s, e) => AttachFile(m, xpoLine, f.Key, tree); lines.Controls.Add(b); }
                 Tabs.TabPages.Add(lines);
