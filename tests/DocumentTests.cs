@@ -325,6 +325,29 @@ namespace Rennovel.Gescom.RenriBex.Tests
             }
         }
 
+        [Fact]
+        public void SalesScreen_ThePianoCellsNew_OpensThePianoScreen_TheSavedPianoLandsOnTheLine()
+        {
+            using (var main = TestHost.Start())
+            {
+                var (partner, item) = NewPartnerAndItem();
+                var (vm, tree) = NewFromMenu<BaseSalesDocumentViewModel, SalesDocument>(main, "mnuErpSales");
+                vm.Entity.PartnerOid = partner;
+                var line = vm.AddLine(vm.UnitOfWork.GetObjectByKey<Item>(item));
+                var grid = (System.Windows.Forms.DataGridView)tree;
+                grid.CurrentCell = grid.Rows[0].Cells[grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().Single(c => c.DataPropertyName == Prefix + nameof(IXpoLine.PianoOid)).Index];
+                tree.ContextMenuStrip.Show(tree, System.Drawing.Point.Empty); // the user's right click on the cell
+                Assert.False(tree.ContextMenuStrip.Items[1].Enabled); // "Modifier…": no piano yet
+                tree.ContextMenuStrip.Items.Cast<System.Windows.Forms.ToolStripItem>().Single(i => i.Text == "Nouveau…").PerformClick();
+                tree.ContextMenuStrip.Close();
+                var piano = Assert.IsType<Rennovel.Gescom.RenriBex.ViewModels.Singles.PianoViewModel>(FrameworkServices.DocumentManagerService.Documents.Last().Content);
+                piano.Entity.TrackingNumber = "N1";
+                Assert.True(piano.Save());
+                Assert.Equal(piano.Entity.Oid, Get(line, nameof(IXpoLine.PianoOid)));
+                foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
+            }
+        }
+
         [Theory]
         [InlineData("mnuErpPurchases")]
         [InlineData("mnuErpStocks")]

@@ -68,6 +68,24 @@ namespace Rennovel.Framework.Controls
     /// <summary>The ERP's tree of document lines (the generic edit view shows a document's lines in it).</summary>
     public class PTreeList : DevExpress.XtraTreeList.TreeList
     {
+        /// <summary>A lookup cell (its column edits with a RepositoryItemLookUpField) has the lookup's buttons in this menu (right click
+        /// on the cell): "Nouveau…" raises the item's AddPressed, "Modifier…" its EditPressed with the cell's value.</summary>
+        public PTreeList()
+        {
+            ContextMenuStrip = new ContextMenuStrip();
+            var add = ContextMenuStrip.Items.Add("Nouveau…", null, (s, e) => FocusedLookUp?.RaiseAddPressed(this));
+            var edit = ContextMenuStrip.Items.Add("Modifier…", null, (s, e) => FocusedLookUp?.RaiseEditPressed(this, CurrentCell?.Value));
+            CellMouseDown += (s, e) => { if (e.Button == MouseButtons.Right && e.RowIndex >= 0 && e.ColumnIndex >= 0) CurrentCell = Rows[e.RowIndex].Cells[e.ColumnIndex]; };
+            ContextMenuStrip.Opening += (s, e) =>
+            {
+                e.Cancel = FocusedLookUp == null;
+                add.Enabled = CurrentCell?.ReadOnly == false;
+                edit.Enabled = CurrentCell?.Value != null && !(CurrentCell.Value is int i && i <= 0);
+            };
+        }
+
+        private RepositoryItemLookUpField FocusedLookUp => FocusedColumn?.ColumnEdit as RepositoryItemLookUpField;
+
         /// <summary>The tree is read-only for the user (a document that can no longer change).</summary>
         public bool IsMarkedAsDisabled { get; private set; }
         /// <summary>Raised when the tree's editability changes: handlers list the columns that keep their state.</summary>
