@@ -15,7 +15,6 @@ namespace DevExpress.Utils
     public enum DefaultBoolean { True, False, Default }
     public enum ToolTipAnchor { Default, Object, Cursor }
     public enum HorzAlignment { Default, Near, Center, Far }
-    public enum VertAlignment { Default, Top, Center, Bottom }
     public enum WordWrap { Default, Wrap, NoWrap }
     public enum FormatType { None, Numeric, DateTime, Custom }
 
@@ -29,8 +28,6 @@ namespace DevExpress.Utils
 
     public class TextOptions
     {
-        public HorzAlignment HAlignment { get; set; }
-        public VertAlignment VAlignment { get; set; }
         public WordWrap WordWrap { get; set; }
     }
 
@@ -42,10 +39,6 @@ namespace DevExpress.Utils
 
     public class AppearanceOptions
     {
-        public bool UseFont { get; set; }
-        public bool UseForeColor { get; set; }
-        public bool UseBackColor { get; set; }
-        public bool UseTextOptions { get; set; }
     }
 
     /// <summary>Style settings; grids and tree lists apply BackColor/ForeColor/Font set in their style events to the cell.</summary>
@@ -73,7 +66,6 @@ namespace DevExpress.Utils
         public ImageCollection(IContainer container) { container?.Add(this); }
         public List<Image> Images { get; } = new List<Image>();
         public Size ImageSize { get; set; } = new Size(16, 16);
-        public void AddImage(Image image) => Images.Add(image);
         public void BeginInit() { }
         public void EndInit() { }
     }
@@ -166,9 +158,6 @@ namespace DevExpress.XtraEditors.Mask
         public string EditMask { get; set; } = "";
         public MaskType MaskType { get; set; }
         public bool UseMaskAsDisplayFormat { get; set; }
-        public bool SaveLiteral { get; set; } = true;
-        public bool ShowPlaceHolders { get; set; } = true;
-        public char PlaceHolder { get; set; } = '_';
     }
 
     public class MaskSettings
@@ -177,7 +166,6 @@ namespace DevExpress.XtraEditors.Mask
         public void Set(string name, object value) => values[name] = value;
         public T Get<T>(string name) => values.TryGetValue(name, out var v) && v is T t ? t : default;
         public string MaskExpression { get => Get<string>("mask") ?? ""; set => Set("mask", value); }
-        public string MaskManagerType { get; set; }
     }
 }
 
@@ -211,11 +199,6 @@ namespace DevExpress.XtraEditors.DXErrorProvider
             SetError(control, errorText);
             if (string.IsNullOrEmpty(errorText)) types.Remove(control); else types[control] = errorType;
         }
-        public ErrorType GetErrorType(Control control) => types.TryGetValue(control, out var t) ? t : ErrorType.None;
-        public bool HasErrors => types.Count > 0;
-        public void ClearErrors() { foreach (var c in types.Keys.ToList()) SetError(c, ""); types.Clear(); Clear(); }
-        public void UpdateBinding() { }
-        public void RefreshControls() { }
     }
 }
 
@@ -227,8 +210,6 @@ namespace DevExpress.XtraEditors.Controls
     public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003 }
     public enum BestFitMode { None, BestFit, BestFitResizePopup }
     public enum SearchMode { OnlyInPopup, AutoComplete, AutoFilter, AutoSearch }
-    public enum PopupCloseMode { Normal, Cancel, Immediate, CloseUpKey, ButtonClick }
-    public enum CheckStyles { Standard, Radio }
 
     public class EditorButton
     {
@@ -249,7 +230,6 @@ namespace DevExpress.XtraEditors.Controls
         public bool Enabled { get; set; } = true;
         public bool Visible { get; set; } = true;
         public bool IsLeft { get; set; }
-        public bool IsDefaultButton { get; set; }
         public object Tag { get; set; }
         public string ToolTip { get; set; }
         public KeyShortcut Shortcut { get; set; }
@@ -286,7 +266,6 @@ namespace DevExpress.XtraEditors.Controls
         public CloseUpEventArgs(bool accept) { AcceptValue = accept; }
         public bool AcceptValue { get; set; }
         public object Value { get; set; }
-        public PopupCloseMode CloseMode { get; set; }
     }
     public delegate void CloseUpEventHandler(object sender, CloseUpEventArgs e);
 
@@ -303,7 +282,6 @@ namespace DevExpress.XtraEditors.Controls
         public object Value { get; }
         public string DisplayText { get; set; }
     }
-    public delegate void CustomDisplayTextEventHandler(object sender, CustomDisplayTextEventArgs e);
 
     public class LookUpColumnInfo
     {
@@ -323,7 +301,6 @@ namespace DevExpress.XtraEditors.Controls
     {
         public LookUpColumnInfo this[string fieldName] => this.FirstOrDefault(c => c.FieldName == fieldName);
         public void AddRange(LookUpColumnInfo[] columns) => base.AddRange(columns);
-        public int VisibleCount => this.Count(c => c.Visible);
     }
 
     /// <summary>Items of a ComboBoxEdit; changes are shown by the owning editor.</summary>
@@ -387,16 +364,11 @@ namespace DevExpress.XtraEditors
         public int ImageIndex { get; set; } = -1;
         public object ImageList { get; set; }
         public DevExpress.Utils.Svg.SvgImage SvgImage { get; set; }
-        public Size SvgImageSize { get; set; }
     }
 
     public class SimpleButtonImageOptions : EditorButtonImageOptions
     {
-        public ImageAlignToText ImageToTextAlignment { get; set; }
-        public Padding ImageToTextIndent { get; set; }
     }
-    public enum ImageAlignToText { None, LeftTop, LeftCenter, LeftBottom, RightTop, RightCenter, RightBottom, TopLeft, TopCenter, TopRight, BottomLeft, BottomCenter, BottomRight }
-    public enum LabelAutoSizeMode { Default, None, Horizontal, Vertical }
 
     internal static class EditHelper
     {
@@ -460,7 +432,6 @@ namespace DevExpress.XtraEditors
         public bool EnterMoveNextControl { get; set; }
         public string ErrorText { get; set; }
         public bool IsModified { get; set; }
-        public object OldEditValue { get; private set; }
         public event EventHandler EditValueChanged;
         public event ChangingEventHandler EditValueChanging;
         protected override void OnTextChanged(EventArgs e)
@@ -476,7 +447,6 @@ namespace DevExpress.XtraEditors
         protected override void OnKeyDown(KeyEventArgs e) { EditHelper.MoveNext(this, e, EnterMoveNextControl); base.OnKeyDown(e); }
         public void BeginInit() { }
         public void EndInit() { }
-        public virtual void DoValidate() => OnValidating(new CancelEventArgs());
     }
 
     public class MemoEdit : TextEdit
@@ -507,7 +477,6 @@ namespace DevExpress.XtraEditors
         }
     }
 
-    public class HyperLinkEdit : ButtonEdit { }
 
     /// <summary>ComboBox-based editors: the value of the selected item, or the value given when no item has it.</summary>
     public abstract class ComboEditBase : ComboBox, BaseEdit, ISupportInitialize
@@ -578,9 +547,7 @@ namespace DevExpress.XtraEditors
         protected override void OnDropDownClosed(EventArgs e) { base.OnDropDownClosed(e); (GetProperties() as RepositoryItemPopupBase)?.RaiseClosed(this); }
         public bool EnterMoveNextControl { get; set; }
         public string ErrorText { get; set; }
-        public bool IsPopupOpen => DroppedDown;
         public void ShowPopup() => DroppedDown = true;
-        public void ClosePopup() => DroppedDown = false;
         public event EventHandler EditValueChanged;
         public event ButtonPressedEventHandler ButtonClick;
         public event ButtonPressedEventHandler ButtonPressed;
@@ -638,8 +605,6 @@ namespace DevExpress.XtraEditors
         // The rows are read from the data source when shown: a key not yet listed (a row just saved) or a drop-down reads them again.
         public override object EditValue { get => base.EditValue; set { if (value != null && !(value is DBNull) && !Items.Cast<object>().Any(i => Equals(ValueOf(i), value))) Properties.ForceRefresh(); base.EditValue = value; } }
         protected override void OnDropDown(EventArgs e) { Properties.ForceRefresh(); base.OnDropDown(e); }
-        public object GetSelectedDataRow() => (SelectedItem as Entry)?.Row;
-        public int ItemIndex { get => SelectedIndex; set { if (value >= 0 && value < Items.Count) EditValue = ValueOf(Items[value]); else EditValue = null; } }
     }
 
     public class LookUpEdit : LookUpEditBase
@@ -691,7 +656,6 @@ namespace DevExpress.XtraEditors
         public new RepositoryItemImageComboBox Properties => (RepositoryItemImageComboBox)GetProperties();
     }
 
-    public class CheckedComboBoxEdit : ComboBoxEdit { }
 
     /// <summary>SpinEdit: a NumericUpDown; EditValue is Value (decimal).</summary>
     public class SpinEdit : NumericUpDown, BaseEdit, ISupportInitialize
@@ -808,7 +772,6 @@ namespace DevExpress.XtraEditors
         public void EndInit() { }
     }
 
-    public class TimeEdit : DateEdit { }
 
     /// <summary>CheckEdit: a CheckBox; EditValue is Checked; Properties.Caption is the text.</summary>
     public class CheckEdit : CheckBox, BaseEdit, ISupportInitialize
@@ -838,20 +801,13 @@ namespace DevExpress.XtraEditors
         public void EndInit() { }
     }
 
-    public class ToggleSwitch : CheckEdit { public bool IsOn { get => Checked; set => Checked = value; } }
 
     public class LabelControl : Label
     {
         public LabelControl() { AutoSize = true; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public LabelAutoSizeMode AutoSizeMode { get; set; }
-        public bool AllowHtmlString { get; set; }
-        public bool ShowLineShadow { get; set; }
-        public LabelControl.LineOrientationKind LineOrientation { get; set; }
-        public enum LineOrientationKind { Default, Horizontal, Vertical }
     }
 
-    public class HyperlinkLabelControl : LabelControl { public event EventHandler HyperlinkClick; }
 
     public class PanelControl : Panel, ISupportInitialize
     {
@@ -864,16 +820,11 @@ namespace DevExpress.XtraEditors
 
     public class LookAndFeel
     {
-        public string SkinName { get; set; }
-        public bool UseDefaultLookAndFeel { get; set; } = true;
-        public void SetSkinStyle(string skinName) => SkinName = skinName;
     }
 
     public class GroupControl : GroupBox, ISupportInitialize
     {
         public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public AppearanceObject AppearanceCaption { get; } = new AppearanceObject();
-        public bool ShowCaption { get; set; } = true;
         public BorderStyles BorderStyle { get; set; }
         public void BeginInit() { }
         public void EndInit() { }
@@ -888,7 +839,6 @@ namespace DevExpress.XtraEditors
         public new Image Image { get => ImageOptions.Image; set => ImageOptions.Image = value; }
     }
 
-    public class CheckButton : SimpleButton { public bool Checked { get; set; } }
 
     public class XtraUserControl : UserControl
     {
@@ -900,7 +850,6 @@ namespace DevExpress.XtraEditors
     {
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public LookAndFeel LookAndFeel { get; } = new LookAndFeel();
-        public object IconOptions { get; set; }
     }
 
     public class XtraScrollableControl : ScrollableControl
@@ -911,8 +860,6 @@ namespace DevExpress.XtraEditors
 
     public class SplitContainerControl : SplitContainer
     {
-        public SplitterPanel Panel1Control => Panel1;
-        public int SplitterPosition { get => SplitterDistance; set => SplitterDistance = value; }
         public bool Horizontal { get => Orientation == Orientation.Vertical; set => Orientation = value ? Orientation.Vertical : Orientation.Horizontal; }
     }
 
@@ -949,25 +896,14 @@ namespace DevExpress.XtraEditors.Repository
         bool readOnly;
         public bool ReadOnly { get => readOnly; set { if (readOnly == value) return; readOnly = value; OnChanged(); } }
         public DefaultBoolean AllowNullInput { get; set; } = DefaultBoolean.Default;
-        public bool AllowFocused { get; set; } = true;
-        public bool AutoHeight { get; set; } = true;
         public BorderStyles BorderStyle { get; set; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public AppearanceObject AppearanceReadOnly { get; } = new AppearanceObject();
-        public AppearanceObject AppearanceFocused { get; } = new AppearanceObject();
-        public AppearanceObject AppearanceDisabled { get; } = new AppearanceObject();
         public FormatInfo DisplayFormat { get; } = new FormatInfo();
-        public FormatInfo EditFormat { get; } = new FormatInfo();
         public string NullText { get; set; } = "";
         public bool ValidateOnEnterKey { get; set; }
-        public virtual string EditorTypeName => GetType().Name.Replace("RepositoryItem", "");
         public event EventHandler EditValueChanged;
         public event ChangingEventHandler EditValueChanging;
-        public event CustomDisplayTextEventHandler CustomDisplayText;
         public event EventHandler Enter;
-        public event EventHandler Leave;
-        public void RaiseEditValueChanged(object sender) => EditValueChanged?.Invoke(sender, EventArgs.Empty);
-        public virtual void Assign(RepositoryItem item) { if (item == null) return; ReadOnly = item.ReadOnly; NullText = item.NullText; AllowNullInput = item.AllowNullInput; }
         public virtual string GetDisplayText(object value) => value?.ToString() ?? NullText;
         public void BeginInit() { }
         public void EndInit() { OnChanged(); }
@@ -986,7 +922,6 @@ namespace DevExpress.XtraEditors.Repository
         public MaskSettings MaskSettings { get; } = new MaskSettings();
         public string EditMask { get => Mask.EditMask; set => Mask.EditMask = value; }
         public bool UseMaskAsDisplayFormat { get => Mask.UseMaskAsDisplayFormat; set => Mask.UseMaskAsDisplayFormat = value; }
-        public HorzAlignment TextAlignment { get; set; }
     }
 
     public class RepositoryItemMemoEdit : RepositoryItemTextEdit
@@ -994,7 +929,6 @@ namespace DevExpress.XtraEditors.Repository
         public ScrollBars ScrollBars { get; set; } = ScrollBars.Vertical;
         public bool WordWrap { get; set; } = true;
         public bool AcceptsReturn { get; set; } = true;
-        public int LinesCount { get; set; }
     }
 
     public class RepositoryItemButtonEdit : RepositoryItemTextEdit
@@ -1015,14 +949,11 @@ namespace DevExpress.XtraEditors.Repository
         }
     }
 
-    public class RepositoryItemHyperLinkEdit : RepositoryItemButtonEdit { public event EventHandler OpenLink; }
 
     public class RepositoryItemPopupBase : RepositoryItemButtonEdit
     {
         public RepositoryItemPopupBase() { Buttons.Clear(); Buttons.Add(new EditorButton(ButtonPredefines.Combo)); }
         public bool CloseOnOuterMouseClick { get; set; } = true;
-        public Size PopupFormSize { get; set; }
-        public Size PopupFormMinSize { get; set; }
         public event EventHandler Popup;
         public event CancelEventHandler QueryPopUp;
         public event CloseUpEventHandler CloseUp;
@@ -1050,8 +981,6 @@ namespace DevExpress.XtraEditors.Repository
         public BestFitMode BestFitMode { get; set; }
         public SearchMode SearchMode { get; set; }
         public int DropDownRows { get; set; } = 7;
-        public bool ImmediatePopup { get; set; }
-        public event ProcessNewValueEventHandler ProcessNewValue;
         internal bool ConsumeRefresh() { bool r = refresh; refresh = false; return r; }
         /// <summary>Shows the rows of the data source again (e.g. after the list changed in place).</summary>
         public void ForceRefresh() { refresh = true; OnChanged(); }
@@ -1071,14 +1000,11 @@ namespace DevExpress.XtraEditors.Repository
         public object DisplayValue { get; set; }
         public bool Handled { get; set; }
     }
-    public delegate void ProcessNewValueEventHandler(object sender, ProcessNewValueEventArgs e);
 
     public class RepositoryItemLookUpEdit : RepositoryItemLookUpEditBase
     {
         public LookUpColumnInfoCollection Columns { get; } = new LookUpColumnInfoCollection();
-        public bool ShowHeader { get; set; } = true;
         public bool ShowFooter { get; set; } = true;
-        public bool ShowLines { get; set; } = true;
         /// <summary>One column per field of the data source.</summary>
         public void PopulateColumns() { Columns.Clear(); foreach (var f in DataHelper.FieldNames(DataSource)) Columns.Add(new LookUpColumnInfo(f, f)); }
     }
@@ -1086,7 +1012,6 @@ namespace DevExpress.XtraEditors.Repository
     public class RepositoryItemGridLookUpEdit : RepositoryItemLookUpEditBase
     {
         public object View { get; set; }
-        public object PopupView { get => View; set => View = value; }
     }
 
     public class RepositoryItemSearchLookUpEdit : RepositoryItemGridLookUpEdit { }
@@ -1097,14 +1022,12 @@ namespace DevExpress.XtraEditors.Repository
         protected RepositoryItemComboBox(ComboBoxItemCollection items) { Items = items; }
         public ComboBoxItemCollection Items { get; }
         public int DropDownRows { get; set; } = 7;
-        public bool Sorted { get; set; }
     }
 
     public class RepositoryItemImageComboBox : RepositoryItemComboBox
     {
         public RepositoryItemImageComboBox() : base(new ImageComboBoxItemCollection()) { TextEditStyle = TextEditStyles.DisableTextEditor; }
         public new ImageComboBoxItemCollection Items => (ImageComboBoxItemCollection)base.Items;
-        public object SmallImages { get; set; }
         public object LargeImages { get; set; }
         public HorzAlignment GlyphAlignment { get; set; }
         public void AddEnum(Type enumType) => Items.AddEnum(enumType);
@@ -1112,7 +1035,6 @@ namespace DevExpress.XtraEditors.Repository
         public override string GetDisplayText(object value) => Items.GetItem(value)?.Description ?? base.GetDisplayText(value);
     }
 
-    public class RepositoryItemCheckedComboBoxEdit : RepositoryItemComboBox { public char SeparatorChar { get; set; } = ','; }
 
     public class RepositoryItemSpinEdit : RepositoryItemButtonEdit
     {
@@ -1122,7 +1044,6 @@ namespace DevExpress.XtraEditors.Repository
         public decimal MaxValue { get => max; set { max = value; OnChanged(); } }
         public decimal Increment { get => inc; set { inc = value; OnChanged(); } }
         public bool IsFloatValue { get => isFloat; set { isFloat = value; OnChanged(); } }
-        public bool AllowMouseWheel { get; set; } = true;
     }
 
     public class RepositoryItemTimeEdit : RepositoryItemButtonEdit { public string TimeEditStyle { get; set; } }
@@ -1132,27 +1053,16 @@ namespace DevExpress.XtraEditors.Repository
         public DateTime MinValue { get; set; }
         public DateTime MaxValue { get; set; }
         public RepositoryItemTimeEdit CalendarTimeProperties { get; } = new RepositoryItemTimeEdit();
-        public DefaultBoolean CalendarTimeEditing { get; set; }
-        public DateTime NullDate { get; set; }
-        public bool ShowClear { get; set; } = true;
-        public bool ShowToday { get; set; } = true;
     }
 
     public class RepositoryItemCheckEdit : RepositoryItem
     {
         string caption;
         public string Caption { get => caption; set { caption = value; OnChanged(); } }
-        public CheckStyles CheckStyle { get; set; }
-        public object ValueChecked { get; set; } = true;
-        public object ValueUnchecked { get; set; } = false;
-        public bool AllowGrayed { get; set; }
         public HorzAlignment GlyphAlignment { get; set; }
         public event EventHandler CheckedChanged;
-        public void RaiseCheckedChanged(object sender) => CheckedChanged?.Invoke(sender, EventArgs.Empty);
     }
 
-    public class RepositoryItemPictureEdit : RepositoryItem { public PictureBoxSizeMode SizeMode { get; set; } }
-    public class RepositoryItemProgressBar : RepositoryItem { public int Minimum { get; set; } public int Maximum { get; set; } = 100; }
 
     public class RepositoryItemCollection : System.Collections.ObjectModel.Collection<RepositoryItem>
     {
@@ -1184,7 +1094,6 @@ namespace DevExpress.XtraEditors.Container
             RowHeadersWidth = 24;
         }
         public RepositoryItemCollection RepositoryItems { get; } = new RepositoryItemCollection();
-        public PersistentRepository ExternalRepository { get; set; }
         public DevExpress.Utils.ToolTipController ToolTipController { get; set; }
         /// <summary>The editor of the cell being edited, when it is a DevExpress-style editor.</summary>
         public BaseEdit ActiveEditor => EditingControl as BaseEdit;
@@ -1211,7 +1120,6 @@ namespace DevExpress.XtraTab
         public bool Cancel { get; set; }
     }
     public delegate void TabPageChangingEventHandler(object sender, TabPageChangingEventArgs e);
-    public enum TabHeaderLocation { Top, Bottom, Left, Right }
 
     /// <summary>A TabPage; PageVisible = false takes it out of the tab control, true puts it back at its place.</summary>
     public class XtraTabPage : TabPage
@@ -1225,8 +1133,6 @@ namespace DevExpress.XtraTab
             get => pageVisible;
             set { if (pageVisible == value) return; pageVisible = value; TabControl?.TabPages.UpdateVisibility(this); }
         }
-        public bool PageEnabled { get => Enabled; set => Enabled = value; }
-        public string Tooltip { get; set; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public DevExpress.XtraEditors.EditorButtonImageOptions ImageOptions { get; } = new DevExpress.XtraEditors.EditorButtonImageOptions();
     }
@@ -1288,12 +1194,8 @@ namespace DevExpress.XtraTab
             get => SelectedTab as XtraTabPage;
             set { if (value != null && !value.PageVisible) return; SelectedTab = value; CheckSelection(); }
         }
-        public int SelectedTabPageIndex { get => SelectedTabPage == null ? -1 : TabPages.IndexOf(SelectedTabPage); set { if (value >= 0 && value < TabPages.Count) SelectedTabPage = TabPages[value]; } }
         public DefaultBoolean ShowHeaderFocus { get; set; }
-        public DefaultBoolean ShowTabHeader { get; set; }
-        public TabHeaderLocation HeaderLocation { get; set; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public AppearanceObject AppearancePage { get; } = new AppearanceObject();
         public event TabPageChangedEventHandler SelectedPageChanged;
         public event TabPageChangingEventHandler SelectedPageChanging;
         protected override void OnSelecting(TabControlCancelEventArgs e)
@@ -1324,7 +1226,6 @@ namespace DevExpress.XtraRichEdit
 {
     public enum DocumentFormat { Undefined, PlainText, Rtf, Html, OpenXml, Mht, WordML, OpenDocument, Doc, ePub }
     public enum RichEditBaseValueSource { Auto, Document, Control }
-    public enum RichEditViewType { Simple, Draft, PrintLayout }
 
     internal static class RtfHelper
     {
@@ -1341,7 +1242,6 @@ namespace DevExpress.XtraRichEdit
     {
         public string RtfText { get => Rtf; set { if (value == RtfText) return; RtfHelper.SetRtf(this, value); } }
         public string HtmlText { get => Text; set => Text = value; }
-        public RichEditViewType ActiveViewType { get; set; }
         public DevExpress.XtraEditors.LookAndFeel LookAndFeel { get; } = new DevExpress.XtraEditors.LookAndFeel();
         public event EventHandler ContentChanged;
         public event EventHandler RtfTextChanged;
@@ -1396,12 +1296,8 @@ namespace DevExpress.XtraGrid
             get { if (mainView == null) MainView = new GridView(); return mainView; }
             set { mainView = value; if (value != null) { if (!ViewCollection.Contains(value)) ViewCollection.Add(value); value.Attach(this); } }
         }
-        public BaseView DefaultView => MainView;
-        public BaseView FocusedView { get => MainView; set => MainView = value; }
         public List<BaseView> ViewCollection { get; } = new List<BaseView>();
         public List<BaseView> Views => ViewCollection;
-        public bool UseEmbeddedNavigator { get; set; }
-        public bool ShowOnlyPredefinedDetails { get; set; }
         public new object DataSource
         {
             get => base.DataSource;
@@ -1427,11 +1323,9 @@ namespace DevExpress.XtraGrid.Columns
         public bool AllowFocus { get; set; } = true;
         public bool AllowSort { get; set; } = true;
         public bool AllowMove { get; set; } = true;
-        public bool AllowSize { get; set; } = true;
         public bool ShowInCustomizationForm { get; set; } = true;
         public bool FixedWidth { get; set; }
     }
-    public class OptionsColumnFilter { public bool AllowFilter { get; set; } = true; public bool AllowAutoFilter { get; set; } = true; }
 
     public class GridColumn
     {
@@ -1442,27 +1336,19 @@ namespace DevExpress.XtraGrid.Columns
         public string Name { get; set; } = "";
         public string FieldName { get => fieldName; set { fieldName = value ?? ""; Changed(); } }
         public string Caption { get => caption ?? fieldName; set { caption = value; Changed(); } }
-        public string CustomizationCaption { get; set; }
         public bool Visible { get => visible; set { visible = value; if (value && visibleIndex < 0) visibleIndex = OwnerView?.Columns.Count(c => c.Visible && c != this) ?? 0; if (!value) visibleIndex = -1; Changed(); } }
         public int VisibleIndex { get => visible ? visibleIndex : -1; set { visibleIndex = value; visible = value >= 0; Changed(); } }
         public int Width { get => width; set { width = value; Changed(); } }
         public RepositoryItem ColumnEdit { get => columnEdit; set { columnEdit = value; Changed(); } }
-        public RepositoryItem RealColumnEdit => columnEdit;
         /// <summary>A DevExpress.Data.ColumnSortOrder.</summary>
         public object SortOrder { get; set; }
-        public int SortIndex { get; set; } = -1;
-        public int GroupIndex { get; set; } = -1;
         public int AbsoluteIndex => OwnerView?.Columns.IndexOf(this) ?? -1;
         public ColumnView View => OwnerView;
-        public Type ColumnType { get; internal set; } = typeof(object);
         public string ToolTip { get; set; }
         public object Tag { get; set; }
         public object UnboundType { get; set; }
-        public string UnboundExpression { get; set; }
-        public object Fixed { get; set; }
         public FormatInfo DisplayFormat { get; } = new FormatInfo();
         public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
-        public OptionsColumnFilter OptionsFilter { get; } = new OptionsColumnFilter();
         public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
         public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
         public void BestFit() { }
@@ -1537,7 +1423,6 @@ namespace DevExpress.XtraGrid.Views.Base
         public int ListSourceRowIndex { get; internal set; }
     }
     public delegate void CustomColumnDisplayTextEventHandler(object sender, CustomColumnDisplayTextEventArgs e);
-    public class RowObjectEventArgs : EventArgs { public int RowHandle { get; internal set; } public object Row { get; internal set; } }
 
     public class ColumnViewOptionsBehavior
     {
@@ -1545,7 +1430,6 @@ namespace DevExpress.XtraGrid.Views.Base
         bool editable = true, readOnly;
         public bool Editable { get => editable; set { editable = value; Changed?.Invoke(); } }
         public bool ReadOnly { get => readOnly; set { readOnly = value; Changed?.Invoke(); } }
-        public bool AllowIncrementalSearch { get; set; }
         public bool AutoPopulateColumns { get; set; } = true;
     }
     public class ColumnViewOptionsSelection
@@ -1553,19 +1437,15 @@ namespace DevExpress.XtraGrid.Views.Base
         internal Action Changed;
         bool multiSelect;
         public bool MultiSelect { get => multiSelect; set { multiSelect = value; Changed?.Invoke(); } }
-        public DevExpress.XtraGrid.Views.Grid.GridMultiSelectMode MultiSelectMode { get; set; }
         public bool EnableAppearanceFocusedCell { get; set; } = true;
         public bool EnableAppearanceFocusedRow { get; set; } = true;
-        public bool EnableAppearanceHideSelection { get; set; } = true;
     }
-    public class ColumnViewOptionsFind { public bool AlwaysVisible { get; set; } public bool ShowFindButton { get; set; } = true; public bool AllowFindPanel { get; set; } = true; }
 
     /// <summary>A view of a GridControl.</summary>
     public abstract class BaseView : Component, ISupportInitialize
     {
         public DevExpress.XtraGrid.GridControl GridControl { get; private set; }
         public string Name { get; set; }
-        public string ViewCaption { get; set; }
         public object Tag { get; set; }
         internal virtual void Attach(DevExpress.XtraGrid.GridControl grid) => GridControl = grid;
         public virtual void RefreshData() { }
@@ -1575,7 +1455,6 @@ namespace DevExpress.XtraGrid.Views.Base
         public void EndDataUpdate() { EndUpdate(); RefreshData(); }
         public void BeginInit() { }
         public void EndInit() { }
-        public bool IsFocusedView => true;
         public event EventHandler Click;
         public event EventHandler DoubleClick;
         public event KeyEventHandler KeyDown;
@@ -1602,14 +1481,8 @@ namespace DevExpress.XtraGrid.Views.Base
         public GridColumnCollection Columns { get; }
         public ColumnViewOptionsBehavior OptionsBehavior { get; } = new ColumnViewOptionsBehavior();
         public ColumnViewOptionsSelection OptionsSelection { get; } = new ColumnViewOptionsSelection();
-        public ColumnViewOptionsFind OptionsFind { get; } = new ColumnViewOptionsFind();
         public bool Editable => OptionsBehavior.Editable && !OptionsBehavior.ReadOnly;
-        public string ActiveFilterString { get; set; } = "";
         /// <summary>A DevExpress.Data.Filtering.CriteriaOperator.</summary>
-        public object ActiveFilterCriteria { get; set; }
-        public bool ActiveFilterEnabled { get; set; } = true;
-        public void ClearColumnsFilter() { ActiveFilterString = ""; ActiveFilterCriteria = null; }
-        public void ClearSorting() { foreach (var c in Columns) c.SortOrder = null; }
 
         internal override void Attach(DevExpress.XtraGrid.GridControl grid)
         {
@@ -1711,15 +1584,7 @@ namespace DevExpress.XtraGrid.Views.Base
         }
 
         public int RowCount => Grid?.Rows.Count ?? 0;
-        public int DataRowCount => RowCount;
         public bool IsValidRowHandle(int rowHandle) => rowHandle >= 0 && rowHandle < RowCount;
-        public bool IsDataRow(int rowHandle) => IsValidRowHandle(rowHandle);
-        public bool IsGroupRow(int rowHandle) => false;
-        public bool IsNewItemRow(int rowHandle) => rowHandle == DevExpress.XtraGrid.GridControl.NewItemRowHandle;
-        public int GetDataSourceRowIndex(int rowHandle) => rowHandle;
-        public int GetRowHandle(int dataSourceIndex) => dataSourceIndex;
-        public int GetVisibleIndex(int rowHandle) => rowHandle;
-        public int GetVisibleRowHandle(int visibleIndex) => visibleIndex;
         public int FocusedRowHandle
         {
             get => Grid?.CurrentCell != null ? Grid.CurrentCell.RowIndex : Grid != null && Grid.SelectedRows.Count > 0 && !Grid.MultiSelect ? Grid.SelectedRows[0].Index : DevExpress.XtraGrid.GridControl.InvalidRowHandle;
@@ -1745,8 +1610,6 @@ namespace DevExpress.XtraGrid.Views.Base
         }
         public object GetRow(int rowHandle) => IsValidRowHandle(rowHandle) ? Grid.Rows[rowHandle].DataBoundItem : null;
         public object GetFocusedRow() => GetRow(FocusedRowHandle);
-        public object GetDataRow(int rowHandle) => GetRow(rowHandle);
-        public object GetFocusedDataRow() => GetFocusedRow();
         public int FindRow(object row)
         {
             if (row == null || Grid == null) return DevExpress.XtraGrid.GridControl.InvalidRowHandle;
@@ -1775,7 +1638,6 @@ namespace DevExpress.XtraGrid.Views.Base
             Grid.InvalidateRow(rowHandle);
             CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, Columns[fieldName], value));
         }
-        public void SetFocusedRowCellValue(string fieldName, object value) => SetRowCellValue(FocusedRowHandle, fieldName, value);
         public int[] GetSelectedRows()
         {
             if (Grid == null) return new int[0];
@@ -1783,20 +1645,12 @@ namespace DevExpress.XtraGrid.Views.Base
                 .Concat(Grid.SelectedCells.Cast<DataGridViewCell>().Select(c => c.RowIndex)).Distinct().OrderBy(i => i).ToArray();
             return rows.Length == 0 && IsValidRowHandle(FocusedRowHandle) ? new[] { FocusedRowHandle } : rows;
         }
-        public int SelectedRowsCount => GetSelectedRows().Length;
         public bool IsRowSelected(int rowHandle) => GetSelectedRows().Contains(rowHandle);
         public void SelectRow(int rowHandle) { if (IsValidRowHandle(rowHandle)) Grid.Rows[rowHandle].Selected = true; }
-        public void UnselectRow(int rowHandle) { if (IsValidRowHandle(rowHandle)) Grid.Rows[rowHandle].Selected = false; }
-        public void SelectRows(int startRowHandle, int endRowHandle) { for (int i = startRowHandle; i <= endRowHandle; i++) SelectRow(i); }
         public void SelectAll() => Grid?.SelectAll();
         public void ClearSelection() => Grid?.ClearSelection();
-        public void MoveFirst() => FocusedRowHandle = 0;
-        public void MoveLast() => FocusedRowHandle = RowCount - 1;
         public void MoveNext() => FocusedRowHandle = Math.Min(RowCount - 1, FocusedRowHandle + 1);
-        public void MovePrev() => FocusedRowHandle = Math.Max(0, FocusedRowHandle - 1);
         IList DataList => (GridControl?.DataSource as IListSource)?.GetList() ?? GridControl?.DataSource as IList;
-        public void DeleteRow(int rowHandle) { var r = GetRow(rowHandle); if (r != null) DataList?.Remove(r); RefreshData(); }
-        public void DeleteSelectedRows() { foreach (var r in GetSelectedRows().Select(GetRow).ToList()) DataList?.Remove(r); RefreshData(); }
         public override void RefreshData()
         {
             if (Grid == null) return;
@@ -1804,31 +1658,23 @@ namespace DevExpress.XtraGrid.Views.Base
             Grid.Invalidate();
             CheckFocusedRow();
         }
-        public void RefreshRow(int rowHandle) { if (IsValidRowHandle(rowHandle)) Grid.InvalidateRow(rowHandle); }
-        public void LayoutChanged() => Grid?.Invalidate();
         public void BestFitColumns() => Grid?.AutoResizeColumns();
         public void ShowEditor() => Grid?.BeginEdit(true);
         public void HideEditor() => Grid?.CancelEdit();
         public void CloseEditor() => Grid?.EndEdit();
         public bool PostEditor() => Grid?.EndEdit() ?? true;
-        public bool UpdateCurrentRow() => PostEditor();
-        public void CancelUpdateCurrentRow() => Grid?.CancelEdit();
         public bool IsEditing => Grid?.IsCurrentCellInEditMode ?? false;
         public DevExpress.XtraEditors.BaseEdit ActiveEditor => GridControl?.ActiveEditor;
-        public GridColumn GetVisibleColumn(int index) => Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex).ElementAtOrDefault(index);
-        public IEnumerable<GridColumn> VisibleColumns => Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex).ToList();
 
         public event FocusedRowChangedEventHandler FocusedRowChanged;
         public event FocusedRowObjectChangedEventHandler FocusedRowObjectChanged;
         public event FocusedColumnChangedEventHandler FocusedColumnChanged;
         public event DevExpress.Data.SelectionChangedEventHandler SelectionChanged;
         public event CellValueChangedEventHandler CellValueChanged;
-        public event CellValueChangedEventHandler CellValueChanging;
         public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
         public event CancelEventHandler ShowingEditor;
         public event EventHandler ShownEditor;
         public event EventHandler HiddenEditor;
-        public event EventHandler DataSourceChanged;
         protected bool RaiseShowingEditor() { var e = new CancelEventArgs(); ShowingEditor?.Invoke(this, e); return !e.Cancel; }
         protected void RaiseShownEditor() => ShownEditor?.Invoke(this, EventArgs.Empty);
         protected void RaiseHiddenEditor() => HiddenEditor?.Invoke(this, EventArgs.Empty);
@@ -1842,7 +1688,6 @@ namespace DevExpress.XtraGrid.Views.Grid
     using DevExpress.XtraGrid.Columns;
     using DevExpress.XtraGrid.Views.Base;
 
-    public enum GridMultiSelectMode { RowSelect, CellSelect, CheckBoxRowSelect }
     public enum GridMenuType { User, Summary, Column, Group, Row, AutoFilter }
     public enum NewItemRowPosition { None, Top, Bottom }
 
@@ -1851,10 +1696,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public int RowHandle { get; internal set; } = DevExpress.XtraGrid.GridControl.InvalidRowHandle;
         public GridColumn Column { get; internal set; }
         public bool InRow => RowHandle >= 0;
-        public bool InRowCell => InRow && Column != null;
-        public bool InDataRow => InRow;
         public bool InColumn { get; internal set; }
-        public bool InColumnPanel => InColumn;
         public Point HitPoint { get; internal set; }
     }
 
@@ -1888,7 +1730,6 @@ namespace DevExpress.XtraGrid.Views.Grid
         public RowStyleEventArgs(int rowHandle, AppearanceObject appearance) { RowHandle = rowHandle; Appearance = appearance; }
         public int RowHandle { get; }
         public AppearanceObject Appearance { get; }
-        public bool HighPriority { get; set; }
     }
     public delegate void RowStyleEventHandler(object sender, RowStyleEventArgs e);
     public class CustomRowCellEditEventArgs : EventArgs
@@ -1906,38 +1747,21 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridMenuType MenuType { get; }
         public GridHitInfo HitInfo { get; }
         public Point Point { get; }
-        public bool Allow { get; set; } = true;
         public object Menu { get; set; }
     }
     public delegate void PopupMenuShowingEventHandler(object sender, PopupMenuShowingEventArgs e);
 
     public class GridOptionsView
     {
-        public bool ShowGroupPanel { get; set; } = true;
         public bool ShowAutoFilterRow { get; set; }
         public bool ShowFooter { get; set; }
         public bool ShowIndicator { get; set; } = true;
-        public bool ShowColumnHeaders { get; set; } = true;
-        public bool ColumnAutoWidth { get; set; } = true;
-        public bool RowAutoHeight { get; set; }
-        public bool EnableAppearanceEvenRow { get; set; }
-        public bool EnableAppearanceOddRow { get; set; }
         public NewItemRowPosition NewItemRowPosition { get; set; }
-        public DefaultBoolean ShowHorizontalLines { get; set; }
-        public DefaultBoolean ShowVerticalLines { get; set; }
     }
-    public class GridOptionsCustomization { public bool AllowFilter { get; set; } = true; public bool AllowSort { get; set; } = true; public bool AllowGroup { get; set; } = true; public bool AllowColumnMoving { get; set; } = true; public bool AllowQuickHideColumns { get; set; } = true; }
-    public class GridOptionsMenu { public bool EnableColumnMenu { get; set; } = true; public bool EnableGroupPanelMenu { get; set; } = true; public bool EnableFooterMenu { get; set; } = true; }
-    public class GridOptionsNavigation { public bool EnterMoveNextColumn { get; set; } public bool AutoFocusNewRow { get; set; } }
     public class GridViewAppearances
     {
         public AppearanceObject Row { get; } = new AppearanceObject();
         public AppearanceObject FocusedRow { get; } = new AppearanceObject();
-        public AppearanceObject SelectedRow { get; } = new AppearanceObject();
-        public AppearanceObject HeaderPanel { get; } = new AppearanceObject();
-        public AppearanceObject EvenRow { get; } = new AppearanceObject();
-        public AppearanceObject OddRow { get; } = new AppearanceObject();
-        public AppearanceObject FooterPanel { get; } = new AppearanceObject();
     }
 
     /// <summary>The table view: its events come from the DataGridView's own (clicks, formatting, editing, right click).</summary>
@@ -1946,18 +1770,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridView() { }
         public GridView(DevExpress.XtraGrid.GridControl grid) { grid.MainView = this; }
         public GridOptionsView OptionsView { get; } = new GridOptionsView();
-        public GridOptionsCustomization OptionsCustomization { get; } = new GridOptionsCustomization();
-        public GridOptionsMenu OptionsMenu { get; } = new GridOptionsMenu();
-        public GridOptionsNavigation OptionsNavigation { get; } = new GridOptionsNavigation();
         public GridViewAppearances Appearance { get; } = new GridViewAppearances();
-        public int RowHeight { get; set; } = -1;
-        public string GroupPanelText { get; set; }
-        public bool IsFindPanelVisible => false;
-        public void ExpandAllGroups() { }
-        public void CollapseAllGroups() { }
-        public void ShowFindPanel() { }
-        public void HideFindPanel() { }
-        public void ShowCustomization() { }
         public GridHitInfo CalcHitInfo(Point pt)
         {
             var info = new GridHitInfo { HitPoint = pt };
@@ -2034,11 +1847,7 @@ namespace DevExpress.XtraTreeList.Nodes
         public TreeList TreeList { get; }
         public int Id { get; }
         public object Tag { get; set; }
-        public TreeListNode ParentNode => null;
         public TreeListNodes Nodes { get; } = new TreeListNodes();
-        public bool HasChildren => false;
-        public int Level => 0;
-        public bool Expanded { get; set; }
         public bool Checked { get; set; }
         public bool Visible { get; set; } = true;
         public bool Selected { get => TreeList.RowOf(this)?.Selected ?? false; set { var r = TreeList.RowOf(this); if (r != null) r.Selected = value; } }
@@ -2051,8 +1860,6 @@ namespace DevExpress.XtraTreeList.Nodes
 
     public class TreeListNodes : List<TreeListNode>
     {
-        public TreeListNode FirstNode => Count > 0 ? this[0] : null;
-        public TreeListNode LastNode => Count > 0 ? this[Count - 1] : null;
     }
 }
 
@@ -2130,7 +1937,6 @@ namespace DevExpress.XtraTreeList
     using DevExpress.XtraTreeList.Nodes;
 
     public class NodeEventArgs : EventArgs { public NodeEventArgs(TreeListNode node) { Node = node; } public TreeListNode Node { get; } }
-    public delegate void NodeEventHandler(object sender, NodeEventArgs e);
     public class FocusedNodeChangedEventArgs : NodeEventArgs
     {
         public FocusedNodeChangedEventArgs(TreeListNode oldNode, TreeListNode node) : base(node) { OldNode = oldNode; }
@@ -2188,10 +1994,7 @@ namespace DevExpress.XtraTreeList
         bool editable = true, readOnly;
         public bool Editable { get => editable; set { editable = value; Changed?.Invoke(); } }
         public bool ReadOnly { get => readOnly; set { readOnly = value; Changed?.Invoke(); } }
-        public bool PopulateServiceColumns { get; set; }
         public bool AutoPopulateColumns { get; set; } = true;
-        public bool EnableFiltering { get; set; }
-        public bool ImmediateEditor { get; set; } = true;
     }
     public class TreeListOptionsSelection
     {
@@ -2200,19 +2003,11 @@ namespace DevExpress.XtraTreeList
         public bool MultiSelect { get => multi; set { multi = value; Changed?.Invoke(); } }
         public bool EnableAppearanceFocusedCell { get; set; } = true;
         public bool EnableAppearanceFocusedRow { get; set; } = true;
-        public bool InvertSelection { get; set; }
     }
     public class TreeListOptionsView
     {
         public bool ShowIndicator { get; set; } = true;
-        public bool ShowColumns { get; set; } = true;
-        public bool ShowHorzLines { get; set; } = true;
-        public bool ShowVertLines { get; set; } = true;
-        public bool ShowRoot { get; set; } = true;
         public bool ShowAutoFilterRow { get; set; }
-        public bool ShowSummaryFooter { get; set; }
-        public bool AutoWidth { get; set; } = true;
-        public bool ShowCheckBoxes { get; set; }
     }
 
     /// <summary>A text cell of the tree: in a lookup column the user types the display text of one of its rows (what the user would pick), the cell takes the row's key.</summary>
@@ -2257,9 +2052,6 @@ namespace DevExpress.XtraTreeList
         public TreeListOptionsBehavior OptionsBehavior { get; } = new TreeListOptionsBehavior();
         public TreeListOptionsSelection OptionsSelection { get; } = new TreeListOptionsSelection();
         public TreeListOptionsView OptionsView { get; } = new TreeListOptionsView();
-        public string KeyFieldName { get; set; } = "ID";
-        public string ParentFieldName { get; set; } = "ParentID";
-        public object RootValue { get; set; }
         public new object DataSource
         {
             get => base.DataSource;
@@ -2271,7 +2063,6 @@ namespace DevExpress.XtraTreeList
             }
         }
         public TreeListNodes Nodes { get { var l = new TreeListNodes(); for (int i = 0; i < Rows.Count; i++) l.Add(NodeAt(i)); return l; } }
-        public int AllNodesCount => Rows.Count;
         internal DataGridViewRow RowOf(TreeListNode node) => node != null && node.Id >= 0 && node.Id < Rows.Count ? Rows[node.Id] : null;
         internal TreeListNode NodeAt(int rowIndex)
         {
@@ -2308,12 +2099,6 @@ namespace DevExpress.XtraTreeList
             }
         }
         public object GetDataRecordByNode(TreeListNode node) => RowOf(node)?.DataBoundItem;
-        public TreeListNode FindNodeByFieldValue(string fieldName, object value) { for (int i = 0; i < Rows.Count; i++) if (Equals(DataHelper.GetValue(base.DataSource, Rows[i].DataBoundItem, fieldName), value)) return NodeAt(i); return null; }
-        public TreeListNode FindNodeByKeyID(object key) => FindNodeByFieldValue(KeyFieldName, key);
-        public TreeListNode FindNodeByID(int id) => NodeAt(id);
-        public TreeListNode GetNodeByVisibleIndex(int index) => NodeAt(index);
-        public int GetVisibleIndexByNode(TreeListNode node) => node?.Id ?? -1;
-        public TreeListNode FindNode(Predicate<TreeListNode> match) { for (int i = 0; i < Rows.Count; i++) if (match(NodeAt(i))) return NodeAt(i); return null; }
         internal object GetNodeValue(TreeListNode node, object column) { var c = ColumnOf(column); var f = c?.FieldName ?? column as string; return DataHelper.GetValue(base.DataSource, GetDataRecordByNode(node), f); }
         internal void SetNodeValue(TreeListNode node, object column, object value)
         {
@@ -2325,10 +2110,7 @@ namespace DevExpress.XtraTreeList
         }
         public TreeListNode[] GetSelectedNodes() => SelectedRows.Cast<DataGridViewRow>().Select(r => NodeAt(r.Index)).OrderBy(n => n.Id).ToArray();
         public List<TreeListNode> Selection => GetSelectedNodes().ToList();
-        public void SelectNode(TreeListNode node) { var r = RowOf(node); if (r != null) r.Selected = true; }
-        public void UnselectNode(TreeListNode node) { var r = RowOf(node); if (r != null) r.Selected = false; }
         public void ExpandAll() { }
-        public void CollapseAll() { }
         public void BestFitColumns() => AutoResizeColumns();
         public void PopulateColumns()
         {
@@ -2342,11 +2124,8 @@ namespace DevExpress.XtraTreeList
             if (BindingContext != null && base.DataSource != null && BindingContext[base.DataSource, DataMember] is CurrencyManager cm) cm.Refresh();
             nodes.Clear(); Invalidate(); CheckFocus();
         }
-        public void RefreshNode(TreeListNode node) { if (RowOf(node) != null) InvalidateRow(node.Id); }
         public void BeginUpdate() => SuspendLayout();
         public void EndUpdate() { ResumeLayout(); Invalidate(); }
-        public void BeginUnboundLoad() { }
-        public void EndUnboundLoad() { }
         public void ShowEditor() => BeginEdit(true);
         public void CloseEditor() => EndEdit();
         public void HideEditor() => CancelEdit();
@@ -2477,7 +2256,6 @@ namespace DevExpress.XtraVerticalGrid
     }
 
     public class VGridControl : VGridControlBase { }
-    public class PropertyGridControl : VGridControlBase { public object SelectedObject { get => GetRecordObject(0); set => DataSource = value == null ? null : new[] { value }; } }
 }
 
 namespace DevExpress.XtraVerticalGrid.Rows
@@ -2509,7 +2287,6 @@ namespace DevExpress.XtraVerticalGrid.Rows
         public int Height { get; set; } = -1;
         public object Tag { get; set; }
         public int Index => Grid?.Rows.IndexOf(this) ?? -1;
-        public DevExpress.XtraVerticalGrid.VGridRows ChildRows { get; } = new DevExpress.XtraVerticalGrid.VGridRows();
     }
     public class EditorRow : BaseRow
     {
@@ -2530,7 +2307,6 @@ namespace DevExpress.XtraBars.Ribbon
         public string Text { get; set; }
         public string Name { get; set; }
         public bool Visible { get; set; } = true;
-        public bool AllowTextClipping { get; set; }
         public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
     }
     public class RibbonPage
@@ -2540,20 +2316,14 @@ namespace DevExpress.XtraBars.Ribbon
         public string Text { get; set; }
         public string Name { get; set; }
         public bool Visible { get; set; } = true;
-        public List<RibbonPageGroup> Groups { get; } = new List<RibbonPageGroup>();
     }
 
     /// <summary>A ToolStrip showing the items of the groups of the selected page.</summary>
     public class RibbonControl : ToolStrip, ISupportInitialize
     {
         public List<RibbonPage> Pages { get; } = new List<RibbonPage>();
-        public RibbonPage SelectedPage { get; set; }
         public BarItems Items { get; } = new BarItems();
         public int MaxItemId { get; set; }
-        public bool ShowApplicationButton { get; set; }
-        public bool ShowToolbarCustomizeItem { get; set; }
-        public bool ShowPageHeadersMode { get; set; }
-        public object ApplicationButtonDropDownControl { get; set; }
         public BarManager Manager { get; } = new BarManager();
         public void BeginInit() { }
         public void EndInit() { }
@@ -2561,8 +2331,6 @@ namespace DevExpress.XtraBars.Ribbon
         internal void RaiseItemClick(ItemClickEventArgs e) => ItemClick?.Invoke(this, e);
     }
 
-    public class RibbonForm : DevExpress.XtraEditors.XtraForm { public RibbonControl Ribbon { get; set; } }
-    public class RibbonStatusBar : ToolStrip { public RibbonControl Ribbon { get; set; } public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection(); }
 }
 
 namespace DevExpress.XtraBars
@@ -2571,9 +2339,7 @@ namespace DevExpress.XtraBars
     using DevExpress.XtraEditors.Repository;
 
     public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
-    public enum BarButtonStyle { Default, Check, DropDown, CheckDropDown }
     public enum BarDockStyle { None, Left, Top, Right, Bottom, Standalone }
-    public enum BarItemPaintStyle { Standard, Caption, CaptionInMenu, CaptionGlyph }
 
     public class ItemClickEventArgs : EventArgs
     {
@@ -2592,8 +2358,6 @@ namespace DevExpress.XtraBars
 
     public class BarItemImageOptions : DevExpress.XtraEditors.EditorButtonImageOptions
     {
-        public Image LargeImage { get; set; }
-        public int LargeImageIndex { get; set; } = -1;
     }
 
     /// <summary>A command item; each link shows it as a ToolStripItem (in a Bar's ToolStrip or a PopupMenu's ContextMenuStrip).</summary>
@@ -2609,19 +2373,12 @@ namespace DevExpress.XtraBars
         public string Caption { get => caption; set { caption = value ?? ""; foreach (var v in Views) v.Text = caption; } }
         public bool Enabled { get => enabled; set { enabled = value; foreach (var v in Views) v.Enabled = value; } }
         public BarItemVisibility Visibility { get => visibility; set { visibility = value; foreach (var v in Views) v.Visible = value != BarItemVisibility.Never; } }
-        public string Hint { get; set; }
         public string Description { get; set; }
         public BarItemImageOptions ImageOptions { get; } = new BarItemImageOptions();
         public Image Glyph { get => ImageOptions.Image; set => ImageOptions.Image = value; }
-        public Image LargeGlyph { get => ImageOptions.LargeImage; set => ImageOptions.LargeImage = value; }
         public int ImageIndex { get => ImageOptions.ImageIndex; set => ImageOptions.ImageIndex = value; }
-        public BarShortcut ItemShortcut { get; set; }
-        public BarItemPaintStyle PaintStyle { get; set; }
-        public SuperToolTip SuperTip { get; set; }
-        public AppearanceObject ItemAppearance { get; } = new AppearanceObject();
         public List<BarItemLink> Links { get; } = new List<BarItemLink>();
         public event ItemClickEventHandler ItemClick;
-        public event ItemClickEventHandler ItemDoubleClick;
         /// <summary>Raises ItemClick (as a click on the item would).</summary>
         public void PerformClick() => OnClick(Links.FirstOrDefault());
         protected internal virtual void OnClick(BarItemLink link)
@@ -2647,12 +2404,7 @@ namespace DevExpress.XtraBars
         public BarButtonItem() { }
         public BarButtonItem(BarManager manager, string caption) { Manager = manager; Caption = caption; manager?.Items.Add(this); }
         public BarButtonItem(BarManager manager, string caption, int imageIndex) : this(manager, caption) { ImageIndex = imageIndex; }
-        public BarButtonStyle ButtonStyle { get; set; }
         public bool Down { get; set; }
-        public bool AllowAllUp { get; set; }
-        public bool ActAsDropDown { get; set; }
-        public PopupMenu DropDownControl { get; set; }
-        public bool DropDownEnabled { get; set; } = true;
     }
     public class BarLargeButtonItem : BarButtonItem
     {
@@ -2673,7 +2425,6 @@ namespace DevExpress.XtraBars
         public event ItemClickEventHandler CheckedChanged;
         protected internal override void OnClick(BarItemLink link) { Checked = !Checked; base.OnClick(link); }
     }
-    public class BarToggleSwitchItem : BarCheckItem { }
     public class BarSubItem : BarItem
     {
         public BarSubItem() { }
@@ -2699,7 +2450,6 @@ namespace DevExpress.XtraBars
         public BarEditItem() { }
         public BarEditItem(BarManager manager, RepositoryItem edit) { Manager = manager; Edit = edit; manager?.Items.Add(this); }
         public RepositoryItem Edit { get; set; }
-        public int EditWidth { get; set; }
         public object EditValue { get => editValue; set { if (Equals(editValue, value)) return; editValue = value; foreach (var v in Views.OfType<ToolStripTextBox>()) v.Text = Edit?.GetDisplayText(value) ?? value?.ToString(); EditValueChanged?.Invoke(this, EventArgs.Empty); } }
         public event EventHandler EditValueChanged;
         protected override ToolStripItem CreateViewCore()
@@ -2709,7 +2459,6 @@ namespace DevExpress.XtraBars
             return t;
         }
     }
-    public class BarHeaderItem : BarStaticItem { }
 
     public class BarItemLink
     {
@@ -2758,12 +2507,7 @@ namespace DevExpress.XtraBars
 
     public class OptionsBar
     {
-        public bool DrawDragBorder { get; set; } = true;
-        public bool UseWholeRow { get; set; }
         public bool AllowQuickCustomization { get; set; } = true;
-        public bool MultiLine { get; set; }
-        public bool DrawBorder { get; set; } = true;
-        public bool AllowRename { get; set; }
     }
 
     /// <summary>A ToolStrip; shown on the manager's Form.</summary>
@@ -2779,8 +2523,6 @@ namespace DevExpress.XtraBars
         public string Text { get => ToolStrip.Text; set => ToolStrip.Text = value; }
         public bool Visible { get => ToolStrip.Visible; set => ToolStrip.Visible = value; }
         public BarDockStyle DockStyle { get; set; } = BarDockStyle.Top;
-        public int DockCol { get; set; }
-        public int DockRow { get; set; }
         public OptionsBar OptionsBar { get; } = new OptionsBar();
         public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
         public LinksInfo LinksPersistInfo { get; } = new LinksInfo();
@@ -2827,12 +2569,7 @@ namespace DevExpress.XtraBars
         public object Images { get; set; }
         public object LargeImages { get; set; }
         public int MaxItemId { get; set; }
-        public Bar MainMenu { get; set; }
-        public Bar StatusBar { get; set; }
-        public bool AllowCustomization { get; set; } = true;
         public bool AllowQuickCustomization { get; set; } = true;
-        public bool AllowShowToolbarsPopup { get; set; } = true;
-        public bool ShowFullMenus { get; set; }
         public DevExpress.XtraEditors.Repository.RepositoryItemCollection RepositoryItems { get; } = new DevExpress.XtraEditors.Repository.RepositoryItemCollection();
         public event ItemClickEventHandler ItemClick;
         internal void RaiseItemClick(ItemClickEventArgs e) => ItemClick?.Invoke(this, e);
@@ -2854,7 +2591,6 @@ namespace DevExpress.XtraBars
         public BarManager Manager { get; set; }
     }
 
-    public class BarAndDockingController : Component { }
 
     /// <summary>A ContextMenuStrip of bar items.</summary>
     public class PopupMenu : Component
@@ -2880,7 +2616,6 @@ namespace DevExpress.XtraBars
         public void ClearLinks() { ItemLinks.Clear(); Menu.Items.Clear(); }
         public void ShowPopup(Point screenPoint) { BeforePopup?.Invoke(this, new CancelEventArgs()); Menu.Show(screenPoint); Popup?.Invoke(this, EventArgs.Empty); }
         public void ShowPopup(BarManager manager, Point screenPoint) => ShowPopup(screenPoint);
-        public void HidePopup() => Menu.Close();
         public event CancelEventHandler BeforePopup;
         public event EventHandler Popup;
         public event EventHandler CloseUp;
