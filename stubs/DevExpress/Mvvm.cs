@@ -194,15 +194,11 @@ namespace DevExpress.Mvvm.DataAnnotations
         public BindablePropertyAttribute() { }
         public BindablePropertyAttribute(bool isBindable) { IsBindable = isBindable; }
         public bool IsBindable { get; } = true;
-        public string OnPropertyChangedMethodName { get; set; }
-        public string OnPropertyChangingMethodName { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class POCOViewModelAttribute : Attribute
     {
-        public bool ImplementIDataErrorInfo { get; set; }
-        public bool ImplementINotifyPropertyChanging { get; set; }
     }
 }
 

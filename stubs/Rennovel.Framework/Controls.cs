@@ -162,7 +162,6 @@ namespace Rennovel.Framework.Controls
 
         public void RaiseAddPressed(object sender) => AddPressed?.Invoke(sender, EventArgs.Empty);
         public void RaiseEditPressed(object sender, object value) => EditPressed?.Invoke(sender, new EditPressedEventArgs(value));
-        public void RaiseSelectPressed(object sender, List<object> keys) => SelectPressed?.Invoke(sender, new Grid.SelectPressedEventArgs(keys));
     }
 
     /// <summary>The ERP's lookup: a list of rows with, at its right, an add button ("+") and an edit button ("…") that the
@@ -330,7 +329,6 @@ namespace Rennovel.Framework.Controls.Grid
     public class TemplateBarManager
     {
         public event EventHandler<TemplateBarManagerEventArgs> SelectedTemplateChanged;
-        public void SelectTemplate(int oid) => SelectedTemplateChanged?.Invoke(this, new TemplateBarManagerEventArgs(oid));
     }
 
     public static class GridHelper
