@@ -13,13 +13,20 @@ namespace Rennovel.Framework.Interfaces.Enums
     public enum EPartnerType { Client, SUP, ClientFournisseur, Customer = Client, Supplier = SUP, Bank, Partnercustomer = ClientFournisseur }
 }
 
-namespace Rennovel.Framework.Interfaces.Interfaces.Model
-{
-    // IDocumentBase, ILineBase and ILine: one declaration each, in Entities.Contracts.cs.
-}
-
 namespace Rennovel.Framework.Models.Entities
 {
+    /// <summary>What the sales, purchase and stock lines have in common, as a piano's history shows them.</summary>
+    public abstract class DocumentLineXpo : EntityBase
+    {
+        private string _description;
+        private decimal _quantity;
+        private decimal? _total;
+        [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
+        public decimal Quantity { get => _quantity; set => SetPropertyValue(nameof(Quantity), ref _quantity, value); }
+        public decimal? TotalTTCNetDiscount { get => _total; set => SetPropertyValue(nameof(TotalTTCNetDiscount), ref _total, value); }
+        protected DocumentLineXpo(Session session) : base(session) { }
+    }
+
     public partial class SalesDocument : IDocumentBase
     {
         private DateTime? _date;
@@ -28,12 +35,6 @@ namespace Rennovel.Framework.Models.Entities
     }
     public partial class SalesDocumentLineXpo : ILine
     {
-        private string _description;
-        private decimal _quantity;
-        private decimal? _total;
-        [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
-        public decimal Quantity { get => _quantity; set => SetPropertyValue(nameof(Quantity), ref _quantity, value); }
-        public decimal? TotalTTCNetDiscount { get => _total; set => SetPropertyValue(nameof(TotalTTCNetDiscount), ref _total, value); }
         IDocumentBase ILineBase.Document => Document;
     }
     public partial class PurchaseDocument : IDocumentBase
@@ -46,12 +47,6 @@ namespace Rennovel.Framework.Models.Entities
     }
     public partial class PurchaseDocumentLineXpo : ILine
     {
-        private string _description;
-        private decimal _quantity;
-        private decimal? _total;
-        [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
-        public decimal Quantity { get => _quantity; set => SetPropertyValue(nameof(Quantity), ref _quantity, value); }
-        public decimal? TotalTTCNetDiscount { get => _total; set => SetPropertyValue(nameof(TotalTTCNetDiscount), ref _total, value); }
         IDocumentBase ILineBase.Document => Document;
     }
     public partial class StockDocument : IDocumentBase
@@ -62,12 +57,6 @@ namespace Rennovel.Framework.Models.Entities
     }
     public partial class StockDocumentLineXpo : ILine
     {
-        private string _description;
-        private decimal _quantity;
-        private decimal? _total;
-        [Size(SizeAttribute.Unlimited)] public string Description { get => _description; set => SetPropertyValue(nameof(Description), ref _description, value); }
-        public decimal Quantity { get => _quantity; set => SetPropertyValue(nameof(Quantity), ref _quantity, value); }
-        public decimal? TotalTTCNetDiscount { get => _total; set => SetPropertyValue(nameof(TotalTTCNetDiscount), ref _total, value); }
         IDocumentBase ILineBase.Document => Document;
     }
 }

@@ -127,7 +127,7 @@ namespace Rennovel.Framework.Models.Entities
     }
 
     [Persistent("SalesDocumentLines")]
-    public partial class SalesDocumentLineXpo : EntityBase
+    public partial class SalesDocumentLineXpo : DocumentLineXpo
     {
         private SalesDocument _document;
         public SalesDocumentLineXpo(Session session) : base(session) { }
@@ -144,7 +144,7 @@ namespace Rennovel.Framework.Models.Entities
     }
 
     [Persistent("PurchaseDocumentLines")]
-    public partial class PurchaseDocumentLineXpo : EntityBase
+    public partial class PurchaseDocumentLineXpo : DocumentLineXpo
     {
         private PurchaseDocument _document;
         public PurchaseDocumentLineXpo(Session session) : base(session) { }
@@ -161,7 +161,7 @@ namespace Rennovel.Framework.Models.Entities
     }
 
     [Persistent("StockDocumentLines")]
-    public partial class StockDocumentLineXpo : EntityBase
+    public partial class StockDocumentLineXpo : DocumentLineXpo
     {
         private StockDocument _document;
         public StockDocumentLineXpo(Session session) : base(session) { }
