@@ -108,6 +108,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                     contract.Partner = new Partner(uow) { Name = "Client" };
                     var piano = new Rennovel.Gescom.RenriBex.Models.Piano(uow) { TrackingNumber = "S1", Partner = contract.Partner };
                     new Rennovel.Gescom.RenriBex.Models.Piano(uow) { TrackingNumber = "S2" };
+                    new Bank(uow) { Name = "BNP", IsMain = true };
                     uow.CommitChanges();
                     pianoOid = piano.Oid;
                 }
@@ -134,6 +135,10 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 grid.CellFormatting += (s, e) => { if (e.RowIndex == 1 && e.ColumnIndex == itemColumn) bold = e.CellStyle.Font?.Bold; };
                 Assert.NotNull(grid.Rows[1].Cells[itemColumn].FormattedValue);
                 Assert.True(bold);
+                var leasing = ViewModelFactory.CreateSingle<Rennovel.Gescom.RenriBex.ViewModels.Singles.LeasingViewModel>(typeof(Rennovel.Gescom.RenriBex.Models.NewEntities.Leasing), null);
+                leasing.Entity.LinesPoco[0].ContractOid = oid; // a leasing saved elsewhere takes the contract: the open screen shows it
+                Assert.True(leasing.Save(), string.Join(" / ", _messages));
+                Assert.True(((System.Windows.Forms.CheckBox)view.GetEditor("RenriBex_IsInActiveLeasing")).Checked);
                 foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
             }
         }

@@ -75,6 +75,9 @@ namespace Rennovel.Gescom.RenriBex.Tests
             return vm;
         }
 
+        private static Rennovel.Framework.Business.Command.ActionBase Action(LeasingViewModel vm, string text)
+            => vm.ContextualActions.OfType<Rennovel.Framework.Business.Command.ActionBase>().Single(a => a.Text == text);
+
         private static Leasing Load(int oid) => new PUnitOfWork().GetObjectByKey<Leasing>(oid);
 
         [Fact]
@@ -166,7 +169,10 @@ namespace Rennovel.Gescom.RenriBex.Tests
             int c1;
             using (var uow = new PUnitOfWork()) c1 = MakeContract(uow, "CT1");
             var vm = NewLeasing(c1);
-            LeasingViewModelHelper.SendLeasing(vm, vm.Entity);
+            Action(vm, "Lancer la demande").Execute(); // nothing left to save: no question first; the open screen shows the new state
+            Assert.DoesNotContain(_services.Messages, m => m.StartsWith("Pour pouvoir envoyer"));
+            Assert.Equal(ELeasingStatus.InAnalysis, vm.Entity.Status);
+            Assert.True(Action(vm, "Accepter le leasing").Enabled && !Action(vm, "Lancer la demande").Visible);
 
             var leasing = Load(vm.Entity.Oid);
             Assert.Equal(ELeasingStatus.InAnalysis, leasing.Status);
@@ -232,7 +238,9 @@ namespace Rennovel.Gescom.RenriBex.Tests
             using (var uow = new PUnitOfWork()) { c1 = MakeContract(uow, "CT1"); c2 = MakeContract(uow, "CT2", "SN2"); }
             var vm = NewLeasing(c1, c2);
             LeasingViewModelHelper.SendLeasing(vm, vm.Entity);
-            LeasingViewModelHelper.AcceptLeasing(vm.Entity);
+            Action(vm, "Accepter le leasing").Execute();
+            Assert.Equal(ELeasingStatus.Accepted, vm.Entity.Status);
+            Assert.False(Action(vm, "Refuser le leasing").Enabled);
 
             var leasing = Load(vm.Entity.Oid);
             Assert.Equal(ELeasingStatus.Accepted, leasing.Status);

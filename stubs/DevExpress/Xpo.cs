@@ -294,6 +294,7 @@ namespace DevExpress.Xpo
         public void Reload() => Session?.ReloadObject(this);
 
         internal void ClearStoredValues() => values.Clear();
+        internal void RaisePropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 
     public class XPBaseObject : PersistentBase
@@ -594,6 +595,7 @@ namespace DevExpress.Xpo
             }
             saving.RemoveAll(o => o.IsDeleted);
             var deleting = deleted.ToList();
+            var modified = new Dictionary<PersistentBase, List<string>>();
             try
             {
                 lock (Store.SyncRoot)
@@ -613,6 +615,8 @@ namespace DevExpress.Xpo
                         var record = new Dictionary<string, object>();
                         foreach (var m in o.ClassInfo.PersistentProperties)
                             if (!m.IsKey) record[m.Name] = Encode(m.GetValue(o));
+                        if (Store.Table(o.GetType()).TryGetValue(KeyOf(o), out var old))
+                            modified[o] = record.Keys.Where(n => !old.TryGetValue(n, out var v) || !SameStored(v, record[n])).ToList();
                         Store.Table(o.GetType())[KeyOf(o)] = record;
                         loadedFrom[o] = record;
                     }
@@ -635,6 +639,26 @@ namespace DevExpress.Xpo
             finally { foreach (var o in saving) o.IsSaving = false; }
             foreach (var o in saving) o.OnSaved();
             foreach (var o in deleting) o.OnDeleted();
+            if (modified.Values.Any(names => names.Count > 0)) OnCommitted(modified);
+        }
+
+        static bool SameStored(object a, object b)
+            => Equals(a, b) || a is StoredRef x && b is StoredRef y && x.Type == y.Type && x.Key == y.Key || a is byte[] p && b is byte[] q && p.SequenceEqual(q);
+
+        /// <summary>After a commit: each stored object that was already in the store, with the members whose stored values the commit changed.</summary>
+        protected virtual void OnCommitted(Dictionary<PersistentBase, List<string>> modified) { }
+
+        /// <summary>Reads these members of a loaded object from the store again (saved elsewhere since); they are not changes of this session.</summary>
+        public void RefreshMembers(PersistentBase o, IEnumerable<string> memberNames)
+        {
+            Dictionary<string, object> record;
+            lock (Store.SyncRoot)
+                if (!Store.Tables.TryGetValue(o.GetType(), out var table) || !table.TryGetValue(KeyOf(o), out record)) return;
+            var members = memberNames.Select(n => o.ClassInfo.FindMember(n)).Where(m => m != null && record.ContainsKey(m.Name)).ToList();
+            o.IsLoading = true;
+            try { foreach (var m in members) m.SetValue(o, Decode(record[m.Name])); }
+            finally { o.IsLoading = false; }
+            foreach (var m in members) o.RaisePropertyChanged(m.Name);
         }
 
         internal void ReloadObject(PersistentBase o)

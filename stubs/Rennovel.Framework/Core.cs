@@ -34,6 +34,7 @@ namespace Rennovel.Framework.Commons.XPO
     public class PUnitOfWork : UnitOfWork
     {
         public PUnitOfWork() { }
+        protected override void OnCommitted(Dictionary<PersistentBase, List<string>> modified) => Business.SmartRefresh.Committed(this, modified);
     }
 }
 

@@ -93,7 +93,7 @@ namespace Rennovel.Framework.Models.Entities
     }
 
     [Persistent("Contracts")]
-    public partial class Contract : EntityNotes
+    public partial class Contract : EntityNotes, Rennovel.Framework.Interfaces.Interfaces.Model.ISupportSmartRefresh
     {
         private string _code;
         public Contract(Session session) : base(session) { }

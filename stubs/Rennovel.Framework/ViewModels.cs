@@ -137,6 +137,32 @@ namespace Rennovel.Framework.Business
         event EventHandler EntitySaved;
     }
 
+    /// <summary>The ERP's smart refresh: when another unit of work saves an entity that an open screen shows, the screen reads
+    /// the changed declared members again and the entity's extensions get the changed names (SmartRefresh).</summary>
+    public static class SmartRefresh
+    {
+        private static readonly List<WeakReference<ISingleEntityViewModel>> Screens = new List<WeakReference<ISingleEntityViewModel>>();
+
+        internal static void Open(ISingleEntityViewModel screen) => Screens.Add(new WeakReference<ISingleEntityViewModel>(screen));
+
+        internal static void Committed(PUnitOfWork uow, Dictionary<PersistentBase, List<string>> modified)
+        {
+            Screens.RemoveAll(w => !w.TryGetTarget(out var s) || s.UnitOfWork.IsDisposed);
+            foreach (var w in Screens.ToList())
+            {
+                if (!w.TryGetTarget(out var screen) || screen.UnitOfWork == uow || screen.UnitOfWork.DataLayer != uow.DataLayer) continue;
+                PXPBaseObject entity = screen.EntityObject;
+                var names = modified.FirstOrDefault(p => p.Key.GetType() == entity.GetType() && ((PXPBaseObject)p.Key).Oid == entity.Oid).Value;
+                if (names == null || entity.Oid <= 0) continue;
+                screen.UnitOfWork.RefreshMembers(entity, names.Where(n => !(entity.ClassInfo.FindMember(n) is DevExpress.Xpo.Metadata.XPCustomMemberInfo)));
+                var info = new API.Entities.ObjectLockingInfo();
+                info.ServerSideModifiedMemberNames.AddRange(names);
+                using (var server = new PUnitOfWork())
+                    foreach (var extension in Getway.ExtensionHost.CreateExtensions(entity)) extension.SmartRefresh(server, info);
+            }
+        }
+    }
+
     /// <summary>Edits one entity in its own unit of work: load or new, DataAnnotations validation, save, the entity's
     /// view-model extensions (SingleViewModelExtension) called on load, new, save, delete and actions.</summary>
     public abstract class SingleEntityViewModel<TEntity> : BaseViewModel, ISingleEntityViewModel where TEntity : PXPBaseObject
@@ -175,6 +201,7 @@ namespace Rennovel.Framework.Business
                 if (IsNew()) InitializeNewEntity();
                 EntityLoaded();
                 _loaded = true;
+                if (_entity is Interfaces.Interfaces.Model.ISupportSmartRefresh) SmartRefresh.Open(this);
             }
             finally { _loading = false; }
         }
@@ -210,7 +237,8 @@ namespace Rennovel.Framework.Business
             return ok;
         }
 
-        protected virtual bool NeedSave() => ShouldSave;
+        /// <summary>The unit of work holds changes not saved yet.</summary>
+        protected virtual bool NeedSave() => ShouldSave && (UnitOfWork.GetObjectsToSave().Count > 0 || UnitOfWork.GetObjectsToDelete().Count > 0);
 
         protected virtual bool SaveCore()
         {
