@@ -92,6 +92,11 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 item.Code = "CORDE-MI";
                 Assert.True(view.Save(), string.Join(" / ", messages.Shown));
                 Assert.Equal(("Français", 510, "Mi"), (rope.EyeletType, rope.TotalLength, rope.RopeNote));
+                Enter(dimension, 80m);   // the unchanged eyelet type is not written back on Save
+                Assert.False(view.Save());
+                Assert.Contains("entre 20 et 65 mm", messages.Shown.Last());
+                Enter(dimension, 35m);
+                Assert.True(view.Save() && rope.EyeletDimension == 35m);
 
                 item.Family = item.Session.FindObject<ItemFamily>(new BinaryOperator("Code", "Acces"));
                 Assert.False(tab.PageVisible);

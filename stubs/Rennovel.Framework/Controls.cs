@@ -423,7 +423,15 @@ namespace Rennovel.Framework.Controls.Tools
             string property = MemberName(controlProperty.Body), member = MemberName(sourceMember.Body);
             Binding old = control.DataBindings[property];
             if (old != null) control.DataBindings.Remove(old);
-            Binding binding = control.DataBindings.Add(property, source, member, formattingEnabled, updateMode);
+            bool onValidation = updateMode == DataSourceUpdateMode.OnValidation;
+            Binding binding = control.DataBindings.Add(property, source, member, formattingEnabled, onValidation ? DataSourceUpdateMode.Never : updateMode);
+            // Validation writes the control's value only when it changed (is not the object's): an unchanged one is not set again.
+            if (onValidation) control.Validating += (s, e) =>
+            {
+                if (binding.Control == null || !(source.Current is object o)) return;
+                object now = TypeDescriptor.GetProperties(control)[property].GetValue(control), held = TypeDescriptor.GetProperties(o)[member].GetValue(o);
+                if (Convert.ToString(now) != Convert.ToString(held)) binding.WriteValue();
+            };
             // As with a binding source: any change the object reports refreshes all its bindings (a member set without its own notice too).
             if (source.Current is INotifyPropertyChanged notifier)
                 notifier.PropertyChanged += (s, e) => { if (binding.Control != null) binding.ReadValue(); };
