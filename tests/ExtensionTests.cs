@@ -86,6 +86,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 Assert.True(dimension.Enabled);
                 Assert.True(20m == rope.EyeletDimension, rope.EyeletType + " " + rope.EyeletDimension + " " + dimension.EditValue);
                 Assert.Equal(20m, dimension.EditValue);
+                Assert.Equal("Tendue, Non tendue", string.Join(", ", Find<Rennovel.Framework.Controls.PImageComboBoxEdit>(tab, "comboBoxMeasurementSituation").Items.Cast<object>()));
                 Enter(Find<Rennovel.Framework.Controls.PSpinEdit>(tab, "spinCopperLength"), 480m);
                 Assert.Equal(510m, Find<Rennovel.Framework.Controls.PSpinEdit>(tab, "spinTotalLength").EditValue);
                 Enter(Find<Rennovel.Framework.Controls.PTextEdit>(tab, "txtRopeNote"), "Mi");

@@ -283,6 +283,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 Assert.Equal(new[] { "A l'étude", "En cours d'analyse", "Acceptées", "Refusées", "Tous" }, view.TabControl.TabPages.Cast<System.Windows.Forms.TabPage>().Select(t => t.Text));
                 Assert.Equal(new[] { "Lancer la demande" }, view.ActionBarItems.Select(a => a.Action.Text));
                 Assert.Single(list.Entities);
+                Assert.Equal("A l'étude", view.Grid.Rows[0].Cells["Status"].FormattedValue);
                 view.TabControl.SelectedIndex = 1;
                 Assert.Empty(list.Entities);
                 Assert.Equal(new[] { "Regénérer les documents", "Accepter le leasing", "Refuser le leasing" }, view.ActionBarItems.Select(a => a.Action.Text));
@@ -294,6 +295,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var edit = Assert.IsType<Rennovel.Gescom.RenriBex.Views.Edit.LeasingEditView>(((ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last()).View);
                 var screen = Assert.IsType<LeasingViewModel>(FrameworkServices.DocumentManagerService.Documents.Last().Content);
                 Assert.Equal(ELeasingStatus.InTheStudy, screen.Entity.Status);
+                Assert.Equal("A l'étude", edit.Controls.Find("comboStatus", true).Single().Text);
                 var grid = edit.Controls.Find("leasingGrid", true).OfType<Rennovel.Gescom.RenriBex.Controls.LeasingGrid>().Single().Grid;
                 Assert.Equal(20, grid.Rows.Count);
                 grid.CurrentCell = grid.Rows[0].Cells[0]; // a user types an offered contract's code in the contract cell

@@ -334,7 +334,14 @@ namespace DevExpress.XtraEditors.Controls
     {
         public void Add(string description, object value, int imageIndex) => Add(new ImageComboBoxItem(description, value, imageIndex));
         public ImageComboBoxItem GetItem(object value) => this.OfType<ImageComboBoxItem>().FirstOrDefault(i => Equals(i.Value, value));
-        public void AddEnum(Type enumType) { BeginUpdate(); foreach (var v in Enum.GetValues(enumType)) Add(new ImageComboBoxItem(v.ToString(), v)); EndUpdate(); }
+        /// <summary>One item per value of the enum, shown by its Description attribute (else its name).</summary>
+        public void AddEnum(Type enumType)
+        {
+            BeginUpdate();
+            foreach (var v in Enum.GetValues(enumType))
+                Add(new ImageComboBoxItem(((DescriptionAttribute)Attribute.GetCustomAttribute(enumType.GetField(v.ToString()), typeof(DescriptionAttribute)))?.Description ?? v.ToString(), v));
+            EndUpdate();
+        }
         public void AddEnum<T>() => AddEnum(typeof(T));
     }
 }

@@ -207,6 +207,8 @@ namespace Rennovel.Framework.View
             Grid.BringToFront();
             Grid.SelectionChanged += (s, e) => SyncSelection();
             Grid.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) ListViewModel?.Edit(); };
+            // An enum column shows its values' descriptions (the ERP's list gives it the enum's image combo).
+            Grid.CellFormatting += (s, e) => { if (e.Value is Enum v) { var edit = new DevExpress.XtraEditors.Repository.RepositoryItemImageComboBox(); edit.AddEnum(v.GetType()); e.Value = edit.GetDisplayText(v); e.FormattingApplied = true; } };
             TabControl.SelectedPageChanged += (s, e) => TabControl_SelectedPageChanged(s, e);
             Width = 1000; Height = 600;
         }
