@@ -237,6 +237,9 @@ namespace Rennovel.Gescom.RenriBex.Tests
             var tune = (TuneViewModel)LastDocument().Content;
             Assert.Equal(tuner.PrimaryKey, tune.Entity.TunerOid);
             tune.Entity.PianoOid = d.piano;
+            var visit = (DevExpress.XtraEditors.DateEdit)tuneView.Controls.Find("dateVisit", true).Single();
+            visit.Value = new System.DateTime(2024, 3, 1, 14, 30, 0);   // the visit time can be typed: shown with the date ("g")
+            Assert.Equal(new System.DateTime(2024, 3, 1, 14, 30, 0).ToString("g"), visit.Text);
             Assert.True(tuneView.Save());
             tuner.Refresh();
             Assert.Single(tuner.TuneDetails.Entities);

@@ -735,6 +735,14 @@ namespace DevExpress.XtraEditors
         }
         public RepositoryItemDateEdit Properties => (RepositoryItemDateEdit)GetProperties();
         void ShowBlank() { Format = DateTimePickerFormat.Custom; CustomFormat = " "; }
+        // A date is shown and typed in the mask's format (a standard one as "g": date and time, or a custom one); without a mask, the short date.
+        void ShowDate()
+        {
+            string mask = Properties.MaskSettings.MaskExpression;
+            if (mask == "") mask = Properties.EditMask;
+            if (mask.Length == 1) mask = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetAllDateTimePatterns(mask[0])[0];
+            if (mask == "") Format = DateTimePickerFormat.Short; else { Format = DateTimePickerFormat.Custom; CustomFormat = mask; }
+        }
         [Bindable(true)]
         public object EditValue
         {
@@ -748,7 +756,7 @@ namespace DevExpress.XtraEditors
                 setting = true;
                 try
                 {
-                    if (value is DateTime d && d >= MinDate && d <= MaxDate) { Format = DateTimePickerFormat.Short; Value = d; }
+                    if (value is DateTime d && d >= MinDate && d <= MaxDate) { ShowDate(); Value = d; }
                     else ShowBlank();
                 }
                 finally { setting = false; }
@@ -760,7 +768,7 @@ namespace DevExpress.XtraEditors
         {
             base.OnValueChanged(e);
             if (setting) return;
-            Format = DateTimePickerFormat.Short;
+            ShowDate();
             editValue = Value;
             EditValueChanged?.Invoke(this, EventArgs.Empty);
         }
