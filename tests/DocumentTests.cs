@@ -359,6 +359,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var tree = menu == "mnuErpPurchases" ? NewFromMenu<BasePurchaseDocumentViewModel, PurchaseDocument>(main, menu).tree : NewFromMenu<BaseStockDocumentViewModel, StockDocument>(main, menu).tree;
                 var piano = tree.Columns[Prefix + nameof(IXpoLine.PianoOid)];
                 Assert.Equal("pianoLookup", piano.ColumnEdit.Name);
+                Assert.DoesNotContain(tree.Columns, c => c.FieldName == "Piano" || c.FieldName == "PianoOid");   // the extension's piano column only
                 Assert.NotNull(((Rennovel.Framework.Controls.RepositoryItemLookUpField)piano.ColumnEdit).DataSource);
                 foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
             }

@@ -207,9 +207,9 @@ namespace Rennovel.Framework.Models.Classes.Documents
     {
         public PurchaseDocument Document { get => (PurchaseDocument)Owner; set => Owner = value; }
         public List<DocumentLineAssociation> TransferredLineAssociations { get; } = new List<DocumentLineAssociation>();
-        /// <summary>The extension's piano members (run-time), by their extension names.</summary>
-        public object Piano => GetRuntime(nameof(Piano));
-        public int PianoOid => (int)GetRuntime(nameof(PianoOid));
+        /// <summary>The extension's piano members (run-time), by their extension names; not columns (the run-time members are).</summary>
+        [Browsable(false)] public object Piano => GetRuntime(nameof(Piano));
+        [Browsable(false)] public int PianoOid => (int)GetRuntime(nameof(PianoOid));
     }
 }
 
@@ -219,8 +219,8 @@ namespace Rennovel.Framework.Models.Classes.Documents.Interface
     public class ContractLine : DocumentLinePoco, IContractLine
     {
         public Contract Document { get => (Contract)Owner; set => Owner = value; }
-        /// <summary>The extension's piano member (run-time), by its extension name.</summary>
-        public int PianoOid => (int)GetRuntime(nameof(PianoOid));
+        /// <summary>The extension's piano member (run-time), by its extension name; not a column (the run-time member is).</summary>
+        [Browsable(false)] public int PianoOid => (int)GetRuntime(nameof(PianoOid));
     }
 }
 
@@ -230,8 +230,8 @@ namespace Rennovel.Framework.API.Extensions.Interfaces
     public class StockDocumentLine : DocumentLinePoco, ILineStock
     {
         public StockDocument Document { get => (StockDocument)Owner; set => Owner = value; }
-        /// <summary>The extension's piano member (run-time), by its extension name.</summary>
-        public int PianoOid => (int)GetRuntime(nameof(PianoOid));
+        /// <summary>The extension's piano member (run-time), by its extension name; not a column (the run-time member is).</summary>
+        [Browsable(false)] public int PianoOid => (int)GetRuntime(nameof(PianoOid));
     }
 }
 
