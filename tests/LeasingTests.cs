@@ -280,6 +280,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var doc = FrameworkServices.DocumentManagerService.Documents.Last();
                 var view = Assert.IsType<Rennovel.Gescom.RenriBex.Views.List.LeasingListView>(((ViewDocument)doc).View);
                 var list = Assert.IsType<LeasingListReadOnlyViewModel>(doc.Content);
+                Assert.Equal("Liste des leasing", view.Text);
                 Assert.Equal(new[] { "A l'étude", "En cours d'analyse", "Acceptées", "Refusées", "Tous" }, view.TabControl.TabPages.Cast<System.Windows.Forms.TabPage>().Select(t => t.Text));
                 Assert.Equal(new[] { "Lancer la demande" }, view.ActionBarItems.Select(a => a.Action.Text));
                 Assert.Single(list.Entities);

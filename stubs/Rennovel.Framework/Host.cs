@@ -237,7 +237,8 @@ namespace Rennovel.Framework.Getway
             FrameworkServices.OpenFileDialogService = new OpenFileDialogService();
             FrameworkServices.DocumentManagerService = new DocumentManagerService { MainView = view };
             FrameworkServices.ModalDocumentManagerService = new DocumentManagerService(true) { MainView = view };
-            MainView.ShowModule = (main, module) => FrameworkServices.DocumentManagerService.CreateDocument(module.DocumentType, null, null, null).Show();
+            // A module's window is titled by the module.
+            MainView.ShowModule = (main, module) => { var doc = FrameworkServices.DocumentManagerService.CreateDocument(module.DocumentType, null, null, null); doc.Title = module.ModuleTitle; doc.Show(); };
             foreach (var s in erpScreens)
             {
                 view.ViewModel.Modules.Add(new MainModuleDescription(s.caption, s.view, "ERP"));
