@@ -126,14 +126,18 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var lookup = (Rennovel.Framework.Controls.RepositoryItemLookUpField)tree.Columns.Single(c => c.FieldName.EndsWith("_PianoOid")).ColumnEdit;
                 Assert.Equal(new object[] { pianoOid }, ((XPView)lookup.DataSource).Cast<ViewRecord>().Select(r => r["Oid"]).ToArray());
                 vm.AddLine(vm.Entity.Lines[0].Item);
+                vm.AddLine(vm.Entity.Lines[0].Item);
                 var grid = (System.Windows.Forms.DataGridView)tree;
                 int itemColumn = grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().Single(c => c.Tag == tree.Columns["ItemOid"]).Index;
                 grid.CurrentCell = grid.Rows[1].Cells[itemColumn];
                 view.BarManager.Items.OfType<DevExpress.XtraBars.BarItem>().Single(i => i.Name == "btnMainLine").PerformClick();
-                bool? bold = null;
-                grid.CellFormatting += (s, e) => { if (e.RowIndex == 1 && e.ColumnIndex == itemColumn) bold = e.CellStyle.Font?.Bold; };
+                bool? bold = null; int row = 1;
+                grid.CellFormatting += (s, e) => { if (e.RowIndex == row && e.ColumnIndex == itemColumn) bold = e.CellStyle.Font?.Bold; };
                 Assert.NotNull(grid.Rows[1].Cells[itemColumn].FormattedValue);
                 Assert.True(bold);
+                Assert.True(view.Save()); row = 2; bold = null;   // saved, the lines have their ids: the other new line is not bold
+                Assert.NotNull(grid.Rows[2].Cells[itemColumn].FormattedValue);
+                Assert.NotEqual(true, bold);
                 foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
             }
         }
