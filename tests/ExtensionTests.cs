@@ -86,12 +86,18 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 Assert.True(dimension.Enabled);
                 Assert.True(20m == rope.EyeletDimension, rope.EyeletType + " " + rope.EyeletDimension + " " + dimension.EditValue);
                 Assert.Equal(20m, dimension.EditValue);
+                Assert.Equal("Tendue, Non tendue", string.Join(", ", Find<Rennovel.Framework.Controls.PImageComboBoxEdit>(tab, "comboBoxMeasurementSituation").Items.Cast<object>()));
                 Enter(Find<Rennovel.Framework.Controls.PSpinEdit>(tab, "spinCopperLength"), 480m);
                 Assert.Equal(510m, Find<Rennovel.Framework.Controls.PSpinEdit>(tab, "spinTotalLength").EditValue);
                 Enter(Find<Rennovel.Framework.Controls.PTextEdit>(tab, "txtRopeNote"), "Mi");
                 item.Code = "CORDE-MI";
                 Assert.True(view.Save(), string.Join(" / ", messages.Shown));
                 Assert.Equal(("Français", 510, "Mi"), (rope.EyeletType, rope.TotalLength, rope.RopeNote));
+                Enter(dimension, 80m);   // the unchanged eyelet type is not written back on Save
+                Assert.False(view.Save());
+                Assert.Contains("entre 20 et 65 mm", messages.Shown.Last());
+                Enter(dimension, 35m);
+                Assert.True(view.Save() && rope.EyeletDimension == 35m);
 
                 item.Family = item.Session.FindObject<ItemFamily>(new BinaryOperator("Code", "Acces"));
                 Assert.False(tab.PageVisible);

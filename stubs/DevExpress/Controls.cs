@@ -334,7 +334,14 @@ namespace DevExpress.XtraEditors.Controls
     {
         public void Add(string description, object value, int imageIndex) => Add(new ImageComboBoxItem(description, value, imageIndex));
         public ImageComboBoxItem GetItem(object value) => this.OfType<ImageComboBoxItem>().FirstOrDefault(i => Equals(i.Value, value));
-        public void AddEnum(Type enumType) { BeginUpdate(); foreach (var v in Enum.GetValues(enumType)) Add(new ImageComboBoxItem(v.ToString(), v)); EndUpdate(); }
+        /// <summary>One item per value of the enum, shown by its Description attribute (else its name).</summary>
+        public void AddEnum(Type enumType)
+        {
+            BeginUpdate();
+            foreach (var v in Enum.GetValues(enumType))
+                Add(new ImageComboBoxItem(((DescriptionAttribute)Attribute.GetCustomAttribute(enumType.GetField(v.ToString()), typeof(DescriptionAttribute)))?.Description ?? v.ToString(), v));
+            EndUpdate();
+        }
         public void AddEnum<T>() => AddEnum(typeof(T));
     }
 }
@@ -728,6 +735,14 @@ namespace DevExpress.XtraEditors
         }
         public RepositoryItemDateEdit Properties => (RepositoryItemDateEdit)GetProperties();
         void ShowBlank() { Format = DateTimePickerFormat.Custom; CustomFormat = " "; }
+        // A date is shown and typed in the mask's format (a standard one as "g": date and time, or a custom one); without a mask, the short date.
+        void ShowDate()
+        {
+            string mask = Properties.MaskSettings.MaskExpression;
+            if (mask == "") mask = Properties.EditMask;
+            if (mask.Length == 1) mask = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetAllDateTimePatterns(mask[0])[0];
+            if (mask == "") Format = DateTimePickerFormat.Short; else { Format = DateTimePickerFormat.Custom; CustomFormat = mask; }
+        }
         [Bindable(true)]
         public object EditValue
         {
@@ -741,7 +756,7 @@ namespace DevExpress.XtraEditors
                 setting = true;
                 try
                 {
-                    if (value is DateTime d && d >= MinDate && d <= MaxDate) { Format = DateTimePickerFormat.Short; Value = d; }
+                    if (value is DateTime d && d >= MinDate && d <= MaxDate) { ShowDate(); Value = d; }
                     else ShowBlank();
                 }
                 finally { setting = false; }
@@ -753,7 +768,7 @@ namespace DevExpress.XtraEditors
         {
             base.OnValueChanged(e);
             if (setting) return;
-            Format = DateTimePickerFormat.Short;
+            ShowDate();
             editValue = Value;
             EditValueChanged?.Invoke(this, EventArgs.Empty);
         }

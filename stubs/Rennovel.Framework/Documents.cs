@@ -157,7 +157,9 @@ namespace Rennovel.Framework.Models.Classes
 
         /// <summary>The ERP line type (SalesDocumentLine…) that this run-time subclass extends.</summary>
         public Type PocoType { get { Type t = GetType(); while (t.BaseType != typeof(DocumentLinePoco)) t = t.BaseType; return t; } }
-        public int Oid { get; set; } = -1;
+        private int _oid = -1;
+        /// <summary>The line's id: its XPO line's once saved (-1 before).</summary>
+        public int Oid { get => XpoLine is PXPBaseObject x && x.Oid > 0 ? x.Oid : _oid; set => _oid = value; }
         /// <summary>The document (an XPO entity) the line belongs to; each line type shows it as Document.</summary>
         public PXPBaseObject Owner { get; set; }
         public PersistentBase XpoLine { get; set; }
@@ -207,9 +209,9 @@ namespace Rennovel.Framework.Models.Classes.Documents
     {
         public PurchaseDocument Document { get => (PurchaseDocument)Owner; set => Owner = value; }
         public List<DocumentLineAssociation> TransferredLineAssociations { get; } = new List<DocumentLineAssociation>();
-        /// <summary>The extension's piano members (run-time), by their extension names.</summary>
-        public object Piano => GetRuntime(nameof(Piano));
-        public int PianoOid => (int)GetRuntime(nameof(PianoOid));
+        /// <summary>The extension's piano members (run-time), by their extension names; not columns (the run-time members are).</summary>
+        [Browsable(false)] public object Piano => GetRuntime(nameof(Piano));
+        [Browsable(false)] public int PianoOid => (int)GetRuntime(nameof(PianoOid));
     }
 }
 
@@ -219,8 +221,8 @@ namespace Rennovel.Framework.Models.Classes.Documents.Interface
     public class ContractLine : DocumentLinePoco, IContractLine
     {
         public Contract Document { get => (Contract)Owner; set => Owner = value; }
-        /// <summary>The extension's piano member (run-time), by its extension name.</summary>
-        public int PianoOid => (int)GetRuntime(nameof(PianoOid));
+        /// <summary>The extension's piano member (run-time), by its extension name; not a column (the run-time member is).</summary>
+        [Browsable(false)] public int PianoOid => (int)GetRuntime(nameof(PianoOid));
     }
 }
 
@@ -230,8 +232,8 @@ namespace Rennovel.Framework.API.Extensions.Interfaces
     public class StockDocumentLine : DocumentLinePoco, ILineStock
     {
         public StockDocument Document { get => (StockDocument)Owner; set => Owner = value; }
-        /// <summary>The extension's piano member (run-time), by its extension name.</summary>
-        public int PianoOid => (int)GetRuntime(nameof(PianoOid));
+        /// <summary>The extension's piano member (run-time), by its extension name; not a column (the run-time member is).</summary>
+        [Browsable(false)] public int PianoOid => (int)GetRuntime(nameof(PianoOid));
     }
 }
 
