@@ -45,6 +45,8 @@ namespace Rennovel.Gescom.RenriBex.Tests
             var again = ViewModelFactory.CreateSingle<ItemViewModel>(typeof(Item), vm.Entity.Oid);
             var stored = (ItemExtension)again.Extensions.OfType<ViewModels.Extensions.ItemViewModelExtension>().Single().EntityExtension;
             Assert.Equal(("La3", 40, 600, 640, "Français", 30m), (stored.RopeNote, stored.CopperEyelet, stored.CopperLength, stored.TotalLength, stored.EyeletType, stored.EyeletDimension));
+            var copy = (Item)again.Entity.Duplicate(new PUnitOfWork()); // the ERP's duplicate (second-hand items): the extension's Clone
+            Assert.Equal(("La3", 640, "Cordes"), ((string)XpoTool.Instance.GetMemberValue(copy, "RopeNote"), (int)XpoTool.Instance.GetMemberValue(copy, "TotalLength"), copy.Family.Code));
         }
 
         /// <summary>What a user does in an editor: types the value, then leaves it (its bindings write on validation).</summary>

@@ -290,9 +290,15 @@ namespace Rennovel.Gescom.RenriBex.Tests
         {
             using (var main = TestHost.Start())
             {
+                using (var uow = new PUnitOfWork()) { new Tuner(uow) { FirstName = "Jean", LastName = "Dupont", Mail = "j@d.fr", PhoneNumber = "0102" }; uow.CommitChanges(); }
+                main.Show();
                 main.FindMenu("mnuDataTuners").PerformClick();
-                Assert.IsType<Rennovel.Gescom.RenriBex.Views.List.TunerListView>(((ViewDocument)LastDocument()).View);
+                var list = Assert.IsType<Rennovel.Gescom.RenriBex.Views.List.TunerListView>(((ViewDocument)LastDocument()).View);
                 Assert.IsType<TunerListReadOnlyViewModel>(LastDocument().Content);
+                list.Grid.CurrentCell = list.Grid.Rows[0].Cells[0]; // Dupliquer: once a row is selected, a copy through the tuner's clone
+                list.BtnDuplicate.PerformClick();
+                var copy = Assert.IsType<TunerViewModel>(LastDocument().Content).Entity;
+                Assert.Equal(("Jean", "Dupont", "j@d.fr", "0102", true), (copy.FirstName, copy.LastName, copy.Mail, copy.PhoneNumber, copy.Oid <= 0));
                 main.FindMenu("mnuDataTunes").PerformClick();
                 Assert.IsType<Rennovel.Gescom.RenriBex.Views.List.TuneListView>(((ViewDocument)LastDocument()).View);
                 main.FindMenu("mnuDataPianoLocations").PerformClick();

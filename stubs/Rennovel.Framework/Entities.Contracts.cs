@@ -105,16 +105,8 @@ namespace Rennovel.Framework.Models.Entities
         private EItemTrackingType _trackingType;
         [DisplayName("Suivi")] public EItemTrackingType TrackingType { get => _trackingType; set => SetPropertyValue(nameof(TrackingType), ref _trackingType, value); }
 
-        /// <summary>A new item in that session with this item's stored values (declared and run-time members).</summary>
-        public object Duplicate(Session session)
-        {
-            var copy = new Item(session);
-            foreach (XPMemberInfo m in ClassInfo.PersistentProperties.Where(m => !m.IsKey))
-            {
-                m.SetValue(copy, m.GetValue(this));
-            }
-            return copy;
-        }
+        /// <summary>A new item in that session, filled as Clone does (the item's members, the extensions' run-time members).</summary>
+        public object Duplicate(Session session) => CloneTo(new Item(session));
     }
 
     /// <summary>A serial number of a contract line (declared identically in Entities.Leasing.cs).</summary>

@@ -1,7 +1,9 @@
 // Stand-in for the ERP (Rennovel.Framework): the ERP entities the extension uses, with only the members it uses,
 // persisted by the XPO stand-in. Partial classes: each area of the stand-in adds the members its callers use.
 using System;
+using System.Linq;
 using DevExpress.Xpo;
+using DevExpress.Xpo.Metadata;
 using Rennovel.Framework.Commons.XPO;
 
 namespace Rennovel.Framework.Models.Entities
@@ -11,15 +13,24 @@ namespace Rennovel.Framework.Models.Entities
         protected EntityBase() { }
         protected EntityBase(Session session) : base(session) { }
 
-        /// <summary>A new object of the same type in the same session, filled by CloneCore.</summary>
-        public EntityBase Clone()
+        /// <summary>A new object of the same type in the same session, filled by CloneCore and the entity's extensions.</summary>
+        public EntityBase Clone() => CloneTo((EntityBase)Activator.CreateInstance(GetType(), Session));
+
+        /// <summary>Fills a new object of this type (maybe in another session) as Clone does: CloneCore, then each extension's Clone(this, it).</summary>
+        internal EntityBase CloneTo(EntityBase newInstance)
         {
-            var copy = (EntityBase)Activator.CreateInstance(GetType(), Session);
-            CloneCore(copy);
-            return copy;
+            CloneCore(newInstance);
+            foreach (var extension in Getway.ExtensionHost.CreateExtensions(this)) extension.Clone(this, newInstance);
+            return newInstance;
         }
 
-        protected virtual void CloneCore(EntityBase newInstance) { }
+        /// <summary>The members the ERP's classes declare (not the key, the code, the run-time ones), references in the new object's
+        /// session; a class of the extension copies its own members in its override.</summary>
+        protected virtual void CloneCore(EntityBase newInstance)
+        {
+            foreach (XPMemberInfo m in ClassInfo.PersistentProperties.Where(m => !m.IsKey && m.Name != "Code" && !(m is XPCustomMemberInfo) && m.Owner.ClassType.Assembly == typeof(EntityBase).Assembly))
+                m.SetValue(newInstance, m.GetValue(this) is PXPBaseObject o && o.Session != newInstance.Session ? newInstance.Session.GetObjectByKey(o.GetType(), o.Oid) : m.GetValue(this));
+        }
     }
 
     public abstract class EntityNotes : EntityBase

@@ -454,13 +454,12 @@ namespace Rennovel.Framework.Business
         }
 
         public virtual bool CanDuplicate() => FocusedEntity is EntityBase;
-        /// <summary>A copy of the focused entity (EntityBase.Clone) opened in its edit view.</summary>
+        /// <summary>A copy of the focused entity (filled as EntityBase.Clone does) opened in its edit view as a new entity.</summary>
         public virtual void Duplicate()
         {
             if (!(FocusedEntity is EntityBase source)) return;
             IDocument doc = DocumentManagerService.ShowNewEntityDocument<TEntity>(this, null, null);
-            if (doc?.Content is SingleEntityViewModel<TEntity> vm && vm.Entity is EntityBase target)
-                GeneralViewModelHelper.CopyMembers(source, target);
+            if (doc?.Content is SingleEntityViewModel<TEntity> vm && vm.Entity is EntityBase target) source.CloneTo(target);
         }
         public virtual bool CanPrint() => true;
 
@@ -585,13 +584,6 @@ namespace Rennovel.Framework.Business.Controllers.Helper
                 if (view.Properties[m.Name] == null) view.AddProperty(m.Name);
             }
             return view;
-        }
-
-        /// <summary>Copies the persistent plain and reference members (not the key, not the code) to a new object.</summary>
-        public static void CopyMembers(PXPBaseObject source, PXPBaseObject target)
-        {
-            foreach (var m in source.ClassInfo.PersistentProperties)
-                if (m.Name != "Oid" && m.Name != "Code" && !m.IsCollection) target.SetMemberValue(m.Name, m.GetValue(source));
         }
     }
 }

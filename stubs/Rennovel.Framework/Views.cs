@@ -283,6 +283,7 @@ namespace Rennovel.Framework.View
             var selected = Grid.SelectedRows.Cast<DataGridViewRow>().Select(r => r.DataBoundItem).OfType<TEntity>().ToList();
             list.FocusedEntity = Grid.CurrentRow?.DataBoundItem as TEntity ?? selected.FirstOrDefault();
             list.Selection = selected;
+            if (BtnDuplicate.Visibility != BarItemVisibility.Never) BtnDuplicate.Enabled = list.CanDuplicate();
             UpdateAllActions();
         }
     }
