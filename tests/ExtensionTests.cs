@@ -351,12 +351,23 @@ namespace Rennovel.Gescom.RenriBex.Tests
         {
             using (var main = TestHost.Start())
             {
-                main.FindMenu("mnuErpParameters").PerformClick();
-                var view = (Rennovel.Framework.View.CompanyParameterView)((ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last()).View;
-                Assert.Same(Elvirex.ParametersExtensions.CompanyParameter, view.Grid.SelectedObject);
-                Elvirex.ParametersExtensions.CompanyParameter.CounterPiano = "PIA000077";
-                Elvirex.ParametersExtensions.CompanyParameter.CounterLeasing = "LEAS000005";
+                Rennovel.Framework.View.CompanyParameterView Open()
+                {
+                    main.FindMenu("mnuErpParameters").PerformClick();
+                    return (Rennovel.Framework.View.CompanyParameterView)((ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last()).View;
+                }
+                var view = Open(); // a copy of the extension's parameter object (GetExtensionParameterObject) is edited
+                var edited = Assert.IsType<Models.Extensions.Parameters.CompanyParameterExtension>(view.Grid.SelectedObject);
+                Assert.NotSame(Elvirex.ParametersExtensions.CompanyParameter, edited);
+                edited.CounterPiano = "PIA000099";
+                view.Close(); // not saved: kept as it was
+                Assert.Equal("PIA000001", Elvirex.ParametersExtensions.CompanyParameter.CounterPiano);
+                view = Open();
+                edited = (Models.Extensions.Parameters.CompanyParameterExtension)view.Grid.SelectedObject;
+                edited.CounterPiano = "PIA000077";
+                edited.CounterLeasing = "LEAS000005";
                 Assert.True(view.Save());
+                Assert.Equal("PIA000077", Elvirex.ParametersExtensions.CompanyParameter.CounterPiano);
                 view.Close();
             }
 

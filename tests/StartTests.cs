@@ -110,6 +110,9 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 Assert.Equal("PianoLocationListView", view.ViewModel.Modules.Single(m => m.ModuleTitle == view.GetBoundModule("mnuDataPianoLocations")).DocumentType);
                 Assert.Equal("LeasingListView", view.ViewModel.Modules.Single(m => m.ModuleTitle == view.GetBoundModule("mnuTreatmentsLeasing")).DocumentType);
                 Assert.NotNull(view.FindMenu("mnuTreatmentsLeasing"));
+                view.Show();
+                view.Close(); // the ERP closes: it stops the extension (Stop)
+                Assert.Null(AppGescom.Extension);
             }
         }
 

@@ -39,6 +39,8 @@ namespace Rennovel.Framework.Models.Entities
         public static int CoreVersion { get; set; } = 70;
         public static Assembly Extension { get; internal set; }
         public static IParameterExtension ExtensionParameters { get; internal set; }
+        /// <summary>The extension's application entry, once loaded.</summary>
+        internal static IApiAppExtension App { get; set; }
         public static List<FeatureBase> Features { get; } = new List<FeatureBase>();
         public static Dictionary<string, FeatureData> FeatureData { get; } = new Dictionary<string, FeatureData>();
         /// <summary>The one local user has every right.</summary>
@@ -127,6 +129,7 @@ namespace Rennovel.Framework.Getway
         public static MainView Start(Assembly extension)
         {
             AppGescom.Extension = null;
+            AppGescom.App = null;
             EntityExtensions.Clear();
             AppGescom.Features.Clear();
             AppGescom.FeatureData.Clear();
@@ -189,11 +192,13 @@ namespace Rennovel.Framework.Getway
             IParameterExtension parameters = Create<IParameterExtension>().FirstOrDefault();
             if (parameters != null) ExtensionParameterStore.Load(parameters);
             AppGescom.ExtensionParameters = parameters;
+            AppGescom.App = app;
             if (app != null)
             {
                 if (parameters != null)
                 {
                     app.SetDefaultValueToParameters(parameters);
+                    using (var uow = new PUnitOfWork()) { app.SetDefaultValueToUserParameters(parameters, uow); uow.CommitChanges(); } // the local user's
                     app.SetParameterExtension(parameters);
                 }
                 using (var uow = new PUnitOfWork()) app.Initialize(uow);
@@ -245,6 +250,8 @@ namespace Rennovel.Framework.Getway
             }
             view.BuildMenu(new[] { data, treatments, erp });
             foreach (IModuleExtension module in Create<IModuleExtension>()) module.Bind(view);
+            // The ERP closes: it stops the extension, which is then no longer loaded.
+            view.FormClosed += (s, e) => { if (AppGescom.App?.Stop() == true) AppGescom.Extension = null; };
             return view;
         }
     }

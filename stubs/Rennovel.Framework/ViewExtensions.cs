@@ -118,8 +118,11 @@ namespace Rennovel.Framework.Business.Controllers
             return new CompanyParameterViewModel(uow.FindObject<CompanyParameter>(null) ?? new CompanyParameter(uow));
         }
 
+        /// <summary>A copy of the extension's parameter object (GetExtensionParameterObject): the screen edits its company parameters.</summary>
+        private readonly IParameterExtension _edited = (Models.Entities.AppGescom.App?.GetExtensionParameterObject() as ICloneable)?.Clone() as IParameterExtension;
+
         /// <summary>The extension's company parameters that the screen edits.</summary>
-        public object ExtensionParameters => Models.Entities.AppGescom.ExtensionParameters?.CompanyParameterExtension;
+        public object ExtensionParameters => _edited?.CompanyParameterExtension;
 
         public List<IParameterViewModelExtension> ParameterExtensions { get; } = Getway.ExtensionHost.Find<IParameterViewModelExtension>()
             .Where(t => typeof(ParameterViewModelExtension<CompanyParameter>).IsAssignableFrom(t))
@@ -128,6 +131,12 @@ namespace Rennovel.Framework.Business.Controllers
         protected override bool SaveCore()
         {
             if (!base.SaveCore()) return false;
+            // The edited copy is applied (a copy of it: the screen goes on editing its own), then the extension saves its parameters.
+            if ((_edited as ICloneable)?.Clone() is IParameterExtension applied)
+            {
+                Models.Entities.AppGescom.App.SetParameterExtension(applied);
+                Models.Entities.AppGescom.ExtensionParameters = applied;
+            }
             foreach (ParameterViewModelExtension<CompanyParameter> e in ParameterExtensions)
             {
                 e.UnitOfWork = UnitOfWork;
