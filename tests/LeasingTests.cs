@@ -270,8 +270,8 @@ namespace Rennovel.Gescom.RenriBex.Tests
             int c1;
             using (var uow = new PUnitOfWork()) c1 = MakeContract(uow, "CT1");
             NewLeasing(c1);
-            int c2;
-            using (var uow = new PUnitOfWork()) c2 = MakeContract(uow, "CT2", "SN2");
+            int c2, c3, c4;
+            using (var uow = new PUnitOfWork()) { c2 = MakeContract(uow, "CT2", "SN2"); c3 = MakeContract(uow, "CT3", "SN3"); c4 = MakeContract(uow, "CT4", "SN4"); }
             _services.Uninstall();
             using (var main = TestHost.Start(false))
             {
@@ -301,6 +301,38 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 Assert.Equal(c2, screen.Entity.LinesPoco[0].ContractOid);
                 Assert.True(screen.Save());
                 Assert.Equal("CT2", Load(screen.Entity.Oid).Lines.Single().Contract.Code);
+
+                // the contract cell's menu (right click): pick several contracts, open the line's one, a new one fills a line once saved
+                var lookup = edit.Controls.Find("leasingGrid", true).OfType<Rennovel.Gescom.RenriBex.Controls.LeasingGrid>().Single().RepositoryLookupFieldContract;
+                void Click(int row, string text)
+                {
+                    grid.CurrentCell = grid.Rows[row].Cells[0];
+                    var menu = lookup.GetCellMenu(grid.CurrentCell);
+                    menu.Show(grid, System.Drawing.Point.Empty);
+                    menu.Items.Cast<System.Windows.Forms.ToolStripItem>().Single(i => i.Text == text).PerformClick();
+                    menu.Close();
+                }
+                System.Windows.Forms.Application.Idle += Pick; // the user picks CT3 and CT4 in the list
+                void Pick(object s, EventArgs e)
+                {
+                    var form = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(f => f.Text == "Sélectionner");
+                    if (form == null) return;
+                    System.Windows.Forms.Application.Idle -= Pick;
+                    var list = form.Controls.OfType<System.Windows.Forms.ListBox>().Single();
+                    foreach (string code in new[] { "CT3", "CT4" }) list.SelectedItems.Add(code);
+                    form.DialogResult = System.Windows.Forms.DialogResult.OK;
+                }
+                Click(1, "Sélectionner…");
+                Assert.Equal(new[] { c2, c3, c4 }, screen.Entity.LinesPoco.Select(l => l.ContractOid).Where(o => o > 0).OrderBy(o => o));
+                Assert.Equal(screen.Entity.LinesPoco.Count, grid.Rows.Count);
+                Click(0, "Modifier…");
+                Assert.Equal(c2, Assert.IsType<Rennovel.Framework.Business.Controllers.ContractViewModel>(FrameworkServices.DocumentManagerService.Documents.Last().Content).Entity.Oid);
+                Click(2, "Nouveau…");
+                var contract = Assert.IsType<Rennovel.Framework.Business.Controllers.ContractViewModel>(FrameworkServices.DocumentManagerService.Documents.Last().Content);
+                contract.Entity.Code = "CT5";
+                Assert.True(contract.Save());
+                Assert.Equal(contract.Entity.Oid, screen.Entity.LinesPoco[2].ContractOid);
+                Assert.Equal("CT5", grid.Rows[2].Cells[0].FormattedValue);
                 foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
             }
             _services.Install();

@@ -901,6 +901,8 @@ namespace DevExpress.XtraEditors.Repository
         public FormatInfo DisplayFormat { get; } = new FormatInfo();
         public string NullText { get; set; } = "";
         public bool ValidateOnEnterKey { get; set; }
+        /// <summary>The menu that a right click on a grid cell edited with this item shows (the cell focused first): none here.</summary>
+        public virtual ContextMenuStrip GetCellMenu(DataGridViewCell cell) => null;
         public event EventHandler EditValueChanged;
         public event ChangingEventHandler EditValueChanging;
         public event EventHandler Enter;
@@ -1306,7 +1308,8 @@ namespace DevExpress.XtraGrid
         public void ForceInitialize() { var v = MainView; }
         public void RefreshDataSource() => (MainView as ColumnView)?.RefreshData();
         public void BeginUpdate() => SuspendLayout();
-        public void EndUpdate() { ResumeLayout(); Refresh(); }
+        /// <summary>Shows the data as it is now (rows added while the list raised no change events too).</summary>
+        public void EndUpdate() { ResumeLayout(); RefreshDataSource(); }
     }
 }
 
@@ -1805,6 +1808,12 @@ namespace DevExpress.XtraGrid.Views.Grid
                 var me = new MouseEventArgs(e.Button, 2, e.X, e.Y, e.Delta);
                 RowCellClick?.Invoke(this, new RowCellClickEventArgs(me, e.RowIndex, ColumnOf(e.ColumnIndex), GetRowCellValue(e.RowIndex, ColumnOf(e.ColumnIndex))));
                 RowClick?.Invoke(this, new RowClickEventArgs(me, e.RowIndex));
+            };
+            grid.CellMouseUp += (s, e) =>
+            {
+                if (e.Button != MouseButtons.Right || e.RowIndex < 0 || !(ColumnOf(e.ColumnIndex)?.ColumnEdit?.GetCellMenu(grid[e.ColumnIndex, e.RowIndex]) is ContextMenuStrip menu)) return;
+                grid.CurrentCell = grid[e.ColumnIndex, e.RowIndex];
+                menu.Show(grid, grid.PointToClient(Control.MousePosition));
             };
             grid.MouseUp += (s, e) =>
             {

@@ -129,6 +129,53 @@ namespace Rennovel.Framework.Controls
     /// SelectedTemplateOid), the view model's Generate… method, which answers through an event that sets DataSource.</summary>
     public class RepositoryItemLookUpField : RepositoryItemLookUpEdit
     {
+        private readonly ContextMenuStrip _menu = new ContextMenuStrip();
+        private DataGridViewCell _cell;
+        private object _reloadedFor;
+
+        /// <summary>In a grid cell, the lookup's buttons are in the cell's menu: "Nouveau…" raises AddPressed, "Modifier…" EditPressed
+        /// with the cell's value, "Sélectionner…" (when handled) SelectPressed with the rows picked in the list.</summary>
+        public RepositoryItemLookUpField()
+        {
+            var add = _menu.Items.Add("Nouveau…", null, (s, e) => RaiseAddPressed(_cell?.DataGridView));
+            var edit = _menu.Items.Add("Modifier…", null, (s, e) => RaiseEditPressed(_cell?.DataGridView, _cell?.Value));
+            var select = _menu.Items.Add("Sélectionner…", null, (s, e) =>
+            {
+                List<object> picked = PickRows();
+                if (picked.Count > 0) SelectPressed?.Invoke(_cell?.DataGridView, new Grid.SelectPressedEventArgs(picked));
+            });
+            _menu.Opening += (s, e) =>
+            {
+                select.Enabled = _cell?.ReadOnly == false;
+                add.Enabled = AllowAddValue && select.Enabled;
+                edit.Enabled = !ForceDisableEditButton && _cell?.Value != null && !(_cell.Value is int i && i <= 0);
+                select.Visible = SelectPressed != null;
+            };
+        }
+
+        public override ContextMenuStrip GetCellMenu(DataGridViewCell cell)
+        {
+            _cell = cell;
+            return _menu;
+        }
+
+        /// <summary>The list's rows in a window where the user picks several (Ctrl, Shift): their values (ValueMember).</summary>
+        private List<object> PickRows()
+        {
+            PropertyDescriptorCollection fields = (DataSource as ITypedList)?.GetItemProperties(null);
+            object Get(object row, string member) => fields?.Find(member, true)?.GetValue(row) ?? (string.IsNullOrEmpty(member) ? row : null);
+            List<object> rows = ((DataSource as System.Collections.IEnumerable) ?? new object[0]).Cast<object>().ToList();
+            var list = new ListBox { Dock = DockStyle.Fill, SelectionMode = SelectionMode.MultiExtended };
+            list.Items.AddRange(rows.Select(r => Convert.ToString(Get(r, DisplayMember))).ToArray());
+            var ok = new Button { Text = "Sélectionner", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
+            using (var form = new Form { Text = "Sélectionner", Width = 300, Height = 400, StartPosition = FormStartPosition.CenterParent, AcceptButton = ok })
+            {
+                form.Controls.Add(list);
+                form.Controls.Add(ok);
+                return form.ShowDialog() != DialogResult.OK ? new List<object>() : list.SelectedIndices.Cast<int>().Select(i => Get(rows[i], ValueMember)).ToList();
+            }
+        }
+
         public Type DataSourceType { get; set; }
         public bool AllowAddValue { get; set; } = true;
         public bool ForceDisableEditButton { get; set; }
@@ -158,6 +205,17 @@ namespace Rennovel.Framework.Controls
         {
             if (MethodReloadXPView != null) MethodReloadXPView(CritOperator, SelectedTemplateOid);
             else { (DataSource as XPView)?.Reload(); ForceRefresh(); }
+        }
+
+        /// <summary>A value not among the rows (an entry just created) loads the rows again, once for that value.</summary>
+        public override string GetDisplayText(object value)
+        {
+            if (value != null && !(value is int i && i <= 0) && !Equals(value, _reloadedFor) && DataSource != null && GetDataSourceRowByKeyValue(value) == null)
+            {
+                _reloadedFor = value;
+                ReloadData();
+            }
+            return base.GetDisplayText(value);
         }
 
         public void RaiseAddPressed(object sender) => AddPressed?.Invoke(sender, EventArgs.Empty);
