@@ -45,6 +45,8 @@ namespace Rennovel.Gescom.RenriBex.Tests
             var again = ViewModelFactory.CreateSingle<ItemViewModel>(typeof(Item), vm.Entity.Oid);
             var stored = (ItemExtension)again.Extensions.OfType<ViewModels.Extensions.ItemViewModelExtension>().Single().EntityExtension;
             Assert.Equal(("La3", 40, 600, 640, "Français", 30m), (stored.RopeNote, stored.CopperEyelet, stored.CopperLength, stored.TotalLength, stored.EyeletType, stored.EyeletDimension));
+            var copy = (Item)again.Entity.Duplicate(new PUnitOfWork()); // the ERP's duplicate (second-hand items): the extension's Clone
+            Assert.Equal(("La3", 640, "Cordes"), ((string)XpoTool.Instance.GetMemberValue(copy, "RopeNote"), (int)XpoTool.Instance.GetMemberValue(copy, "TotalLength"), copy.Family.Code));
         }
 
         /// <summary>What a user does in an editor: types the value, then leaves it (its bindings write on validation).</summary>
@@ -355,12 +357,23 @@ namespace Rennovel.Gescom.RenriBex.Tests
         {
             using (var main = TestHost.Start())
             {
-                main.FindMenu("mnuErpParameters").PerformClick();
-                var view = (Rennovel.Framework.View.CompanyParameterView)((ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last()).View;
-                Assert.Same(Elvirex.ParametersExtensions.CompanyParameter, view.Grid.SelectedObject);
-                Elvirex.ParametersExtensions.CompanyParameter.CounterPiano = "PIA000077";
-                Elvirex.ParametersExtensions.CompanyParameter.CounterLeasing = "LEAS000005";
+                Rennovel.Framework.View.CompanyParameterView Open()
+                {
+                    main.FindMenu("mnuErpParameters").PerformClick();
+                    return (Rennovel.Framework.View.CompanyParameterView)((ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last()).View;
+                }
+                var view = Open(); // a copy of the extension's parameter object (GetExtensionParameterObject) is edited
+                var edited = Assert.IsType<Models.Extensions.Parameters.CompanyParameterExtension>(view.Grid.SelectedObject);
+                Assert.NotSame(Elvirex.ParametersExtensions.CompanyParameter, edited);
+                edited.CounterPiano = "PIA000099";
+                view.Close(); // not saved: kept as it was
+                Assert.Equal("PIA000001", Elvirex.ParametersExtensions.CompanyParameter.CounterPiano);
+                view = Open();
+                edited = (Models.Extensions.Parameters.CompanyParameterExtension)view.Grid.SelectedObject;
+                edited.CounterPiano = "PIA000077";
+                edited.CounterLeasing = "LEAS000005";
                 Assert.True(view.Save());
+                Assert.Equal("PIA000077", Elvirex.ParametersExtensions.CompanyParameter.CounterPiano);
                 view.Close();
             }
 
