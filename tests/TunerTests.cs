@@ -285,6 +285,11 @@ namespace Rennovel.Gescom.RenriBex.Tests
             Assert.True(grid.ToolBar.BtnEdit.Enabled);
             grid.ToolBar.BtnEdit.PerformClick();
             Assert.Equal(tune.PrimaryKey, ((TuneViewModel)LastDocument().Content).PrimaryKey);
+            grid.ToolBar.BtnAdd.PerformClick(); // a tune saved from the tab's Nouveau is listed once the tuner screen is active again
+            ((TuneViewModel)LastDocument().Content).Entity.PianoOid = d.piano;
+            Assert.True(((Rennovel.Gescom.RenriBex.Views.Edit.TuneEditView)((ViewDocument)LastDocument()).View).Save());
+            typeof(System.Windows.Forms.Form).GetMethod("OnActivated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(martinView, new object[] { System.EventArgs.Empty });
+            Assert.Equal(2, grid.View.RowCount);
             foreach (var doc in service.Documents.ToList()) doc.Close();
         }
 

@@ -740,7 +740,7 @@ namespace DevExpress.Xpo
 
     #region Collections
     /// <summary>Common core of XPCollection / XPCollection&lt;T&gt;: either a query (class + criteria) or the live collection side of an association.</summary>
-    public abstract class XPBaseCollection : IList
+    public abstract class XPBaseCollection : IList, IBindingList
     {
         readonly PersistentBase owner;
         readonly XPMemberInfo referenceMember;
@@ -790,7 +790,9 @@ namespace DevExpress.Xpo
         public bool LoadingEnabled { get; set; } = true;
 
         public void Load() => Items();
-        public void Reload() { cache = null; added.Clear(); removed.Clear(); }
+        /// <summary>Reads the objects again; a bound grid hears it (Reset).</summary>
+        public void Reload() { cache = null; added.Clear(); removed.Clear(); ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.Reset, -1)); }
+        public event ListChangedEventHandler ListChanged;
 
         protected List<object> Items()
         {
@@ -854,6 +856,24 @@ namespace DevExpress.Xpo
         void ICollection.CopyTo(Array array, int index) => ((ICollection)Items()).CopyTo(array, index);
         object ICollection.SyncRoot => this;
         bool ICollection.IsSynchronized => false;
+        #endregion
+
+        #region IBindingList: change notification only
+        bool IBindingList.AllowNew => false;
+        bool IBindingList.AllowEdit => true;
+        bool IBindingList.AllowRemove => false;
+        bool IBindingList.SupportsChangeNotification => true;
+        bool IBindingList.SupportsSearching => false;
+        bool IBindingList.SupportsSorting => false;
+        bool IBindingList.IsSorted => false;
+        PropertyDescriptor IBindingList.SortProperty => null;
+        ListSortDirection IBindingList.SortDirection => ListSortDirection.Ascending;
+        object IBindingList.AddNew() => throw new NotSupportedException();
+        void IBindingList.AddIndex(PropertyDescriptor property) { }
+        void IBindingList.ApplySort(PropertyDescriptor property, ListSortDirection direction) => throw new NotSupportedException();
+        int IBindingList.Find(PropertyDescriptor property, object key) => throw new NotSupportedException();
+        void IBindingList.RemoveIndex(PropertyDescriptor property) { }
+        void IBindingList.RemoveSort() { }
         #endregion
     }
 

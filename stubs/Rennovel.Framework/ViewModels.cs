@@ -437,6 +437,10 @@ namespace Rennovel.Framework.Business
         {
             TEntity focused = _focused;
             if (_ownsUnitOfWork) _unitOfWork = null; // a list of its own reads the store again
+            // a detail list over its screen's unit of work: the screen entity's collections of these entities too (a tuner's tunes grid)
+            else if (ParentViewModel is ISingleEntityViewModel owner && owner.EntityObject.Session == _unitOfWork)
+                foreach (var m in owner.EntityObject.ClassInfo.CollectionProperties.Where(m => m.CollectionElementType?.ClassType == typeof(TEntity)))
+                    (m.GetValue(owner.EntityObject) as XPBaseCollection)?.Reload();
             _entities = null;
             LoadEntities();
             _focused = focused == null ? null : _entities.FirstOrDefault(e => e.Oid == focused.Oid);
