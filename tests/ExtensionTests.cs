@@ -169,13 +169,13 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 grid.ToolBar.BtnAdd.PerformClick();
                 Assert.Equal(("PianoEditView", "CLI1"), (documents.Opened.Last().Type, ((Partner)documents.Opened.Last().Parameter).Code));
 
-                // A piano saved for this partner elsewhere shows after a refresh.
+                // A piano saved for this partner elsewhere shows once the partner screen is active again.
                 using (var uow = new PUnitOfWork())
                 {
                     new Models.Piano(uow) { Code = "PIA3", Partner = uow.GetObjectByKey<Partner>(partnerOid), Model = "B" };
                     uow.CommitChanges();
                 }
-                grid.ToolBar.BtnRefresh.PerformClick();
+                typeof(System.Windows.Forms.Form).GetMethod("OnActivated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { System.EventArgs.Empty });
                 Assert.Equal(2, grid.View.RowCount);
             }
             finally { view.Close(); }

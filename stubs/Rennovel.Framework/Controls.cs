@@ -383,10 +383,13 @@ namespace Rennovel.Framework.Controls.Grid
         public int TemplateOid { get; }
     }
 
-    /// <summary>The column templates of a grid (the stand-in keeps none: the class's plain members are its columns).</summary>
+    /// <summary>The column templates of a grid: the stand-in has one, the default (1), whose columns are the class's plain members.</summary>
     public class TemplateBarManager
     {
+        public const int DefaultTemplateOid = 1;
         public event EventHandler<TemplateBarManagerEventArgs> SelectedTemplateChanged;
+        /// <summary>Selects the default template (when its grid is first shown).</summary>
+        internal void SelectDefault() => SelectedTemplateChanged?.Invoke(this, new TemplateBarManagerEventArgs(DefaultTemplateOid));
     }
 
     public static class GridHelper
@@ -448,10 +451,11 @@ namespace Rennovel.Framework.Controls.UserControls.Grid
         public void SetTemplateInfos(XPClassInfo classInfo, int userOid, int groupOid, bool isLookup) => Grid.TemplateClassInfo = classInfo;
         public void SetTemplateViewModel(object listViewModel) => TemplateViewModel = Grid.TemplateViewModel = listViewModel;
 
-        /// <summary>When the grid is first shown, its list view model reads its entities (EntitiesLoaded).</summary>
+        /// <summary>When the grid is first shown, its default template is selected and its list view model reads its entities (EntitiesLoaded).</summary>
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            ToolBar.TemplateBarManager.SelectDefault();
             TemplateViewModel?.GetType().GetMethod("RefreshData", Type.EmptyTypes)?.Invoke(TemplateViewModel, null);
         }
     }

@@ -333,10 +333,18 @@ namespace Rennovel.Framework.Business
         private TEntity EntityOf(ViewRecord record) => record?.GetObject() is PXPBaseObject o ? Entities.FirstOrDefault(e => e.Oid == o.Oid) : null;
     }
 
+    /// <summary>A list view model's entities; Reload reads them again.</summary>
+    public class EntityList<T> : System.ComponentModel.BindingList<T>
+    {
+        private readonly Action _reload;
+        public EntityList(IList<T> entities, Action reload) : base(entities) { _reload = reload; }
+        public void Reload() => _reload();
+    }
+
     public static class EntityListExtensions
     {
-        /// <summary>Reads the list again for the selected column template: the stand-in keeps no templates, its lists are current.</summary>
-        public static void Reload<T>(this IList<T> entities) { }
+        /// <summary>Reads the list's entities again (for its selected column template).</summary>
+        public static void Reload<T>(this IList<T> entities) => (entities as EntityList<T>)?.Reload();
     }
 }
 

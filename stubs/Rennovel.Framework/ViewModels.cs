@@ -407,7 +407,7 @@ namespace Rennovel.Framework.Business
                 int value = Convert.ToInt32(_filterValue, CultureInfo.InvariantCulture);
                 all = all.Where(e => { try { return key(e) == value; } catch (NullReferenceException) { return false; } });
             }
-            _entities = new BindingList<TEntity>(all.ToList());
+            _entities = new EntityList<TEntity>(all.ToList(), RefreshData);
             EntitiesLoaded?.Invoke(this, EventArgs.Empty);
         }
 
