@@ -79,6 +79,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
             SalesDocument invoice = new UnitOfWork().GetObjectByKey<Contract>(oid).Documents.Single();
             var line = Assert.Single(invoice.Lines);
             Assert.Equal("Piano droit U1" + System.Environment.NewLine + "    Numéro(s) de série : S1", line.DescriptionClear);
+            Assert.Equal((invoice, System.DateTime.Today, "Pour le contrat CT1, l'article P1 N° de série(s)/lot(s) : S1."), (invoice.Contract.LastInvoice, invoice.Date.Value, invoice.Notes));
         }
 
         [Fact]

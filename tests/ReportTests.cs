@@ -154,6 +154,16 @@ namespace Rennovel.Gescom.RenriBex.Tests
         }
 
         [Fact]
+        public void DataSource_AContractInvoicedFromItsScreen_CountsInTheInvoicesYearOnly()
+        {
+            TestHost.Start().Dispose();
+            int oid;
+            using (var uow = new UnitOfWork()) { Contract contract = NewContract(uow, "CT1"); uow.CommitChanges(); oid = contract.Oid; }
+            ViewModelFactory.CreateSingle<Rennovel.Framework.Business.Controllers.ContractViewModel>(typeof(Contract), oid).Invoice();
+            Assert.Equal(new[] { new[] { "CT1" }, new string[0] }, new[] { DateTime.Today.Year, 2000 }.Select(y => Codes(Generate(y))));
+        }
+
+        [Fact]
         public void EmptyDataSource_ServesTheDesigner_WithEveryContractAndThisYear()
         {
             TestHost.Start().Dispose();

@@ -90,11 +90,13 @@ namespace Rennovel.Framework.Business.Documents
     /// <summary>The ERP's document operations that the extension's hooks take part in.</summary>
     public static class DocumentOperations
     {
-        /// <summary>Invoices a contract: the extension's lines when it asks to make them, else a copy of the contract's lines.</summary>
-        public static SalesDocument InvoiceContract(Contract contract)
+        /// <summary>Invoices a contract: the extension's lines when it asks to make them, else a copy of the contract's lines; the
+        /// invoice, dated today with the contract screen's last invoice text in its notes, is the contract's last invoice.</summary>
+        public static SalesDocument InvoiceContract(Contract contract, string lastInvoiceText)
         {
             Session session = contract.Session;
-            var invoice = new SalesDocument(session) { Type = EDocumentType.Invoice, Contract = contract, Partner = contract.Partner };
+            var invoice = new SalesDocument(session) { Type = EDocumentType.Invoice, Contract = contract, Partner = contract.Partner, Date = DateTime.Today, Notes = lastInvoiceText };
+            contract.LastInvoice = invoice;
             IContractInvoicesGeneration generation = ExtensionHost.Create<IContractInvoicesGeneration>().FirstOrDefault(g => g.NeedCustomInvoiceLinesGeneration);
             IEnumerable<object> lines = generation != null ? generation.GenerateLines(contract, invoice)
                 : contract.LinesPoco.Select(l => CopyLine<SalesDocumentLineXpo>(l, invoice));

@@ -124,8 +124,8 @@ namespace Rennovel.Framework.Business.Controllers
         /// <summary>The text of the contract's next invoice, as the extension writes it (empty when none does).</summary>
         public string LastInvoiceText => Extensions.OfType<IContractViewModelExtension>().Select(e => e.GenerateLastInvoiceText()).FirstOrDefault(t => !string.IsNullOrEmpty(t)) ?? "";
 
-        /// <summary>"Facturer le contrat": the contract saved, then invoiced (the extension may make the invoice's lines).</summary>
-        public SalesDocument Invoice() => Save() ? DocumentOperations.InvoiceContract(Entity) : null;
+        /// <summary>"Facturer le contrat": the contract saved, then invoiced (the extension may make the invoice's lines and its text).</summary>
+        public SalesDocument Invoice() => Save() ? DocumentOperations.InvoiceContract(Entity, LastInvoiceText) : null;
 
         protected override void CreateContextualActions()
         {
