@@ -157,6 +157,9 @@ namespace Rennovel.Gescom.RenriBex.Tests
             var locked = ViewModelFactory.CreateSingle<BaseSalesDocumentViewModel>(typeof(SalesDocument), saved.PrimaryKey);
             locked.EnsureLoaded();
             Assert.True(locked.IsSystem);
+            var view = (Rennovel.Framework.View.GenericEditView)((ViewDocument)((DocumentManagerService)FrameworkServices.DocumentManagerService).CreateEntityDocument("SalesDocumentEditView", null, saved.PrimaryKey, null, null, null)).View;
+            Assert.Equal((false, false), (view.LineDetails.Single().Enabled, view.MainBar.ToolStrip.Items.Cast<System.Windows.Forms.ToolStripItem>().First(i => i.Text == "Enregistrer").Enabled));
+            view.Close();
         }
 
         [Fact]

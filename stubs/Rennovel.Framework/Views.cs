@@ -325,11 +325,12 @@ namespace Rennovel.Framework.View
     {
         private readonly Dictionary<string, Control> _editors = new Dictionary<string, Control>();
         private bool _pushing;
+        private readonly BarButtonItem _save, _saveAndClose;
 
         public GenericEditView()
         {
-            AddButton("Enregistrer", () => Save());
-            AddButton("Enregistrer et fermer", () => { if (Save()) Close(); });
+            _save = AddButton("Enregistrer", () => Save());
+            _saveAndClose = AddButton("Enregistrer et fermer", () => { if (Save()) Close(); });
             CreateActionButtons();
             Tabs = new DevExpress.XtraTab.XtraTabControl { Dock = DockStyle.Fill };
             Controls.Add(Tabs);
@@ -437,8 +438,12 @@ namespace Rennovel.Framework.View
             }
             Entity.PropertyChanged += (s, e) => PushValues();
             PushValues();
-            // A screen locked by the ERP or an extension (IsSystem: a document linked to a leasing) opens read-only.
-            if (ViewModel.GetType().GetProperty("IsSystem")?.GetValue(ViewModel) is true) foreach (Control c in _editors.Values) c.Enabled = false;
+            // A screen locked by the ERP or an extension (IsSystem: a document linked to a leasing) opens read-only: editors, line details, no save.
+            if (ViewModel.GetType().GetProperty("IsSystem")?.GetValue(ViewModel) is true)
+            {
+                foreach (Control c in _editors.Values.Concat(LineDetails)) c.Enabled = false;
+                _save.Enabled = _saveAndClose.Enabled = false;
+            }
         }
 
         /// <summary>A PDF chosen with a file button becomes (or replaces) the document's file of that technical name.</summary>
