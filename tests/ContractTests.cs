@@ -107,6 +107,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                     oid = NewContract(uow);
                     var contract = uow.GetObjectByKey<Contract>(oid);
                     contract.Partner = new Partner(uow) { Name = "Client" };
+                    contract.LastInvoice = new SalesDocument(uow) { Code = "FA1" };
                     var piano = new Rennovel.Gescom.RenriBex.Models.Piano(uow) { TrackingNumber = "S1", Partner = contract.Partner };
                     new Rennovel.Gescom.RenriBex.Models.Piano(uow) { TrackingNumber = "S2" };
                     uow.CommitChanges();
@@ -123,6 +124,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var tree = (Rennovel.Framework.Controls.PTreeList)view.GetEditor("Lines");
                 Assert.Null(view.GetEditor("IsInActiveLeasing")); // the extension's member, shown once under its own name
                 Assert.NotNull(view.GetEditor("RenriBex_IsInActiveLeasing"));
+                Assert.Equal(("FA1", "Piano droit U1"), (view.GetEditor("LastInvoice").Text, view.GetEditor("RenriBex_MainLine").Text)); // codes and descriptions in the pickers
                 view.Tabs.SelectedTabPage = (DevExpress.XtraTab.XtraTabPage)tree.Parent;
                 var lookup = (Rennovel.Framework.Controls.RepositoryItemLookUpField)tree.Columns.Single(c => c.FieldName.EndsWith("_PianoOid")).ColumnEdit;
                 Assert.Equal(new object[] { pianoOid }, ((XPView)lookup.DataSource).Cast<ViewRecord>().Select(r => r["Oid"]).ToArray());

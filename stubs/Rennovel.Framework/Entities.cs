@@ -114,6 +114,8 @@ namespace Rennovel.Framework.Models.Entities
         public ContractLineXpo(Session session) : base(session) { }
         [Association("Contract-Lines")] public Contract Contract { get => _contract; set => SetPropertyValue(nameof(Contract), ref _contract, value); }
         public Item Item { get => _item; set => SetPropertyValue(nameof(Item), ref _item, value); }
+        /// <summary>The description, as the screens' line pickers (a contract's main line) show it.</summary>
+        public override string ToString() => DescriptionClear;
     }
 
     [Persistent("SalesDocuments")]
@@ -122,6 +124,7 @@ namespace Rennovel.Framework.Models.Entities
         private string _code;
         public SalesDocument(Session session) : base(session) { }
         [Size(30)] public string Code { get => _code; set => SetPropertyValue(nameof(Code), ref _code, value); }
+        public override string ToString() => Code;
         [Association("SalesDocument-Lines"), Aggregated] public XPCollection<SalesDocumentLineXpo> Lines => GetCollection<SalesDocumentLineXpo>(nameof(Lines));
         [NonPersistent] public object LeasingLine { get => Business.XPO.XpoTool.Instance.GetMemberValue(this, nameof(LeasingLine)); set => Business.XPO.XpoTool.Instance.SetMemberValue(this, nameof(LeasingLine), value); }
     }
@@ -140,6 +143,7 @@ namespace Rennovel.Framework.Models.Entities
         private string _code;
         public PurchaseDocument(Session session) : base(session) { }
         [Size(30)] public string Code { get => _code; set => SetPropertyValue(nameof(Code), ref _code, value); }
+        public override string ToString() => Code;
         [Association("PurchaseDocument-Lines"), Aggregated] public XPCollection<PurchaseDocumentLineXpo> Lines => GetCollection<PurchaseDocumentLineXpo>(nameof(Lines));
     }
 
