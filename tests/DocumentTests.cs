@@ -222,11 +222,11 @@ namespace Rennovel.Gescom.RenriBex.Tests
         }
 
         [Fact]
-        public void DetailLineScreen_ListsTheDocumentPartnersPianosAndTheTuners()
+        public void DetailLineScreen_ListsTheDocumentPartnersPianosAndTheTunes()
         {
             TestHost.Start().Dispose();
             var (vm, line) = SaveSalesDocument(EDocumentType.CustomerInvoiceAccounting);
-            using (var uow = new UnitOfWork()) { new Tuner(uow) { FirstName = "Jean", LastName = "Dupont" }; uow.CommitChanges(); }
+            using (var uow = new UnitOfWork()) { new Tune(uow) { Tuner = new Tuner(uow) { FirstName = "Jean", LastName = "Dupont" } }; uow.CommitChanges(); }
             vm.SelectedLine = line;
             var ext = vm.ShowLineDetail().Extensions.OfType<Rennovel.Gescom.RenriBex.ViewModels.Extensions.DetailLineViewModelExtension>().Single();
             int pianos = -1, tuners = -1;
@@ -294,6 +294,30 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var row = detail.Rows[Prefix + nameof(IXpoLine.PianoOid)];
                 Assert.Equal(("pianoLookup", true), (row.Properties.RowEdit.Name, row.Properties.ReadOnly));
                 Assert.Equal("PIA1", ((System.Windows.Forms.DataGridView)detail).Rows[row.Properties.RowHandle].Cells[1].Value);
+                foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
+            }
+        }
+
+        [Fact]
+        public void InterventionScreen_TheLinesDetailPicksATune_KeptOnTheLine()
+        {
+            using (var main = TestHost.Start())
+            {
+                var (_, item) = NewPartnerAndItem();
+                using (var uow = new UnitOfWork()) { new Tune(uow) { Tuner = new Tuner(uow) { FirstName = "Jean", LastName = "Dupont" }, DateVisit = new DateTime(2024, 3, 5, 14, 7, 0) }; uow.CommitChanges(); }
+                var (vm, tree) = NewFromMenu<BaseSalesDocumentViewModel, SalesDocument>(main, "mnuErpSales");
+                vm.Entity.Type = EDocumentType.Intervention;
+                vm.AddLine(vm.UnitOfWork.GetObjectByKey<Item>(item));
+                ((System.Windows.Forms.DataGridView)tree).CurrentCell = ((System.Windows.Forms.DataGridView)tree).Rows[0].Cells[0];
+                var vgrid = (DevExpress.XtraVerticalGrid.VGridControl)tree.Parent.Controls[tree.Name + "Detail"];
+                var detail = (System.Windows.Forms.DataGridView)vgrid;
+                detail.CurrentCell = detail.Rows[vgrid.Rows[Prefix + nameof(IXpoLine.TuneOid)].Properties.RowHandle].Cells[1];
+                detail.BeginEdit(true);
+                detail.EditingControl.Text = "Jean Dupont le 5/3/2024 à 14:7";
+                detail.NotifyCurrentCellDirty(true);
+                detail.EndEdit();
+                Assert.True(vm.Save());
+                Assert.Equal("Jean Dupont le 5/3/2024 à 14:7", ((Tune)new UnitOfWork().GetObjectByKey<SalesDocument>(vm.PrimaryKey).Lines.Single().GetMemberValue(Prefix + nameof(IXpoLine.Tune)))?.TunerNameAndDateVisit);
                 foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
             }
         }

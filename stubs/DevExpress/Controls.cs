@@ -2220,7 +2220,11 @@ namespace DevExpress.XtraVerticalGrid
                 var row = base.Rows[e.RowIndex].Tag as BaseRow; var rec = GetRecordObject(FocusedRecord);
                 var pd = rec == null || row == null ? null : TypeDescriptor.GetProperties(rec).Find(row.Properties.FieldName, true);
                 if (pd == null) return;
-                try { pd.SetValue(rec, DevExpress.Utils.MVVM.ExpressionHelper.Convert(base.Rows[e.RowIndex].Cells[1].Value, pd.PropertyType)); } catch (Exception) { }
+                object value = base.Rows[e.RowIndex].Cells[1].Value;
+                // A lookup row: the display text of one of its rows (what the user picks) stores that row's value.
+                if (row.Properties.RowEdit is DevExpress.XtraEditors.Repository.RepositoryItemLookUpEditBase lk && DataHelper.Rows(lk.DataSource).FirstOrDefault(r => Convert.ToString(DataHelper.GetValue(lk.DataSource, r, lk.DisplayMember)) == Convert.ToString(value)) is object picked)
+                    value = DataHelper.GetValue(lk.DataSource, picked, lk.ValueMember);
+                try { pd.SetValue(rec, DevExpress.Utils.MVVM.ExpressionHelper.Convert(value, pd.PropertyType)); } catch (Exception) { }
                 CellValueChanged?.Invoke(this, EventArgs.Empty);
             };
         }

@@ -160,9 +160,10 @@ namespace Rennovel.Framework.Business.Controllers
         public List<DetailLineViewModelExtension> Extensions { get; } = new List<DetailLineViewModelExtension>();
         protected override Session GetSession() => Line.Owner.Session;
 
-        /// <summary>The detail screen's kind of a document: quotation, delivery, invoice.</summary>
+        /// <summary>The detail screen's kind of a document: quotation, delivery, invoice, intervention.</summary>
         public static EDocumentCategoryType CategoryOf(EDocumentType type)
             => type == EDocumentType.DeliverySlip ? EDocumentCategoryType.SaleDelivery
+             : type == EDocumentType.Intervention ? EDocumentCategoryType.INTERVENTION
              : type == EDocumentType.Invoice || type == EDocumentType.SalesInvoice || type == EDocumentType.CustomerInvoiceAccounting ? EDocumentCategoryType.Invoice
              : EDocumentCategoryType.Quotation;
     }

@@ -25,7 +25,7 @@ namespace Rennovel.Framework.Interfaces.Enums
     // Declared identically by the reports and leasing areas (Entities.Reports.cs, Entities.Leasing.cs).
     public enum EDocumentType
     {
-        Invalid = 0, SalesInvoice = 1, Invoice = 2, Voucher = 3, DeliverySlip = 4, CustomerInvoiceAccounting = 5, SupplierCreditAccounting = 6,
+        Invalid = 0, SalesInvoice = 1, Invoice = 2, Voucher = 3, DeliverySlip = 4, CustomerInvoiceAccounting = 5, SupplierCreditAccounting = 6, Intervention = 7,
         PURCHASE = 10, PurchaseInvoice = 11, PURCHASE_RECEIPT = 12, PURCHASE_CREDIT = 13
     }
     /// <summary>How an item's units are followed (as in Entities.Leasing.cs), plus Pump (weighted average cost, no number);

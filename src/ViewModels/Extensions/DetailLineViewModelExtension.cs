@@ -31,7 +31,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
          
         public void GenerateTunes(CriteriaOperator critOperator, int? templateOid)
         {
-            ViewModel.GetXPView(typeof(Tuner), critOperator, templateOid, OnTunersGenerated);
+            ViewModel.GetXPView(typeof(Tune), critOperator, templateOid, OnTunersGenerated);
         }
         public string GetPianoOidExtensionName()
         {

@@ -97,6 +97,7 @@ namespace Rennovel.Gescom.RenriBex.Views.Extensions
             #region Body
 
             ViewModelExtension.PianosGenerated += ViewModelExtension_PianosGenerated;
+            ViewModelExtension.TunersGenerated += ViewModelExtension_TunersGenerated;
             #endregion
             }
 
