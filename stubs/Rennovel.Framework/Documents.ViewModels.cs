@@ -124,8 +124,8 @@ namespace Rennovel.Framework.Business.Controllers
         /// <summary>The text of the contract's next invoice, as the extension writes it (empty when none does).</summary>
         public string LastInvoiceText => Extensions.OfType<IContractViewModelExtension>().Select(e => e.GenerateLastInvoiceText()).FirstOrDefault(t => !string.IsNullOrEmpty(t)) ?? "";
 
-        /// <summary>"Facturer le contrat": the contract saved, then invoiced (the extension may make the invoice's lines).</summary>
-        public SalesDocument Invoice() => Save() ? DocumentOperations.InvoiceContract(Entity) : null;
+        /// <summary>"Facturer le contrat": the contract saved, then invoiced (the extension may make the invoice's lines and its text).</summary>
+        public SalesDocument Invoice() => Save() ? DocumentOperations.InvoiceContract(Entity, LastInvoiceText) : null;
 
         protected override void CreateContextualActions()
         {
@@ -160,9 +160,10 @@ namespace Rennovel.Framework.Business.Controllers
         public List<DetailLineViewModelExtension> Extensions { get; } = new List<DetailLineViewModelExtension>();
         protected override Session GetSession() => Line.Owner.Session;
 
-        /// <summary>The detail screen's kind of a document: quotation, delivery, invoice.</summary>
+        /// <summary>The detail screen's kind of a document: quotation, delivery, invoice, intervention.</summary>
         public static EDocumentCategoryType CategoryOf(EDocumentType type)
             => type == EDocumentType.DeliverySlip ? EDocumentCategoryType.SaleDelivery
+             : type == EDocumentType.Intervention ? EDocumentCategoryType.INTERVENTION
              : type == EDocumentType.Invoice || type == EDocumentType.SalesInvoice || type == EDocumentType.CustomerInvoiceAccounting ? EDocumentCategoryType.Invoice
              : EDocumentCategoryType.Quotation;
     }
