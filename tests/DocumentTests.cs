@@ -363,10 +363,11 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var line = vm.AddLine(vm.UnitOfWork.GetObjectByKey<Item>(item));
                 var grid = (System.Windows.Forms.DataGridView)tree;
                 grid.CurrentCell = grid.Rows[0].Cells[grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().Single(c => c.DataPropertyName == Prefix + nameof(IXpoLine.PianoOid)).Index];
-                tree.ContextMenuStrip.Show(tree, System.Drawing.Point.Empty); // the user's right click on the cell
-                Assert.False(tree.ContextMenuStrip.Items[1].Enabled); // "Modifier…": no piano yet
-                tree.ContextMenuStrip.Items.Cast<System.Windows.Forms.ToolStripItem>().Single(i => i.Text == "Nouveau…").PerformClick();
-                tree.ContextMenuStrip.Close();
+                var menu = ((Rennovel.Framework.Controls.RepositoryItemLookUpField)tree.FocusedColumn.ColumnEdit).GetCellMenu(grid.CurrentCell);
+                menu.Show(tree, System.Drawing.Point.Empty); // the user's right click on the cell
+                Assert.False(menu.Items[1].Enabled); // "Modifier…": no piano yet
+                menu.Items.Cast<System.Windows.Forms.ToolStripItem>().Single(i => i.Text == "Nouveau…").PerformClick();
+                menu.Close();
                 var piano = Assert.IsType<Rennovel.Gescom.RenriBex.ViewModels.Singles.PianoViewModel>(FrameworkServices.DocumentManagerService.Documents.Last().Content);
                 piano.Entity.TrackingNumber = "N1";
                 Assert.True(piano.Save());

@@ -68,19 +68,14 @@ namespace Rennovel.Framework.Controls
     /// <summary>The ERP's tree of document lines (the generic edit view shows a document's lines in it).</summary>
     public class PTreeList : DevExpress.XtraTreeList.TreeList
     {
-        /// <summary>A lookup cell (its column edits with a RepositoryItemLookUpField) has the lookup's buttons in this menu (right click
-        /// on the cell): "Nouveau…" raises the item's AddPressed, "Modifier…" its EditPressed with the cell's value.</summary>
+        /// <summary>A lookup cell (its column edits with a RepositoryItemLookUpField) shows the lookup's cell menu on a right click.</summary>
         public PTreeList()
         {
-            ContextMenuStrip = new ContextMenuStrip();
-            var add = ContextMenuStrip.Items.Add("Nouveau…", null, (s, e) => FocusedLookUp?.RaiseAddPressed(this));
-            var edit = ContextMenuStrip.Items.Add("Modifier…", null, (s, e) => FocusedLookUp?.RaiseEditPressed(this, CurrentCell?.Value));
-            CellMouseDown += (s, e) => { if (e.Button == MouseButtons.Right && e.RowIndex >= 0 && e.ColumnIndex >= 0) CurrentCell = Rows[e.RowIndex].Cells[e.ColumnIndex]; };
-            ContextMenuStrip.Opening += (s, e) =>
+            CellMouseUp += (s, e) =>
             {
-                e.Cancel = FocusedLookUp == null;
-                add.Enabled = CurrentCell?.ReadOnly == false;
-                edit.Enabled = CurrentCell?.Value != null && !(CurrentCell.Value is int i && i <= 0);
+                if (e.Button != MouseButtons.Right || e.RowIndex < 0 || e.ColumnIndex < 0) return;
+                CurrentCell = Rows[e.RowIndex].Cells[e.ColumnIndex];
+                FocusedLookUp?.GetCellMenu(CurrentCell).Show(this, PointToClient(MousePosition));
             };
         }
 
@@ -386,10 +381,9 @@ namespace Rennovel.Framework.Controls.Grid
     /// <summary>The column templates of a grid: the stand-in has one, the default (1), whose columns are the class's plain members.</summary>
     public class TemplateBarManager
     {
-        public const int DefaultTemplateOid = 1;
         public event EventHandler<TemplateBarManagerEventArgs> SelectedTemplateChanged;
         /// <summary>Selects the default template (when its grid is first shown).</summary>
-        internal void SelectDefault() => SelectedTemplateChanged?.Invoke(this, new TemplateBarManagerEventArgs(DefaultTemplateOid));
+        internal void SelectDefault() => SelectedTemplateChanged?.Invoke(this, new TemplateBarManagerEventArgs(1));
     }
 
     public static class GridHelper

@@ -334,7 +334,7 @@ namespace Rennovel.Framework.Business
     }
 
     /// <summary>A list view model's entities; Reload reads them again.</summary>
-    public class EntityList<T> : System.ComponentModel.BindingList<T>
+    internal class EntityList<T> : System.ComponentModel.BindingList<T>
     {
         private readonly Action _reload;
         public EntityList(IList<T> entities, Action reload) : base(entities) { _reload = reload; }
