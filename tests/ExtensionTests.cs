@@ -142,6 +142,8 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var partner = new Partner(uow) { Code = "CLI1" };
                 new Models.Piano(uow) { Code = "PIA1", Partner = partner, Model = "U3" };
                 new Models.Piano(uow) { Code = "PIA2", Partner = new Partner(uow) { Code = "CLI2" }, Model = "C3" };
+                new Models.Piano(uow) { Code = "PIA4", Partner = partner, Model = "C3" };
+                new Models.Tuner(uow) { LastName = "Pleyel" };
                 uow.CommitChanges();
                 partnerOid = partner.Oid;
             }
@@ -153,7 +155,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 Assert.Equal(new[] { "Pianos", "Coordonnées" }, view.Tabs.TabPages.Take(2).Select(p => p.Text));
                 view.Tabs.SelectedTabPage = view.Tabs.TabPages[0];
                 var grid = (Rennovel.Framework.Controls.UserControls.Grid.GridWithBar)view.Controls.Find("gridWithBarPiano", true).Single();
-                Assert.Equal(1, grid.View.RowCount);
+                Assert.Equal(2, grid.View.RowCount);
                 Assert.Equal("PIA1", grid.View.GetRowCellValue(0, "Code"));
                 Assert.True(grid.ToolBar.BtnAdd.Enabled);
 
@@ -168,6 +170,18 @@ namespace Rennovel.Gescom.RenriBex.Tests
 
                 grid.ToolBar.BtnAdd.PerformClick();
                 Assert.Equal(("PianoEditView", "CLI1"), (documents.Opened.Last().Type, ((Partner)documents.Opened.Last().Parameter).Code));
+                // Activated again and again, then a tune saved through "Ajouter un accord": no loop between the grid's bindings.
+                FrameworkServices.DocumentManagerService = manager;
+                var activate = typeof(System.Windows.Forms.Form).GetMethod("OnActivated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                for (int i = 0; i < 4; i++) activate.Invoke(view, new object[] { System.EventArgs.Empty });
+                grid.View.FocusedRowHandle = 1;
+                grid.View.SelectRow(1);
+                view.UpdateAllActions();
+                view.ExecuteAction("Ajouter un accord");
+                var tuneDoc = (ViewDocument)manager.Documents.Single(d => d.Content is ViewModels.Singles.TuneViewModel);
+                ((ViewModels.Singles.TuneViewModel)tuneDoc.Content).Entity.TunerOid = new XPCollection<Models.Tuner>(new PUnitOfWork()).Single().Oid;
+                ((Views.Edit.TuneEditView)tuneDoc.View).BtnSaveAndClose.PerformClick();
+                Assert.Equal(("PIA4", false), (new XPCollection<Models.Tune>(new PUnitOfWork()).Single().Piano.Code, tuneDoc.View.Visible));
 
                 // A piano saved for this partner elsewhere shows once the partner screen is active again.
                 using (var uow = new PUnitOfWork())
@@ -175,8 +189,8 @@ namespace Rennovel.Gescom.RenriBex.Tests
                     new Models.Piano(uow) { Code = "PIA3", Partner = uow.GetObjectByKey<Partner>(partnerOid), Model = "B" };
                     uow.CommitChanges();
                 }
-                typeof(System.Windows.Forms.Form).GetMethod("OnActivated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { System.EventArgs.Empty });
-                Assert.Equal(2, grid.View.RowCount);
+                activate.Invoke(view, new object[] { System.EventArgs.Empty });
+                Assert.Equal(3, grid.View.RowCount);
             }
             finally { view.Close(); }
 

@@ -475,11 +475,16 @@ namespace DevExpress.Utils.MVVM
             try { return getter.DynamicInvoke(root); } catch (Exception) { return null; }
         }
 
-        void Rehook()
+        void Unhook()
         {
             foreach (var (o, d) in hooks) ((INotifyPropertyChanged)o).PropertyChanged -= (PropertyChangedEventHandler)d;
             foreach (var (o, a) in plainHooks) BindingHub.Unlisten(o, a);
             hooks.Clear(); plainHooks.Clear();
+        }
+
+        void Rehook()
+        {
+            Unhook();
             object cur = getRoot();
             if (path == null) { Hook(cur, null, 0); return; }
             for (int i = 0; i < path.Count && cur != null; i++)
@@ -515,6 +520,15 @@ namespace DevExpress.Utils.MVVM
             if (ev == null) return;
             var handler = EventHelper.CreateHandler(ev.EventHandlerType, (s, e) => PullFromTarget());
             ev.AddEventHandler(target, handler);
+            unhookTarget = () => ev.RemoveEventHandler(target, handler);
+        }
+        Action unhookTarget;
+
+        /// <summary>Listens no more to the target and the view model (the target property was bound again).</summary>
+        public void Detach()
+        {
+            unhookTarget?.Invoke();
+            Unhook();
         }
 
         public void PushToTarget()
@@ -585,6 +599,7 @@ namespace DevExpress.Utils.MVVM
         object viewModel;
         readonly Dictionary<string, List<(Action, CommandTriggerExecutionMode)>> triggers = new Dictionary<string, List<(Action, CommandTriggerExecutionMode)>>();
         internal readonly ServiceContainer Services = new ServiceContainer(null);
+        internal readonly Dictionary<(object, string), PropertyBinding> TargetBindings = new Dictionary<(object, string), PropertyBinding>();
 
         public MVVMContext() { }
         public MVVMContext(IContainer container) { container?.Add(this); }
@@ -663,6 +678,9 @@ namespace DevExpress.Utils.MVVM
             var tpath = ExpressionHelper.GetPath(propertyExpression);
             if (tpath == null || tpath.Count != 1) throw new ArgumentException("Expected a property of the target: " + propertyExpression);
             var b = new PropertyBinding(context.GetViewModel, sourcePropertyExpression, target, tpath[0]);
+            var key = (target, tpath[0].Name); // binding a target property again replaces its former binding
+            if (context.TargetBindings.TryGetValue(key, out var former)) former.Detach();
+            context.TargetBindings[key] = b;
             b.PushToTarget();
         }
 

@@ -336,9 +336,10 @@ namespace Rennovel.Framework.Controls
             return false;
         }
 
+        /// <summary>Reads back the value set (its rows may be shown through a view of the template's columns).</summary>
         public new object DataSource
         {
-            get => base.DataSource;
+            get => _raw ?? base.DataSource;
             set
             {
                 _raw = value;

@@ -435,7 +435,6 @@ namespace Rennovel.Framework.Business
         /// <summary>Reads the entities again (changes saved by other views become visible).</summary>
         public virtual void RefreshData()
         {
-            TEntity focused = _focused;
             if (_ownsUnitOfWork) _unitOfWork = null; // a list of its own reads the store again
             // a detail list over its screen's unit of work: the screen entity's collections of these entities too (a tuner's tunes grid)
             else if (ParentViewModel is ISingleEntityViewModel owner && owner.EntityObject.Session == _unitOfWork)
@@ -443,6 +442,7 @@ namespace Rennovel.Framework.Business
                     (m.GetValue(owner.EntityObject) as XPBaseCollection)?.Reload();
             _entities = null;
             LoadEntities();
+            TEntity focused = _focused; // the row a grid focused while it showed them, else the one focused before
             _focused = focused == null ? null : _entities.FirstOrDefault(e => e.Oid == focused.Oid);
             _selection = _focused == null ? Enumerable.Empty<TEntity>() : new[] { _focused };
             RaisePropertyChanged(nameof(Entities));
