@@ -139,7 +139,9 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 grid.CellFormatting += (s, e) => { if (e.RowIndex == row && e.ColumnIndex == itemColumn) bold = e.CellStyle.Font?.Bold; };
                 Assert.NotNull(grid.Rows[1].Cells[itemColumn].FormattedValue);
                 Assert.True(bold);
-                Assert.True(view.Save()); row = 2; bold = null;   // saved, the lines have their ids: the other new line is not bold
+                row = 2; bold = null; Assert.NotNull(grid.Rows[2].Cells[itemColumn].FormattedValue);
+                Assert.NotEqual(true, bold);   // not saved yet, the new lines have distinct ids: the other new line is not bold
+                Assert.True(view.Save()); bold = null;   // saved, the lines have their ids: the other new line is not bold
                 Assert.NotNull(grid.Rows[2].Cells[itemColumn].FormattedValue);
                 Assert.NotEqual(true, bold);
                 var leasing = ViewModelFactory.CreateSingle<Rennovel.Gescom.RenriBex.ViewModels.Singles.LeasingViewModel>(typeof(Rennovel.Gescom.RenriBex.Models.NewEntities.Leasing), null);

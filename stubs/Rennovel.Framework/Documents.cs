@@ -157,8 +157,9 @@ namespace Rennovel.Framework.Models.Classes
 
         /// <summary>The ERP line type (SalesDocumentLine…) that this run-time subclass extends.</summary>
         public Type PocoType { get { Type t = GetType(); while (t.BaseType != typeof(DocumentLinePoco)) t = t.BaseType; return t; } }
-        private int _oid = -1;
-        /// <summary>The line's id: its XPO line's once saved (-1 before).</summary>
+        private static int _unsaved;
+        private int _oid = --_unsaved;
+        /// <summary>The line's id: its XPO line's once saved (before, a distinct negative one, as the ERP's unsaved lines).</summary>
         public int Oid { get => XpoLine is PXPBaseObject x && x.Oid > 0 ? x.Oid : _oid; set => _oid = value; }
         /// <summary>The document (an XPO entity) the line belongs to; each line type shows it as Document.</summary>
         public PXPBaseObject Owner { get; set; }
