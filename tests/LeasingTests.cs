@@ -115,13 +115,16 @@ namespace Rennovel.Gescom.RenriBex.Tests
         [Fact]
         public void SameContractTwice_IsRefusedWithItsMessage()
         {
-            int c1;
-            using (var uow = new PUnitOfWork()) c1 = MakeContract(uow, "CT1");
+            int c1, c2;
+            using (var uow = new PUnitOfWork()) { c1 = MakeContract(uow, "CT1"); c2 = MakeContract(uow, "CT2", "SN2"); }
             var vm = Open();
             vm.Entity.LinesPoco[0].ContractOid = c1;
             vm.Entity.LinesPoco[1].ContractOid = c1;
             Assert.False(vm.Save());
             Assert.Contains(vm.ValidationErrors, e => e.Contains("Le contrat CT1 a été sélectionné 2 fois"));
+            vm.Entity.LinesPoco[1].ContractOid = -1; Assert.True(vm.Save()); // after a save, the reloaded CT1 line keeps the rule
+            vm.FocusedLine = vm.Entity.LinesPoco[1]; vm.AddMultipleLines(new List<object> { c2, c1 });
+            Assert.False(vm.Save());
         }
 
         [Fact]

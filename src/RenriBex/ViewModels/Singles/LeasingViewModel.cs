@@ -404,6 +404,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Singles {
         private void ReloadEntity() {
             Entity.Lines.Reload();
             Entity.ForceLinesPocoRefresh();
+            foreach(var line in Entity.LinesPoco) AddLineValidations(line);
             AddEmptyLines();
             _listChanged = false;
         }
