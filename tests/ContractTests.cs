@@ -80,6 +80,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
             var line = Assert.Single(invoice.Lines);
             Assert.Equal("Piano droit U1" + System.Environment.NewLine + "    Numéro(s) de série : S1", line.DescriptionClear);
             Assert.Equal((invoice, System.DateTime.Today, "Pour le contrat CT1, l'article P1 N° de série(s)/lot(s) : S1."), (invoice.Contract.LastInvoice, invoice.Date.Value, invoice.Notes));
+            Assert.Equal("Piano droit U1", ((Contract)new UnitOfWork().GetObjectByKey<Contract>(oid).Clone()).Lines.Single().DescriptionClear); // Dupliquer copies the lines
         }
 
         [Fact]

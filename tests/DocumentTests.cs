@@ -54,6 +54,16 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var history = (XPCollection<SalesDocumentLineXpo>)XpoTool.Instance.GetMemberValue(uow.GetObjectByKey<Piano>(pianoOid), "SalesLines");
                 Assert.Equal(docOid, history.Single().Document.Oid);
             }
+            using (var main = TestHost.Start(false)) // Dupliquer: the copy's line keeps its piano and tune (the line's clone)
+            {
+                main.Show(); main.FindMenu("mnuErpSales").PerformClick();
+                var list = (Rennovel.Framework.View.GenericListView<SalesDocument>)((ViewDocument)FrameworkServices.DocumentManagerService.Documents.Last()).View;
+                list.Grid.CurrentCell = list.Grid.Rows[0].Cells[0];
+                list.BtnDuplicate.PerformClick();
+                var copy = ((BaseSalesDocumentViewModel)FrameworkServices.DocumentManagerService.Documents.Last().Content).Lines.Single();
+                Assert.Equal(new object[] { pianoOid, tuneOid }, new[] { Get(copy, nameof(IXpoLine.PianoOid)), Get(copy, nameof(IXpoLine.TuneOid)) }); // its Piano and Accord cells
+                foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
+            }
         }
 
         [Fact]

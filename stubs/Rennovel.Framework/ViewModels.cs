@@ -172,6 +172,8 @@ namespace Rennovel.Framework.Business
         private readonly Dictionary<string, object> _details = new Dictionary<string, object>();
 
         protected SingleEntityViewModel(TEntity entity) { _entity = entity; }
+        /// <summary>Dupliquer: the entity that the new one opened now copies (EntityBase.CloneTo), before the extensions' load hooks.</summary>
+        internal static EntityBase DuplicateSource;
         public virtual bool CanPrint() => true;
 
         /// <summary>The entity; the first access runs EntityLoaded (after the derived constructor has run).</summary>
@@ -199,6 +201,7 @@ namespace Rennovel.Framework.Business
             {
                 foreach (ISingleViewModelExtension ext in ViewModelExtensions.CreateSingle(this, typeof(TEntity))) Extensions.Add(ext);
                 if (IsNew()) InitializeNewEntity();
+                if (IsNew() && DuplicateSource != null && _entity is EntityBase copy) DuplicateSource.CloneTo(copy);
                 EntityLoaded();
                 _loaded = true;
                 if (_entity is Interfaces.Interfaces.Model.ISupportSmartRefresh) SmartRefresh.Open(this);
@@ -486,12 +489,13 @@ namespace Rennovel.Framework.Business
         }
 
         public virtual bool CanDuplicate() => FocusedEntity is EntityBase;
-        /// <summary>A copy of the focused entity (filled as EntityBase.Clone does) opened in its edit view as a new entity.</summary>
+        /// <summary>A copy of the focused entity (filled as EntityBase.Clone does, then loaded as any entity) opened in its edit view as a new entity.</summary>
         public virtual void Duplicate()
         {
             if (!(FocusedEntity is EntityBase source)) return;
-            IDocument doc = DocumentManagerService.ShowNewEntityDocument<TEntity>(this, null, null);
-            if (doc?.Content is SingleEntityViewModel<TEntity> vm && vm.Entity is EntityBase target) source.CloneTo(target);
+            SingleEntityViewModel<TEntity>.DuplicateSource = source;
+            try { DocumentManagerService.ShowNewEntityDocument<TEntity>(this, null, null); }
+            finally { SingleEntityViewModel<TEntity>.DuplicateSource = null; }
         }
         public virtual bool CanPrint() => true;
 
