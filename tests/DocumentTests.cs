@@ -268,6 +268,9 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 vm.Entity.PartnerOid = partner;
                 Assert.Equal(new object[] { pianoOid }, Rows(((Rennovel.Framework.Controls.RepositoryItemLookUpField)piano.ColumnEdit).DataSource));
                 var line = vm.AddLine(vm.UnitOfWork.GetObjectByKey<Item>(item));
+                // No technical member nor a column whose cells show a type name or a collection (the Item column has its lookup).
+                Assert.DoesNotContain(tree.Columns.Select(c => c.FieldName), f => f is "PocoType" or "Oid" or "Owner" or "XpoLine"
+                    || !(line.GetType().GetProperty(f).PropertyType is var t && (t.IsValueType || t == typeof(string) || t == typeof(Item))));
                 var grid = (System.Windows.Forms.DataGridView)tree;
                 int tuneColumn = grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().Single(c => c.Tag == tune).Index;
                 grid.CurrentCell = grid.Rows[0].Cells[tuneColumn];

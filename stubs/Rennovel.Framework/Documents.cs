@@ -81,6 +81,8 @@ namespace Rennovel.Framework.Commons.ReflectionHelper
                 il.Emit(OpCodes.Ldarg_0); il.Emit(OpCodes.Ldstr, p.PropertyName); il.Emit(OpCodes.Call, raise); il.Emit(OpCodes.Ret);
                 property.SetGetMethod(get);
                 property.SetSetMethod(set);
+                // A reference member (the piano, the tune) is not a column: its Oid member is, with the extension's lookup.
+                if (typeof(PersistentBase).IsAssignableFrom(p.PropertyType)) property.SetCustomAttribute(new CustomAttributeBuilder(typeof(BrowsableAttribute).GetConstructor(new[] { typeof(bool) }), new object[] { false }));
             }
             type.DefineDefaultConstructor(MethodAttributes.Public);
             return type.CreateType();
@@ -155,14 +157,15 @@ namespace Rennovel.Framework.Models.Classes
         public event PropertyChangedEventHandler PropertyChanged;
         protected void RaisePropertyChanged(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
 
+        // The technical members (type, id, document, XPO line, collections) are not columns of the lines tree.
         /// <summary>The ERP line type (SalesDocumentLine…) that this run-time subclass extends.</summary>
-        public Type PocoType { get { Type t = GetType(); while (t.BaseType != typeof(DocumentLinePoco)) t = t.BaseType; return t; } }
+        [Browsable(false)] public Type PocoType { get { Type t = GetType(); while (t.BaseType != typeof(DocumentLinePoco)) t = t.BaseType; return t; } }
         private int _oid = -1;
         /// <summary>The line's id: its XPO line's once saved (-1 before).</summary>
-        public int Oid { get => XpoLine is PXPBaseObject x && x.Oid > 0 ? x.Oid : _oid; set => _oid = value; }
+        [Browsable(false)] public int Oid { get => XpoLine is PXPBaseObject x && x.Oid > 0 ? x.Oid : _oid; set => _oid = value; }
         /// <summary>The document (an XPO entity) the line belongs to; each line type shows it as Document.</summary>
-        public PXPBaseObject Owner { get; set; }
-        public PersistentBase XpoLine { get; set; }
+        [Browsable(false)] public PXPBaseObject Owner { get; set; }
+        [Browsable(false)] public PersistentBase XpoLine { get; set; }
         public Item Item { get => _item; set { _item = value; RaisePropertyChanged(nameof(Item)); } }
         public int ItemOid { get => Item?.Oid ?? -1; set => Item = value > 0 ? Owner.Session.GetObjectByKey<Item>(value) : null; }
         /// <summary>RTF text.</summary>
@@ -171,7 +174,7 @@ namespace Rennovel.Framework.Models.Classes
         public decimal Quantity { get; set; }
         public decimal? TotalTTCNetDiscount { get; set; }
         global::Rennovel.Framework.Interfaces.IDocumentBase ILineBase.Document => Owner as global::Rennovel.Framework.Interfaces.IDocumentBase;
-        public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco { get; } = new InterfaceList<ITrackingLineDispatch>();
+        [Browsable(false)] public InterfaceList<ITrackingLineDispatch> TrackingLinesPoco { get; } = new InterfaceList<ITrackingLineDispatch>();
         /// <summary>The serial numbers, joined; the lines tree sets them as the user types them (comma-separated).</summary>
         public string TrackingNumber
         {
@@ -196,10 +199,10 @@ namespace Rennovel.Framework.Models.Classes
     /// <summary>A sales line as the screens edit it (POCO); the ERP copies it to a SalesDocumentLineXpo on save.</summary>
     public partial class SalesDocumentLine : DocumentLinePoco
     {
-        public SalesDocument Document { get => (SalesDocument)Owner; set => Owner = value; }
+        [Browsable(false)] public SalesDocument Document { get => (SalesDocument)Owner; set => Owner = value; }
         // VatRate, SellPriceTTC, MarginPercent: Entities.Leasing.cs.
         /// <summary>The transfers (origin line → this line) that made the line.</summary>
-        public List<DocumentLineAssociation> TransferredLineAssociations { get; } = new List<DocumentLineAssociation>();
+        [Browsable(false)] public List<DocumentLineAssociation> TransferredLineAssociations { get; } = new List<DocumentLineAssociation>();
     }
 }
 
@@ -207,8 +210,8 @@ namespace Rennovel.Framework.Models.Classes.Documents
 {
     public partial class PurchaseDocumentLine : DocumentLinePoco
     {
-        public PurchaseDocument Document { get => (PurchaseDocument)Owner; set => Owner = value; }
-        public List<DocumentLineAssociation> TransferredLineAssociations { get; } = new List<DocumentLineAssociation>();
+        [Browsable(false)] public PurchaseDocument Document { get => (PurchaseDocument)Owner; set => Owner = value; }
+        [Browsable(false)] public List<DocumentLineAssociation> TransferredLineAssociations { get; } = new List<DocumentLineAssociation>();
         /// <summary>The extension's piano members (run-time), by their extension names; not columns (the run-time members are).</summary>
         [Browsable(false)] public object Piano => GetRuntime(nameof(Piano));
         [Browsable(false)] public int PianoOid => (int)GetRuntime(nameof(PianoOid));
@@ -220,7 +223,7 @@ namespace Rennovel.Framework.Models.Classes.Documents.Interface
     /// <summary>A contract line as the contract screen edits it (POCO); declared where both the contract's view-model and view extensions see it.</summary>
     public class ContractLine : DocumentLinePoco, IContractLine
     {
-        public Contract Document { get => (Contract)Owner; set => Owner = value; }
+        [Browsable(false)] public Contract Document { get => (Contract)Owner; set => Owner = value; }
         /// <summary>The extension's piano member (run-time), by its extension name; not a column (the run-time member is).</summary>
         [Browsable(false)] public int PianoOid => (int)GetRuntime(nameof(PianoOid));
     }
@@ -231,7 +234,7 @@ namespace Rennovel.Framework.API.Extensions.Interfaces
     /// <summary>A stock line as the screens edit it (POCO).</summary>
     public class StockDocumentLine : DocumentLinePoco, ILineStock
     {
-        public StockDocument Document { get => (StockDocument)Owner; set => Owner = value; }
+        [Browsable(false)] public StockDocument Document { get => (StockDocument)Owner; set => Owner = value; }
         /// <summary>The extension's piano member (run-time), by its extension name; not a column (the run-time member is).</summary>
         [Browsable(false)] public int PianoOid => (int)GetRuntime(nameof(PianoOid));
     }
