@@ -63,7 +63,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
             using (var uow = new PUnitOfWork())
             {
                 var tune = new Tune(uow) { Tuner = new Tuner(uow) { FirstName = "Jean", LastName = "Dupont" }, DateVisit = new DateTime(2024, 3, 5, 14, 7, 0) };
-                Assert.Equal("Jean Dupont le 5/3/2024 à 14:7", tune.TunerNameAndDateVisit);
+                Assert.Equal("Jean Dupont le 5/3/2024 à 14:07", tune.TunerNameAndDateVisit);
             }
         }
 
@@ -306,18 +306,22 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var (_, item) = NewPartnerAndItem();
                 using (var uow = new UnitOfWork()) { new Tune(uow) { Tuner = new Tuner(uow) { FirstName = "Jean", LastName = "Dupont" }, DateVisit = new DateTime(2024, 3, 5, 14, 7, 0) }; uow.CommitChanges(); }
                 var (vm, tree) = NewFromMenu<BaseSalesDocumentViewModel, SalesDocument>(main, "mnuErpSales");
-                vm.Entity.Type = EDocumentType.Intervention;
                 vm.AddLine(vm.UnitOfWork.GetObjectByKey<Item>(item));
                 ((System.Windows.Forms.DataGridView)tree).CurrentCell = ((System.Windows.Forms.DataGridView)tree).Rows[0].Cells[0];
                 var vgrid = (DevExpress.XtraVerticalGrid.VGridControl)tree.Parent.Controls[tree.Name + "Detail"];
                 var detail = (System.Windows.Forms.DataGridView)vgrid;
                 detail.CurrentCell = detail.Rows[vgrid.Rows[Prefix + nameof(IXpoLine.TuneOid)].Properties.RowHandle].Cells[1];
                 detail.BeginEdit(true);
-                detail.EditingControl.Text = "Jean Dupont le 5/3/2024 à 14:7";
+                detail.EditingControl.Text = "x"; // typed before the type changes: the detail (a tune drop-down at once) is refreshed without error
+                vm.Entity.Type = EDocumentType.Intervention;
+                detail.CurrentCell = detail.Rows[vgrid.Rows[Prefix + nameof(IXpoLine.TuneOid)].Properties.RowHandle].Cells[1];
+                detail.BeginEdit(true);
+                ((System.Windows.Forms.ComboBox)detail.EditingControl).SelectedItem = "Jean Dupont le 5/3/2024 à 14:07";
+                Assert.Equal("Jean Dupont le 5/3/2024 à 14:07", detail.EditingControl.Text);
                 detail.NotifyCurrentCellDirty(true);
                 detail.EndEdit();
                 Assert.True(vm.Save());
-                Assert.Equal("Jean Dupont le 5/3/2024 à 14:7", ((Tune)new UnitOfWork().GetObjectByKey<SalesDocument>(vm.PrimaryKey).Lines.Single().GetMemberValue(Prefix + nameof(IXpoLine.Tune)))?.TunerNameAndDateVisit);
+                Assert.Equal("Jean Dupont le 5/3/2024 à 14:07", ((Tune)new UnitOfWork().GetObjectByKey<SalesDocument>(vm.PrimaryKey).Lines.Single().GetMemberValue(Prefix + nameof(IXpoLine.Tune)))?.TunerNameAndDateVisit);
                 foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
             }
         }

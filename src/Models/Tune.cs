@@ -100,7 +100,7 @@ namespace Rennovel.Gescom.RenriBex.Models
 
         [NonPersistent]
         [DisplayName("Accordeur et date")]
-        public string TunerNameAndDateVisit => $"{Tuner?.FirstName} {Tuner?.LastName} le {DateVisit?.Day}/{DateVisit?.Month}/{DateVisit?.Year} à {DateVisit?.Hour}:{DateVisit?.Minute}";
+        public string TunerNameAndDateVisit => $"{Tuner?.FirstName} {Tuner?.LastName} le {DateVisit?.Day}/{DateVisit?.Month}/{DateVisit?.Year} à {DateVisit?.Hour}:{DateVisit?.Minute:00}";
 
         public override void AfterConstruction()
         {

@@ -2255,13 +2255,15 @@ namespace DevExpress.XtraVerticalGrid
         bool filling;
         object dataSource;
         public new VGridRows Rows { get; }
-        public new object DataSource { get => dataSource; set { dataSource = value; RefreshRows(); } }
+        public new object DataSource { get => dataSource; set { EndEdit(); dataSource = value; RefreshRows(); } }
         public int FocusedRecord { get; set; }
         public BaseRow FocusedRow { get => CurrentCell == null ? null : base.Rows[CurrentCell.RowIndex].Tag as BaseRow; set { } }
         public object GetRecordObject(int index) => DataHelper.Rows(dataSource).ElementAtOrDefault(index);
         public object GetCellValue(BaseRow row, int record) => DataHelper.GetValue(dataSource, GetRecordObject(record), row.Properties.FieldName);
+        /// <summary>Shows the rows again (a cell being edited is posted first); a lookup row is a drop-down of its rows' display texts.</summary>
         public void RefreshRows()
         {
+            if (!EndEdit()) CancelEdit();
             filling = true;
             try
             {
@@ -2269,6 +2271,12 @@ namespace DevExpress.XtraVerticalGrid
                 foreach (var r in Rows.Where(r => r.Visible))
                 {
                     int i = base.Rows.Add(r.Properties.Caption, FormatValue(r, GetCellValue(r, FocusedRecord)));
+                    if (r.Properties.RowEdit is DevExpress.XtraEditors.Repository.RepositoryItemLookUpEditBase lk)
+                    {
+                        var cb = new DataGridViewComboBoxCell(); cb.Items.Add("");
+                        cb.Items.AddRange(DataHelper.Rows(lk.DataSource).Select(x => Convert.ToString(DataHelper.GetValue(lk.DataSource, x, lk.DisplayMember))).ToArray());
+                        object text = base.Rows[i].Cells[1].Value; base.Rows[i].Cells[1] = cb; cb.Value = text;
+                    }
                     base.Rows[i].Tag = r; base.Rows[i].ReadOnly = r.Properties.ReadOnly || !r.Properties.AllowEdit;
                 }
             }

@@ -427,6 +427,8 @@ namespace Rennovel.Framework.View
                     if (tree.CurrentRow?.DataBoundItem != null && tree.CurrentRow.DataBoundItem != focusedLine) { API.Views.EditViewExtensions.AttachLineDetail(this, detail); detail.RefreshRows(); }
                     focusedLine = tree.CurrentRow?.DataBoundItem;
                 };
+                // Another document type is another kind of line detail (an intervention's picks a tune): attached again for the focused line.
+                if (pocoLines != null) Entity.PropertyChanged += (s, e) => { if (e.PropertyName == "Type" && focusedLine != null) { API.Views.EditViewExtensions.AttachLineDetail(this, detail); detail.RefreshRows(); } };
                 foreach (var c in tree.Columns) detail.Rows.Add(new DevExpress.XtraVerticalGrid.Rows.EditorRow(c.FieldName));
                 tree.FocusedNodeChanged += (s, e) => { detail.DataSource = e.Node == null ? null : new[] { tree.GetDataRecordByNode(e.Node) }; };
                 var lines = new DevExpress.XtraTab.XtraTabPage { Text = m.Name == "Lines" ? "Lignes" : m.Name };
