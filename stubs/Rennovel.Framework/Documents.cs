@@ -276,16 +276,10 @@ namespace Rennovel.Framework.Models.Entities
             foreach (TXpo xpo in kept.Where(x => !xpoLines.Contains(x))) xpoLines.Add(xpo);
         }
 
-        /// <summary>Dupliquer: each line copied through its own clone (CloneCore, the line's extensions' Clone) into the copy's lines,
-        /// and into the copy's POCO lines when its screen has loaded them already.</summary>
-        public static void Clone<TXpo>(XPCollection<TXpo> from, XPCollection<TXpo> to, System.Collections.IList pocoLines, PXPBaseObject copy) where TXpo : EntityBase
+        /// <summary>Dupliquer: each line copied through its own clone (CloneCore, the line's extensions' Clone) into the copy's lines.</summary>
+        public static void Clone<TXpo>(XPCollection<TXpo> from, XPCollection<TXpo> to) where TXpo : EntityBase
         {
-            foreach (TXpo line in from.OrderBy(l => l.Oid).ToList())
-            {
-                var clone = (TXpo)line.CloneTo((TXpo)Activator.CreateInstance(typeof(TXpo), copy.Session));
-                to.Add(clone);
-                pocoLines?.Add(Business.XPO.DynamicPropertyModelHelper.Create(typeof(TXpo), copy, clone));
-            }
+            foreach (TXpo line in from.OrderBy(l => l.Oid).ToList()) to.Add((TXpo)line.CloneTo((TXpo)Activator.CreateInstance(typeof(TXpo), to.Session)));
         }
     }
 }

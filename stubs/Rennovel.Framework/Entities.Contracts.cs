@@ -156,7 +156,7 @@ namespace Rennovel.Framework.Models.Entities
         [Association("Contract-Documents")] public XPCollection<SalesDocument> Documents => GetCollection<SalesDocument>(nameof(Documents));
         [NonPersistent] public InterfaceList<IContractLine> LinesPoco => _linesPoco ?? (_linesPoco = DocumentLines.Loaded<IContractLine>(Lines, this));
         public void SaveLinesPoco() { if (_linesPoco != null) DocumentLines.Save(Lines, _linesPoco, Session); }
-        protected override void CloneCore(EntityBase newInstance) { base.CloneCore(newInstance); var copy = (Contract)newInstance; DocumentLines.Clone(Lines, copy.Lines, copy._linesPoco, copy); }
+        protected override void CloneCore(EntityBase newInstance) { base.CloneCore(newInstance); DocumentLines.Clone(Lines, ((Contract)newInstance).Lines); }
     }
 
     public partial class ContractLineXpo : IXpoTrackedLine, ILineBase
@@ -195,7 +195,7 @@ namespace Rennovel.Framework.Models.Entities
         /// <summary>The lines as the screens edit them, read from Lines; SaveLinesPoco writes them back.</summary>
         [NonPersistent] public InterfaceList<SalesDocumentLine> LinesPoco => _linesPoco ?? (_linesPoco = DocumentLines.Loaded<SalesDocumentLine>(Lines, this));
         public void SaveLinesPoco() { if (_linesPoco != null) DocumentLines.Save(Lines, _linesPoco, Session); }
-        protected override void CloneCore(EntityBase newInstance) { base.CloneCore(newInstance); var copy = (SalesDocument)newInstance; DocumentLines.Clone(Lines, copy.Lines, copy._linesPoco, copy); }
+        protected override void CloneCore(EntityBase newInstance) { base.CloneCore(newInstance); DocumentLines.Clone(Lines, ((SalesDocument)newInstance).Lines); }
     }
 
     public partial class SalesDocumentLineXpo : IXpoTrackedLine
@@ -221,7 +221,7 @@ namespace Rennovel.Framework.Models.Entities
         public Contract Contract { get => _contract; set => SetPropertyValue(nameof(Contract), ref _contract, value); }
         [NonPersistent] public InterfaceList<StockDocumentLine> LinesPoco => _linesPoco ?? (_linesPoco = DocumentLines.Loaded<StockDocumentLine>(Lines, this));
         public void SaveLinesPoco() { if (_linesPoco != null) DocumentLines.Save(Lines, _linesPoco, Session); }
-        protected override void CloneCore(EntityBase newInstance) { base.CloneCore(newInstance); var copy = (StockDocument)newInstance; DocumentLines.Clone(Lines, copy.Lines, copy._linesPoco, copy); }
+        protected override void CloneCore(EntityBase newInstance) { base.CloneCore(newInstance); DocumentLines.Clone(Lines, ((StockDocument)newInstance).Lines); }
     }
 
     public partial class StockDocumentLineXpo : IXpoTrackedLine

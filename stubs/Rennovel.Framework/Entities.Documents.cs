@@ -20,6 +20,6 @@ namespace Rennovel.Framework.Models.Entities
         public Partner Partner { get => _partner; set => SetPropertyValue(nameof(Partner), ref _partner, value); }
         [NonPersistent] public InterfaceList<PurchaseDocumentLine> LinesPoco => _linesPoco ?? (_linesPoco = DocumentLines.Loaded<PurchaseDocumentLine>(Lines, this));
         public void SaveLinesPoco() { if (_linesPoco != null) DocumentLines.Save(Lines, _linesPoco, Session); }
-        protected override void CloneCore(EntityBase newInstance) { base.CloneCore(newInstance); var copy = (PurchaseDocument)newInstance; DocumentLines.Clone(Lines, copy.Lines, copy._linesPoco, copy); }
+        protected override void CloneCore(EntityBase newInstance) { base.CloneCore(newInstance); DocumentLines.Clone(Lines, ((PurchaseDocument)newInstance).Lines); }
     }
 }

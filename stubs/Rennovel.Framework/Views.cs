@@ -420,15 +420,16 @@ namespace Rennovel.Framework.View
                     if (m.CollectionElementType?.FindMember(c.FieldName)?.FindAttributeInfo(typeof(DevExpress.Xpo.DisplayNameAttribute)) is DevExpress.Xpo.DisplayNameAttribute dn) c.Caption = dn.DisplayName;
                 var detail = new DevExpress.XtraVerticalGrid.VGridControl { Dock = DockStyle.Bottom, Height = 150, Name = m.Name + "Detail" };
                 object focusedLine = null;
+                Action attachDetail = () => { API.Views.EditViewExtensions.AttachLineDetail(this, detail); detail.RefreshRows(); };
                 if (pocoLines != null) tree.CurrentCellChanged += (s, e) =>
                 {
                     ViewModel.GetType().GetProperty("SelectedLine").SetValue(ViewModel, tree.CurrentRow?.DataBoundItem);
                     // Another line: the line detail's extensions (piano/tune rows) for it.
-                    if (tree.CurrentRow?.DataBoundItem != null && tree.CurrentRow.DataBoundItem != focusedLine) { API.Views.EditViewExtensions.AttachLineDetail(this, detail); detail.RefreshRows(); }
+                    if (tree.CurrentRow?.DataBoundItem != null && tree.CurrentRow.DataBoundItem != focusedLine) attachDetail();
                     focusedLine = tree.CurrentRow?.DataBoundItem;
                 };
                 // Another document type is another kind of line detail (an intervention's picks a tune): attached again for the focused line.
-                if (pocoLines != null) Entity.PropertyChanged += (s, e) => { if (e.PropertyName == "Type" && focusedLine != null) { API.Views.EditViewExtensions.AttachLineDetail(this, detail); detail.RefreshRows(); } };
+                if (pocoLines != null) Entity.PropertyChanged += (s, e) => { if (e.PropertyName == "Type" && focusedLine != null) attachDetail(); };
                 foreach (var c in tree.Columns) detail.Rows.Add(new DevExpress.XtraVerticalGrid.Rows.EditorRow(c.FieldName));
                 tree.FocusedNodeChanged += (s, e) => { detail.DataSource = e.Node == null ? null : new[] { tree.GetDataRecordByNode(e.Node) }; };
                 var lines = new DevExpress.XtraTab.XtraTabPage { Text = m.Name == "Lines" ? "Lignes" : m.Name };
