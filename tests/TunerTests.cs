@@ -131,6 +131,10 @@ namespace Rennovel.Gescom.RenriBex.Tests
             Assert.Equal("Nouvel Emplacement Piano", location.Title);
             Assert.Equal(d.customer, location.Entity.PartnerOid);
             Assert.True(location.LockPartner);
+            // the ERP sets an entity's Entity through the extension interface: each is its own
+            ((Rennovel.Framework.API.Entities.IEntityExtension)piano.Entity).Entity = piano.Entity;
+            ((Rennovel.Framework.API.Entities.IEntityExtension)location.Entity).Entity = location.Entity;
+            Assert.Same(location.Entity, location.Entity.Entity);
 
             XPView customers = null;
             location.CustomersGenerated += (s, e) => customers = e.XpView;
@@ -248,6 +252,14 @@ namespace Rennovel.Gescom.RenriBex.Tests
             piano.AddNewLocation();
             var locationView = Assert.IsType<Rennovel.Gescom.RenriBex.Views.Edit.PianoLocationEditView>(((ViewDocument)LastDocument()).View);
             Assert.False(locationView.Controls.Find("lookupCustomer", true).Single().Enabled);
+            var preload = new Rennovel.Framework.View.AppPerfPreLoad();   // views built through their preload constructor fill the customer lookup too
+            foreach (var preloaded in new System.Windows.Forms.Form[] { new Rennovel.Gescom.RenriBex.Views.Edit.PianoLocationEditView(preload), new Rennovel.Gescom.RenriBex.Views.CustomerPickerPiano(preload) })
+            {
+                preloaded.Show();
+                var customers = (XPView)((Rennovel.Framework.Controls.LookUpField)preloaded.Controls.Find("lookupCustomer", true).Single()).Properties.DataSource;
+                Assert.Equal(new[] { "C1" }, customers.Cast<ViewRecord>().Select(r => r["Code"]));
+                preloaded.Close();
+            }
             foreach (var doc in service.Documents.ToList()) doc.Close();
             System.Windows.Forms.Application.ThreadException -= onError;
             Assert.Equal("", string.Join("\n", errors));

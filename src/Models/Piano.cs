@@ -111,7 +111,7 @@ namespace Rennovel.Gescom.RenriBex.Models
         public PXPBaseObject Entity
         {
             get => this;
-            set => Entity = (Piano) value;
+            set { }
         }
 
         [Association(ItemName + "-Pianos")]

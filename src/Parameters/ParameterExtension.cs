@@ -28,7 +28,7 @@ namespace Rennovel.Gescom.RenriBex.Models.Extensions
         public ParameterExtension()
         {
             _blobParameterExtension = null;
-            _companyParameterExtension = new CompanyParameterExtension();
+            CompanyParameterExtension = new CompanyParameterExtension();
             _userParameterExtension = null;
         }
         #endregion
@@ -54,6 +54,10 @@ namespace Rennovel.Gescom.RenriBex.Models.Extensions
                     return;
                 }
 
+                if (_blobParameterExtension != null)
+                {
+                    _blobParameterExtension.PropertyChanged -= Parameter_PropertyChanged;
+                }
                 _blobParameterExtension = value;
                 if (_blobParameterExtension != null)
                 {
@@ -78,6 +82,10 @@ namespace Rennovel.Gescom.RenriBex.Models.Extensions
                     return;
                 }
 
+                if (_companyParameterExtension != null)
+                {
+                    _companyParameterExtension.PropertyChanged -= Parameter_PropertyChanged;
+                }
                 _companyParameterExtension = value;
                 if (_companyParameterExtension != null)
                 {
@@ -100,6 +108,10 @@ namespace Rennovel.Gescom.RenriBex.Models.Extensions
                     return;
                 }
 
+                if (_userParameterExtension != null)
+                {
+                    _userParameterExtension.PropertyChanged -= Parameter_PropertyChanged;
+                }
                 _userParameterExtension = value;
                 if (_userParameterExtension != null)
                 {

@@ -99,8 +99,8 @@ namespace Rennovel.Gescom.RenriBex.Models.Extensions
                     if (!this._isUpdatingLength)
                     {
                         this.UpdateTotalLength();
-                        this.NotifyPropertyChanged(COPPER_LENGTH_NAME);
                     }
+                    this.NotifyPropertyChanged(COPPER_LENGTH_NAME);
                 }
             }
         }

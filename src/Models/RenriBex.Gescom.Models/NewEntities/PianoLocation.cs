@@ -70,7 +70,6 @@ namespace Rennovel.Gescom.RenriBex.Models.NewEntities
             }
             set
             {
-                Entity = (PianoLocation)value;
             }
         }
         [PersistentAttribute("Label")]

@@ -95,8 +95,8 @@ namespace Rennovel.Gescom.RenriBex.Models.Extensions
                     if (!_isUpdatingLength)
                     {
                         UpdateTotalLength();
-                        NotifyPropertyChanged(copperLengthName);
                     }                    
+                    NotifyPropertyChanged(copperLengthName);
                 }
             }
         }

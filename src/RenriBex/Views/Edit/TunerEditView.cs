@@ -57,9 +57,8 @@ namespace Rennovel.Gescom.RenriBex.Views.Edit
         ///     Constructeur
         /// </summary>
         public TunerEditView(AppPerfPreLoad appPerfPreLoad)
-            : base(appPerfPreLoad)
+            : this()
         {
-            InitializeComponent();
         }
 
         /// <summary>

@@ -26,9 +26,8 @@ namespace Rennovel.Gescom.RenriBex.Views
             lookupCustomer.Properties.Popup += Properties_Popup;
         }
 
-        public CustomerPickerPiano(AppPerfPreLoad appPerfPreLoad) : base(appPerfPreLoad)
+        public CustomerPickerPiano(AppPerfPreLoad appPerfPreLoad) : this()
         {
-            InitializeComponent();
         }
 
         protected override void OnLoad(EventArgs e)

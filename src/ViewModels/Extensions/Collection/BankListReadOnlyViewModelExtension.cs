@@ -14,7 +14,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions.Collection
     {
         public override bool DeleteCore(Bank focusedEntity)
         {
-            var session = new PUnitOfWork();
+            using var session = new PUnitOfWork();
             var leasingsWithBank = new XPCollection<Leasing>(session, new BinaryOperator(nameof(Leasing.Bank), focusedEntity.Oid));
             if (leasingsWithBank != null && leasingsWithBank.Count > 0)
             {

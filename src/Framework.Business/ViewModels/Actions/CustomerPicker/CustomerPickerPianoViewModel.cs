@@ -80,7 +80,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Actions
         {
         }
 
-        public void OnDestroy() { }
+        public void OnDestroy() { _uow.Dispose(); }
 
         public void Update()
         {

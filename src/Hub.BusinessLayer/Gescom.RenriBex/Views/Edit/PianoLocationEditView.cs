@@ -28,9 +28,8 @@ namespace Rennovel.Gescom.RenriBex.Views.Edit
             Fluent.ViewModel.CustomersGenerated += ViewModel_CustomersGenerated;
         }
 
-        public PianoLocationEditView(AppPerfPreLoad appPerfPreLoad) : base(appPerfPreLoad)
+        public PianoLocationEditView(AppPerfPreLoad appPerfPreLoad) : this()
         {
-            InitializeComponent();
         }
 
         private void ViewModel_CustomersGenerated(object sender, XPViewGeneratedEventArgs e)

@@ -40,9 +40,8 @@ namespace Rennovel.Gescom.RenriBex.Views.Edit
         }
 
         public TuneEditView(AppPerfPreLoad appPerfPreLoad)
-            : base(appPerfPreLoad)
+            : this()
         {
-            this.InitializeComponent();
         }
 
         #endregion

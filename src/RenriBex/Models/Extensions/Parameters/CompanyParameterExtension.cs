@@ -22,6 +22,7 @@ namespace Rennovel.Gescom.RenriBex.Models.Extensions.Parameters
                 if (value != _counterLeasing)
                 {
                     _counterLeasing = value;
+                    NotifyPropertyChanged();
                 }
             }
         }
@@ -40,6 +41,7 @@ namespace Rennovel.Gescom.RenriBex.Models.Extensions.Parameters
                 if (value != _pianoCounter)
                 {
                     _pianoCounter = value;
+                    NotifyPropertyChanged();
                 }
             }
         }
