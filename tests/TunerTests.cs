@@ -131,7 +131,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
             Assert.Equal("Nouvel Emplacement Piano", location.Title);
             Assert.Equal(d.customer, location.Entity.PartnerOid);
             Assert.True(location.LockPartner);
-            // the ERP sets an entity's Entity through the extension interface: each is its own
+            // an entity's Entity set through the extension interface: each is its own
             ((Rennovel.Framework.API.Entities.IEntityExtension)piano.Entity).Entity = piano.Entity;
             ((Rennovel.Framework.API.Entities.IEntityExtension)location.Entity).Entity = location.Entity;
             Assert.Same(location.Entity, location.Entity.Entity);
