@@ -78,9 +78,8 @@ namespace Rennovel.Gescom.RenriBex
             }
         }
 
-        public PianoEditView(AppPerfPreLoad appPerfPreLoad) : base(appPerfPreLoad)
+        public PianoEditView(AppPerfPreLoad appPerfPreLoad) : this()
         {
-            this.InitializeComponent();
         }
 
 

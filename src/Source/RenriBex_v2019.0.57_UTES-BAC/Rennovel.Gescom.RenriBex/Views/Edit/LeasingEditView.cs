@@ -64,9 +64,8 @@ namespace Rennovel.Gescom.RenriBex.Views.Edit
             Fluent.ViewModel.EntitySaved += ViewModel_EntitySaved;
         }
         
-        public LeasingEditView(AppPerfPreLoad appPerfPreLoad) : base(appPerfPreLoad)
+        public LeasingEditView(AppPerfPreLoad appPerfPreLoad) : this()
         {
-            InitializeComponent();
         }
 
 
