@@ -94,8 +94,8 @@ namespace Rennovel.Gescom.RenriBex.Tests
         [Fact]
         public void Save_GivesTheCode_LinksTheContracts_StoresThePdfs_AndDropsTheEmptyLines()
         {
-            int c1, c2;
-            using (var uow = new PUnitOfWork()) { c1 = MakeContract(uow, "CT1"); c2 = MakeContract(uow, "CT2", "SN2"); }
+            int c1, c2, c3, c4;
+            using (var uow = new PUnitOfWork()) { c1 = MakeContract(uow, "CT1"); c2 = MakeContract(uow, "CT2", "SN2"); c3 = MakeContract(uow, "CT3", "SN3"); c4 = MakeContract(uow, "CT4", "SN4"); }
             var vm = Open();
             vm.Entity.LinesPoco[0].ContractOid = c1;
             vm.ContractBlob.Name = "contrat.pdf"; vm.ContractBlob.Content = Pdf(); vm.ContractBlob.BlobType = EBlobType.Pdf;
@@ -106,10 +106,17 @@ namespace Rennovel.Gescom.RenriBex.Tests
             var leasing = Load(vm.Entity.Oid);
             Assert.Equal("LEAS000001", leasing.Code);
             var line = leasing.Lines.Single();
+            leasing.Entity = leasing; line.Entity = line; // the extension interface's setter
             Assert.True(line.Contract.IsInActiveLeasing);
             Assert.Same(line, line.Contract.LeasingLine);
             Assert.Equal(new[] { LeasingViewModel.PDF_AMORTIZATION_NAME, LeasingViewModel.PDF_CONTRACT_NAME }, leasing.Blobs.Select(b => b.TechnicalName).OrderBy(n => n));
             Assert.Equal(21, vm.Entity.LinesPoco.Count); // the saved line, then twenty empty ones again
+
+            // after a save, a line filled (or several contracts picked) is still a change to save first
+            vm.Entity.LinesPoco[1].ContractOid = c3;
+            Assert.True(vm.SaveIfNeeded("Sauvegarder ?", "")); Assert.Equal(2, Load(vm.Entity.Oid).Lines.Count);
+            vm.FocusedLine = vm.Entity.LinesPoco[2]; vm.AddMultipleLines(new List<object> { c4 });
+            Assert.True(vm.SaveIfNeeded("Sauvegarder ?", "")); Assert.Equal(3, Load(vm.Entity.Oid).Lines.Count);
         }
 
         [Fact]
@@ -124,6 +131,10 @@ namespace Rennovel.Gescom.RenriBex.Tests
             Assert.Contains(vm.ValidationErrors, e => e.Contains("Le contrat CT1 a été sélectionné 2 fois"));
             vm.Entity.LinesPoco[1].ContractOid = -1; Assert.True(vm.Save()); // after a save, the reloaded CT1 line keeps the rule
             vm.FocusedLine = vm.Entity.LinesPoco[1]; vm.AddMultipleLines(new List<object> { c2, c1 });
+            Assert.False(vm.Save());
+
+            vm = Open(); vm.InsertLine(); vm.InsertLine(); // no line focused: added at the end, each with the rule
+            vm.Entity.LinesPoco[20].ContractOid = c2; vm.Entity.LinesPoco[21].ContractOid = c2;
             Assert.False(vm.Save());
         }
 
@@ -347,6 +358,13 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 Assert.True(contract.Save());
                 Assert.Equal(contract.Entity.Oid, screen.Entity.LinesPoco[2].ContractOid);
                 Assert.Equal("CT5", grid.Rows[2].Cells[0].FormattedValue);
+                Click(3, "Nouveau…"); screen.FocusedLine = null; // no leasing line focused when the new contract is saved: it goes last
+                contract = (Rennovel.Framework.Business.Controllers.ContractViewModel)FrameworkServices.DocumentManagerService.Documents.Last().Content;
+                contract.Entity.Code = "CT6";
+                Assert.True(contract.Save());
+                Assert.Equal(contract.Entity.Oid, screen.Entity.LinesPoco.Last().ContractOid);
+                using (var preloaded = new Rennovel.Gescom.RenriBex.Views.List.LeasingListView(new Rennovel.Framework.View.AppPerfPreLoad()))
+                    Assert.Equal(DevExpress.XtraBars.BarItemVisibility.Never, preloaded.BtnDuplicate.Visibility);
                 foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
             }
             _services.Install();

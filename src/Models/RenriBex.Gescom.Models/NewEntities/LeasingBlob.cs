@@ -35,7 +35,7 @@ namespace Rennovel.Gescom.RenriBex.Models.NewEntities
             }
             set
             {
-                SetPropertyValue("Type", ref _type, value);
+                SetPropertyValue(nameof(BlobType), ref _type, value);
             }
         }
         #region Public Properties

@@ -61,7 +61,6 @@ namespace Rennovel.Gescom.RenriBex.Models.NewEntities
             }
             set
             {
-                Entity = (LeasingLineXpo)value;
             }
         }
         [Association("Leasing-Lines"), PersistentAttribute("Leasing")]

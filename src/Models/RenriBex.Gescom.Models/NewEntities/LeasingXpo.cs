@@ -142,7 +142,6 @@ namespace Rennovel.Gescom.RenriBex.Models.NewEntities
             }
             set
             {
-                Entity = (Leasing)value;
             }
         }
         [Association("Leasing-Lines")]
@@ -177,7 +176,6 @@ namespace Rennovel.Gescom.RenriBex.Models.NewEntities
             {
                 if (value != _linesPoco)
                 {
-                    _linesPoco = value;
                     SetPropertyValue(nameof(LinesPoco), ref _linesPoco, value);
                 }
             }

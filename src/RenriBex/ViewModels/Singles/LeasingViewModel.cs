@@ -117,12 +117,14 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Singles {
                 foreach(var contractOid in contractOids) {
                     var leasingLine = AddLine();
                     leasingLine.ContractOid = (Int32)contractOid;
+                    AddLineValidations(leasingLine);
                     var focusedIndex = Entity.LinesPoco.IndexOf(FocusedLine);
-                    if(focusedIndex >= Entity.LinesPoco.Count)
+                    if(focusedIndex < 0 || focusedIndex >= Entity.LinesPoco.Count)
                         Entity.LinesPoco.Add(leasingLine);
                     else
                         Entity.LinesPoco.Insert(focusedIndex, leasingLine);
                 }
+                UpdateSaveCommand();
             } finally {
                 OnNeedEndUpdate();
                 Entity.LinesPoco.RaiseListChangedEvents = true;
@@ -145,8 +147,9 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Singles {
                 contractViewModel.EntitySaved += (sender, e) => {
                     var leasingLine = AddLine();
                     leasingLine.ContractOid = contractViewModel.Entity.Oid;
+                    AddLineValidations(leasingLine);
                     var focusedIndex = Entity.LinesPoco.IndexOf(FocusedLine);
-                    if(focusedIndex >= Entity.LinesPoco.Count)
+                    if(focusedIndex < 0 || focusedIndex >= Entity.LinesPoco.Count)
                         Entity.LinesPoco.Add(leasingLine);
                     else
                         Entity.LinesPoco.Insert(focusedIndex, leasingLine);
@@ -221,11 +224,12 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Singles {
 
         public void InsertLine() {
             var leasingLine = AddLine();
+            AddLineValidations(leasingLine);
             if(Entity.LinesPoco.Count == 0)
                 Entity.LinesPoco.Add(leasingLine);
             else {
                 var index = Entity.LinesPoco.IndexOf(FocusedLine);
-                if(index >= Entity.LinesPoco.Count)
+                if(index < 0 || index >= Entity.LinesPoco.Count)
                     Entity.LinesPoco.Add(leasingLine);
                 else
                     Entity.LinesPoco.Insert(index, leasingLine);
@@ -429,6 +433,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Singles {
             try {
                 OnNeedBeginUpdate();
                 Entity.LinesPoco = new InterfaceList<LeasingLine>(RemoveUnusedLines<LeasingLine>(Entity.LinesPoco));
+                Entity.LinesPoco.ListChanged += LinesPoco_ListChanged;
                 Entity.Lines.Reload();
                 UnitOfWork.Delete(Entity.Lines);
 

@@ -32,6 +32,10 @@ namespace Rennovel.Gescom.RenriBex.Views.List
         public LeasingListView(AppPerfPreLoad appPerfPreLoad) : base(appPerfPreLoad)
         {
             InitializeComponent();
+            BtnDuplicate.Visibility = BarItemVisibility.Never;
+
+            FluentAPI.ViewModel.ForeignKeyExpression = x => (int)x.Status;
+            Fluent.ViewModel.FocusedTab = ELeasingListTab.All;
         }
 
         protected override void InitTabs()
