@@ -29,13 +29,8 @@ namespace Rennovel.Gescom.RenriBex.Views.List
             Fluent.ViewModel.FocusedTab = ELeasingListTab.All;
         }
 
-        public LeasingListView(AppPerfPreLoad appPerfPreLoad) : base(appPerfPreLoad)
+        public LeasingListView(AppPerfPreLoad appPerfPreLoad) : this()
         {
-            InitializeComponent();
-            BtnDuplicate.Visibility = BarItemVisibility.Never;
-
-            FluentAPI.ViewModel.ForeignKeyExpression = x => (int)x.Status;
-            Fluent.ViewModel.FocusedTab = ELeasingListTab.All;
         }
 
         protected override void InitTabs()
