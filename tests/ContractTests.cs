@@ -182,6 +182,23 @@ namespace Rennovel.Gescom.RenriBex.Tests
         }
 
         [Fact]
+        public void ContractScreen_ChangingThePartner_UnlinksTheLinesPiano()
+        {
+            int oid;
+            using (var uow = new UnitOfWork())
+            {
+                var contract = uow.GetObjectByKey<Contract>(oid = NewContract(uow));
+                contract.Partner = new Partner(uow) { Name = "Client" };
+                XpoTool.Instance.SetMemberValue(contract.Lines[0], "Piano", new Rennovel.Gescom.RenriBex.Models.Piano(uow) { TrackingNumber = "S1", Partner = contract.Partner });
+                uow.CommitChanges();
+            }
+            var vm = ViewModelFactory.CreateSingle<ContractViewModel>(typeof(Contract), oid);
+            vm.Entity.Partner = new Partner(vm.UnitOfWork) { Name = "Autre client" };
+            Assert.True(vm.Save());
+            Assert.Null(XpoTool.Instance.GetMemberValue(new UnitOfWork().GetObjectByKey<Contract>(oid).Lines[0], "Piano"));
+        }
+
+        [Fact]
         public void SavingAContract_WithoutAMarkedLine_TakesTheFirstLineWithAnItem()
         {
             int oid;

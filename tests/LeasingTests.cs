@@ -170,7 +170,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
         public void Send_GoesInAnalysis_AndOpensTheJoinedReport()
         {
             int c1;
-            using (var uow = new PUnitOfWork()) c1 = MakeContract(uow, "CT1");
+            using (var uow = new PUnitOfWork()) { MakeContract(uow, "CT0"); c1 = MakeContract(uow, "CT1"); } // SN1 bought back: on two purchase invoices
             var vm = NewLeasing(c1);
             Action(vm, "Lancer la demande").Execute(); // nothing left to save: no question first; the open screen shows the new state
             Assert.DoesNotContain(_services.Messages, m => m.StartsWith("Pour pouvoir envoyer"));
@@ -201,6 +201,7 @@ namespace Rennovel.Gescom.RenriBex.Tests
         [InlineData("signed", "le contrat CT1 ne contient pas de document PDF")]
         [InlineData("invoice", "ne contient pas le PDF de la facture d'achat")]
         [InlineData("proof", "ne contient pas le PDF de la preuve de paiement")]
+        [InlineData("twice", "Le contrat CT1 a été sélectionné 2 fois")] // checks passed, the save refused
         public void Send_ListsEachFailedCheck_AndChangesNothing(string fault, string message)
         {
             int c1;
@@ -217,6 +218,8 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 uow.CommitChanges();
             }
             var vm = NewLeasing(c1);
+            if (fault == "twice")
+                using (var uow = new PUnitOfWork()) { new LeasingLineXpo(uow) { Leasing = uow.GetObjectByKey<Leasing>(vm.Entity.Oid), Contract = uow.GetObjectByKey<Contract>(c1) }; uow.CommitChanges(); }
             LeasingViewModelHelper.SendLeasing(vm, vm.Entity);
             Assert.Contains(_services.Messages, m => m.Contains(message));
             Assert.Equal(ELeasingStatus.InTheStudy, Load(vm.Entity.Oid).Status);
@@ -259,6 +262,11 @@ namespace Rennovel.Gescom.RenriBex.Tests
             _services.Opened.Clear();
             LeasingViewModelHelper.ShowGeneratedDocuments(vm, leasing);
             Assert.Equal(8, ((XtraReport)_services.Opened.Single().Item2).Bands.OfType<DetailReportBand>().Count());
+
+            using (var uow = new PUnitOfWork()) { new XPCollection<PurchaseDocumentTrackingLineDispatchXpo>(uow).Single(t => t.TrackingNumber == "SN1").TrackingNumber = "OTHER"; uow.CommitChanges(); }
+            _services.Opened.Clear();
+            LeasingViewModelHelper.ShowGeneratedDocuments(vm, leasing); // SN1 on no purchase invoice now: its sales invoice and the signed contract still
+            Assert.Equal(6, ((XtraReport)_services.Opened.Single().Item2).Bands.OfType<DetailReportBand>().Count());
         }
 
         [Fact]

@@ -102,15 +102,19 @@ namespace Rennovel.Gescom.RenriBex.Tests
             {
                 var order = new PurchaseDocument(uow) { Code = "CF1", Type = EDocumentType.Voucher };
                 new PurchaseDocumentTrackingLineDispatchXpo(uow) { TrackingNumber = "SN1", Line = new PurchaseDocumentLineXpo(uow) { Document = order, Item = new Item(uow) { Code = "PIANO" } } };
-                Contract contract = NewContract(uow, "CT1", ELeasingStatus.Accepted, "SN1");
+                Contract contract = NewContract(uow, "CT1", ELeasingStatus.Accepted, "SN1"), unbought = NewContract(uow, "CT2", ELeasingStatus.Accepted, "SN2");
                 contract.LastInvoice = Invoice(uow, contract, 2024);
+                unbought.LastInvoice = Invoice(uow, unbought, 2024);
+                unbought.MainLine.TrackingLines.Single().TrackingNumber = "SN9"; // on no purchase invoice
                 uow.CommitChanges();
             }
             ReportDataLeasing data = Generate(2024);
             Assert.Equal(2024, data.SelectedYear);
             Assert.Equal(Guid, data.ExtensionGuid);
-            Contract found = data.Contracts.Cast<Contract>().Single();
+            Assert.Equal(new[] { "CT1", "CT2" }, Codes(data));
+            Contract found = data.Contracts.Cast<Contract>().First(c => c.Code == "CT1");
             Assert.Equal("FFSN1", ((PurchaseDocument)XpoTool.Instance.GetMemberValue(found.MainLine, "PurchaseInvoice")).Code);
+            Assert.Null(XpoTool.Instance.GetMemberValue(data.Contracts.Cast<Contract>().First(c => c.Code == "CT2").MainLine, "PurchaseInvoice"));
             Assert.Null(XpoTool.Instance.GetMemberValue(found, "LastOccasionContract"));
             Assert.Empty(Generate(2023).Contracts);
         }

@@ -90,7 +90,7 @@ namespace Rennovel.Gescom.RenriBex.Reports
                                                                                                     new BinaryOperator("Line.Item", mainLine.Item),
                                                                                                     new BinaryOperator("Line.Document.Type", EDocumentType.PurchaseInvoice)));
 
-                                XpoTool.Instance.SetMemberValue(mainLine, "PurchaseInvoice", purchaseInvoiceTrackingLine.Line.Document);
+                                XpoTool.Instance.SetMemberValue(mainLine, "PurchaseInvoice", purchaseInvoiceTrackingLine?.Line.Document);
                             }
                         }
                     }

@@ -353,10 +353,11 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
                                 int pianoOid = (int)item.GetType().GetProperty(dp.PropertyName).GetValue(item);
                                 if (pianoOid > 0)
                                 {
-                                    DynamicProperty dp2 = kvPair.Value.FirstOrDefault(x => x.PropertyExtensionName == "PianoOid");
+                                    DynamicProperty dp2 = kvPair.Value.FirstOrDefault(x => x.PropertyExtensionName == "Piano");
+                                    item.GetType().GetProperty(dp.PropertyName).SetValue(item, -1);
                                     if (dp2 != null)
                                     {
-                                        item.GetType().GetProperty(dp2.PropertyName).SetValue(item, -1);
+                                        item.GetType().GetProperty(dp2.PropertyName).SetValue(item, null);
                                     }
                                 }
                             }

@@ -115,8 +115,8 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Helpers
                 {
                     XpoTool.Instance.SetMemberValue(leasingLine.Contract, nameof(Contract.IsInActiveLeasing), false);
                 }
-                leasingViewModel.Save();
-                leasingViewModel.ValidationService.ShowAndLog("Le leasing a bien été annulé.", ErrorType.Information);
+                if (leasingViewModel.Save())
+                    leasingViewModel.ValidationService.ShowAndLog("Le leasing a bien été annulé.", ErrorType.Information);
             }
         }
 
@@ -130,7 +130,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Helpers
                 return;
             }
             List<PValidationResult> errors = new List<PValidationResult>();
-            PUnitOfWork uow = new PUnitOfWork();
+            using PUnitOfWork uow = new PUnitOfWork();
             Leasing leasingFresh = uow.GetObjectByKey<Leasing>(entity.Oid);
             LoadLeasingReport(uow, leasingFresh);
             ValidateLeasingSending(errors, leasingFresh);
@@ -145,7 +145,12 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Helpers
                     var leasingViewModel = LeasingViewModel.Create(leasingFresh);
                     leasingViewModel.Entity.Status = ELeasingStatus.InAnalysis;
                     leasingViewModel.Entity.DateSent = DateTime.Now;
-                    leasingViewModel.Save(false);
+                    if (!leasingViewModel.Save(false))
+                    {
+                        TransactionHandler.RollbackTransaction(uow);
+                        leasingViewModel.ValidationService.ShowAndLog("Impossible de sauvegarder le leasing !");
+                        return;
+                    }
                     GeneratesReports(leasingFresh, newReport, uow);
                     TransactionHandler.EndTransaction(uow, true);
                     var document = vm.DocumentManagerService.CreateDocument("ReportViewer", null, newReport, vm);
@@ -164,7 +169,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Helpers
         public static void ShowGeneratedDocuments(BaseViewModel vm, Leasing entity)
         {
             var newReport = new XtraReport();
-            PUnitOfWork uow = new PUnitOfWork();
+            using PUnitOfWork uow = new PUnitOfWork();
             Leasing leasingFresh = uow.GetObjectByKey<Leasing>(entity.Oid);
             LoadLeasingReport(uow, leasingFresh);
             GeneratesReports(leasingFresh, newReport, uow, true);
@@ -223,7 +228,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Helpers
                 {
                     var newReport = new XtraReport();
                     var lastTrackingLinePurchase = purchaseTrackingLines.OrderBy(x => x.Line.Document.Date).LastOrDefault(x => x.Line.Item.Oid == trackingLine.Line.Item.Oid && x.TrackingNumber == trackingLine.TrackingNumber);
-                    string trackingNumberMessage = $"N° de série : {lastTrackingLinePurchase.TrackingNumber} ";
+                    string trackingNumberMessage = $"N° de série : {trackingLine.TrackingNumber} ";
                     if (includeSaleInvoices)
                     {
                         var salesInvoices = leasingLinePoco.SalesInvoices.FirstOrDefault(x => x.Lines.FirstOrDefault(y => y.DescriptionClear.EndsWith(trackingNumberMessage)) != null);
@@ -267,6 +272,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Helpers
                         mainContent.Source = signedContract.Content;
                         band.Controls.Add(mainContent);
                         containerReport.Bands.Add(detailReportBand);
+                        signedContract = null; // once per contract, not once per serial number
                     }
                     // Purchase Invoice and it's proof of payment
                     if (lastTrackingLinePurchase != null)
@@ -329,7 +335,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Helpers
 
         private static void ValidateLeasingSending(List<PValidationResult> errors, Leasing leasing)
         {
-            var uow = new PUnitOfWork();
+            using var uow = new PUnitOfWork();
             var bankLeasingPartner = XpoTool.Instance.GetMemberValue(leasing.Bank, nameof(Bank.LeasingPartner));
             if (bankLeasingPartner is null)
             {
@@ -360,10 +366,10 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Helpers
                     continue;
                 }
                 var querytrackingLine = GetQueryPurchaseInvoiceTrackingLineBasedOnContract(contractMainLine, uow);
-                if (querytrackingLine.Count() != contractMainLine.TrackingLinesPoco.Count)
+                if (querytrackingLine.Select(x => x.TrackingNumber).Distinct().Count() != contractMainLine.TrackingLinesPoco.Count)
                 {
                     var missingTrackingNumbers = contractMainLine.TrackingLinesPoco.Select(x => x.TrackingNumber).Except(querytrackingLine.Select(x => x.TrackingNumber));
-                    errors.Add(new PValidationResult($"La ligne principale du contrat {leasingLine.Contract.Code} contient {contractMainLine.TrackingLinesPoco.Count} numéros de série mais seulement {querytrackingLine.Count()} lié(s) à une facture d'achat. Numéro de série manquant : {string.Join(",", missingTrackingNumbers)} !"));
+                    errors.Add(new PValidationResult($"La ligne principale du contrat {leasingLine.Contract.Code} contient {contractMainLine.TrackingLinesPoco.Count} numéros de série mais seulement {querytrackingLine.Select(x => x.TrackingNumber).Distinct().Count()} lié(s) à une facture d'achat. Numéro de série manquant : {string.Join(",", missingTrackingNumbers)} !"));
                 }
                 else
                 {

@@ -32,6 +32,7 @@ namespace Rennovel.Gescom.RenriBex.Views.Extensions
     public class ContractEditViewExtension : ContractEditViewExtension<ContractViewModelExtension>, IContractExtension
         {
         private RepositoryItemLookUpField _repositoryLookupFieldItem;
+        private Font _boldFont;
 
         public ContractEditViewExtension()
             {
@@ -122,7 +123,7 @@ namespace Rennovel.Gescom.RenriBex.Views.Extensions
                     {
                     if (ViewModelExtension.IsMainLine(line))
                         {
-                        e.Appearance.Font = new Font(e.Appearance.Font, FontStyle.Bold);
+                        e.Appearance.Font = _boldFont ??= new Font(e.Appearance.Font, FontStyle.Bold);
                         }
                     }
                 }
