@@ -87,7 +87,13 @@ namespace Rennovel.Gescom.RenriBex.Tests
         public void ContractScreen_MarksTheMainLine_SavesIt_AndWritesTheLastInvoiceText()
         {
             int oid;
-            using (var uow = new UnitOfWork()) oid = NewContract(uow);
+            using (var uow = new UnitOfWork())
+            {
+                var contract = uow.GetObjectByKey<Contract>(oid = NewContract(uow));
+                contract.Partner = new Partner(uow) { Name = "Client" };
+                XpoTool.Instance.SetMemberValue(contract.Lines[0], "Piano", new Rennovel.Gescom.RenriBex.Models.Piano(uow) { TrackingNumber = "S1", Partner = contract.Partner });
+                uow.CommitChanges();
+            }
             var vm = ViewModelFactory.CreateSingle<ContractViewModel>(typeof(Contract), oid);
             IContractLine second = vm.AddLine(vm.Entity.Lines[0].Item);
             second.TrackingLinesPoco.Add(new TrackingLineDispatch(second, "S9"));
@@ -95,6 +101,9 @@ namespace Rennovel.Gescom.RenriBex.Tests
             Assert.True(vm.Save());
             Assert.Equal(vm.Entity.Lines.Last().Oid, new UnitOfWork().GetObjectByKey<Contract>(oid).MainLine.Oid);
             Assert.Equal("Pour le contrat CT1, l'article P1 N° de série(s)/lot(s) : S9.", vm.LastInvoiceText);
+            vm.Entity.Partner = new Partner(vm.UnitOfWork) { Name = "Autre client" }; // another partner: the lines' pianos are unlinked
+            Assert.True(vm.Save());
+            Assert.Null(XpoTool.Instance.GetMemberValue(new UnitOfWork().GetObjectByKey<Contract>(oid).Lines[0], "Piano"));
         }
 
         [Fact]
@@ -179,23 +188,6 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 Assert.Equal((partner, "Location piano" + System.Environment.NewLine + "    Numéro(s) de série : S7"), (invoice.Partner?.Oid ?? 0, invoice.Lines.Single().DescriptionClear));
                 foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
             }
-        }
-
-        [Fact]
-        public void ContractScreen_ChangingThePartner_UnlinksTheLinesPiano()
-        {
-            int oid;
-            using (var uow = new UnitOfWork())
-            {
-                var contract = uow.GetObjectByKey<Contract>(oid = NewContract(uow));
-                contract.Partner = new Partner(uow) { Name = "Client" };
-                XpoTool.Instance.SetMemberValue(contract.Lines[0], "Piano", new Rennovel.Gescom.RenriBex.Models.Piano(uow) { TrackingNumber = "S1", Partner = contract.Partner });
-                uow.CommitChanges();
-            }
-            var vm = ViewModelFactory.CreateSingle<ContractViewModel>(typeof(Contract), oid);
-            vm.Entity.Partner = new Partner(vm.UnitOfWork) { Name = "Autre client" };
-            Assert.True(vm.Save());
-            Assert.Null(XpoTool.Instance.GetMemberValue(new UnitOfWork().GetObjectByKey<Contract>(oid).Lines[0], "Piano"));
         }
 
         [Fact]
