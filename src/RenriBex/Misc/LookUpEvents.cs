@@ -16,7 +16,10 @@ namespace Rennovel.Gescom.RenriBex.Misc
 
         public static void EditEntity<TEntity>(MVVMContext MvvmContext, LookUpField field) where TEntity : PXPBaseObject
         {
-            int oid = (int)field.EditValue;
+            if (!(field.EditValue is int oid))
+            {
+                return;
+            }
             GeneralViewModelHelper.EditXpoObject<TEntity>(oid, MvvmContext);
         }
 
@@ -27,7 +30,10 @@ namespace Rennovel.Gescom.RenriBex.Misc
                 throw new Exception("Impossible d'obtenir la valeur !");
             }
 
-            int oid = (int)repositoryItem.OwnerEdit.EditValue;
+            if (!(repositoryItem.OwnerEdit.EditValue is int oid))
+            {
+                return;
+            }
             GeneralViewModelHelper.EditXpoObject<TEntity>(oid, MvvmContext);
         }
     }

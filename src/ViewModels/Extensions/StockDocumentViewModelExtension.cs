@@ -33,8 +33,9 @@ public class StockDocumentViewModelExtension : SingleViewModelExtension<StockDoc
     public void AddNewPiano()
     {
         var stockDocVm = (BaseStockDocumentViewModel)ViewModel;
-        var newPianoData = new NewPianoData(stockDocVm.SelectedLine.ItemOid,
-            stockDocVm.SelectedLine.Item?.DescriptionResume);
+        var selectedLine = stockDocVm.SelectedLine;
+        var newPianoData = new NewPianoData(selectedLine.ItemOid,
+            selectedLine.Item?.DescriptionResume);
         var newPiano = GeneralViewModelHelper.AddNewXpoObject<Piano>(ViewModel.DocumentManagerService,
             ViewModel, newPianoData);
         var pianoViewModel = newPiano.Content as PianoViewModel;
@@ -47,8 +48,8 @@ public class StockDocumentViewModelExtension : SingleViewModelExtension<StockDoc
             {
                 var pianoProp = prop.Value.FirstOrDefault(x => x.PropertyExtensionName == "PianoOid");
                 if (pianoProp == null) continue;
-                var propInfo = stockDocVm.SelectedLine.GetType().GetProperty(pianoProp.PropertyName);
-                propInfo?.SetValue(stockDocVm.SelectedLine,
+                var propInfo = selectedLine.GetType().GetProperty(pianoProp.PropertyName);
+                propInfo?.SetValue(selectedLine,
                     ((PXPBaseObject)pianoViewModel.Entity).Oid);
                 break;
             }
@@ -57,19 +58,19 @@ public class StockDocumentViewModelExtension : SingleViewModelExtension<StockDoc
 
     public bool CanAddPiano()
     {
-        return ViewModel is BaseStockDocumentViewModel;
+        return ViewModel is BaseStockDocumentViewModel stockDocVm && stockDocVm.SelectedLine != null;
     }
 
     public bool CanEditPiano()
     {
-        if (!(ViewModel is BaseStockDocumentViewModel stockDocVm)) return false;
+        if (!(ViewModel is BaseStockDocumentViewModel stockDocVm) || stockDocVm.SelectedLine == null) return false;
         foreach (var prop in DynamicPropertyHelper.DynamicProperties.Where(x =>
                      x.Key == typeof(StockDocumentLine)))
         {
             var pianoProp = prop.Value.FirstOrDefault(x => x.PropertyExtensionName == "PianoOid");
             if (pianoProp == null) continue;
-            var pianoOid = (int)stockDocVm.SelectedLine.GetType().GetProperty(pianoProp.PropertyName)
-                ?.GetValue(stockDocVm.SelectedLine);
+            var pianoOid = stockDocVm.SelectedLine.GetType().GetProperty(pianoProp.PropertyName)
+                ?.GetValue(stockDocVm.SelectedLine) as int?;
             return pianoOid > 0;
         }
 

@@ -39,8 +39,9 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
         public void AddNewPiano()
         {
             var purchaseDocVm = (BasePurchaseDocumentViewModel)ViewModel;
-            NewPianoData newPiano = new NewPianoData(purchaseDocVm.SelectedLine.ItemOid,
-                                                      purchaseDocVm.SelectedLine.Item?.DescriptionResume);
+            PurchaseDocumentLine selectedLine = purchaseDocVm.SelectedLine;
+            NewPianoData newPiano = new NewPianoData(selectedLine.ItemOid,
+                                                      selectedLine.Item?.DescriptionResume);
             IDocument window = GeneralViewModelHelper.AddNewXpoObject<Piano>(ViewModel.DocumentManagerService, ViewModel, newPiano, null);
             if (window.Content is PianoViewModel pianoVm)
                 pianoVm.EntitySaved += delegate
@@ -51,7 +52,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
                         if (y == null)
                             continue;
 
-                        purchaseDocVm.SelectedLine.GetType().GetProperty(y.PropertyName).SetValue(purchaseDocVm.SelectedLine, pianoVm.Entity.Oid);
+                        selectedLine.GetType().GetProperty(y.PropertyName).SetValue(selectedLine, pianoVm.Entity.Oid);
                         break;
                     }
                 };
@@ -59,12 +60,12 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
 
         public bool CanAddPiano()
         {
-            return ViewModel is BasePurchaseDocumentViewModel;
+            return ViewModel is BasePurchaseDocumentViewModel purchaseDocVm && purchaseDocVm.SelectedLine != null;
         }
 
         public bool CanEditPiano()
         {
-            if (!(ViewModel is BasePurchaseDocumentViewModel purchaseDocVm))
+            if (!(ViewModel is BasePurchaseDocumentViewModel purchaseDocVm) || purchaseDocVm.SelectedLine == null)
                 return false;
 
             foreach (KeyValuePair<Type, List<DynamicProperty>> x in DynamicPropertyHelper.DynamicProperties.Where(t => t.Key == typeof(PurchaseDocumentLine)))
@@ -173,11 +174,11 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
                             new BinaryOperator(nameof(Piano.Item), line.ItemOid)));
 
                     if (piano == null)
-                        return;
+                        continue;
                 }
 
                 PianoViewModel pianoVm = PianoViewModel.Create(piano);
-                if (piano.Oid > 1)
+                if (piano.Oid > 0)
                     piano.ItemOid = line.ItemOid;
 
                 bool hasFailed = pianoVm.ValidateEntity();

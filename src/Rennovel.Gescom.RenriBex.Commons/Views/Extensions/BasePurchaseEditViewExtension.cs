@@ -30,6 +30,7 @@ namespace Rennovel.Gescom.RenriBex.Views.Extensions
     public class BasePurchaseEditViewExtension : EditViewExtension<PurchaseDocumentViewModelExtension>, IPurchaseDocumentExtension
     {
         private RepositoryItemLookUpField _repositoryLookupFieldItemPiano;
+        private EventHandler<Framework.Controls.Controls.CustomEventArgs.CustomEditableChangedEventArgs> _customEditableChanged;
 
         public BasePurchaseEditViewExtension()
         {
@@ -74,9 +75,10 @@ namespace Rennovel.Gescom.RenriBex.Views.Extensions
                     pianoColumn.ColumnEdit = _repositoryLookupFieldItemPiano;
                     pianoColumn.TreeList.RepositoryItems.Add(_repositoryLookupFieldItemPiano);
                     PTreeList treeList = (PTreeList)pianoColumn.TreeList;
-                    treeList.CustomEditableChanged -= (object sender, Framework.Controls.Controls.CustomEventArgs.CustomEditableChangedEventArgs e) => TreeList_CustomEditableChanged(sender, e, pianoColumn);
-                    treeList.CustomEditableChanged += (object sender, Framework.Controls.Controls.CustomEventArgs.CustomEditableChangedEventArgs e) =>
+                    treeList.CustomEditableChanged -= _customEditableChanged;
+                    _customEditableChanged = (object sender, Framework.Controls.Controls.CustomEventArgs.CustomEditableChangedEventArgs e) =>
                 TreeList_CustomEditableChanged(sender, e, pianoColumn);
+                    treeList.CustomEditableChanged += _customEditableChanged;
                 }
             }
         }

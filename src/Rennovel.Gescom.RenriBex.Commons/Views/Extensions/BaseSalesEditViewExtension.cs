@@ -33,6 +33,7 @@ namespace Rennovel.Gescom.RenriBex.Views.Extensions
     public class BaseSalesEditViewExtension : EditViewExtension<SalesDocumentViewModelExtension>, ISalesDocumentExtension
     {
         private RepositoryItemLookUpField _repositoryLookupFieldItemPiano;
+        private EventHandler<Framework.Controls.Controls.CustomEventArgs.CustomEditableChangedEventArgs> _customEditableChanged;
         private RepositoryItemLookUpField _repositoryLookupFieldItemTune;
 
         public BaseSalesEditViewExtension()
@@ -81,9 +82,10 @@ namespace Rennovel.Gescom.RenriBex.Views.Extensions
                     pianoColumn.ColumnEdit = _repositoryLookupFieldItemPiano;
                     pianoColumn.TreeList.RepositoryItems.Add(_repositoryLookupFieldItemPiano);
                     PTreeList treeList = (PTreeList)pianoColumn.TreeList;
-                    treeList.CustomEditableChanged -= (object sender, Framework.Controls.Controls.CustomEventArgs.CustomEditableChangedEventArgs e) => TreeList_CustomEditableChanged(sender, e, pianoColumn);
-                    treeList.CustomEditableChanged += (object sender, Framework.Controls.Controls.CustomEventArgs.CustomEditableChangedEventArgs e) =>
+                    treeList.CustomEditableChanged -= _customEditableChanged;
+                    _customEditableChanged = (object sender, Framework.Controls.Controls.CustomEventArgs.CustomEditableChangedEventArgs e) =>
                  TreeList_CustomEditableChanged(sender, e, pianoColumn);
+                    treeList.CustomEditableChanged += _customEditableChanged;
                 }
 
 

@@ -72,10 +72,11 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
         public void AddNewPiano()
         {
             SalesDocument entity = EntityExtension.Entity as SalesDocument;
+            SalesDocumentLine selectedLine = SalesDocVm.SelectedLine;
             string designationItem = null;
-            if (SalesDocVm.SelectedLine.Item != null)
-                designationItem = (SalesDocVm.SelectedLine.Item).DescriptionResume;
-            NewPianoData newPianoData = new NewPianoData(entity.PartnerOid, designationItem, SalesDocVm.SelectedLine.ItemOid);
+            if (selectedLine.Item != null)
+                designationItem = (selectedLine.Item).DescriptionResume;
+            NewPianoData newPianoData = new NewPianoData(entity.PartnerOid, designationItem, selectedLine.ItemOid);
             IDocument doc = GeneralViewModelHelper.AddNewXpoObject<Piano>(ViewModel.DocumentManagerService, ViewModel, newPianoData, null);
             PianoViewModel pianoVM = doc.Content as PianoViewModel;
             if (pianoVM != null)
@@ -87,7 +88,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
                         DynamicProperty dynamicPiano = keyValue.Value.FirstOrDefault(x => x.PropertyExtensionName == nameof(IXpoLine.PianoOid));
                         if (dynamicPiano != null)
                         {
-                            SalesDocVm.SelectedLine.GetType().GetProperty(dynamicPiano.PropertyName).SetValue(SalesDocVm.SelectedLine, pianoVM.Entity.Oid);
+                            selectedLine.GetType().GetProperty(dynamicPiano.PropertyName).SetValue(selectedLine, pianoVM.Entity.Oid);
                             break;
                         }
                     }
@@ -99,12 +100,13 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
         public void AddNewTune()
         {
             Piano selectedPiano = null;
+            SalesDocumentLine selectedLine = SalesDocVm.SelectedLine;
             foreach (KeyValuePair<Type, List<DynamicProperty>> keyValue in DynamicPropertyHelper.DynamicProperties.Where(x => x.Key == typeof(SalesDocumentLine)))
             {
                 DynamicProperty dynamicPiano = keyValue.Value.FirstOrDefault(x => x.PropertyExtensionName == nameof(IXpoLine.PianoOid));
                 if (dynamicPiano != null)
                 {
-                    int pianoOid = (int)SalesDocVm.SelectedLine.GetType().GetProperty(dynamicPiano.PropertyName).GetValue(SalesDocVm.SelectedLine);
+                    int pianoOid = (int)selectedLine.GetType().GetProperty(dynamicPiano.PropertyName).GetValue(selectedLine);
                     selectedPiano = SalesDocVm.UnitOfWork.GetObjectByKey<Piano>(pianoOid);
                     break;
                 }
@@ -122,7 +124,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
                             DynamicProperty dynamicTune = keyValue.Value.FirstOrDefault(x => x.PropertyExtensionName == nameof(IXpoLine.TuneOid));
                             if (dynamicTune != null)
                             {
-                                SalesDocVm.SelectedLine.GetType().GetProperty(dynamicTune.PropertyName).SetValue(SalesDocVm.SelectedLine, tuneVm.Entity.Oid);
+                                selectedLine.GetType().GetProperty(dynamicTune.PropertyName).SetValue(selectedLine, tuneVm.Entity.Oid);
                                 break;
                             }
                         }
@@ -134,18 +136,18 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
 
         public bool CanAddPiano()
         {
-            return ViewModel is BaseSalesDocumentViewModel;
+            return ViewModel is BaseSalesDocumentViewModel salesDocVm && salesDocVm.SelectedLine != null;
         }
 
         public bool CanAddTune()
         {
-            return ViewModel is BaseSalesDocumentViewModel;
+            return ViewModel is BaseSalesDocumentViewModel salesDocVm && salesDocVm.SelectedLine != null;
         }
 
         public bool CanEditPiano()
         {
             BaseSalesDocumentViewModel salesDocVm = ViewModel as BaseSalesDocumentViewModel;
-            if (salesDocVm == null)
+            if (salesDocVm == null || salesDocVm.SelectedLine == null)
                 return false;
             foreach (KeyValuePair<Type, List<DynamicProperty>> keyValue in DynamicPropertyHelper.DynamicProperties.Where(x => x.Key == typeof(SalesDocumentLine)))
             {
@@ -162,7 +164,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
         public bool CanEditTune()
         {
             BaseSalesDocumentViewModel salesDocVm = ViewModel as BaseSalesDocumentViewModel;
-            if (salesDocVm == null)
+            if (salesDocVm == null || salesDocVm.SelectedLine == null)
                 return false;
             foreach (KeyValuePair<Type, List<DynamicProperty>> keyValue in DynamicPropertyHelper.DynamicProperties.Where(x => x.Key == typeof(SalesDocumentLine)))
             {
@@ -590,7 +592,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
                     dynamicProperty = keyValue.Value.FirstOrDefault(x => x.PropertyExtensionName == nameof(IXpoLine.PianoOid));
                     if (dynamicProperty != null)
                     {
-                        pianoOid = (int)SalesDocVm.SelectedLine.GetType().GetProperty(dynamicProperty.PropertyName).GetValue(SalesDocVm.SelectedLine);
+                        pianoOid = (int)sender.GetType().GetProperty(dynamicProperty.PropertyName).GetValue(sender);
                         break;
                     }
                 }
@@ -601,9 +603,9 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
                     {
                         if (piano.Item != null)
                         {
-                            if (piano.ItemOid != SalesDocVm.SelectedLine.ItemOid)
+                            if (piano.ItemOid != ((SalesDocumentLine)sender).ItemOid)
                             {
-                                SalesDocVm.SelectedLine.GetType().GetProperty(dynamicProperty.PropertyName).SetValue(SalesDocVm.SelectedLine, -1);
+                                sender.GetType().GetProperty(dynamicProperty.PropertyName).SetValue(sender, -1);
                             }
                         }
                     }
