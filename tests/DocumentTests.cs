@@ -377,7 +377,9 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 var (partner, item) = NewPartnerAndItem();
                 var (vm, tree) = NewFromMenu<BaseSalesDocumentViewModel, SalesDocument>(main, "mnuErpSales");
                 vm.Entity.PartnerOid = partner;
+                NoLineSelected_TheLookupsButtonsDoNothing(tree, nameof(IXpoLine.PianoOid), nameof(IXpoLine.TuneOid));
                 var line = vm.AddLine(vm.UnitOfWork.GetObjectByKey<Item>(item));
+                var other = vm.AddLine(vm.UnitOfWork.GetObjectByKey<Item>(item));
                 var grid = (System.Windows.Forms.DataGridView)tree;
                 grid.CurrentCell = grid.Rows[0].Cells[grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().Single(c => c.DataPropertyName == Prefix + nameof(IXpoLine.PianoOid)).Index];
                 var menu = ((Rennovel.Framework.Controls.RepositoryItemLookUpField)tree.FocusedColumn.ColumnEdit).GetCellMenu(grid.CurrentCell);
@@ -387,10 +389,24 @@ namespace Rennovel.Gescom.RenriBex.Tests
                 menu.Close();
                 var piano = Assert.IsType<Rennovel.Gescom.RenriBex.ViewModels.Singles.PianoViewModel>(FrameworkServices.DocumentManagerService.Documents.Last().Content);
                 piano.Entity.TrackingNumber = "N1";
+                grid.CurrentCell = grid.Rows[1].Cells[0]; // the user goes to another line before saving the piano
                 Assert.True(piano.Save());
                 Assert.Equal(piano.Entity.Oid, Get(line, nameof(IXpoLine.PianoOid)));
+                Assert.NotEqual(piano.Entity.Oid, Get(other, nameof(IXpoLine.PianoOid)));
                 foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
             }
+        }
+
+        /// <summary>A new, empty document: the lookups' "+" and "…" (their AddPressed, EditPressed) with no line selected open nothing, without error.</summary>
+        private static void NoLineSelected_TheLookupsButtonsDoNothing(Rennovel.Framework.Controls.PTreeList tree, params string[] columns)
+        {
+            int open = FrameworkServices.DocumentManagerService.Documents.Count();
+            foreach (var lookup in columns.Select(c => (Rennovel.Framework.Controls.RepositoryItemLookUpField)tree.Columns[Prefix + c].ColumnEdit))
+            {
+                lookup.RaiseAddPressed(tree);
+                lookup.RaiseEditPressed(tree, null);
+            }
+            Assert.Equal(open, FrameworkServices.DocumentManagerService.Documents.Count());
         }
 
         [Theory]
@@ -401,11 +417,29 @@ namespace Rennovel.Gescom.RenriBex.Tests
             using (var main = TestHost.Start())
             {
                 using (var uow = new UnitOfWork()) { new Piano(uow) { TrackingNumber = "S1" }; uow.CommitChanges(); }
+                var (partner, _) = NewPartnerAndItem();
                 var tree = menu == "mnuErpPurchases" ? NewFromMenu<BasePurchaseDocumentViewModel, PurchaseDocument>(main, menu).tree : NewFromMenu<BaseStockDocumentViewModel, StockDocument>(main, menu).tree;
                 var piano = tree.Columns[Prefix + nameof(IXpoLine.PianoOid)];
                 Assert.Equal("pianoLookup", piano.ColumnEdit.Name);
                 Assert.DoesNotContain(tree.Columns, c => c.FieldName == "Piano" || c.FieldName == "PianoOid");   // the extension's piano column only
                 Assert.NotNull(((Rennovel.Framework.Controls.RepositoryItemLookUpField)piano.ColumnEdit).DataSource);
+                NoLineSelected_TheLookupsButtonsDoNothing(tree, nameof(IXpoLine.PianoOid));
+                // The piano cell's "Nouveau…" on the first line: the piano saved after the user went to the second line lands on the first.
+                var grid = (System.Windows.Forms.DataGridView)tree;
+                var newLine = ((Rennovel.Framework.View.GenericEditView)tree.FindForm()).MainBar.ToolStrip.Items.Cast<System.Windows.Forms.ToolStripItem>().Single(i => i.Text == "Nouvelle ligne");
+                newLine.PerformClick(); newLine.PerformClick();
+                Type(grid, 0, "Item", "U1"); Type(grid, 1, "Item", "U1");
+                grid.CurrentCell = grid.Rows[0].Cells[grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().Single(c => c.Tag == piano).Index];
+                var cellMenu = ((Rennovel.Framework.Controls.RepositoryItemLookUpField)piano.ColumnEdit).GetCellMenu(grid.CurrentCell);
+                cellMenu.Show(tree, System.Drawing.Point.Empty);
+                cellMenu.Items.Cast<System.Windows.Forms.ToolStripItem>().Single(i => i.Text == "Nouveau…").PerformClick();
+                cellMenu.Close();
+                var newPiano = Assert.IsType<Rennovel.Gescom.RenriBex.ViewModels.Singles.PianoViewModel>(FrameworkServices.DocumentManagerService.Documents.Last().Content);
+                newPiano.Entity.TrackingNumber = "N1";
+                newPiano.Entity.PartnerOid = partner;
+                grid.CurrentCell = grid.Rows[1].Cells[0];
+                Assert.True(newPiano.Save());
+                Assert.Equal((newPiano.Entity.Oid, false), (Get(grid.Rows[0].DataBoundItem, nameof(IXpoLine.PianoOid)), Equals(newPiano.Entity.Oid, Get(grid.Rows[1].DataBoundItem, nameof(IXpoLine.PianoOid)))));
                 foreach (var d in FrameworkServices.DocumentManagerService.Documents.ToList()) d.Close();
             }
         }
