@@ -25,6 +25,7 @@ namespace Rennovel.Gescom.RenriBex.Views.Extensions
     public class BaseStockDocumentEditViewExtension : EditViewExtension<StockDocumentViewModelExtension>, IStockDocumentExtension
         {
         private RepositoryItemLookUpField _repositoryLookupFieldItem;
+        private EventHandler<CustomEditableChangedEventArgs> _customEditableChanged;
 
         public BaseStockDocumentEditViewExtension()
             {
@@ -71,10 +72,10 @@ namespace Rennovel.Gescom.RenriBex.Views.Extensions
 
                     // Gestion des événements
                     PTreeList treeList = (PTreeList)column.TreeList;
-                    treeList.CustomEditableChanged -= (sender, e) =>
-                        TreeList_CustomEditableChanged(sender, e, column);
-                    treeList.CustomEditableChanged +=
+                    treeList.CustomEditableChanged -= _customEditableChanged;
+                    _customEditableChanged =
                         (sender, e) => TreeList_CustomEditableChanged(sender, e, column);
+                    treeList.CustomEditableChanged += _customEditableChanged;
                     }
                 }
             }

@@ -33,6 +33,7 @@ namespace Rennovel.Gescom.RenriBex.Views.Extensions
         {
         private RepositoryItemLookUpField _repositoryLookupFieldItem;
         private Font _boldFont;
+        private EventHandler<CustomEditableChangedEventArgs> _customEditableChanged;
 
         public ContractEditViewExtension()
             {
@@ -82,10 +83,10 @@ namespace Rennovel.Gescom.RenriBex.Views.Extensions
 
                     // Gestion des événements
                     PTreeList treeList = (PTreeList)column.TreeList;
-                    treeList.CustomEditableChanged -= (sender, e) =>
-                        TreeList_CustomEditableChanged(sender, e, column);
-                    treeList.CustomEditableChanged +=
+                    treeList.CustomEditableChanged -= _customEditableChanged;
+                    _customEditableChanged =
                         (sender, e) => TreeList_CustomEditableChanged(sender, e, column);
+                    treeList.CustomEditableChanged += _customEditableChanged;
                     }
                 }
             }
