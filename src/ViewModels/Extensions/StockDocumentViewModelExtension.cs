@@ -34,8 +34,8 @@ public class StockDocumentViewModelExtension : SingleViewModelExtension<StockDoc
     {
         var stockDocVm = (BaseStockDocumentViewModel)ViewModel;
         var selectedLine = stockDocVm.SelectedLine;
-        var newPianoData = new NewPianoData(selectedLine.ItemOid,
-            selectedLine.Item?.DescriptionResume);
+        var newPianoData = new NewPianoData(stockDocVm.SelectedLine.ItemOid,
+            stockDocVm.SelectedLine.Item?.DescriptionResume);
         var newPiano = GeneralViewModelHelper.AddNewXpoObject<Piano>(ViewModel.DocumentManagerService,
             ViewModel, newPianoData);
         var pianoViewModel = newPiano.Content as PianoViewModel;

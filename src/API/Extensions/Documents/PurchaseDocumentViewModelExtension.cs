@@ -40,8 +40,8 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
         {
             var purchaseDocVm = (BasePurchaseDocumentViewModel)ViewModel;
             PurchaseDocumentLine selectedLine = purchaseDocVm.SelectedLine;
-            NewPianoData newPiano = new NewPianoData(selectedLine.ItemOid,
-                                                      selectedLine.Item?.DescriptionResume);
+            NewPianoData newPiano = new NewPianoData(purchaseDocVm.SelectedLine.ItemOid,
+                                                      purchaseDocVm.SelectedLine.Item?.DescriptionResume);
             IDocument window = GeneralViewModelHelper.AddNewXpoObject<Piano>(ViewModel.DocumentManagerService, ViewModel, newPiano, null);
             if (window.Content is PianoViewModel pianoVm)
                 pianoVm.EntitySaved += delegate

@@ -74,9 +74,9 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
             SalesDocument entity = EntityExtension.Entity as SalesDocument;
             SalesDocumentLine selectedLine = SalesDocVm.SelectedLine;
             string designationItem = null;
-            if (selectedLine.Item != null)
-                designationItem = (selectedLine.Item).DescriptionResume;
-            NewPianoData newPianoData = new NewPianoData(entity.PartnerOid, designationItem, selectedLine.ItemOid);
+            if (SalesDocVm.SelectedLine.Item != null)
+                designationItem = (SalesDocVm.SelectedLine.Item).DescriptionResume;
+            NewPianoData newPianoData = new NewPianoData(entity.PartnerOid, designationItem, SalesDocVm.SelectedLine.ItemOid);
             IDocument doc = GeneralViewModelHelper.AddNewXpoObject<Piano>(ViewModel.DocumentManagerService, ViewModel, newPianoData, null);
             PianoViewModel pianoVM = doc.Content as PianoViewModel;
             if (pianoVM != null)
@@ -106,7 +106,7 @@ namespace Rennovel.Gescom.RenriBex.ViewModels.Extensions
                 DynamicProperty dynamicPiano = keyValue.Value.FirstOrDefault(x => x.PropertyExtensionName == nameof(IXpoLine.PianoOid));
                 if (dynamicPiano != null)
                 {
-                    int pianoOid = (int)selectedLine.GetType().GetProperty(dynamicPiano.PropertyName).GetValue(selectedLine);
+                    int pianoOid = (int)SalesDocVm.SelectedLine.GetType().GetProperty(dynamicPiano.PropertyName).GetValue(SalesDocVm.SelectedLine);
                     selectedPiano = SalesDocVm.UnitOfWork.GetObjectByKey<Piano>(pianoOid);
                     break;
                 }
